@@ -1,0 +1,49 @@
+using UnityEngine;
+using LitJson;
+
+namespace MinoLix.DataMgr
+{
+    internal class JsonDataWrapper
+    {
+        /// <summary>
+        /// Any failure, including a missing object or key, yields an empty string because
+        /// exceptions are swallowed.
+        /// </summary>
+        public static string GetValue(JsonData data, string name)
+        {
+            string strValue = "";
+            try
+            {
+                if (data.Inst_Object.ContainsKey(name))
+                    strValue = data[name].ToString();
+            }
+            catch { }
+            return strValue;
+        }
+        public static int GetInt(JsonData data, string name)
+        {
+            int nValue = 0;
+            try
+            {
+                // Only integer-typed values are read. A double or string field yields 0 instead of
+                // being converted.
+                if (data.Inst_Object.ContainsKey(name) && data[name].IsInt)
+                    nValue = int.Parse(data[name].ToString());
+            }
+            catch { }
+            return nValue;
+        }
+        public static float GetFloat(JsonData data, string name)
+        {
+            float fValue = 0;
+            try
+            {
+                // Only double-typed values are read, so a JSON integer such as 3 yields 0 here.
+                if (data.Inst_Object.ContainsKey(name) && data[name].IsDouble)
+                    fValue = float.Parse(data[name].ToString());
+            }
+            catch { }
+            return fValue;
+        }
+    }
+}

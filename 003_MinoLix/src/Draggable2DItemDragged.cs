@@ -1,0 +1,10 @@
+namespace MinoLix
+{
+    /// <summary>
+    /// Event type carrying no data. Observers react to its type alone.
+    /// </summary>
+    public class Draggable2DItemDragged : ObservedEvent
+    {
+        
+    }
+}

@@ -1,0 +1,16 @@
+using PritaDex.HSSceneOperation;
+using UnityEngine;
+using PritaDex.HouseRegulation;
+using PritaDex.HouseOperation;
+using UnityEngine.SceneManagement;
+
+namespace MinoLix.Draw2D
+{
+    /// <summary>
+    /// Has no members; it only declares the type in this namespace.
+    /// </summary>
+    public class MultipleSelectedOperationObj
+    {
+
+    }
+}

@@ -1,0 +1,47 @@
+using MinoLix.Core;
+using MinoLix.CameraMgr;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Rendering;
+using MinoLix.Render;
+using MinoLix.UIMgr;
+using MinoLix.WebPage;
+using MinoLix.Game.MM;
+using MinoLix.Game.Dialog.MessageBox;
+using ZenFulcrum.EmbeddedBrowser;
+using MinoLix.Game.State;
+using MinoLix.Game.States;
+using MinoLix.Game.Entity;
+using MinoLix.Game.Handle;
+using MinoLix.Game.Module.MeasureActor;
+using MinoLix.Game.Entity.SpaceObject;
+using MinoLix.Entity.SystemObject;
+using MinoLix.Tool;
+using MinoLix.Game.HouseManager;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using MinoLix.Game.Handle.Actor;
+using Tween;
+
+namespace MinoLix.RenderView
+{
+    /// <summary>
+    /// Records which path lighting is sent to. Only Applied3dMaxVary counts as V-Ray; setting false
+    /// always selects AppliedRenderServer.
+    /// </summary>
+    public class RenderIn3DModel : UIModel
+    {
+        LightAppliedType m_LightAppliedType;
+        public bool IsVrayRender
+        {
+            get { return m_LightAppliedType == LightAppliedType.Applied3dMaxVary; }
+            set
+            {
+                if (value)
+                    m_LightAppliedType = LightAppliedType.Applied3dMaxVary;
+                else
+                    m_LightAppliedType = LightAppliedType.AppliedRenderServer;
+            }
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using UnityEngine;
+namespace MinoLix
+{
+    /// <summary>
+    /// Bit flags, so several keys and buttons can be combined, e.g. left Ctrl with left Shift is 1
+    /// | 4 = 5.
+    /// </summary>
+    [System.Flags]
+    public enum PressedKey
+    {
+        PK_None = 0,
+        PK_LeftCtrl = 1 << 0,
+        PK_RightCtrl = 1 << 1,
+        PK_LeftShift = 1 << 2,
+        PK_RightShift = 1 << 3,
+        PK_LeftAlt = 1 << 4,
+        PK_RightAlt = 1 << 5,
+        PK_LeftMouseButton = 1 << 6,
+        PK_RightMouseButton = 1 << 7,
+        PK_MiddleMouseButton = 1 << 8,
+    }
+
+    /// <summary>
+    /// Input handler contract; each handler returns a bool for every input event, plus render and
+    /// per-frame Tick hooks.
+    /// </summary>
+    public interface IEventProcessor
+    {
+        bool OnLButtonDown(Vector3 pos);
+        bool OnLButtonUp(Vector3 pos);
+        bool OnRButtonDown(Vector3 pos);
+        bool OnRButtonUp(Vector3 pos);
+        bool OnMouseMove(Vector3 pos, PressedKey ePressedKey);
+        bool OnMButtonDown(Vector3 pos);
+        bool OnMButtonUp(Vector3 pos);
+        bool OnMouseScroll(float delta);
+        bool OnKeyDown(KeyCode key, PressedKey eKeyStat);
+        bool OnKeyUp(KeyCode key, PressedKey eKeyStat);
+        bool OnKeyHold(KeyCode key, PressedKey eKeyStat);
+        void OnRender();
+        void OnRenderUI();
+        void Tick(float deltaTime);
+    }
+
+
+    public interface IObserver
+    {
+        void OnNotify(object sender, ObservedEvent e);
+    }
+
+    public interface IObserved
+    {
+        void AddObserver(IObserver observer);
+        void RemoveObserver(IObserver observer);
+        void Notify(ObservedEvent e);
+    }
+
+    public enum Quadrant
+    {
+        First,
+        Second,
+        Third,
+        Fourth
+    }
+
+    /// <summary>
+    /// Value type tags; DT_BYTES marks a byte array as opposed to the single DT_BYTE.
+    /// </summary>
+    public enum DataType
+    {
+        DT_NONE,
+        DT_BYTE,
+        DT_CHAR,
+        DT_SHORT,
+        DT_INT,
+        DT_FLOAT,
+        DT_DOUBLE,
+        DT_STRING,
+        DT_BYTES
+    }
+
+    /// <summary>
+    /// Lets code that is not a MonoBehaviour start a Unity coroutine through one that is.
+    /// </summary>
+    public interface ICoroutineHelper
+    {
+        Coroutine StartCoroutine(System.Collections.IEnumerator routine);
+    }
+}
