@@ -173,7 +173,7 @@ namespace MinoLix
                 InputKey(ref m_arrUISpecialKey);
                 return;
             }
-            if (m_eEnabledLayers == ProcessLayer.PL_NONE) { return; }
+            if (m_eEnabledLayers == ProcessLayer.PL_None) { return; }
             InputKey(ref m_arrProcessKey);
             InputMouseBtn();
         }

@@ -18,6 +18,15 @@ namespace MinoLix
         PK_LeftMouseButton = 1 << 6,
         PK_RightMouseButton = 1 << 7,
         PK_MiddleMouseButton = 1 << 8,
+        LCtrl = PK_LeftCtrl,
+        RCtrl = PK_RightCtrl,
+        LShift = PK_LeftShift,
+        RShift = PK_RightShift,
+        LAlt = PK_LeftAlt,
+        RAlt = PK_RightAlt,
+        LButton = PK_LeftMouseButton,
+        RButton = PK_RightMouseButton,
+        MButton = PK_MiddleMouseButton,
     }
 
     /// <summary>

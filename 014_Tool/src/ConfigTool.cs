@@ -1,4 +1,3 @@
-using LogUtils;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

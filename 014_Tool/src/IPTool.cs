@@ -1,4 +1,3 @@
-using LogUtils;
 using System;
 using System.Net;
 

@@ -1,4 +1,3 @@
-using LogUtils;
 using System;
 
 namespace Tool
@@ -11,7 +10,7 @@ namespace Tool
             // call changes it.
             Console.ForegroundColor = ConsoleColor.Green;//设置文字颜色
             Console.WriteLine(string.Format("[INFO][{0}] {1}", System.DateTime.Now, info));
-            LogUtils.Logger.Info(info, false);
+            Logger.Info(info, false);
         }
 
         public static void Info(string format, params object[] args)
@@ -26,7 +25,7 @@ namespace Tool
         {
             Console.ForegroundColor = ConsoleColor.Yellow;//设置文字颜色
             Console.WriteLine(string.Format("[WARNING][{0}] {1}", System.DateTime.Now, info));
-            LogUtils.Logger.Warn(info, false);
+            Logger.Warn(info, false);
         }
 
         public static void Warning(string format, params object[] args)
@@ -39,7 +38,7 @@ namespace Tool
         {
             Console.ForegroundColor = ConsoleColor.Red;//设置文字颜色
             Console.WriteLine(string.Format("[ERROR][{0}] {1}", System.DateTime.Now, info));
-            LogUtils.Logger.Error(info, false);
+            Logger.Error(info, false);
         }
 
         public static void Error(string format, params object[] args)
@@ -57,7 +56,7 @@ namespace Tool
             string message = string.Format("[EXCEPTION][{0}] {1}", System.DateTime.Now, info);
             string exception = ex == null ? "" : ex.Message;
             message = message + "\r\nex : " + exception;
-            LogUtils.Logger.Exception(message, bRecordStackTrace);
+            Logger.Exception(message, bRecordStackTrace);
 
             Console.ForegroundColor = ConsoleColor.Red;
             Console.WriteLine(message);

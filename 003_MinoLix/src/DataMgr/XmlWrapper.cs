@@ -8,17 +8,8 @@ namespace MinoLix.DataMgr
     /// Values are stored as child elements holding text. Vectors, rotations and colours become one
     /// sub-element per component.
     /// </summary>
-    internal class XmlWrapper
+    internal partial class XmlWrapper
     {
-        /// <summary>
-        /// The element has no namespace. Setting InnerText escapes markup characters in value.
-        /// </summary>
-        public static void CreateNode(XmlDocument xmlDoc, XmlNode parentNode, string name, string value)
-        {
-            XmlNode createNode = xmlDoc.CreateNode(XmlNodeType.Element, name, null);
-            createNode.InnerText = value;
-            parentNode.AppendChild(createNode);
-        }
         public static string GetNodeValue(XmlNode parentNode, string name)
         {
             XmlNode selectedNode = parentNode.SelectSingleNode(name);
@@ -205,15 +196,6 @@ namespace MinoLix.DataMgr
             return true;
         }
 
-        /// <summary>
-        /// Returns the new element so callers can append components to it.
-        /// </summary>
-        public static XmlNode CreateSubNode(XmlDocument xmlDoc, XmlNode parentNode, string name)
-        {
-            XmlNode createNode = xmlDoc.CreateNode(XmlNodeType.Element, name, null);
-            parentNode.AppendChild(createNode);
-            return createNode;
-        }
         public static void CreateAttribute(XmlDocument doc, XmlNode node, string key, string value)
         {
             XmlAttribute attr = doc.CreateAttribute(key);

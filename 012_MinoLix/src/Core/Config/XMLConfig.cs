@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using MinoLix.Core.Xml;
+using MinoLix.DataMgr;
 using System.Xml;
 
 namespace MinoLix.Core.Config
@@ -128,7 +129,7 @@ namespace MinoLix.Core.Config
 
             foreach (var data in datas)
             {
-                XmlNode node = XmlWrapper.CreateNode(xmldoc, root, data.Key);
+                XmlNode node = XmlWrapper.CreateSubNode(xmldoc, root, data.Key);
                 foreach (var pair in data.Value.pairs)
                 {
                     XmlWrapper.CreateNode(xmldoc, node, pair.Key, pair.Value);
@@ -138,7 +139,7 @@ namespace MinoLix.Core.Config
                 // back.
                 foreach (var pair in data.Value.arrayPairs)
                 {
-                    XmlNode childNode = XmlWrapper.CreateNode(xmldoc, node, pair.Key);
+                    XmlNode childNode = XmlWrapper.CreateSubNode(xmldoc, node, pair.Key);
 
                     foreach (var text in pair.Value)
                     {

@@ -1,0 +1,277 @@
+// Engine stand-in: the host's side (not engine API), used by the start and the tests to run the scene.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public static class EngineHost
+    {
+        internal static bool s_Quit;
+        static string s_DataRoot;
+        static int s_MainThread = -1;
+
+        public static float FrameTime { get; set; } = 1f / 30f;
+
+        public static bool HasQuit
+        {
+            get { return s_Quit; }
+        }
+
+        public static IReadOnlyList<GameObject> Roots
+        {
+            get { return Lifecycle.s_Roots.ToArray(); }
+        }
+
+        // The folder holding Assets/: SECURITY_ROOT, else the nearest folder above the program with Assets/StreamingAssets.
+        public static string DataRoot
+        {
+            get
+            {
+                if (s_DataRoot == null)
+                    s_DataRoot = FindDataRoot();
+                return s_DataRoot;
+            }
+            set { s_DataRoot = value?.Replace('\\', '/').TrimEnd('/'); }
+        }
+
+        static string FindDataRoot()
+        {
+            string env = Environment.GetEnvironmentVariable("SECURITY_ROOT");
+            if (!string.IsNullOrEmpty(env))
+                return Path.GetFullPath(env).Replace('\\', '/').TrimEnd('/');
+            for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            {
+                if (Directory.Exists(Path.Combine(d.FullName, "Assets", "StreamingAssets")))
+                    return d.FullName.Replace('\\', '/').TrimEnd('/');
+            }
+            return Directory.GetCurrentDirectory().Replace('\\', '/').TrimEnd('/');
+        }
+
+        internal static bool OnMainThread
+        {
+            get { return s_MainThread < 0 || s_MainThread == Environment.CurrentManagedThreadId; }
+        }
+
+        public static void RunFrame()
+        {
+            s_MainThread = Environment.CurrentManagedThreadId;
+            Time.s_FrameCount++;
+            Time.s_DeltaTime = FrameTime;
+            Lifecycle.RunStarts();
+            try
+            {
+                HostPointer.Update();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            Lifecycle.RunUpdate();
+            Coroutines.Run(false);
+            Invokes.Run();
+            Lifecycle.RunLateUpdate();
+            Lifecycle.RunOnGUI();
+            Coroutines.Run(true);
+            Lifecycle.RunDestroyQueue();
+            Input.EndFrame();
+            Time.s_Time += FrameTime;
+        }
+
+        public static void RunFrames(int n)
+        {
+            for (int i = 0; i < n && !s_Quit; ++i)
+                RunFrame();
+        }
+
+        public static void SetScreenSize(int w, int h)
+        {
+            Screen.s_Width = w;
+            Screen.s_Height = h;
+        }
+
+        public static void SetMouse(float x, float y)
+        {
+            Input.SetMouse(x, y);
+        }
+
+        public static void SetMouseButton(int button, bool down)
+        {
+            Input.SetButton(button, down);
+        }
+
+        // Down for the next frame, released after it.
+        public static void PressKey(KeyCode k)
+        {
+            Input.SetKey(k, true);
+            Input.s_ReleaseAfterFrame.Add(k);
+        }
+
+        public static void SetKey(KeyCode k, bool down)
+        {
+            Input.SetKey(k, down);
+        }
+
+        public static void TypeText(string text)
+        {
+            Input.s_InputString += text;
+        }
+
+        // Scroll wheel notches for the next frame (Input.mouseScrollDelta.y; the axis gives 0.1 a notch).
+        public static void SetScroll(float notches)
+        {
+            Input.s_Scroll = notches;
+        }
+
+        // A scene object that is a placeholder, as if made from a blank prefab.
+        public static GameObject CreatePlaceholder(string name)
+        {
+            return new GameObject(name) { m_Placeholder = true };
+        }
+
+        // The object at "Root/Child/Sub", inactive ones included.
+        public static GameObject Find(string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return null;
+            string[] parts = path.Trim('/').Split('/');
+            foreach (GameObject root in Lifecycle.s_Roots.ToArray())
+            {
+                GameObject found = Walk(root.m_Transform, parts, 0);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        static GameObject Walk(Transform t, string[] parts, int i)
+        {
+            if (t.m_GameObject.name != parts[i])
+                return null;
+            if (i == parts.Length - 1)
+                return t.m_GameObject;
+            foreach (Transform c in t.m_Children.ToArray())
+            {
+                GameObject found = Walk(c, parts, i + 1);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        static GameObject Need(string path)
+        {
+            return Find(path) ?? throw new InvalidOperationException("No object at " + path);
+        }
+
+        static T Widget<T>(string path) where T : Component
+        {
+            return Need(path).Own<T>() ?? throw new InvalidOperationException("No " + typeof(T).Name + " on " + path);
+        }
+
+        public static void Click(string path)
+        {
+            Click(Need(path));
+        }
+
+        public static void Click(GameObject go)
+        {
+            if (Object.IsNull(go))
+                throw new ArgumentNullException(nameof(go));
+            HostPointer.Click(go);
+        }
+
+        public static void Type(string path, string text)
+        {
+            UI.InputField field = Widget<UI.InputField>(path);
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+        }
+
+        public static void Toggle(string path, bool on)
+        {
+            Widget<UI.Toggle>(path).isOn = on;
+        }
+
+        public static void Slide(string path, float v)
+        {
+            GameObject go = Need(path);
+            UI.Slider slider = go.Own<UI.Slider>();
+            UI.Scrollbar bar = go.Own<UI.Scrollbar>();
+            if (slider != null)
+                slider.value = v;
+            else if (bar != null)
+                bar.value = v;
+            else
+                throw new InvalidOperationException("No Slider or Scrollbar on " + path);
+        }
+
+        public static void Select(string path, int index)
+        {
+            Widget<UI.Dropdown>(path).value = index;
+        }
+
+        // OnApplicationQuit everywhere, then everything is destroyed.
+        public static void Shutdown()
+        {
+            Lifecycle.Quit();
+            Lifecycle.DestroyAll();
+            Coroutines.Clear();
+            Invokes.Clear();
+        }
+
+        // Back to an empty scene at time 0, for the next test.
+        public static void Reset()
+        {
+            Lifecycle.DestroyAll();
+            Coroutines.Clear();
+            Invokes.Clear();
+            Resources.Clear();
+            Input.Clear();
+            Time.s_Time = 0;
+            Time.s_FrameCount = 0;
+            Event.s_Current = null;
+            s_Quit = false;
+        }
+
+        // The scene, or the subtree at path: one object a line, indented by depth, with its active flag,
+        // components and text.
+        public static string Tree(string path = null)
+        {
+            var sb = new StringBuilder();
+            if (path == null)
+            {
+                foreach (GameObject root in Lifecycle.s_Roots.ToArray())
+                    Print(sb, root, 0);
+            }
+            else
+            {
+                Print(sb, Need(path), 0);
+            }
+            return sb.ToString();
+        }
+
+        static void Print(StringBuilder sb, GameObject go, int depth)
+        {
+            sb.Append(' ', depth * 2).Append(go.m_ActiveSelf ? "[x] " : "[ ] ").Append(go.name);
+            var names = new List<string>();
+            foreach (Component c in go.m_Components)
+            {
+                if (!(c is Transform) && !c.m_Destroyed)
+                    names.Add(c is Behaviour b && !b.m_Enabled ? c.GetType().Name + "(off)" : c.GetType().Name);
+            }
+            if (names.Count > 0)
+                sb.Append(" : ").Append(string.Join(", ", names));
+            UI.InputField field = go.Own<UI.InputField>();
+            UI.Text text = go.Own<UI.Text>();
+            string shown = field != null ? field.text : text?.text;
+            if (shown != null)
+                sb.Append(" \"").Append(shown.Replace("\n", "\\n")).Append('"');
+            sb.Append('\n');
+            foreach (Transform c in go.m_Transform.m_Children)
+                Print(sb, c.m_GameObject, depth + 1);
+        }
+    }
+}

@@ -1,0 +1,183 @@
+/* Stand-in for the VisionAPI OS helpers: real process launch, dialogs that answer "cancelled", no crash dumps. */
+#include <stdlib.h>
+#include <string.h>
+#include <stdint.h>
+#include <uchar.h>
+#include <spawn.h>
+#include <signal.h>
+#include <time.h>
+#include <unistd.h>
+#include <sys/wait.h>
+
+#define API __attribute__((visibility("default")))
+
+extern char **environ;
+
+typedef struct
+{
+    char *path, *args;
+    pid_t pid;
+    int done, status;
+} OsProc;
+
+typedef struct
+{
+    char16_t path[1];
+} OsDialog;
+
+API void *CreateProcessInstance(void) { return calloc(1, sizeof(OsProc)); }
+
+API void DestroyProcessInstance(void *id)
+{
+    OsProc *p = id;
+    if (!p)
+    {
+        return;
+    }
+    if (p->pid > 0 && !p->done) waitpid(p->pid, &p->status, WNOHANG);
+    free(p->path);
+    free(p->args);
+    free(p);
+}
+
+API void SetPath(void *id, const char *path)
+{
+    OsProc *p = id;
+    if (!p) return;
+    free(p->path);
+    p->path = path ? strdup(path) : NULL;
+}
+
+API void SetArguments(void *id, const char *args)
+{
+    OsProc *p = id;
+    if (!p) return;
+    free(p->args);
+    p->args = args ? strdup(args) : NULL;
+}
+
+API void SetCreateFlag(void *id, uint64_t flag) { (void)id; (void)flag; }
+API void SetStartInfoFlag(void *id, uint64_t flag) { (void)id; (void)flag; }
+API void SetStartShowWindow(void *id, uint64_t flag) { (void)id; (void)flag; }
+API void SetInheritHandles(void *id, int32_t inherit) { (void)id; (void)inherit; }
+
+/* Splits a Windows-style command line on blanks, honouring double quotes. */
+static char **os_argv(const char *path, const char *args)
+{
+    size_t n = args ? strlen(args) : 0;
+    char **argv = calloc(n / 2 + 3, sizeof(char *));
+    char *buf = malloc(n + 1), *w = buf;
+    int c = 0;
+    argv[c++] = (char *)path;
+    for (size_t i = 0; i < n;)
+    {
+        while (i < n && (args[i] == ' ' || args[i] == '\t')) i++;
+        if (i >= n) break;
+        argv[c++] = w;
+        int quoted = 0;
+        for (; i < n && (quoted || (args[i] != ' ' && args[i] != '\t')); i++)
+        {
+            if (args[i] == '"') quoted = !quoted;
+            else *w++ = args[i];
+        }
+        *w++ = 0;
+    }
+    argv[c] = NULL;
+    if (c == 1) free(buf);
+    return argv;
+}
+
+static int os_spawn(pid_t *pid, const char *path, const char *args)
+{
+    char **argv = os_argv(path, args);
+    int r = posix_spawnp(pid, path, NULL, NULL, argv, environ);
+    if (argv[1]) free(argv[1]);
+    free(argv);
+    return r;
+}
+
+API int32_t Start(void *id)
+{
+    OsProc *p = id;
+    if (!p || !p->path)
+    {
+        return 0;
+    }
+    p->done = 0;
+    return os_spawn(&p->pid, p->path, p->args) == 0;
+}
+
+/* Opens a file or URL through the desktop; the grandchild is left to init so no zombie remains. */
+API int32_t Launch(const char *path)
+{
+    if (!path)
+    {
+        return 0;
+    }
+    pid_t pid = fork();
+    if (pid == 0)
+    {
+        if (fork() == 0)
+        {
+            execlp("xdg-open", "xdg-open", path, (char *)NULL);
+            _exit(127);
+        }
+        _exit(0);
+    }
+    return pid > 0 && waitpid(pid, NULL, 0) == pid;
+}
+
+/* Returns 0 once the process has exited, 258 (WAIT_TIMEOUT) when the time runs out. */
+API int32_t WaitForExit(void *id, uint64_t ms)
+{
+    OsProc *p = id;
+    if (!p || p->pid <= 0)
+    {
+        return -1;
+    }
+    struct timespec t = { 0, 10 * 1000000 };
+    for (uint64_t waited = 0; !p->done; waited += 10)
+    {
+        pid_t r = waitpid(p->pid, &p->status, WNOHANG);
+        if (r == p->pid || r < 0)
+        {
+            p->done = 1;
+            break;
+        }
+        if (waited >= ms) return 258;
+        nanosleep(&t, NULL);
+    }
+    return 0;
+}
+
+API int32_t GetExitCode(void *id)
+{
+    OsProc *p = id;
+    if (!p || !p->done) return 259;
+    return WIFEXITED(p->status) ? WEXITSTATUS(p->status) : -1;
+}
+
+API void Terminate(void *id)
+{
+    OsProc *p = id;
+    if (p && p->pid > 0 && !p->done) kill(p->pid, SIGTERM);
+}
+
+API int32_t GetCurrentProgressID(void) { return (int32_t)getpid(); }
+
+/* ---- dialogs: no desktop to show them on, so every dialog is cancelled ---- */
+
+API void *CreateFolderDialog(void) { return calloc(1, sizeof(OsDialog)); }
+API void *CreateFolderDialogEx(void) { return calloc(1, sizeof(OsDialog)); }
+API void *CreateFileDialog(const char16_t *filter) { (void)filter; return calloc(1, sizeof(OsDialog)); }
+
+API void *CreateSaveDialog(const char16_t *path, const char16_t *file, const char16_t *filter, const char16_t *ext)
+{
+    (void)path; (void)file; (void)filter; (void)ext;
+    return calloc(1, sizeof(OsDialog));
+}
+
+API int32_t DoModal(void *dlg, void *parent, const char16_t *title) { (void)dlg; (void)parent; (void)title; return 0; }
+API void *GetSelectedPath(void *dlg) { return dlg ? ((OsDialog *)dlg)->path : NULL; }
+API void DestroyDialog(void *dlg) { free(dlg); }
+API void DumpFile(void *info, const char16_t *path) { (void)info; (void)path; }
