@@ -1,6 +1,5 @@
 using MinoLix.Core;
 using MinoLix.Core.IO;
-using MinoLix.Render;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -181,6 +180,14 @@ namespace MinoLix.UI
 
                     case AlignmentType.Center:
                     this.position = ( corners[ 0 ] + corners[ 2 ] ) * 0.5f - size * 0.5f;
+                    break;
+
+                    case AlignmentType.Top:
+                    this.position = new Vector2( ( corners[ 1 ].x + corners[ 2 ].x - size.x ) * 0.5f , corners[ 1 ].y - size.y );
+                    break;
+
+                    case AlignmentType.Bottom:
+                    this.position = new Vector2( ( corners[ 0 ].x + corners[ 3 ].x - size.x ) * 0.5f , corners[ 0 ].y );
                     break;
                 }
                 // Set last because the position setter resets alignment to None.

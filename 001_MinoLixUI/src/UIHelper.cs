@@ -11,7 +11,9 @@ namespace MinoLix.UI
 		SliderChanged,
 		DropdownChanged,
 		InputFieldChanged,
-		InputFieldEndEdit
+		InputFieldEndEdit,
+		LeftButtonDown,
+		LeftButtonClick
 	}
 
 	public enum AlignmentType
@@ -21,7 +23,9 @@ namespace MinoLix.UI
 		LeftTop,
 		RightTop,
 		RightBottom,
-		Center
+		Center,
+		Top,
+		Bottom
 	}
 
 	/// <summary>
@@ -34,6 +38,10 @@ namespace MinoLix.UI
 		Overlap,
 		Topmost,
 		Popup,
-		HUD
+		HUD,
+		None,
+		// The type a dynamic view is made with, and the dialog layer, under the names the test scene uses.
+		Default = Overlap,
+		DialogView = Popup
 	}
 }

@@ -305,7 +305,8 @@ namespace MinoLix.UI
                 return null;
             }
 
-            BaseView tmp = TSingleton<UIResource>.Instance().LoadView(prefab);
+            allViewsConfig.TryGetValue(id, out ViewConfig config);
+            BaseView tmp = TSingleton<UIResource>.Instance().LoadView(prefab, config?.ClassName);
             if (null == tmp)
             {
                 StaticLogger.Error("Prefab " + prefab + "doesn't contain BaseView!");

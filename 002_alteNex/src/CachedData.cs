@@ -25,13 +25,13 @@ namespace alteNex
         /// All three delegates are required. The initial value is pushed once through set, so the
         /// target starts in sync.
         /// </summary>
-        public CachedData(Func<T> get, Action<T> set, Func<T, T, bool> equal)
+        public CachedData(Func<T> getter, Action<T> setter, Func<T, T, bool> equals)
         {
-            if (get == null || set == null || equal == null)
+            if (getter == null || setter == null || equals == null)
                 throw new InvalidOperationException("CachedData must specify non null functions");
-            getFunc = get;
-            setFunc = set;
-            equalFunc = equal;
+            getFunc = getter;
+            setFunc = setter;
+            equalFunc = equals;
             value = getFunc();
             setFunc(value);
         }

@@ -105,7 +105,7 @@ public class U3TypeBrush : MinoLix.Game.selroRex.StairBrush
     /// </summary>
     protected override void Init()
     {
-        base.builderType = alteNex.selroRex.BuilderType.BuilderStairU3Type;
+        base.builderType = alteNex.selroRex.BuilderType.U3TypeStair;
     }
 
     /// <summary>

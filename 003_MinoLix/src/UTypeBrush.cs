@@ -95,7 +95,7 @@ public class UTypeBrush : MinoLix.Game.selroRex.StairBrush
 
     protected override void Init()
     {
-        base.builderType = alteNex.selroRex.BuilderType.BuilderStairUType;
+        base.builderType = alteNex.selroRex.BuilderType.UTypeStair;
     }
 
     /// <summary>

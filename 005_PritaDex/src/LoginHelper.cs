@@ -1,7 +1,8 @@
 using System;
 using System.Timers;
 using System.Threading;
-using XToolkit;
+using MinoLix.Network;
+using Tool;
 
 namespace PritaDex
 {

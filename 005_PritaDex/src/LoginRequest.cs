@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using PritaDex.Utility;
 using LitJson;
-using XToolkit;
+using MinoLix;
+using MinoLix.Impl;
+using MinoLix.Network;
+using MinoLix.Tool;
+using Tool;
 namespace PritaDex
 {
     namespace Http

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using XToolkit;
 using System.Runtime.InteropServices;
 using System.IO;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using MinoLix.Core.Utility;
+using PritaDex.Utility;
 
 namespace MinoLix.CPPOPERATIONLAYER
 {

@@ -5,7 +5,7 @@ using System;
 using System.Runtime.InteropServices;
 using PritaDex.Exporter;
 using UnityEngine;
-using MinoLix.Core.Utility;
+using PritaDex.Utility;
 
 namespace MinoLix.CPPOPERATIONLAYER
 {
@@ -1181,7 +1181,7 @@ CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
             {
                 vStart = GetSegmentStartPoint(seg);
                 vEnd = GetSegmentEndPoint(seg);
-                if (CGMath.SegmentOverlapTest(vStart, vEnd, vPoint1, vPoint2, ref fDeltaLength))
+                if (CGMath.SegmentOverlapTest(vStart, vEnd, vPoint1, vPoint2, out fDeltaLength))
                 {
                     // The first overlapping segment within tolerance is returned, in GetSegments
                     // order, not the closest one.

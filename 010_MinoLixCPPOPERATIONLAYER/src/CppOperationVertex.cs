@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using PritaDex.Exporter;
-using MinoLix.Core.Utility;
+using PritaDex.Utility;
 
 namespace MinoLix.CPPOPERATIONLAYER
 {

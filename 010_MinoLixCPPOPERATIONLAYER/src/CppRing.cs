@@ -4,9 +4,7 @@ using System.Runtime.InteropServices;
 using UnityEngine;
 using PritaDex.Exporter;
 using MinoLix.GPCWrapper;
-using MinoLix.Core.Utility;
-using MinoLix.Core.Log;
-using MinoLix.Common;
+using PritaDex.Utility;
 
 namespace MinoLix.CPPOPERATIONLAYER
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Runtime.InteropServices;
-using MinoLix.Core.Utility;
+using PritaDex.Utility;
 using MinoLix.Network;
 using Object = System.Object;
 using MinoLix.Core.IO;
@@ -258,6 +258,14 @@ namespace MinoLix.Network
         /// callbacks look requests up by that pointer.
         /// </summary>
         private static Dictionary<IntPtr, HttpWebRequestState> s_Requests = new Dictionary<IntPtr, HttpWebRequestState>();
+
+        // Native code keeps these callbacks for as long as a request runs, so they must outlive it.
+        private static readonly OnResponseWrapper s_cbResponse = OnResponseInfo;
+        private static readonly OnProgressChangedWrapper s_cbProgress = OnProgressChanged;
+        private static readonly OnFinishedWrapper s_cbFinished = OnFinished;
+        private static readonly MemAlloc s_cbAlloc = AllocateMemory;
+        private static readonly MemRelease s_cbRelease = ReleaseMemory;
+        private static readonly LogMessage s_cbLog = LogMsg;
         [AOT.MonoPInvokeCallback(typeof(OnProgressChangedWrapper))]
         private static void OnProgressChanged(IntPtr ptr)
         {
@@ -265,7 +273,8 @@ namespace MinoLix.Network
             // Progress for a pointer that was never registered, or already gone, is logged and
             // dropped.
             if (ptr != IntPtr.Zero)
-                s_Requests.TryGetValue(ptr, out state);
+                lock (s_Requests)
+                    s_Requests.TryGetValue(ptr, out state);
             if (state != null)
             {
                 try
@@ -298,8 +307,11 @@ namespace MinoLix.Network
             if (ptr == IntPtr.Zero) throw new Exception("[HsWebRequest.OnFinished] null ptr.");
             HttpWebRequestStateStruct data = (HttpWebRequestStateStruct)Marshal.PtrToStructure(ptr, typeof(HttpWebRequestStateStruct));
             HttpWebRequestState state = null;
-            if (ptr != IntPtr.Zero)
+            lock (s_Requests)
+            {
                 s_Requests.TryGetValue(ptr, out state);
+                s_Requests.Remove(ptr);
+            }
 
             if (state != null)
             {
@@ -348,9 +360,10 @@ namespace MinoLix.Network
             {
                 StaticLogger.Error("[HSWebRequest.OnFinished] null state fonud.");
             }
-            // Unmanaged request and result memory is freed here after every finish, whether or not
-            // a managed state was found.
+            // Unmanaged request and result memory, and the state block itself, are freed here after
+            // every finish, whether or not a managed state was found.
             data.Release();
+            Marshal.FreeHGlobal(ptr);
         }
 
         /// <summary>
@@ -381,8 +394,8 @@ namespace MinoLix.Network
         }
 
         /// <summary>
-        /// The delegates created here are held only inside the struct that gets copied to unmanaged
-        /// memory.
+        /// The callbacks are the static delegates above, which stay alive while native code holds
+        /// them.
         /// </summary>
         private static HttpWebRequestStateStruct ClassToStruct(HttpWebRequestState state, string guid)
         {
@@ -390,9 +403,9 @@ namespace MinoLix.Network
             HttpWebRequestStateStruct data = new HttpWebRequestStateStruct();
             data.pRequest = MarshalData(state.HttpWrap, state.Request, guid);
 
-            data.cbOnResponseInfo = new OnResponseWrapper(OnResponseInfo);
-            data.cbOnProgressChanged = new OnProgressChangedWrapper(OnProgressChanged);
-            data.cbOnFinished = new OnFinishedWrapper(OnFinished);
+            data.cbOnResponseInfo = s_cbResponse;
+            data.cbOnProgressChanged = s_cbProgress;
+            data.cbOnFinished = s_cbFinished;
 
             data.pResultBuffer = IntPtr.Zero;
 
@@ -423,7 +436,11 @@ namespace MinoLix.Network
 
                     StaticFuncs.InitIntPtrFromStruct(ref stateStruct, data);
 
-                    System.Int32 nRetID = DispatchWebRequest(stateStruct, AllocateMemory, ReleaseMemory, LogMsg);
+                    // Registered before dispatch: the reply may finish on a worker thread before the
+                    // call returns.
+                    lock (s_Requests)
+                        s_Requests[stateStruct] = state;
+                    System.Int32 nRetID = DispatchWebRequest(stateStruct, s_cbAlloc, s_cbRelease, s_cbLog);
 
                     // The id is stored even when dispatch fails, so a value of zero or less on the
                     // request marks a rejected dispatch.
@@ -431,10 +448,12 @@ namespace MinoLix.Network
 
                     if (nRetID > 0)
                     {
-                        // Registration happens after dispatch, so a callback that fires before
-                        // this line finds no state.
-                        s_Requests[stateStruct] = state;
                         bRet = true;
+                    }
+                    else
+                    {
+                        lock (s_Requests)
+                            s_Requests.Remove(stateStruct);
                     }
 
                 }

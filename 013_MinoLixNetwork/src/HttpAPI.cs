@@ -14,6 +14,8 @@ namespace MinoLix.Network
         /// server-side and codes from 100 start the exception range.
         /// </summary>
         DownState_Success = 0,
+        // The state a download starts in: it reads as success unless a failure sets another.
+        DownState_None = 0,
         DownState_FileExist,
         DownState_InvalidData,
         DownState_ServerBase = 10,

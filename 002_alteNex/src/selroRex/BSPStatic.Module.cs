@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using MinoLix.Core.StatePattern.Runtime;
-using MinoLix.Core.Utility;
 using UnityEngine;
 
 namespace alteNex.selroRex
@@ -24,22 +22,37 @@ namespace alteNex.selroRex
 		/// </summary>
 		Dictionary<IntPtr, ModelData> Models = new Dictionary<IntPtr, ModelData>();
 
+		// Static so the delegates outlive every call: the native side keeps their pointers.
+		static readonly CB_OnCreateMeshFailed s_OnCreateMeshFailed = OnCreateMeshFailed;
+		static readonly CB_OnMeshCreated s_OnMeshCreated = OnMeshCreated;
+		static readonly CB_InsertVertex s_OnInsertVertex = OnInsertVertex;
+		static readonly CB_InsertVertexIndex s_OnInsertVertexIndex = OnInsertVertexIndex;
+		static readonly CB_Reset s_Reset = Reset;
+		static readonly CB_InsertNormal s_OnInsertNormal = OnInsertNormal;
+		static readonly CB_InsertTangent s_OnInsertTangent = OnInsertTangent;
+		static readonly CB_InsertBinormal s_OnInsertBinormal = OnInsertBinormal;
+		static readonly CB_InsertUV s_OnInsertUV = OnInsertUV;
+		static readonly CB_InsertMaterial s_OnInsertMaterial = OnInsertMaterial;
+		static readonly CB_PostSetting s_OnPostSetting = OnPostSetting;
+		static readonly CB_ClearMeshData s_OnClearMeshData = OnClearMeshData;
+		static readonly CB_OnPolygonCreated s_OnPolygonCreated = OnPolygonCreated;
+
 		public override void InitModule()
 		{
 			// delegate callback functions.
-			selroRexSetOnCreateMeshFailed(Marshal.GetFunctionPointerForDelegate(new CB_OnCreateMeshFailed(OnCreateMeshFailed)));
-			selroRexSetOnMeshCreated(Marshal.GetFunctionPointerForDelegate(new CB_OnMeshCreated(OnMeshCreated)));
-			selroRexSetInsertVertex(Marshal.GetFunctionPointerForDelegate(new CB_InsertVertex(OnInsertVertex)));
-			selroRexSetInsertVertexIndex(Marshal.GetFunctionPointerForDelegate(new CB_InsertVertexIndex(OnInsertVertexIndex)));
-			selroRexSetReset(Marshal.GetFunctionPointerForDelegate(new CB_Reset(Reset)));
-			selroRexSetInsertNormal(Marshal.GetFunctionPointerForDelegate(new CB_InsertNormal(OnInsertNormal)));
-			selroRexSetInsertTangent(Marshal.GetFunctionPointerForDelegate(new CB_InsertTangent(OnInsertTangent)));
-			selroRexSetInsertBinormal(Marshal.GetFunctionPointerForDelegate(new CB_InsertBinormal(OnInsertBinormal)));
-			selroRexSetInsertUV(Marshal.GetFunctionPointerForDelegate(new CB_InsertUV(OnInsertUV)));
-			selroRexSetInsertMaterial(Marshal.GetFunctionPointerForDelegate(new CB_InsertMaterial(OnInsertMaterial)));
-			selroRexSetPostSetting(Marshal.GetFunctionPointerForDelegate(new CB_PostSetting(OnPostSetting)));
-			selroRexSetClearMeshData(Marshal.GetFunctionPointerForDelegate(new CB_ClearMeshData(OnClearMeshData)));
-			selroRexSetOnPolygonCreated(Marshal.GetFunctionPointerForDelegate(new CB_OnPolygonCreated(OnPolygonCreated)));
+			selroRexSetOnCreateMeshFailed(Marshal.GetFunctionPointerForDelegate(s_OnCreateMeshFailed));
+			selroRexSetOnMeshCreated(Marshal.GetFunctionPointerForDelegate(s_OnMeshCreated));
+			selroRexSetInsertVertex(Marshal.GetFunctionPointerForDelegate(s_OnInsertVertex));
+			selroRexSetInsertVertexIndex(Marshal.GetFunctionPointerForDelegate(s_OnInsertVertexIndex));
+			selroRexSetReset(Marshal.GetFunctionPointerForDelegate(s_Reset));
+			selroRexSetInsertNormal(Marshal.GetFunctionPointerForDelegate(s_OnInsertNormal));
+			selroRexSetInsertTangent(Marshal.GetFunctionPointerForDelegate(s_OnInsertTangent));
+			selroRexSetInsertBinormal(Marshal.GetFunctionPointerForDelegate(s_OnInsertBinormal));
+			selroRexSetInsertUV(Marshal.GetFunctionPointerForDelegate(s_OnInsertUV));
+			selroRexSetInsertMaterial(Marshal.GetFunctionPointerForDelegate(s_OnInsertMaterial));
+			selroRexSetPostSetting(Marshal.GetFunctionPointerForDelegate(s_OnPostSetting));
+			selroRexSetClearMeshData(Marshal.GetFunctionPointerForDelegate(s_OnClearMeshData));
+			selroRexSetOnPolygonCreated(Marshal.GetFunctionPointerForDelegate(s_OnPolygonCreated));
 		}
 
 		/// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using AOT;
-using MinoLix.Core.Utility;
+using PritaDex.Utility;
 using UnityEngine;
 
 namespace alteNex.selroRex
@@ -44,8 +44,9 @@ namespace alteNex.selroRex
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
 		public static extern void selroRexSetOnPolygonCreated(IntPtr callback);
 
+		// Structs go to native code by pointer: `in`, as the runtime refuses LPStruct on them.
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
-		static extern IntPtr selroRexModelStart([MarshalAs(UnmanagedType.LPStruct)]Matrix4x4 matrix, int vDirection);
+		static extern IntPtr selroRexModelStart(in Matrix4x4 matrix, int vDirection);
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
 		static extern void selroRexModelUpdate(IntPtr data);
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
@@ -66,11 +67,11 @@ namespace alteNex.selroRex
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
 		static extern void selroRexBrushSetType(IntPtr brush, int brushType);
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
-		static extern void selroRexBrushSetPosition(IntPtr model, IntPtr brush, [MarshalAs(UnmanagedType.LPStruct)]Vector3 position);
+		static extern void selroRexBrushSetPosition(IntPtr model, IntPtr brush, in Vector3 position);
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
-		static extern void selroRexBrushSetRotation(IntPtr model, IntPtr brush, [MarshalAs(UnmanagedType.LPStruct)]Quaternion rotation);
+		static extern void selroRexBrushSetRotation(IntPtr model, IntPtr brush, in Quaternion rotation);
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
-		static extern void selroRexBrushSetScale(IntPtr model, IntPtr brush, [MarshalAs(UnmanagedType.LPStruct)]Vector3 scale);
+		static extern void selroRexBrushSetScale(IntPtr model, IntPtr brush, in Vector3 scale);
 		[DllImport(kBspLib, CallingConvention = CallingConvention.Cdecl)]
 		static extern void selroRexBrushSetMatBrokenSurf(IntPtr brush, bool brokenSurf);
 
@@ -110,7 +111,7 @@ namespace alteNex.selroRex
 			int siblingIndex,
 			[MarshalAs(UnmanagedType.LPStr)] string pszBrushName,
 			[MarshalAs(UnmanagedType.LPStr)] string pszItemName,
-			[MarshalAs(UnmanagedType.LPStruct)] Vector3 normal,
+			in Vector3 normal,
 			uint count,
 			IntPtr points,
 			IntPtr uvs,
@@ -353,7 +354,7 @@ namespace alteNex.selroRex
 			int siblingIndex,
 			[MarshalAs(UnmanagedType.LPStr)]string pszBrushName,
 			[MarshalAs(UnmanagedType.LPStr)]string pszItemName,
-			[MarshalAs(UnmanagedType.LPStruct)] Vector3 normal,
+			in Vector3 normal,
 			uint count,
 			IntPtr points,
 			IntPtr uvs,

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using MinoLix.Core.Utility;
+using PritaDex.Utility;
 using UnityEngine;
 
 namespace alteNex.selroRex

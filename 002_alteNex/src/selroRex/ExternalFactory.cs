@@ -3,8 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using MinoLix.Core.Utility;
-using static MinoLix.Core.Utility.StaticFuncs;
+using PritaDex.Utility;
+using static PritaDex.Utility.StaticFuncs;
 
 [Serializable]
 public class PolygonalVolumeBuilder : Builder {

@@ -83,81 +83,81 @@ namespace alteNex.selroRex
             // so cached values can be read back and restored.
             cachedDatas.Add(new CachedData<float>
             (
-                fGetter: () => { return m_Attribute.StepLength; },
-                fSetter: (value) => { m_Attribute.StepLength = value; },
-                fComparer: CachedData.DefaultEquals<float>()
+                getter: () => { return m_Attribute.StepLength; },
+                setter: (value) => { m_Attribute.StepLength = value; },
+                equals: CachedData.DefaultEquals<float>()
             ));
             cachedDatas.Add(new CachedData<float>
             (
-                fGetter: () => { return m_Attribute.StepHeight; },
-                fSetter: (value) => { m_Attribute.StepHeight = value; },
-                fComparer: CachedData.DefaultEquals<float>()
+                getter: () => { return m_Attribute.StepHeight; },
+                setter: (value) => { m_Attribute.StepHeight = value; },
+                equals: CachedData.DefaultEquals<float>()
             ));
             cachedDatas.Add(new CachedData<float>
             (
-                fGetter: () => { return m_Attribute.StepWidth; },
-                fSetter: (value) => { m_Attribute.StepWidth = value; },
-                fComparer: CachedData.DefaultEquals<float>()
+                getter: () => { return m_Attribute.StepWidth; },
+                setter: (value) => { m_Attribute.StepWidth = value; },
+                equals: CachedData.DefaultEquals<float>()
             ));
             cachedDatas.Add(new CachedData<float>
             (
-                fGetter: () => { return m_Attribute.StepTotalLength; },
-                fSetter: (value) => { m_Attribute.StepTotalLength = value; },
-                fComparer: CachedData.DefaultEquals<float>()
+                getter: () => { return m_Attribute.StepTotalLength; },
+                setter: (value) => { m_Attribute.StepTotalLength = value; },
+                equals: CachedData.DefaultEquals<float>()
             ));
             cachedDatas.Add(new CachedData<int>
             (
-                fGetter: () => { return m_Attribute.NumSteps; },
-                fSetter: (value) => { m_Attribute.NumSteps = value; },
-                fComparer: CachedData.DefaultEquals<int>()
+                getter: () => { return m_Attribute.NumSteps; },
+                setter: (value) => { m_Attribute.NumSteps = value; },
+                equals: CachedData.DefaultEquals<int>()
             ));
             cachedDatas.Add(new CachedData<int>
             (
-                fGetter: () => { return m_Attribute.FirstRotateNum; },
-                fSetter: (value) => { m_Attribute.FirstRotateNum = value; },
-                fComparer: CachedData.DefaultEquals<int>()
+                getter: () => { return m_Attribute.FirstRotateNum; },
+                setter: (value) => { m_Attribute.FirstRotateNum = value; },
+                equals: CachedData.DefaultEquals<int>()
             ));
             cachedDatas.Add(new CachedData<int>
             (
-                fGetter: () => { return m_Attribute.SecondRotateNum; },
-                fSetter: (value) => { m_Attribute.SecondRotateNum = value; },
-                fComparer: CachedData.DefaultEquals<int>()
+                getter: () => { return m_Attribute.SecondRotateNum; },
+                setter: (value) => { m_Attribute.SecondRotateNum = value; },
+                equals: CachedData.DefaultEquals<int>()
             ));
             cachedDatas.Add(new CachedData<int>
             (
-                fGetter: () => { return m_Attribute.FirstPlatIndex; },
-                fSetter: (value) => { m_Attribute.FirstPlatIndex = value; },
-                fComparer: CachedData.DefaultEquals<int>()
+                getter: () => { return m_Attribute.FirstPlatIndex; },
+                setter: (value) => { m_Attribute.FirstPlatIndex = value; },
+                equals: CachedData.DefaultEquals<int>()
             ));
             cachedDatas.Add(new CachedData<int>
             (
-                fGetter: () => { return m_Attribute.SecondPlatIndex; },
-                fSetter: (value) => { m_Attribute.SecondPlatIndex = value; },
-                fComparer: CachedData.DefaultEquals<int>()
+                getter: () => { return m_Attribute.SecondPlatIndex; },
+                setter: (value) => { m_Attribute.SecondPlatIndex = value; },
+                equals: CachedData.DefaultEquals<int>()
             ));
             cachedDatas.Add(new CachedData<bool>
             (
-                fGetter: () => { return m_Attribute.TurnBack; },
-                fSetter: (value) => { m_Attribute.TurnBack = value; },
-                fComparer: CachedData.DefaultEquals<bool>()
+                getter: () => { return m_Attribute.TurnBack; },
+                setter: (value) => { m_Attribute.TurnBack = value; },
+                equals: CachedData.DefaultEquals<bool>()
             ));
             cachedDatas.Add(new CachedData<bool>
             (
-                fGetter: () => { return m_Attribute.RightAngle; },
-                fSetter: (value) => { m_Attribute.RightAngle = value; },
-                fComparer: CachedData.DefaultEquals<bool>()
+                getter: () => { return m_Attribute.RightAngle; },
+                setter: (value) => { m_Attribute.RightAngle = value; },
+                equals: CachedData.DefaultEquals<bool>()
             ));
             cachedDatas.Add(new CachedData<bool>
             (
-                fGetter: () => { return m_Attribute.SideGround; },
-                fSetter: (value) => { m_Attribute.SideGround = value; },
-                fComparer: CachedData.DefaultEquals<bool>()
+                getter: () => { return m_Attribute.SideGround; },
+                setter: (value) => { m_Attribute.SideGround = value; },
+                equals: CachedData.DefaultEquals<bool>()
             ));
             cachedDatas.Add(new CachedData<bool>
             (
-                fGetter: () => { return m_Attribute.SlopedCeiling; },
-                fSetter: (value) => { m_Attribute.SlopedCeiling = value; },
-                fComparer: CachedData.DefaultEquals<bool>()
+                getter: () => { return m_Attribute.SlopedCeiling; },
+                setter: (value) => { m_Attribute.SlopedCeiling = value; },
+                equals: CachedData.DefaultEquals<bool>()
             ));
         }
     }

@@ -10,7 +10,6 @@ using MinoLix.UIMgr;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
-using static MinoLix.Game.Log;
 
 namespace MinoLix.DropCeilings
 {

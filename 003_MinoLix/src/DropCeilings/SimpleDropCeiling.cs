@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using static MinoLix.Game.Log;
 
 namespace MinoLix.DropCeilings
 {

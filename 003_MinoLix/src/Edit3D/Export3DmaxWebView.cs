@@ -94,7 +94,7 @@ namespace MinoLix.Edit3D
         protected override void PreShow()
         {
             base.PreShow();
-            MinoLix.Game.State.State state = TSingleton<StateManager>.Instance().GetCurState();
+            MinoLix.Game.State.BaseState state = TSingleton<StateManager>.Instance().GetCurState();
             if (state is MinoLix.Game.States.RoamState)
             {
                 TSingleton<StateManager>.Instance().GotoStateAsync(typeof(MinoLix.Game.States.OverlookState), null);

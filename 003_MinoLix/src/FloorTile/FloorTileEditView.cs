@@ -2323,7 +2323,7 @@ namespace MinoLix.FloorTile
           EmMaterial curMat = mats [i];
           // If any material is still loading, the whole zone is skipped this frame and drawn on a
           // later frame once loading finishes. This avoids drawing with some materials missing.
-          if (curMat.IsEmpty () && curMat.CurrentState < MaterialState.ELOADED)
+          if (curMat.IsEmpty () && curMat.CurrentState < EmMaterial.LoadState.Loaded)
           {
             MaterialManager.Instance ().AsyncLoadMaterial (curMat, TSingletonComponent<SystemManager>.Instance (), null);
             needLoadMat = true;
@@ -3252,7 +3252,7 @@ namespace MinoLix.FloorTile
       for (int i = 0; i < mats.Count; i++)
       {
         EmMaterial curMat = mats [i];
-        if (curMat.IsEmpty () && curMat.CurrentState < MaterialState.ELOADED)
+        if (curMat.IsEmpty () && curMat.CurrentState < EmMaterial.LoadState.Loaded)
         {
           MaterialManager.Instance ().AsyncLoadMaterial (curMat, TSingletonComponent<SystemManager>.Instance (), null);
           needLoadMat = true;

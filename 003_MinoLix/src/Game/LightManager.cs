@@ -1,6 +1,5 @@
 using MinoLix.Core.Parallel;
 using UnityEngine;
-using NativeString = MinoLix.Core.NativeString;
 namespace MinoLix.Game
 {
     public class LightInfo

@@ -19,7 +19,6 @@ using MinoLix.Game.AreaOpe;
 using MinoLix.ManyXref;
 using MinoLix.GamesCommon;
 using MinoLix.Game.CameraOMatic;
-using MinoLix.Game.Log;
 using MinoLix.Game.Property;
 // Game States
 using MinoLix.Game.State;

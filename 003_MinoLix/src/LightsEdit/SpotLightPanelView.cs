@@ -13,7 +13,6 @@ using MinoLix.Utility;
 using MinoLix.Network;
 using MinoLix.LightsEdit;
 using Newtonsoft.Json;
-using static MinoLix.Game.GroupTreeNode;
 using MinoLix.HSAction;
 using MinoLix.Game.HSLights2D;
 using MinoLix.SidePanel;

@@ -85,7 +85,7 @@ namespace MinoLix.PelvaRo
                 // last so the item is redrawn from the restored info.
                 m_DragInfo.SetScale(m_vStartScale);
                 m_DragInfo.SetBaseHeight(m_fStartBaseHeight);
-                COperationLayer opLayer = TSingleton<House>.Instance().GetCurrentFloor().OpLayer;
+                CppOperationLayer opLayer = TSingleton<House>.Instance().GetCurrentFloor().OpLayer;
                 m_DragInfo.AttachSegmentPure(m_StartAttach, m_vStartPoint);
                 m_DragItem.UpdateWithDragInfo();
                 WinDoorBase winbase = m_DragItem as WinDoorBase;
@@ -109,7 +109,7 @@ namespace MinoLix.PelvaRo
             {
                 m_DragInfo.SetScale(m_vEndScale);
                 m_DragInfo.SetBaseHeight(m_fEndBaseHeight);
-                COperationLayer opLayer = TSingleton<House>.Instance().GetCurrentFloor().OpLayer;
+                CppOperationLayer opLayer = TSingleton<House>.Instance().GetCurrentFloor().OpLayer;
 
                 m_DragInfo.AttachSegmentPure(m_EndAttach, m_vEndPoint);
                 m_DragItem.UpdateWithDragInfo();

@@ -15,7 +15,6 @@ using System.Linq;
 using MinoLix.ResManager;
 using MinoLix.HUD;
 using MinoLix.Game.NetMessage;
-using MinoLix.Unit.Creature;
 using MinoLix.Tool;
 using MinoLix.DatabaseTableObj;
 using MinoLix.DatabaseOption;

@@ -4,7 +4,6 @@ using MinoLix.Core;
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using HouseStyle;
 using System.IO;
 using MinoLix.Core.IO;
 using PritaDex.Utility;
@@ -15,7 +14,6 @@ using MinoLix.DatabaseTableObj;
 using MinoLix.WallFace;
 using MinoLix.Tool;
 using MinoLix.Game.HouseManager;
-using static HouseStyle.DbData;
 
 namespace MinoLix.TileSpace
 {

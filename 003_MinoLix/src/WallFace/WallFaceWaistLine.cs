@@ -13,7 +13,6 @@ using MinoLix.Game.LandHouse;
 using MinoLix.Game;
 using MinoLix.GPCWrapper;
 using MinoLix.OM;
-using static HouseStyle.DbData;
 using MinoLix.TileSpace;
 
 namespace MinoLix.WallFace

@@ -26,7 +26,7 @@ namespace MinoLix.WebPage
     /// Side panel hosting the door and window catalogue page; it follows the selected opening and
     /// swaps its model through the undo system of the active 2D or 3D view.
     /// </summary>
-    public class WindoorWebView : WebView, ObserverV2.IObserver
+    public class WindoorWebView : WebView, IObserver
     {
         public override System.String WebName
         {

@@ -5,7 +5,6 @@ using System.Text;
 using System.Runtime.InteropServices;
 
 using PritaDex.Utility;
-using PritaDex.Manager;
 using UnityEngine;
 
 namespace PritaDex.Exporter

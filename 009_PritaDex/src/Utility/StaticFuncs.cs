@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace PritaDex.Utility
 {
-    public class StaticFuncs
+    public static class StaticFuncs
     {
         [DllImport("VisionAPI", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Unicode)]
             private static extern IntPtr CreateFolderDialog();
@@ -105,7 +105,7 @@ namespace PritaDex.Utility
             }
         }
 
-        public static string GetMeshFullURL(MeshFilter mesh)
+        public static string GetMeshFullURL(this MeshFilter mesh)
         {
             if (null == mesh || null == mesh.gameObject)
                 return "";
@@ -215,7 +215,7 @@ namespace PritaDex.Utility
             return "";
         }
 
-        public static string ResourceNameOfInstance(string InstanceName)
+        public static string ResourceNameOfInstance(this string InstanceName)
         {
             // Cuts at the first space and then at the first "(", so "Cube (1)" and "Cube(Clone)"
             // both become "Cube".
@@ -299,6 +299,24 @@ namespace PritaDex.Utility
                 return;
             ptr = Marshal.AllocHGlobal(bytes.Length);
             Marshal.Copy(bytes, 0, ptr, bytes.Length);
+        }
+
+        // The form for callers that start with no block. ref and out can't overload on the same
+        // parameter types, hence the list parameter; arrays are passed as they are.
+        public static void InitIntPtrFromStructArray<T>(out IntPtr ptr, IList<T> structArray)
+        {
+            ptr = IntPtr.Zero;
+            if (null != structArray)
+                InitIntPtrFromStructArray<T>(ref ptr, structArray as T[] ?? structArray.ToArray());
+        }
+
+        public static void FreeIntPtr(ref IntPtr ptr)
+        {
+            if (ptr != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(ptr);
+                ptr = IntPtr.Zero;
+            }
         }
 
         public static void InitIntPtrFromIntArray(ref IntPtr ptr,[ In] int[] intArray)

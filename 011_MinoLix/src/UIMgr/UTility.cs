@@ -11,6 +11,7 @@ namespace MinoLix.UIMgr
         OverLapped,//叠加
         Replace,//替换
         Popup,//弹出
+        Topmost,
     }
 
     public enum ViewType

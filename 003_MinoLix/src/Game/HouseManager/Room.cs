@@ -614,7 +614,7 @@ namespace MinoLix.Game.HouseManager
             }
             SerializeInDropCeilingOperation(doc, parent);
             // Room tiles are only loaded outside the 2D house type.
-            if (House.Instance().GetHouseType() != GameMode.HouseType.e_2DType)
+            if (House.Instance().GetHouseType() != HouseType.e_2DType)
             {
                 SerializeInRoomTile(doc, parent);
             }

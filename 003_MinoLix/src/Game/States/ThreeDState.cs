@@ -857,7 +857,7 @@ namespace MinoLix.Game.States
             }
             // Only floor-placed objects can be moved with the arrow keys. Wall or ceiling items
             // fall through and the key is not consumed.
-            if (m_arrowMoveObj.GetSpawnInfo().GetPlaceType() != EPlaceType.EPT_Floor)
+            if (m_arrowMoveObj.GetSpawnInfo().GetPlaceType() != PlaceType.Floor)
             {
                 return false;
             }

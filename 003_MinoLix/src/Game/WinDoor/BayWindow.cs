@@ -13,7 +13,7 @@ namespace MinoLix.Game.WinDoor
     /// <summary>
     /// 转角窗
     /// </summary>
-    [Editor.Selection(Editor.SelectMask.WinDoor)]
+    [Selection(SelectMask.WinDoor)]
     public class BayWindow : WinDoorBase
     {
         public BayWindow()
@@ -47,7 +47,7 @@ namespace MinoLix.Game.WinDoor
         {
             Floor floor = GetOwner<Wall>().GetOwner<Floor>();
 
-            WinDoorAction.Drag2DInfo dragInfo = GetDragInfo();
+            Drag2DInfo dragInfo = GetDragInfo();
             Vector3 position = Vector3.zero;
             if (dragInfo != null)
             {

@@ -13,7 +13,7 @@ namespace MinoLix.Game.WinDoor
     /// <summary>
     /// 落地窗
     /// </summary>
-    [Editor.Selection(Editor.SelectMask.WinDoor)]
+    [Selection(SelectMask.WinDoor)]
     public class FrenchWindow : WinDoorBase
     {
         public FrenchWindow() : base()

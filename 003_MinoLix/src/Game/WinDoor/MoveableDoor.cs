@@ -13,7 +13,7 @@ namespace MinoLix.Game.WinDoor
     /// <summary>
     /// 平移的门
     /// </summary>
-    [Editor.Selection(Editor.SelectMask.WinDoor)]
+    [Selection(SelectMask.WinDoor)]
     public class MoveableDoor : WinDoorBase
     {
         public MoveableDoor() : base()
@@ -27,12 +27,12 @@ namespace MinoLix.Game.WinDoor
             // Only single and double sliding doors respond to a quick rotate; any other drag type
             // leaves the door unchanged. The user data must be a Drag2DInfo, or the cast yields
             // null and the access throws.
-            switch ((m_SpawnInfo.GetUserData() as WinDoorAction.Drag2DInfo).m_eType)
+            switch ((m_SpawnInfo.GetUserData() as Drag2DInfo).m_eType)
             {
-                case WinDoorAction.DragType.SingleDoor:
+                case DragType.SingleDoor:
                     QuickRotateforSingleDoor();
                     break;
-                case WinDoorAction.DragType.DoubleDoor:
+                case DragType.DoubleDoor:
                     QuickRotateForDoubleDoor();
                     break;
             }

@@ -15,7 +15,7 @@ namespace MinoLix.Game.WinDoor
     /// <summary>
     /// 窗
     /// </summary>
-    [Editor.Selection(Editor.SelectMask.WinDoor)]
+    [Selection(SelectMask.WinDoor)]
     public class NormalWindow : WinDoorBase
     {
         public NormalWindow()

@@ -41,7 +41,7 @@ namespace MinoLix.Game.selroRex
         protected override void Init()
         {
             // Must stay Polygonal, because OnBuilderCreated only accepts a PolygonalVolumeBuilder.
-            builderType = BuilderType.Polygonal;
+            builderType = BuilderType.PolygonalVolume;
         }
 
         protected override bool OnBuilderCreated()

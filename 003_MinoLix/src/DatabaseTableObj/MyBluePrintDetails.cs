@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+
+namespace MinoLix.DatabaseTableObj
+{
+    public class MyBluePrintDetails : TableBase
+    {
+        public int Id { get; set; }
+
+        public string Title { get; set; }
+
+        public string Guid { get; set; }
+
+        public string ImgPath { get; set; }
+
+        public string Desc { get; set; }
+
+        public int CreateTime { get; set; }
+
+        public int UpdateTime { get; set; }
+
+        public string FileUrl { get; set; }
+
+        public string FilePath { get; set; }
+
+        public override Dictionary<string, object> InitDic()
+        {
+            m_Dic.Clear();
+            m_Dic.Add("Title", Title);
+            m_Dic.Add("Guid", Guid);
+            m_Dic.Add("ImgPath", ImgPath);
+            m_Dic.Add("Desc", Desc);
+            m_Dic.Add("CreateTime", CreateTime);
+            m_Dic.Add("UpdateTime", UpdateTime);
+            m_Dic.Add("FileUrl", FileUrl);
+            m_Dic.Add("FilePath", FilePath);
+            return m_Dic;
+        }
+    }
+}

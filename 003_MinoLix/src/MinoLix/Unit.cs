@@ -1,0 +1,11 @@
+namespace MinoLix
+{
+    /// <summary>
+    /// Length units shown to the user.
+    /// </summary>
+    public enum Unit
+    {
+        mm,
+        m
+    }
+}
