@@ -152,6 +152,13 @@ namespace Player
                         if (m.Length > 3)
                             EngineHost.SetMouseButton(0, m[3] == "down");
                         break;
+                    case "views":
+                        foreach (MonoBehaviour view in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+                        {
+                            if (view is MinoLix.UIMgr.ViewPresenter || view is MinoLix.UI.BaseView)
+                                output.WriteLine(view.GetType().Name + " " + PathOf(view.transform));
+                        }
+                        break;
                     case "quit":
                         Application.Quit();
                         return false;
@@ -172,6 +179,11 @@ namespace Player
             string t = line.Trim();
             int space = t.IndexOf(' ');
             return space < 0 ? "" : t.Substring(space + 1).Trim();
+        }
+
+        static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
         }
 
         static void GiveCameras(GameObject go)

@@ -17,6 +17,9 @@ namespace Security.Tests
             Assert.Equal(3, Time.frameCount);
             Assert.True(Player.Program.Apply("tree", output));
             Assert.Contains("Probe", output.ToString());
+            var view = new GameObject("Canvas").AddComponent<MinoLix.UI.BaseView>();
+            Assert.True(Player.Program.Apply("views", output));
+            Assert.Contains("BaseView Canvas", output.ToString());
             Assert.True(Player.Program.Apply("click Missing/Path", output));
             Assert.Contains("click:", output.ToString());
 
