@@ -93,7 +93,8 @@ namespace Player
             {
                 GameObject go = placeholder ? EngineHost.CreatePlaceholder(name) : new GameObject(name);
                 go.SetActive(false);
-                foreach (Type t in components.OrderBy(ScriptOrder))
+                // In the listed order, so the game loop SystemManager requires is there before it.
+                foreach (Type t in components)
                 {
                     Component c = go.AddComponent(t);
                     if (t.Name == "ExceptionHandler")
@@ -151,6 +152,13 @@ namespace Player
                         EngineHost.SetMouse(float.Parse(m[1], CultureInfo.InvariantCulture), float.Parse(m[2], CultureInfo.InvariantCulture));
                         if (m.Length > 3)
                             EngineHost.SetMouseButton(0, m[3] == "down");
+                        break;
+                    case "js":
+                        if (!ZenFulcrum.EmbeddedBrowser.Browser.HostCall(words[1], words.Length > 2 ? words[2] : "[]"))
+                            output.WriteLine("js: no loaded page has " + words[1]);
+                        break;
+                    case "close":
+                        MinoLix.Utility.Win32Wrapper.SendCloseMessage();
                         break;
                     case "views":
                         foreach (MonoBehaviour view in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())

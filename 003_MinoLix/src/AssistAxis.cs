@@ -10,6 +10,7 @@ using MinoLix.Game.Preferences;
 using MinoLix.HSAction;
 using MinoLix.IO.Spawn;
 using UnityEngine.UI;
+using MinoLix.PelvaRo;
 
 namespace MinoLix
 {

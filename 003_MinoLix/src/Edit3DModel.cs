@@ -1,4 +1,3 @@
-using MinoLix.FileBuilder;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.State;
@@ -10,7 +9,7 @@ using UnityEngine;
 /// Flags this screen's view reads back; the view sets OpenOrder before saving from the order
 /// button.
 /// </summary>
-public class Edit3DModel : ViewModel
+public class Edit3DModel : UIModel
 {
     #region field
 

@@ -12,7 +12,6 @@ using RS;
 using SubrosaUI.Action;
 using ModelInfo;
 using MinoLix.TopMenuBar;
-using MinoLix.GameMode;
 using MinoLix.Modules.SQLite.SyncFile;
 using MinoLix.Network;
 

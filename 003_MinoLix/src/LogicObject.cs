@@ -10,7 +10,6 @@ using PritaDex.Utility;
 using MinoLix.UI;
 using MinoLix.Core;
 using MinoLix.UI.Window;
-using MinoLix.GameMode.StateMachine;
 
 namespace MinoLix
 {

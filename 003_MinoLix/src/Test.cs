@@ -2,7 +2,6 @@ using MinoLix.Core;
 using MinoLix.Core.Config;
 using MinoLix.Core.IO;
 using MinoLix.UI;
-using MinoLix.UI.UIEvents;
 using UnityEngine;
 
 /// <summary>

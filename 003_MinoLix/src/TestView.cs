@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using MinoLix;
 using MinoLix.Core;
 using MinoLix.UI;
-using MinoLix.UI.UIEvents;
+using MinoLix.Core.IO;
 
 using UnityEngine;
 using System.Linq;

@@ -27,6 +27,7 @@ namespace MinoLix
         LButton = PK_LeftMouseButton,
         RButton = PK_RightMouseButton,
         MButton = PK_MiddleMouseButton,
+        LeftDown = PK_LeftMouseButton, RightDown = PK_RightMouseButton,
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.ResManager;
 using MinoLix.Tool;
+using MinoLix.Utility;
 using PritaDex.Utility;
 
 namespace MinoLix.ConsoleCommand

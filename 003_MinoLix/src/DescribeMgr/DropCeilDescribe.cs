@@ -10,6 +10,7 @@ using MinoLix.DropCeilings;
 using MinoLix.HSAction;
 using MinoLix.Core;
 using MinoLix.GPCWrapper;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.DescribeMgr
 {

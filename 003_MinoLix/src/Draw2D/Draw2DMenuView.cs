@@ -13,6 +13,7 @@ using MinoLix.Game.WinDoor;
 using MinoLix.HSAction;
 using OperationLayer;
 using UnityEngine.UI;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {
@@ -440,19 +441,19 @@ namespace MinoLix.Draw2D
             {
                 WinDoorBase winDoor = obj3d as WinDoorBase;
                 TSingleton<MinoLix.Game.WinDoor.WinDoorOperation>.Instance().DeleteDragItemAndHideEditView(winDoor);
-                MinoLix.HSAction.Draggable2DItemDeleteAction.DoAction(winDoor);
+                MinoLix.PelvaRo.Draggable2DItemDeleteAction.DoAction(winDoor);
             }
             else if(obj3d is WallHole)
             {
                 WallHole wallHole = obj3d as WallHole;
                 TSingleton<MinoLix.Game.WinDoor.WinDoorOperation>.Instance().DeleteDragItemAndHideEditView(wallHole);
-                MinoLix.HSAction.Draggable2DItemDeleteAction.DoAction(wallHole);
+                MinoLix.PelvaRo.Draggable2DItemDeleteAction.DoAction(wallHole);
             }
             else if(obj3d is Rail)
             {
                 Rail rail = obj3d as Rail;
                 TSingleton<MinoLix.Game.WinDoor.WinDoorOperation>.Instance().DeleteDragItemAndHideEditView(rail);
-                MinoLix.HSAction.Draggable2DItemDeleteAction.DoAction(rail);
+                MinoLix.PelvaRo.Draggable2DItemDeleteAction.DoAction(rail);
             }
             else if(obj3d is Pillar)
             {

@@ -129,7 +129,7 @@ namespace MinoLix.Draw2D
         /// </summary>
         public void DeleteMultipleObj() {
 
-            MinoLix.HSAction.FloorBaseStructureChangeAction.Begin(TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor());
+            MinoLix.PelvaRo.FloorBaseStructureChangeAction.Begin(TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor());
             DeletedRails();
             DeletedWinDoors();
             DeletedWallHoles();
@@ -139,7 +139,7 @@ namespace MinoLix.Draw2D
             DeletePillars();
             DeleteFlues();
             DeleteStairBases();
-            MinoLix.HSAction.FloorBaseStructureChangeAction.End(false);
+            MinoLix.PelvaRo.FloorBaseStructureChangeAction.End(false);
 
             // The view's selection is cleared only after End, once the floor changes are complete.
             TSingleton<UIController>.Instance().GetView<Draw2DView>().ClearSelectState();

@@ -28,6 +28,7 @@ using MinoLix.Transaction.Equipment;
 using MinoLix.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

@@ -7,6 +7,7 @@ using MinoLix.UIMgr;
 using ThirdPart;
 using UnityEngine;
 using UnityEngine.UI;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

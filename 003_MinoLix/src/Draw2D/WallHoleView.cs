@@ -11,6 +11,7 @@ using ObjEditors;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

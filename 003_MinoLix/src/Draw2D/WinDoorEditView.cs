@@ -13,6 +13,7 @@ using MinoLix.Game.RightMenu;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.KeyInput;
 using MinoLix.WebPage;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

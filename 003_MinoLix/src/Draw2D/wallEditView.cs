@@ -10,6 +10,7 @@ using PritaDexWrapper;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

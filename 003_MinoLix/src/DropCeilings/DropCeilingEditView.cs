@@ -21,6 +21,7 @@ using MinoLix.Game.WinDoor;
 using CustomCabinetMakerID;
 using UnityEngine.UI.Extention;
 using MinoLix.Game.FloorHoleOpe;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.DropCeilings
 {

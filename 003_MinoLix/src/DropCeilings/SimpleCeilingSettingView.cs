@@ -2,7 +2,6 @@ using MinoLix.Tool;
 using MinoLix.UIMgr;
 using UnityEngine;
 using UnityEngine.UI;
-using UI = MinoLix.Tool.UIHelper;
 using MinoLix.MessageBox;
 using MinoLix.Game;
 using MinoLix.Core;
@@ -10,6 +9,7 @@ using static UnityEngine.UI.InputField;
 
 namespace MinoLix.DropCeilings
 {
+    using UI = MinoLix.Tool.UIHelper;
     /// <summary>
     /// Dialog for lamp-strip sizes. Fields hold centimetre-like display values that are 1000 times
     /// the stored data values, for example a stored 0.16 is shown as 160.

@@ -6,6 +6,7 @@ using MinoLix.Tool;
 using MinoLix.Game.Event;
 using MinoLix.CameraMgr;
 using MinoLix.Core;
+using MinoLix.UIMgr;
 
 namespace MinoLix.Edit3D
 {

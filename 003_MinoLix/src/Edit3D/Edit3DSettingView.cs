@@ -5,7 +5,6 @@ using MinoLix.Game;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using MinoLix.Core;
-using MinoLix.Hotkey;
 using MinoLix.Game.Vocation;
 using MinoLix.Game.Event;
 using MinoLix.CameraMgr;
@@ -171,7 +170,7 @@ namespace MinoLix.Edit3D
 		}
 
 		//控制改变移动镜头高度
-		public override bool OnKeyHold(KeyCode key, MinoLix.Hotkey.PressedKey eKeyStat)
+		public override bool OnKeyHold(KeyCode key, PressedKey eKeyStat)
 		{
 
 			if (key == KeyCode.Q)

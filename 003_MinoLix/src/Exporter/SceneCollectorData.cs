@@ -6,8 +6,6 @@ using UnityEngine;
 using PritaDex.Exporter;
 using MinoLix.Main;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.CornerTable;
-using MinoLix.Game.ILRoom;
 using MinoLix.Game;
 using MinoLix.Core;
 using MinoLix.Core.IO;

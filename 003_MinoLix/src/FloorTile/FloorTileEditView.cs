@@ -46,6 +46,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
 using Utility;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.FloorTile
 {
@@ -3173,15 +3174,15 @@ namespace MinoLix.FloorTile
       }
     }
 
-    private string GetPaveStyleName(MinoLix.CPPOPERATIONLAYER.PaveStyle style)
+    private string GetPaveStyleName(MinoLix.FloorTile.PaveStyle style)
     {
       switch (style)
       {
-      case MinoLix.CPPOPERATIONLAYER.PaveStyle.lianxuzhipu: return "单砖-连续直铺";
-      case MinoLix.CPPOPERATIONLAYER.PaveStyle.gongzipu:  return "单砖-工字铺";
-      case MinoLix.CPPOPERATIONLAYER.PaveStyle.fengchepu: return "双砖-风字铺";
-      case MinoLix.CPPOPERATIONLAYER.PaveStyle.wujiaozhuan: return "波打线-无角砖";
-      case MinoLix.CPPOPERATIONLAYER.PaveStyle.youjiaozhuan: return "波打线-有角砖";
+      case MinoLix.FloorTile.PaveStyle.lianxuzhipu: return "单砖-连续直铺";
+      case MinoLix.FloorTile.PaveStyle.gongzipu:  return "单砖-工字铺";
+      case MinoLix.FloorTile.PaveStyle.fengchepu: return "双砖-风字铺";
+      case MinoLix.FloorTile.PaveStyle.wujiaozhuan: return "波打线-无角砖";
+      case MinoLix.FloorTile.PaveStyle.youjiaozhuan: return "波打线-有角砖";
       }
       return "";
     }

@@ -159,7 +159,7 @@ namespace MinoLix.Game
                             // IES profiles are copied only when the source is a spot light.
                             if (type == LightType.Spot)
                             {
-                                IES ies = light.GetIES();
+                                string ies = light.GetIES();
                                 hslight.SetIES(ies);
                             }
                         }

@@ -8,6 +8,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using MinoLix;
 using System.Linq;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Game
 {

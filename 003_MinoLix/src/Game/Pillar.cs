@@ -13,7 +13,6 @@ namespace MinoLix.Game
     using MinoLix.Core;
     using MinoLix.Game;
     using StructTree;
-    using MinoLix.Core.Log;
     using MinoLix.Game.HouseManager;
 
     /// <summary>

@@ -1385,8 +1385,8 @@ namespace MinoLix.Game
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, vSize.y, vHalfSize.z)));
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, vSize.y, -vHalfSize.z)));
 
-			Vector3 vMax, vMin;
-			CGMath.MinMaxPoints(lstPt, out vMax, out vMin);
+			Vector3 vMax = Vector3.zero, vMin = Vector3.zero;
+			CGMath.MinMaxPoints(lstPt, ref vMin, ref vMax);
 			return new Bounds((vMax + vMin) * 0.5f, vMax - vMin);
 		}
 
@@ -1404,8 +1404,8 @@ namespace MinoLix.Game
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, -vSize.y, vSize.z)));
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, -vSize.y, vSize.z)));
 
-			Vector3 vMax, vMin;
-			CGMath.MinMaxPoints(lstPt, out vMax, out vMin);
+			Vector3 vMax = Vector3.zero, vMin = Vector3.zero;
+			CGMath.MinMaxPoints(lstPt, ref vMin, ref vMax);
 			return new Bounds((vMax + vMin) * 0.5f, vMax - vMin);
 		}
 
@@ -1428,8 +1428,8 @@ namespace MinoLix.Game
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, 0, vHalfSize.z)));
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, 0, -vHalfSize.z)));
 
-			Vector3 vMax, vMin;
-			CGMath.MinMaxPoints(lstPt, out vMax, out vMin);
+			Vector3 vMax = Vector3.zero, vMin = Vector3.zero;
+			CGMath.MinMaxPoints(lstPt, ref vMin, ref vMax);
 			return new Bounds((vMax + vMin) * 0.5f, vMax - vMin);
 		}
 
@@ -1451,8 +1451,8 @@ namespace MinoLix.Game
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, vHalfSize.y, vHalfSize.z)));
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, vHalfSize.y, -vHalfSize.z)));
 
-			Vector3 vMax, vMin;
-			CGMath.MinMaxPoints(lstPt, out vMax, out vMin);
+			Vector3 vMax = Vector3.zero, vMin = Vector3.zero;
+			CGMath.MinMaxPoints(lstPt, ref vMin, ref vMax);
 			return new Bounds((vMax + vMin) * 0.5f, vMax - vMin);
 		}
 

@@ -8,6 +8,7 @@ using MinoLix.UIMgr;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.GoodsContextMenu
 {

@@ -1,5 +1,4 @@
 using MinoLix.Core;
-using MinoLix.Operation;
 using MinoLix.Tool;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Game;

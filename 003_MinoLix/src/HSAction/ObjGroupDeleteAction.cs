@@ -1,6 +1,5 @@
 using MinoLix.Core;
 using MinoLix.Game;
-using MinoLix.Operation;
 using System.Collections.Generic;
 
 namespace MinoLix.HSAction

@@ -1,7 +1,6 @@
 using MinoLix.Core;
 using MinoLix.Game;
 using MinoLix.HUD;
-using MinoLix.Operation;
 using MinoLix.Tool;
 using System.Collections.Generic;
 using UnityEngine;

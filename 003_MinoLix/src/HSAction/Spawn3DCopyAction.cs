@@ -4,7 +4,6 @@ using MinoLix.Core;
 using MinoLix.Game;
 using MinoLix.Game.State;
 using MinoLix.Game.States;
-using MinoLix.Operation;
 using MinoLix.Tool;
 
 namespace MinoLix.HSAction

@@ -1,6 +1,5 @@
 using MinoLix.Core;
 using MinoLix.Game;
-using MinoLix.Operation;
 using MinoLix.Tool;
 using UnityEngine;
 

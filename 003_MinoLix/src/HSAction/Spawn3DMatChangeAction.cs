@@ -1,5 +1,4 @@
 using MinoLix.Game;
-using MinoLix.Operation;
 using MinoLix.DatabaseTableObj;
 using System.Collections.Generic;
 

@@ -1,7 +1,6 @@
 using MinoLix.Core;
 using MinoLix.Game.State;
 using MinoLix.Game.States;
-using MinoLix.Operation;
 using MinoLix.Tool;
 using UnityEngine;
 

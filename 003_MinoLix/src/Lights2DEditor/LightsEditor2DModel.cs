@@ -1,11 +1,7 @@
 using MinoLix.Core;
 using MinoLix.UIMgr;
 
-using Light = MinoLix.Game.Lights.Light;
 using UnityEngine;
-using MinoLix.Game.Lights;
-using MinoLix.Game.Plugin;
-using MinoLix.Reigister;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 

@@ -12,6 +12,7 @@ using MinoLix.Utility;
 using MinoLix.Tool;
 using MinoLix.SidePanel;
 using MinoLix.WebPage;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

@@ -11,6 +11,7 @@ using MinoLix.Game.State;
 using UnityEngine;
 using MinoLix.Game.HSLights2D;
 using MinoLix.Game.HSLightLayers;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

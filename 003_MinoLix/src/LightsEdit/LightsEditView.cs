@@ -17,6 +17,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.Game.Main;
 using System.Collections.Generic;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

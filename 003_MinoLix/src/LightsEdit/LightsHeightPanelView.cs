@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit {
     internal class LightsHeightPanelView : SidePanelViewPresenter, IObserver {

@@ -9,6 +9,7 @@ using MinoLix.UIMgr;
 using MinoLix.Game.HouseManager;
 using MinoLix.Utility;
 using MinoLix.WebPage;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

@@ -18,6 +18,7 @@ using MinoLix.Game.HSLights2D;
 using MinoLix.SidePanel;
 using Lights2DOperation = MinoLix.Game.HSLights2D.Lights2DOperation;
 using MinoLix.WebPage;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

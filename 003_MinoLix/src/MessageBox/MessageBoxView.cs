@@ -5,6 +5,7 @@ using System.Xml.Schema;
 using UnityEngine;
 using UnityEngine.UI;
 
+using MinoLix.Core;
 using MinoLix.UIMgr;
 using MinoLix.Tool;
 using MinoLix.DataMgr;

@@ -7,6 +7,7 @@ using AOT;
 using MinoLix.Tool;
 using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.HSAction;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.OM
 {
@@ -337,9 +338,9 @@ namespace MinoLix.OM
             float fOldWallThickness = this.NewWallThickness;
             this.NewWallThickness = wall.Thickness;
 
-            HSAction.FloorBaseStructureChangeAction.Begin(this.mFloor);
+            PelvaRo.FloorBaseStructureChangeAction.Begin(this.mFloor);
             bool bRet = mFloor.OpLayer.SplitSegmentWithPoint(seg, point);
-            HSAction.FloorBaseStructureChangeAction.End(!bRet);
+            PelvaRo.FloorBaseStructureChangeAction.End(!bRet);
 
             this.NewWallThickness = fOldWallThickness;
 
@@ -527,10 +528,10 @@ namespace MinoLix.OM
             }
             else if (this.OpClickMode == ClickMode.Second && !CGMath.IsZeroVector2(this.mFirstPoint - this.mSecondPoint, POINT_TOLERANCE))
             {
-                HSAction.FloorBaseStructureChangeAction.Begin(mFloor);
+                PelvaRo.FloorBaseStructureChangeAction.Begin(mFloor);
                 {
                     bool bRet = mFloor.OpLayer.AddLine(this.mFirstPoint, this.mSecondPoint);
-                    HSAction.FloorBaseStructureChangeAction.End(!bRet);
+                    PelvaRo.FloorBaseStructureChangeAction.End(!bRet);
                 }
 
                 // Lines chain: the end of the committed segment becomes the next start. The snap
@@ -625,7 +626,7 @@ namespace MinoLix.OM
                     fEnd = (pt - vEnd).sqrMagnitude;
                 }
             }
-            HSAction.FloorBaseStructureChangeAction.Begin(this.mFloor);
+            PelvaRo.FloorBaseStructureChangeAction.Begin(this.mFloor);
             {
                 //加内部线不仅仅是将点移动到合适位置，而内要和原始边界线对齐相交到一起
 
@@ -679,7 +680,7 @@ namespace MinoLix.OM
                 }
 
                 bool bRet = mFloor.OpLayer.AddLine(vStart, vEnd);
-                HSAction.FloorBaseStructureChangeAction.End(!bRet);
+                PelvaRo.FloorBaseStructureChangeAction.End(!bRet);
             }
         }
 
@@ -701,10 +702,10 @@ namespace MinoLix.OM
             {
                 this.OpClickMode = ClickMode.First;
 
-                HSAction.FloorBaseStructureChangeAction.Begin(this.mFloor);
+                PelvaRo.FloorBaseStructureChangeAction.Begin(this.mFloor);
                 {
                     bool bRet = mFloor.OpLayer.AddRectangle(this.mFirstPoint, this.mSecondPoint);
-                    HSAction.FloorBaseStructureChangeAction.End(!bRet);
+                    PelvaRo.FloorBaseStructureChangeAction.End(!bRet);
                 }
 
                 this.mFirstPoint = this.mSecondPoint;

@@ -1,5 +1,6 @@
 using MinoLix.FloorTile;
 using MinoLix.Game.AreaOpe;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

@@ -1,6 +1,7 @@
 using System;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Game;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

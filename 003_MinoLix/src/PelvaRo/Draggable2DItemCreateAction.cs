@@ -2,6 +2,7 @@ using MinoLix.Core;
 using MinoLix.Draw2D;
 using MinoLix.Game.WinDoor;
 using MinoLix.UIMgr;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

@@ -3,6 +3,7 @@ using MinoLix.Draw2D;
 using MinoLix.Game;
 using MinoLix.Game.WinDoor;
 using MinoLix.UIMgr;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

@@ -1,12 +1,12 @@
 using MinoLix.Core;
 using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.Draw2D;
-using MinoLix.Draw2D.SegView;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
 using MinoLix.UIMgr;
 using UnityEngine;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

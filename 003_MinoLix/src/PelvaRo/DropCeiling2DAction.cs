@@ -3,6 +3,7 @@ using MinoLix.Game.HouseManager;
 using MinoLix.OM;
 using System.Collections.Generic;
 using UnityEngine;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

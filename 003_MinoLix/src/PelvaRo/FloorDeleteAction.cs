@@ -1,4 +1,5 @@
 using System;
+using MinoLix.HSAction;
 namespace MinoLix.PelvaRo
 {
     /// <summary>

@@ -3,6 +3,7 @@ using MinoLix.FloorTile;
 using MinoLix.Game.FloorHoleOpe;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.Stair;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

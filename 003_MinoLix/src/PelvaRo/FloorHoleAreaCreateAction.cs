@@ -2,6 +2,7 @@ using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.FloorTile;
 using MinoLix.Game.FloorHoleOpe;
 using MinoLix.Game.HouseManager;
+using MinoLix.HSAction;
 
 
 namespace MinoLix.PelvaRo

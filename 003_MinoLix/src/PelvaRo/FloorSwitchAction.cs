@@ -1,3 +1,4 @@
+using MinoLix.HSAction;
 namespace MinoLix.PelvaRo
 {
     /// <summary>

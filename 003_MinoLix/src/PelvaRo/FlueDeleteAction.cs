@@ -1,4 +1,5 @@
 using UnityEngine;
+using MinoLix.HSAction;
 namespace MinoLix.PelvaRo
 {
     /// <summary>

@@ -2,8 +2,6 @@ using MinoLix.Core;
 using MinoLix.Draw2D;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.Obj3D;
-using MinoLix.Game.Operation;
 using MinoLix.UIMgr;
 using System.Collections.Generic;
 using UnityEngine;

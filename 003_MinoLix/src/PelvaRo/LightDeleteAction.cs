@@ -1,8 +1,8 @@
 using MinoLix.Core;
 using MinoLix.Draw2D;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.Obj3D;
 using MinoLix.UIMgr;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

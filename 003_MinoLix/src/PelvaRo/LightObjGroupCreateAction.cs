@@ -5,6 +5,7 @@ using MinoLix.Core;
 using MinoLix.UIMgr;
 using MinoLix.PelvaRo;
 using MinoLix.Game;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {
@@ -66,7 +67,7 @@ namespace MinoLix.PelvaRo
                 {
                     // The entry is cast with "as" and not checked, so an entry that is not a light
                     // detail info throws on the next line.
-                    Main.LightSingleDetailInfo info = data.SingleInfos[i] as Main.LightSingleDetailInfo;
+                    Game.Main.LightSingleDetailInfo info = data.SingleInfos[i] as Game.Main.LightSingleDetailInfo;
                     LightType type;
                     // An unknown light type aborts the whole action. Lights spawned earlier in
                     // this loop are neither grouped nor deleted.
@@ -347,7 +348,7 @@ namespace MinoLix.PelvaRo
         }
 
         // 组合灯光中Y为最高值的点为相对坐标暂定原点
-        private Vector3 GetMaxYRelativePosition(List<Main.SingleDetailInfo> SingleInfos)
+        private Vector3 GetMaxYRelativePosition(List<Game.Main.SingleDetailInfo> SingleInfos)
         {
             Vector3 vMaxPosition = Vector3.zero;
             for (int i = 0; i < SingleInfos.Count; i++)

@@ -7,6 +7,7 @@ using MinoLix.LightsEdit;
 using MinoLix.UIMgr;
 using MinoLix.Game;
 using MinoLix.Game.Main;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

@@ -4,6 +4,7 @@ using MinoLix.UIMgr;
 using MinoLix.PelvaRo;
 using MinoLix.Game;
 using MinoLix.LightsEdit;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

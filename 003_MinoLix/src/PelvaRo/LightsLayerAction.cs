@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MinoLix.Game;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

@@ -7,6 +7,7 @@ using UnityEngine;
 using MinoLix.Tool;
 using MinoLix.HUD;
 using MinoLix.DatabaseTableObj;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

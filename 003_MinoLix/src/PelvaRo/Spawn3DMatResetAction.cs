@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MinoLix.Game;
 using MinoLix.UI;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using MinoLix.Core;
 using MinoLix.Game;
+using MinoLix.HSAction;
 
 
 namespace MinoLix.PelvaRo

@@ -5,6 +5,7 @@ using MinoLix.Game;
 using MinoLix.HUD;
 using MinoLix.Tool;
 using UnityEngine;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

@@ -1,6 +1,7 @@
 using MinoLix.Game;
 using UnityEngine;
 using MinoLix.Tool;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

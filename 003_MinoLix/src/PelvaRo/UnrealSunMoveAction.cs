@@ -2,6 +2,7 @@ using MinoLix.Core;
 using MinoLix.Game;
 using UnityEngine;
 using MinoLix.Tool;
+using MinoLix.HSAction;
 
 namespace MinoLix.PelvaRo
 {

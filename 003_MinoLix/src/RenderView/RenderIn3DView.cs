@@ -14,7 +14,6 @@ using MinoLix.InputManager;
 using MinoLix.Edit3D;
 using UnityEngine.UI;
 using UnityEngine;
-using ZFBrowserDemo;
 using MinoLix.Game.FileOperation;
 using MinoLix.LightsEdit;
 

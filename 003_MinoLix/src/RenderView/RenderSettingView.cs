@@ -14,7 +14,6 @@ using MinoLix.HSAction;
 using HSFrameWork.Common.Adapter;
 using UnityEngine.UI;
 using UnityEngine;
-using ZFBrowserDemo;
 using MinoLix.Edit3D;
 using MinoLix.Game.LightGroup;
 using MinoLix.Exporter;

@@ -154,10 +154,10 @@ namespace MinoLix.RightMenu
 
             item.SetItemObj(menuItem);
 
-            menuItem.GetComponentInChildren<Text>().text = item.GetContent();
+            menuItem.GetComponentInChildren<Text>(true).text = item.GetContent();
 
             GameObject goFolderButton = menuItem.transform.Find("Child").gameObject;
-            RightMenuContent childContent = item.ChildMenuContent;
+            SubMenuContent childContent = item.ChildMenuContent;
             if (childContent != null)
             {
                 goFolderButton.SetActive(true);

@@ -18,6 +18,7 @@ using MinoLix.CameraMgr;
 using System;
 using MinoLix.LightsEdit;
 using MinoLix.HSAction;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.WebPage
 {

@@ -15,7 +15,6 @@ using Random = UnityEngine.Random;
 using System;
 using MinoLix.LightsEdit;
 using MinoLix.UIMgr;
-using MinoLix.GameMode;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game;
 using MinoLix.HUD;

@@ -26,6 +26,8 @@ using MinoLix.Game.WinDoor;
 using MinoLix.CameraMgr;
 using MinoLix.Network;
 using MinoLix.Game.States;
+using MinoLix.PelvaRo;
+using MouseKeyState = MinoLix.PressedKey;
 
 namespace MinoLix.WebPage
 {

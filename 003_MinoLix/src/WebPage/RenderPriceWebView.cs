@@ -2,7 +2,6 @@ using System;
 using MinoLix.DatabaseTableObj;
 using MinoLix.UIMgr;
 using UnityEngine;
-using MinoLix.Log;
 using ZenFulcrum.EmbeddedBrowser;
 
 namespace MinoLix.WebPage

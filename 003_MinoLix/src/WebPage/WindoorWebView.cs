@@ -19,6 +19,7 @@ using UnityEngine.UI;
 using System.Collections;
 using System.IO;
 using ZenFulcrum.EmbeddedBrowser;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.WebPage
 {

@@ -28,14 +28,15 @@ namespace UnityEngine
             return go;
         }
 
-        // Engine component types a placeholder may be given; the program's own types never are.
+        // Engine and outside-library component types a placeholder may be given; the program's own
+        // types never are.
         internal static bool MayInvent(Type type)
         {
-            return type.Assembly == typeof(Object).Assembly && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract
+            return type.Assembly.GetName().Name != "Assembly-CSharp" && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract
                 && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour);
         }
 
-        // Gives each null serialized reference of an engine object type a child named after the field.
+        // Gives each null serialized reference of an engine or outside object type a child named after the field.
         internal static void Fill(Component c)
         {
             if (s_Depth >= kMaxDepth)

@@ -55,6 +55,14 @@ namespace UnityEngine
             }
         }
 
+        private void OnEnable()
+        {
+            if (transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null)
+            {
+                DriveRect();
+            }
+        }
+
         private void DriveRect()
         {
             RectTransform rt = transform as RectTransform ?? ExecuteEvents.Find<RectTransform>(gameObject);

@@ -21,6 +21,7 @@ using MinoLix.HUD;
 using MinoLix.Core.IO;
 using MinoLix.UIMgr;
 using MinoLix.Tool;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.AreaOpe
 {

@@ -833,8 +833,8 @@ namespace MinoLix.Game.CameraVisibleObjFilter
                     CppSegment segment = lstWall[i].Segment;                  
                     Vector2 startPosTwo = floor.OpLayer.GetSegmentStartPoint(segment);
                     Vector2 endPosTwo = floor.OpLayer.GetSegmentEndPoint(segment);
-                    Vector2 pointSect;
-                    int v = CGMath.SegmentsIntersection(startPosOne, endPosOne, startPosTwo, endPosTwo, out pointSect);
+                    Vector2 pointSect = Vector2.zero;
+                    int v = CGMath.SegmentsIntersection(startPosOne, endPosOne, startPosTwo, endPosTwo, ref pointSect);
                     // A result of 0 from SegmentsIntersection means the segments cross.
                     if (v == 0)//有相交
                     {

@@ -13,6 +13,7 @@ using MinoLix.Core;
 using MinoLix.DescribeMgr;
 using MinoLix.UIMgr;
 using AOT;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.FloorHoleOpe
 {
@@ -954,7 +955,8 @@ namespace MinoLix.Game.FloorHoleOpe
             for (int i = 0; i < roomPoly.Count; i++)
             {
                 Vector2 vNext = roomPoly[i];
-                if (CGMath.ProjectPointSegmentTest(vLast, vNext, vCirclePoint, out Vector2 vStdPoint, mPointInPolygonTolerance) >= 0)
+                Vector2 vStdPoint = Vector2.zero;
+                if (CGMath.ProjectPointSegmentTest(vLast, vNext, vCirclePoint, ref vStdPoint, mPointInPolygonTolerance) >= 0)
                 {
                     if ((vStdPoint - vCirclePoint).sqrMagnitude <= AnchorPointTolerance * AnchorPointTolerance)
                     {

@@ -23,7 +23,6 @@ using MinoLix.WebPage;
 
 using MinoLix.Game.selroRex;
 using MinoLix.WallFace;
-using MinoLix.WallHole;
 using MinoLix.Game.WinDoor;
 using MinoLix.Game.Stair;
 using MinoLix.Game.State;

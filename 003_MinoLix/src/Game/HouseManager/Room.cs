@@ -10,7 +10,6 @@ using MinoLix.GPCWrapper;
 using MinoLix.Game;
 using MinoLix.Game.selroRex;
 using MinoLix.Tool;
-using MinoLix.GameMode;
 using MinoLix.OM;
 using MinoLix.HUD;
 using MinoLix.DropCeilings;
@@ -26,7 +25,7 @@ using alteNex.selroRex;
 
 namespace MinoLix.Game.HouseManager
 {
-    public class Room : ReleatedRingArea, IAreaDescribable
+    public class Room : CPPOPERATIONLAYER.ReleatedRingArea, IAreaDescribable
     {
         #region Type's Define
         protected OperationLayer mDropCeilLayer = null;

@@ -11,6 +11,7 @@ using UnityEngine;
 using MinoLix.UIMgr;
 using MinoLix.Game.WinDoor;
 using MinoLix.HSAction;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.RightMenu
 {

@@ -10,6 +10,7 @@ using MinoLix.HSAction;
 using MinoLix.Tool;
 using MinoLix.UIView;
 using MinoLix.Game.Furniture.Background;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.RightMenu
 {

@@ -9,6 +9,7 @@ using MinoLix.Game.Furniture.Background;
 using MinoLix.Game.Stair;
 using MinoLix.HSAction;
 using MinoLix.Tool;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.RightMenu
 {

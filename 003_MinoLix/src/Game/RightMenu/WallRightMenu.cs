@@ -1,3 +1,4 @@
+using MinoLix.PelvaRo;
 namespace MinoLix.Game.RightMenu
 {
     using MinoLix.Core;

@@ -1,3 +1,4 @@
+using MinoLix.PelvaRo;
 namespace MinoLix.Game.States
 {
     using UnityEngine;

@@ -254,8 +254,8 @@ namespace MinoLix.Game.WinDoor
                 Init(wall);
             }
 
-            // Only normal openings get their single-door type recomputed after a move.
-            if (info.m_eType == CommonWinDoor.DoorWindowType.NormalWinDoor)
+            // Only single doors get their door type recomputed after a move.
+            if (info.m_eType == DragType.SingleDoor)
             {
                 TSingleton<WinDoorOperation>.Instance().UpdateSingleDoorType(this);
             }

@@ -11,6 +11,7 @@ using MinoLix.UIMgr;
 using MinoLix.Draw2D;
 using MinoLix.Core.IO;
 using MinoLix.Game.RenderSpawn;
+using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.WinDoor
 {

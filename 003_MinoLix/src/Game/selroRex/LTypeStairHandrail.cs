@@ -179,7 +179,7 @@ namespace MinoLix.Game.selroRex
                     points.Add(origin + Vector3.up);
                     // The three points form a vertical plane through the edge; its normal, flipped
                     // toward center, is the inward offset from that edge.
-                    if (CGMath.PolygonNormal(points, out normal))
+                    if (CGMath.PolygonNormal(points, ref normal))
                     {
                         if (Vector3.Dot(normal, (center - origin)) < 0)
                             normal = -normal;
@@ -193,7 +193,7 @@ namespace MinoLix.Game.selroRex
                     points.Add(nextpos);
                     points.Add(origin);
                     points.Add(origin + Vector3.up);
-                    if (CGMath.PolygonNormal(points, out normal))
+                    if (CGMath.PolygonNormal(points, ref normal))
                     {
                         if (Vector3.Dot(normal, (center - origin)) < 0)
                             normal = -normal;

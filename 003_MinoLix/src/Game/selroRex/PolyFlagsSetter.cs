@@ -55,7 +55,7 @@ namespace MinoLix.Game.selroRex
             if (arrPoints.Count < 3) return null;
 
             Vector3 normal = Vector3.zero;
-            if (!CGMath.PolygonNormal(arrPoints, out normal)) return null;
+            if (!CGMath.PolygonNormal(arrPoints, ref normal)) return null;
 
             Vector3 vecV = Vector3.zero;
             Vector3 vecU = Vector3.zero;

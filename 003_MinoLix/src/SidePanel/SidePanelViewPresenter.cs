@@ -1,0 +1,2 @@
+// The side-panel views name 011's AbstractSidePanelViewPresenter SidePanelViewPresenter.
+global using SidePanelViewPresenter = MinoLix.UIMgr.AbstractSidePanelViewPresenter;

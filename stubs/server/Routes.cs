@@ -1,0 +1,170 @@
+// Server stand-in: the routes. A route is the "r" of the query, named "<Segment>/<Key>" after URLConfig.xml.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json.Nodes;
+
+namespace Server
+{
+    internal sealed class Routes
+    {
+        // Every page WebPageManager looks up (one missing name fails its whole update): name, width, height, title.
+        private static readonly (string, int, int, string)[] s_Pages =
+        {
+            ("index_url", 1280, 720, "设计导航"), ("task_url", 1000, 640, "用户中心"),
+            ("resource_url", 300, 800, "商品库"), ("resource_panel_url", 360, 600, "商品详情"),
+            ("door_url", 300, 800, "门窗"), ("quickmat_url", 300, 800, "快速材质"),
+            ("tool_floor_index", 300, 800, "地面铺贴"), ("wall_url", 300, 800, "墙面铺贴"),
+            ("ceiling_url", 300, 800, "吊顶"), ("ceiling_preview_url", 300, 800, "吊顶预览"),
+            ("huxing_url", 900, 600, "户型库"), ("show_list_url", 900, 600, "报价清单"),
+            ("home_scene_url", 800, 600, "导出场景"), ("render_url", 1000, 640, "渲染图"),
+            ("to_render_url", 800, 600, "渲染"), ("render_queue_url", 800, 600, "渲染队列"),
+            ("vray_light_url", 360, 600, "灯光设置"), ("vray_render_url", 360, 600, "渲染设置"),
+            ("add_resourcesets_url", 800, 600, "上传组合"), ("add_lightsets_url", 800, 600, "上传灯光组"),
+            ("light_list_url", 300, 800, "灯光组"), ("wx_login_url", 400, 460, "微信登录"),
+            ("register_url", 480, 560, "注册"), ("GeneralWebView", 800, 600, ""),
+            ("combo_save_url", 800, 600, "保存套餐"), ("combo_manage_url", 800, 600, "套餐管理"),
+            ("home_panorama_url", 1000, 640, "全景图"), ("user_guide_url", 1000, 640, "新手引导")
+        };
+
+        private readonly ServerHost m_Host;
+        private readonly Dictionary<string, Func<Request, Reply>> m_Routes = new Dictionary<string, Func<Request, Reply>>();
+
+        public Routes(ServerHost host)
+        {
+            m_Host = host;
+            m_Routes["VersionInfo/CheckVersionUrl"] = CheckVersion;
+            m_Routes["VersionInfo/DownloadAPPUrl"] = r => Reply.Html("download");
+            m_Routes["Login/LoginUrl"] = Login;
+            m_Routes["Login/TokenLoginUrl"] = TokenLogin;
+            m_Routes["Login/ServerTimeUrl"] = r => Reply.Ok(new JsonObject { ["time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+            m_Routes["WebPage/WebPageConfigUrl"] = PageConfig;
+            m_Routes["User/UserInfo"] = r => WithUser(r, UserInfo);
+            m_Routes["User/ImageNumUrl"] = r => WithUser(r, a => Reply.Ok(m_Host.Store.Records(a.Uid, "render_image").Count));
+            m_Routes["User/ShareNumUrl"] = r => WithUser(r, a => Reply.Ok(m_Host.Store.Records(a.Uid, "share").Count));
+            m_Routes["User/Getssourl"] = r => WithUser(r, a => Reply.Ok(PageUrl("backstage")));
+            m_Routes["User/UserLoginOutUrl"] = Logout;
+        }
+
+        public Reply Answer(Request request)
+        {
+            Func<Request, Reply> route;
+            if (m_Routes.TryGetValue(request.Route, out route))
+            {
+                return route(request);
+            }
+            if (request.Route.StartsWith("Page/"))
+            {
+                return Reply.Html(request.Route.Substring("Page/".Length));
+            }
+            return Reply.Error("404", "no such route: r=" + request.Route, 404);
+        }
+
+        private string PageUrl(string name)
+        {
+            return m_Host.Prefix + "?r=Page/" + name;
+        }
+
+        private Reply WithUser(Request request, Func<Account, Reply> answer)
+        {
+            Session session = m_Host.Store.FindSession(request.Token);
+            Account account = session == null ? null : m_Host.Store.FindAccount(session.Uid);
+            if (account == null)
+            {
+                return Reply.Error("30002", "Authorization失效");
+            }
+            return answer(account);
+        }
+
+        // versions.json (optional, in the data dir): {"<version_type>": {"latest_version": "a.b.c.d",
+        // "force_update": 0|1, "state": 1, "msg": "", "download_url": "", "soft_url": ""}}.
+        // Without an entry nothing newer is on record.
+        private Reply CheckVersion(Request request)
+        {
+            JsonObject entry = null;
+            string path = Path.Combine(m_Host.DataDir, "versions.json");
+            if (File.Exists(path))
+            {
+                entry = JsonNode.Parse(File.ReadAllText(path))?[request.Get("version_type")] as JsonObject;
+            }
+            entry = entry ?? new JsonObject();
+            return Reply.Ok(new JsonObject
+            {
+                ["latest_version"] = (string)entry["latest_version"] ?? "0.0.0.0",
+                ["force_update"] = (int?)entry["force_update"] ?? 0,
+                ["state"] = (int?)entry["state"] ?? 1,
+                ["msg"] = (string)entry["msg"] ?? "",
+                ["download_url"] = (string)entry["download_url"] ?? m_Host.Prefix + "?r=VersionInfo/DownloadAPPUrl",
+                ["soft_url"] = (string)entry["soft_url"] ?? m_Host.Prefix + "?r=VersionInfo/DownloadAPPUrl"
+            });
+        }
+
+        // The client sends pwd RSA-encrypted (PKCS#1 v1.5, random padding) with a public key whose
+        // private half only the real server has, so it can't be read or compared here.
+        private Reply Login(Request request)
+        {
+            Account account = m_Host.Store.FindAccount(request.Get("user"));
+            string pwd = request.Get("pwd");
+            if (account == null || pwd == "" || (account.Password != null && account.Password != pwd))
+            {
+                return Reply.Error("30001", "用户名或密码错误");
+            }
+            return SignedIn(account);
+        }
+
+        private Reply TokenLogin(Request request)
+        {
+            Session session = m_Host.Store.FindSession(request.Token);
+            Account account = session == null ? null : m_Host.Store.FindAccount(session.Uid);
+            if (account == null)
+            {
+                // 30004 makes the client forget its saved sign-in.
+                return Reply.Error("30004", "登录已失效，请重新登录");
+            }
+            return Reply.Ok(new JsonObject { ["uid"] = account.Uid, ["token"] = request.Token, ["token_key"] = session.TokenKey });
+        }
+
+        private Reply SignedIn(Account account)
+        {
+            string tokenKey;
+            string token = m_Host.Store.SignIn(account, out tokenKey);
+            return Reply.Ok(new JsonObject { ["uid"] = account.Uid, ["token"] = token, ["token_key"] = tokenKey });
+        }
+
+        private Reply Logout(Request request)
+        {
+            return WithUser(request, a =>
+            {
+                m_Host.Store.SignOut(request.Token);
+                return Reply.Ok("");
+            });
+        }
+
+        // company_id, admin and official go as text: the client reads them with Convert.ToInt32(ToString()).
+        private Reply UserInfo(Account account)
+        {
+            return Reply.Ok(new JsonObject
+            {
+                ["uid"] = account.Uid,
+                ["username"] = account.User,
+                ["nickname"] = account.Nickname,
+                ["company_name"] = account.CompanyName,
+                ["company_id"] = account.CompanyId.ToString(),
+                ["admin"] = account.Admin.ToString(),
+                ["official"] = account.Official.ToString(),
+                ["avatar"] = account.Avatar,
+                ["logo"] = account.Logo
+            });
+        }
+
+        private Reply PageConfig(Request request)
+        {
+            JsonObject data = new JsonObject();
+            foreach ((string name, int width, int height, string title) in s_Pages)
+            {
+                data[name] = new JsonObject { ["url"] = PageUrl(name), ["width"] = width, ["height"] = height, ["title"] = title };
+            }
+            return Reply.Ok(data);
+        }
+    }
+}
