@@ -5,10 +5,7 @@ using MinoLix.Edit3D;
 using MinoLix.CameraMgr;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.Player;
-using MinoLix.Game.Preferences;
 using MinoLix.HSAction;
-using MinoLix.IO.Spawn;
 using UnityEngine.UI;
 using MinoLix.PelvaRo;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SubrosaUI.Action;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 public class EmHoverTextColor : MonoBehaviour, IPointerEnterHandler,

@@ -12,7 +12,6 @@ using System.IO;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.DataMgr;
 using MinoLix.Utility;
-using MinoLix.EmDebug;
 
 namespace MinoLix
 {

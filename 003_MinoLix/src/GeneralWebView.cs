@@ -1,4 +1,3 @@
-using MinoLix.Configure;
 using MinoLix.Core;
 using MinoLix.UIMgr;
 using MinoLix.WebPage;
@@ -6,13 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ZenFulcrum.EmbeddedBrowser;
 using MinoLix.Tool;
-using MinoLix.Help;
-using HSTip;
-using RS;
-using SubrosaUI.Action;
-using ModelInfo;
-using MinoLix.TopMenuBar;
-using MinoLix.Modules.SQLite.SyncFile;
 using MinoLix.Network;
 
 public class GeneralWebView : WebView

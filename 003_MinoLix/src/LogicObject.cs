@@ -1,6 +1,5 @@
 using MinoLix.DataMgr;
 using MinoLix.Game;
-using ICSharpCode.SharpZipLib.Checksums;
 using System;
 using System.Collections;
 using System.Xml;
@@ -9,7 +8,6 @@ using UnityEngine;
 using PritaDex.Utility;
 using MinoLix.UI;
 using MinoLix.Core;
-using MinoLix.UI.Window;
 
 namespace MinoLix
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using MinoLix.MyLogger;
-using XmlConfig;
 using System.Collections.Generic;
 
 using System.Collections;

@@ -4,16 +4,9 @@ using MinoLix.Core;
 using MinoLix.Core.IO;
 using System.IO;
 using MinoLix.Network;
-using RS;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using MinoLix.StateMachine;
-using SubrosaUI.Action;
-using MinoLix.Configure;
-using Btr;
-using Minolix.Sdk.Model;
 using System.Collections.Generic;
-using MinoLix.Modules.SQLite;
 
 
 public class SplashLoad : MonoBehaviour

@@ -23,6 +23,14 @@ namespace MinoLix.Network
         DownState_ServerError,
 		DownState_Timeout,
         DownState_ExceptionBase = 100,
+        // The names that the requests of part 003 use for the same states.
+        DOWNLOAD_STATE_SUCCESS = DownState_Success,
+        DOWNLOAD_STATE_FINISHED = DownState_Success,
+        FINISHED = DownState_Success,
+        VERIFYED = DownState_Success,
+        DOWNLOAD_Failed = DownState_ServerError,
+        FAILED = DownState_ServerError,
+        DOWNLOAD_EXCEPTION = DownState_ExceptionBase,
     }
     
     /// <summary>
@@ -44,6 +52,31 @@ namespace MinoLix.Network
         UpState_ServerError,
 		UpState_Timeout,
         UpState_ExceptionBase = 100,
+        // The names that the requests of part 003 use for the same states: a reply taken, a reply
+        // that reports a failure, a timeout, a request cancelled or failed with an exception.
+        US_Done = UpState_Success,
+        NormalEnd = UpState_Success,
+        SUCCESS = UpState_Success,
+        Success = UpState_Success,
+        Successful = UpState_Success,
+        SUCCEEDED = UpState_Success,
+        UPLOAD_SUCCESS = UpState_Success,
+        UPLOAD_STATE_SUCCESS = UpState_Success,
+        UPLOAD_STATE_OK = UpState_Success,
+        UPLOAD_FAILED = UpState_ServerError,
+        UPLOAD_STATE_FAIL = UpState_ServerError,
+        UPLOAD_STATE_ERROR = UpState_ServerError,
+        UPLOAD_STATE_SERVER_ERROR = UpState_ServerError,
+        UPLOAD_STATE_HOUSETRANSFORM_IMG_FAIL = UpState_ServerError,
+        FAIL_RECIEVE = UpState_ServerError,
+        AbmormalEnd = UpState_ServerError,
+        Error = UpState_ServerError,
+        Failure = UpState_ServerError,
+        Timeout = UpState_Timeout,
+        US_Exception = UpState_ExceptionBase,
+        UPLOAD_EXCEPTION = UpState_ExceptionBase,
+        GetException = UpState_ExceptionBase,
+        US_Cancel = UpState_ExceptionBase + 1,
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using MinoLix.Core;
 using UnityEngine;
 using MinoLix.Game.HouseManager;
 using MinoLix.Draw2D;
-using MinoLix.Draw.Geometry;
 
 namespace MinoLix.DescribeMgr
 {

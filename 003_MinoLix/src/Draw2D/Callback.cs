@@ -1,7 +1,5 @@
 using UnityEngine;
-using MinoLix.Game.INTERACTIVE;
 
-using MinoLix.LayoutRoom;
 
 namespace MinoLix.Draw2D
 {

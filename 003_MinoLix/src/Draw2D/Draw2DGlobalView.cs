@@ -5,7 +5,6 @@ using MinoLix.Core;
 using UnityEngine.UI;
 using MinoLix.DescribeMgr;
 using MinoLix.Game.HouseManager;
-using MinoLix.eCameraManager;
 using MinoLix.ImportImage;
 using MinoLix.Game;
 using MinoLix.OM;

@@ -7,11 +7,9 @@ using MinoLix.UIMgr;
 using MinoLix.Game.HouseManager;
 
 using MinoLix.Game;
-using MinoLix.Game.Scene;
 using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.Game.WinDoor;
 using MinoLix.HSAction;
-using OperationLayer;
 using UnityEngine.UI;
 using MinoLix.PelvaRo;
 

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using MinoLix.Core;
-using PritaDex.HouseOperation;
-using PritaDex.HSSceneOperation;
-using PritaDex.HouseRegulation;
 using MinoLix.UIMgr;
 using MinoLix.Network;
 

@@ -5,24 +5,17 @@ using MinoLix.MainBar;
 using MinoLix.Draw2D;
 using UnityEngine.UI;
 using MinoLix.CursorMgr;
-using MinoLix.Texture.Detail;
 using UnityEngine.EventSystems;
 
 #if UNITY_STANDALONE_WINDOWS
-using MinoLix.WinHelper;
-using MinoLix.Texture;
-using MinoLix.Win32.Helper;
 #endif
-using MinoLix.HouseTemplate;
 using MinoLix.OM;
 using MinoLix.Game.Stair;
 using MinoLix.Game.HouseManager;
 using MinoLix.Tool;
-using MinoLix.Tool.Manager;
 using MinoLix.Game.WinDoor;
 using MinoLix.Game.RightMenu;
 using MinoLix.Game;
-using MinoLix.Draw2D.BgImage;
 namespace MinoLix.Draw2D
 {
     public partial class Draw2DView : ViewPresenter

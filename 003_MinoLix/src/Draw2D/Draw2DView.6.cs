@@ -5,7 +5,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.GPCWrapper;
 using MinoLix.Game;
 using MinoLix.Game.Stair;
-using MinoLix.COMMON;
 using MinoLix.OM;
 using MinoLix.CursorMgr;
 using System.Linq;

@@ -1,10 +1,8 @@
-using MinoLix.Chaos;
 using MinoLix.Core;
 using MinoLix.Game;
 using MinoLix.HSAction;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using ThirdPart;
 using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.PelvaRo;

@@ -7,19 +7,10 @@ using MinoLix.UIMgr;
 
 using MinoLix.Tool;
 
-using MinoLix.BICP;
-using DG.Tweening;
 using UnityEngine.SceneManagement;
 using MinoLix.Network;
 using MinoLix.HUD;
-using MinoLix.Spatial;
-using MinoLix.Network.BICP;
-using HS;
-using MinoLix.Basic;
-using MinoLix.Tool.PublicTool;
-using MinoLix.Chaos;
 using MinoLix.Game;
-using MinoLix.Network.CGNetOper;
 
 namespace MinoLix.Draw2D
 {

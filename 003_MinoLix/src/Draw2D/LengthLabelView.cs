@@ -6,16 +6,10 @@ using MinoLix.UIMgr;
 
 using MinoLix.Tool;
 
-using MinoLix.BICP;
-using DG.Tweening;
 using UnityEngine.SceneManagement;
 using MinoLix.Network;
 using MinoLix.HUD;
 using MinoLix.Render;
-using MinoLix.Network.BICP;
-using MinoLix.Basic;
-using MinoLix.Spatial;
-using MinoLix.Network.CGNetOper;
 
 namespace MinoLix.Draw2D
 {

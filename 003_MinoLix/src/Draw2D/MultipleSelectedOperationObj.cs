@@ -1,7 +1,4 @@
-using PritaDex.HSSceneOperation;
 using UnityEngine;
-using PritaDex.HouseRegulation;
-using PritaDex.HouseOperation;
 using UnityEngine.SceneManagement;
 
 namespace MinoLix.Draw2D

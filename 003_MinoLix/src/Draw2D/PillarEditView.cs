@@ -6,7 +6,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.Core;
-using MinoLix.Coord;
 using MinoLix.Tool;
 
 namespace MinoLix.Draw2D

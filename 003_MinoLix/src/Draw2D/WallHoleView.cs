@@ -1,13 +1,11 @@
 using MinoLix.Core;
 using MinoLix.Game;
-using MinoLix.Game.DoorViewEditor;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
 using MinoLix.HSAction;
 using MinoLix.SidePanel;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using ObjEditors;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

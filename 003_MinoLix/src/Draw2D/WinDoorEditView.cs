@@ -11,7 +11,6 @@ using MinoLix.HSAction;
 using MinoLix.Game;
 using MinoLix.Game.RightMenu;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.KeyInput;
 using MinoLix.WebPage;
 using MinoLix.PelvaRo;
 

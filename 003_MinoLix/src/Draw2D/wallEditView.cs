@@ -6,7 +6,6 @@ using MinoLix.HSAction;
 using MinoLix.OM;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using PritaDexWrapper;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

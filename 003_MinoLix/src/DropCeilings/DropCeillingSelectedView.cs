@@ -1,10 +1,8 @@
-using DG.Tweening;
 using MinoLix.Core;
 using MinoLix.Core.IO;
 using MinoLix.DropCeilings;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.Level;
 using MinoLix.GPCWrapper;
 using MinoLix.UIMgr;
 using LitJson;

@@ -10,7 +10,6 @@ using MinoLix.Manager.ConfigMgr;
 using MinoLix.Game.HouseManager;
 using MinoLix.Core;
 using MinoLix.Game.Event;
-using MinoLix.Service;
 using MinoLix.Impl;
 using MinoLix.Network;
 using MinoLix.DatabaseTableObj;

@@ -10,14 +10,11 @@ using MinoLix.Game.RightMenu;
 using MinoLix.Game.State;
 using MinoLix.Game.States;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.DropCeilings;
 using MinoLix.Impl;
 using MinoLix.HSAction;
 using MinoLix.DatabaseTableObj;
 using MinoLix.DropCeilings;
 using MinoLix.Network;
-using MinoLix.ApplicationData;
-using MinoLix.Export.Before;
 
 namespace MinoLix.Edit3D
 {

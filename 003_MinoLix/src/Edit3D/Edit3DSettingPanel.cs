@@ -5,10 +5,8 @@ using MinoLix.Game;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using MinoLix.Core;
-using MinoLix.Game.Vocation;
 using MinoLix.Game.Event;
 using MinoLix.CameraMgr;
-using DG.Tweening;
 
 namespace MinoLix.Edit3D
 {

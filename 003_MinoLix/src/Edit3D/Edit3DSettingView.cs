@@ -5,7 +5,6 @@ using MinoLix.Game;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using MinoLix.Core;
-using MinoLix.Game.Vocation;
 using MinoLix.Game.Event;
 using MinoLix.CameraMgr;
 namespace MinoLix.Edit3D

@@ -1,18 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MinoLix.Audio;
 using MinoLix.Core.IO;
 using MinoLix.Game;
-using MinoLix.Game.Explore;
 using MinoLix.Game.Main;
 using MinoLix.Game.States;
-using MinoLix.Game.UI;
-using MinoLix.JsonParse;
-using MinoLix.Min;
-using MinoLix.MinIMap;
-using MinoLix.MinIMap.Data;
-using MinoLix.MinIMap.View;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using LitJson;
@@ -33,7 +25,6 @@ using MinoLix.MessageBox;
 using MinoLix.WebPage;
 using MinoLix.Game.State;
 using MinoLix.Setting;
-using MinoLix.ReporterApp.Game.Reporter.Message;
 
 
 namespace MinoLix.Edit3D

@@ -3,7 +3,6 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.State;
 using MinoLix.Game.States;
-using MinoLix.ModeMgr;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using UnityEngine;

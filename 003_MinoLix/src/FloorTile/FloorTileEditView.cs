@@ -1,17 +1,14 @@
 using MinoLix.FloorTile;
 using MinoLix.Network;
 using MinoLix.Tool;
-using MinoLix.Webpage;
 using PritaDex.Utility;
 using System.Collections;
 using System.Collections.Generic;
 using System;
 
 using MinoLix.CPPOPERATIONLAYER;
-using MinoLix.i18n.ApplicationSpace;
 using MinoLix.UIMgr;
 using MinoLix.MessageBox;
-using MinoLix.SqlHelper;
 using MinoLix.TileSpace;
 using MinoLix.Game.AreaOpe;
 using MinoLix.HUD;
@@ -25,9 +22,7 @@ using MinoLix.Utility;
 using MinoLix.Core;
 using MinoLix.Game;
 using MinoLix.Win32;
-using MinoLix.Desktop;
 using MinoLix.Game.RightMenu;
-using MinoLix.ApplicationSpace;
 using MinoLix.Main;
 using MinoLix.Game.FloorHoleOpe;
 using MinoLix.Game.States;
@@ -37,7 +32,6 @@ using MinoLix.DatabaseTableObj;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.WebPage;
 using MinoLix.CursorMgr;
-using MinoLix.Game.Render;
 using MinoLix.Game.State;
 using MinoLix.MainBar;
 using MinoLix.HSAction;
@@ -45,7 +39,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
-using Utility;
 using MinoLix.PelvaRo;
 
 namespace MinoLix.FloorTile

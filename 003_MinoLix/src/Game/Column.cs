@@ -1,5 +1,4 @@
 using MinoLix.Game.selroRex;
-using OperationLayer;
 using System.Xml;
 using UnityEngine;
 

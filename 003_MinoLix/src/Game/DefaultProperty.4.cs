@@ -1,5 +1,4 @@
 using UnityEngine;
-using MinoLix.Manager.PatrolPath;
 using MinoLix.Manager.ConfigMgr;
 
 namespace MinoLix.Game

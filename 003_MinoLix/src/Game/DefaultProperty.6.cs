@@ -9,12 +9,8 @@ using MinoLix.Core.IO;
 using MinoLix.DataMgr;
 using MinoLix.Game.HouseManager;
 using MinoLix.Manager.ConfigMgr;
-using MinoLix.Manager.Material;
-using MinoLix.Network.Util;
-using MinoLix.Renderer;
 using MinoLix.Tool;
 using UnityEngine;
-using MinoLix.UnityIntegration;
 
 #endregion
 namespace MinoLix.Game

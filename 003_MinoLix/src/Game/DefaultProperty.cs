@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using MinoLix.Core;
 using MinoLix.Manager.ConfigMgr;
-using MinoLix.Physics;
 using System;
-using MinoLix.Chaos;
 using MinoLix.Setting;
 using MinoLix.Utility;
 

@@ -1,10 +1,7 @@
 using UnityEngine;
 using MinoLix.CameraMgr;
-using MinoLix.HouseFabric;
-using MinoLix.Chaos;
 using MinoLix.Network;
 using MinoLix.Core;
-using MinoLix.Debugger;
 
 namespace MinoLix.Game
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MinoLix.Game.STRUCTURE;
 
 namespace MinoLix.Game
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
-using GameWizard;
 using UnityEngine;
 using MinoLix.Tool;
 using MinoLix.Core;

@@ -5,7 +5,6 @@ using MinoLix.Game.HouseManager;
 using LitJson;
 using ComponentAce.Compression.Libs.zlib;
 using System.Linq.Expressions;
-using GameWizard;
 using MinoLix.Core;
 using MinoLix.Core.IO;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,3 @@
-using MinoLix.Core.Parallel;
 using UnityEngine;
 namespace MinoLix.Game
 {

@@ -10,7 +10,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.CameraMgr;
 using MinoLix.DropCeilings;
 using MinoLix.Game.AreaOpe;
-using MinoLix.Game.Projection;
 
 namespace MinoLix.Game
 {

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 using MinoLix.DataMgr;
-using MinoLix.Render.Graphics;
-using PritaDex.EngineLogic;
 using PritaDex.Utility;
-using PritaDex.Util;
 
 using MinoLix.Core;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using MinoLix.Chaos.CommandPat;
 using MinoLix.Core.IO;
 using MinoLix.Game.HouseManager;
 using MinoLix.Render.OcclusionCulling;

@@ -4,7 +4,6 @@ namespace MinoLix.Game
     using System.Collections.Generic;
     using System.Xml;
 
-    using CGUI;
     using UnityEngine;
 
     using MinoLix;
@@ -12,7 +11,6 @@ namespace MinoLix.Game
     using MinoLix.DataMgr;
     using MinoLix.Core;
     using MinoLix.Game;
-    using StructTree;
     using MinoLix.Game.HouseManager;
 
     /// <summary>

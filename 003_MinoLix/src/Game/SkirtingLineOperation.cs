@@ -1,15 +1,11 @@
 using MinoLix;
-using MinoLix.CGAL.SSkel;
 using MinoLix.Core;
 using MinoLix.Core.IO;
-using MinoLix.Core.Logger;
 using MinoLix.GPCWrapper;
 using MinoLix.Tool;
 using MinoLix.Game;
 using MinoLix.Game.FloorHoleOpe;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.UndoRedo;
-using MinoLix.Game.UndoRedo.Snapshot;
 using MinoLix.Game.WinDoor;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using MinoLix.CameraMgr;
 using MinoLix.Core;
 using MinoLix.DataMgr;
-using MinoLix.Game.Environment;
 using MinoLix.HUD;
 using MinoLix.Network;
 using MinoLix.ResManager;

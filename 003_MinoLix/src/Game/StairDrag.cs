@@ -3,8 +3,6 @@ using MinoLix.UI;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Game;
 using MinoLix.Tool;
-using MinoLix.UI.Render;
-using MinoLix.UI.Render.Views;
 using MinoLix.PelvaRo;
 
 namespace MinoLix.Game

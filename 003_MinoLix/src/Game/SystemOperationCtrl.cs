@@ -9,7 +9,6 @@ using MinoLix.LoginUI;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using MinoLix.UIMgr.ModelAndView;
 using MinoLix.Utility;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using MinoLix.Tool;
 using MinoLix.Utility;
-using MinoLix.Network.WWW;
 using UnityEngine;
 
 namespace MinoLix.Impl

@@ -5,7 +5,6 @@ using LitJson;
 using System;
 using MinoLix.Tool;
 using MinoLix.Utility;
-using MinoLix.Network.WWW;
 using UnityEngine;
 
 namespace MinoLix.Impl

@@ -5,7 +5,6 @@ using MinoLix.Network;
 using MinoLix.Utility;
 using LitJson;
 using UnityEngine;
-using MinoLix.DataStructure;
 
 namespace MinoLix.Impl
 {

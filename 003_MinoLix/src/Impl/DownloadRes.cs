@@ -1,7 +1,6 @@
 using MinoLix.Core;
 using MinoLix.DatabaseOption;
 using MinoLix.DatabaseTableObj;
-using MinoLix.DataStructure;
 using MinoLix.DownloadMgr;
 using MinoLix.Game;
 using MinoLix.Network;

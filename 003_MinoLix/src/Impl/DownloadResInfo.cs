@@ -5,7 +5,6 @@ using MinoLix.Core.IO;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Network;
 using UnityEngine;
-using LogUtility;
 using LitJson;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.Tool;

@@ -2,7 +2,6 @@ using MinoLix.Core;
 using MinoLix.Core.IO;
 using MinoLix.Network;
 using UnityEngine;
-using LogUtility;
 using LitJson;
 using MinoLix.Tool;
 using MinoLix.Utility;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 
 using LitJson;
 using MinoLix.Core;
-using MinoLix.DataBase;
 using MinoLix.UIMgr;
 using MinoLix.Render;
 using MinoLix.Network;

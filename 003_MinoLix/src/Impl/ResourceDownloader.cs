@@ -1,5 +1,4 @@
 using UnityEngine;
-using MinoLix.Interface;
 using MinoLix.Network;
 using PritaDex.Utility;
 using UnityEngine.Networking;

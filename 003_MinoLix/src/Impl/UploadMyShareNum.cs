@@ -9,7 +9,6 @@ using MinoLix.Manager.ConfigMgr;
 using MinoLix.Game.Event;
 using MinoLix.Network;
 using MinoLix.Tool;
-using MinoLix.DataBase;
 
 
 namespace MinoLix.Impl

@@ -10,7 +10,6 @@ using MinoLix.UIMgr;
 using MinoLix.Network;
 using MinoLix.Tool;
 using MinoLix.Game.Event;
-using MinoLix.DataBase;
 using MinoLix.Manager.ConfigMgr;
 
 namespace MinoLix.Impl

@@ -2,7 +2,6 @@ using UnityEngine;
 using LitJson;
 using MinoLix.Core;
 using MinoLix.Tool;
-using MinoLix.Net;
 using MinoLix.Network;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MinoLix.Core;
-using MinoLix.Net;
 using MinoLix.Core.IO;
 using MinoLix.Network;
 using MinoLix.Utility;

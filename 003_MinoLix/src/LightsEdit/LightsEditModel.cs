@@ -1,10 +1,7 @@
 using UnityEngine;
 using MinoLix;
 using LitJson;
-using MinoLix.RenderObjects;
 using MinoLix.UIMgr;
-using MinoLix.Operation;
-using MinoLix.Globals;
 
 namespace MinoLix.LightsEdit
 {

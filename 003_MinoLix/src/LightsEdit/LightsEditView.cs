@@ -1,13 +1,10 @@
 using MinoLix.UIMgr;
 using MinoLix.Game;
-using CEngine;
 using MinoLix.MessageBox;
 using MinoLix.Game.State;
-using MinoLix.TerrainModeler;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.States;
 using MinoLix.HSAction;
-using MinoLix.ECS;
 using MinoLix.Core;
 using MinoLix.Main;
 using MinoLix.Tool;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MinoLix.Chaos;
 using MinoLix.UIMgr;
 using MinoLix.Game.HouseManager;
 using MinoLix.Tool;
@@ -8,7 +7,6 @@ using MinoLix.Game;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using MinoLix.Cache;
 using MinoLix.Utility;
 using MinoLix.Network;
 using MinoLix.LightsEdit;

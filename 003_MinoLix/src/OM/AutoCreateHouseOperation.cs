@@ -4,7 +4,6 @@ using System;
 using LitJson;
 using MinoLix.Tool;
 using MinoLix.Network;
-using PritaDexWrapper;
 using MinoLix.UIMgr;
 using MinoLix.Draw2D;
 using MinoLix.Game.WinDoor;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using PritaDex.Utility;
 using UnityEngine;
 using MinoLix.UI;
-using OperationLayer;
 using MinoLix.GPCWrapper;
 using MinoLix.Core;
 using MinoLix.DataMgr;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameTools;
 using PritaDex.Utility;
 
 namespace MinoLix.OM

@@ -6,22 +6,13 @@ using UnityEngine.Rendering;
 using MinoLix.Render;
 using MinoLix.UIMgr;
 using MinoLix.WebPage;
-using MinoLix.Game.MM;
-using MinoLix.Game.Dialog.MessageBox;
 using ZenFulcrum.EmbeddedBrowser;
 using MinoLix.Game.State;
 using MinoLix.Game.States;
-using MinoLix.Game.Entity;
-using MinoLix.Game.Handle;
-using MinoLix.Game.Module.MeasureActor;
-using MinoLix.Game.Entity.SpaceObject;
-using MinoLix.Entity.SystemObject;
 using MinoLix.Tool;
 using MinoLix.Game.HouseManager;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using MinoLix.Game.Handle.Actor;
-using Tween;
 
 namespace MinoLix.RenderView
 {

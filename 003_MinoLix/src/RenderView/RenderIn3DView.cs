@@ -10,17 +10,14 @@ using MinoLix.Game.State;
 using MinoLix.Game.States;
 using MinoLix.Game.RightMenu;
 using MinoLix.Game.HouseManager;
-using MinoLix.InputManager;
 using MinoLix.Edit3D;
 using UnityEngine.UI;
 using UnityEngine;
-using MinoLix.Game.FileOperation;
 using MinoLix.LightsEdit;
 
 using MinoLix.HSAction;
 using MinoLix.Core.IO;
 using MinoLix.Exporter;
-using MinoLix.Game.LightGroup;
 
 namespace MinoLix.RenderView
 {

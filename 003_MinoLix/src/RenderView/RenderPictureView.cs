@@ -8,7 +8,6 @@ using MinoLix.Core;
 using MinoLix.Tool;
 using MinoLix.Edit3D;
 using MinoLix.Network;
-using MinoLix.Game.FileOperation;
 using MinoLix.Game;
 
 

@@ -8,14 +8,11 @@ using MinoLix.Game.State;
 using MinoLix.Game.States;
 using MinoLix.Game.RightMenu;
 using MinoLix.Game.HouseManager;
-using MinoLix.InputManager;
 
 using MinoLix.HSAction;
-using HSFrameWork.Common.Adapter;
 using UnityEngine.UI;
 using UnityEngine;
 using MinoLix.Edit3D;
-using MinoLix.Game.LightGroup;
 using MinoLix.Exporter;
 
 namespace MinoLix.RenderView

@@ -17,14 +17,12 @@ using MinoLix.Game.selroRex;
 using MinoLix.CameraMgr;
 using MinoLix.Network;
 using MinoLix.Impl;
-using MinoLix.Statistics;
 using MinoLix.Utility;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.HUD;
 using MinoLix.WebPage;
 using MinoLix.Core;
 using MinoLix.Core.IO;
-using MinoLix.Utility.Extend;
 namespace MinoLix.RenderView
 {
     /// <summary>

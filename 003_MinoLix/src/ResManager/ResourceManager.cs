@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MinoLix.ResManager;
 using MinoLix.HUD;
-using MinoLix.Game.NetMessage;
 using MinoLix.Tool;
 using MinoLix.DatabaseTableObj;
 using MinoLix.DatabaseOption;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MinoLix.CameraMgr;
-using MinoLix.Chaos;
 using MinoLix.Game;
 using MinoLix.HUD;
 using MinoLix.RenderView;

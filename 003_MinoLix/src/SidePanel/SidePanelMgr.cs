@@ -2,7 +2,6 @@ using MinoLix.Core;
 using MinoLix.Draw2D;
 using MinoLix.Edit3D;
 using MinoLix.Game;
-using MinoLix.Game.Serialize;
 using MinoLix.Game.State;
 using MinoLix.Game.States;
 using MinoLix.GoodsContextMenu;

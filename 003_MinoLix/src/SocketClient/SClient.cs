@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PritaDexWrapper;
 using System.Net;
 using System.Net.Sockets;
 using System.IO;

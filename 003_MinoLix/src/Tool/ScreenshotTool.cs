@@ -1,5 +1,4 @@
 using MinoLix.Core;
-using MinoLix.ML3D;
 using UnityEngine;
 using UnityEngine.UI;
 

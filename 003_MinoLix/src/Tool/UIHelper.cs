@@ -2,8 +2,6 @@ using MinoLix.Core;
 using MinoLix.CameraMgr;
 using MinoLix.Draw2D;
 using MinoLix.Game;
-using MinoLix.Game.C2S;
-using MinoLix.Game.Manager;
 using MinoLix.Game.State;
 using MinoLix.Tool;
 using MinoLix.UIMgr;

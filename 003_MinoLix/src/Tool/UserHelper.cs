@@ -4,7 +4,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.HUD;
 using MinoLix.Impl;
 using MinoLix.UIMgr;
-using MinoLix.UIMgr.Property;
 using LitJson;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using MinoLix.UIMgr.Property;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DataMgr;
 using MinoLix.Core;
 using MinoLix.DataMgr;
 using MinoLix.GPCWrapper;
-using MinoLix.Logic;
 using MinoLix.OM;
 using UnityEngine;
 

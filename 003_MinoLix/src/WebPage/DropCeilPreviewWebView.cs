@@ -21,7 +21,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using ZenFulcrum.EmbeddedBrowser;
 using MinoLix.Tool;
-using MinoLix.Database.Logical;
 
 namespace MinoLix.WebPage
 {

@@ -11,7 +11,6 @@ using UnityEngine.UI;
 using MinoLix.Game.HouseManager;
 using MinoLix.Network;
 using MinoLix.DownloadMgr;
-using MinoLix.Network.Handle;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Impl;
 using MinoLix.CameraMgr;

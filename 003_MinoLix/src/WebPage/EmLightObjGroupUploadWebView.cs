@@ -13,10 +13,7 @@ using MinoLix.Game;
 using MinoLix.HUD;
 using MinoLix.LightsEdit;
 using MinoLix.Game.HouseManager;
-using MinoLix.PlatformNetWork.WWWPart;
-using MinoLix.PlatformNetWork;
 using LitJson;
-using Tween;
 using MinoLix.CameraMgr;
 
 namespace MinoLix.WebPage

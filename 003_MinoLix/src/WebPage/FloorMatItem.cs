@@ -1,5 +1,4 @@
 using MinoLix.Core;
-using MinoLix.Network.Event;
 using MinoLix.Render;
 using MinoLix.Tool;
 using UnityEngine;

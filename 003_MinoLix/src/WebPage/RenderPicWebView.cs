@@ -12,22 +12,16 @@ using MinoLix.DatabaseTableObj;
 using MinoLix.UIMgr;
 using MinoLix.HUD;
 using MinoLix.Render;
-using MinoLix.Render.RenderSetOption;
-using MinoLix.Render.RenderNodeObj;
 using MinoLix.Game.HouseManager;
 using MinoLix.Edit3D;
 using MinoLix.RenderView;
 using MinoLix.Utility;
-using MinoLix.Utility.Timer;
 using MinoLix.Core;
 using MinoLix.Core.IO;
 using MinoLix.Impl;
-using MinoLix.NetMessageCenter;
-using MinoLix.RenderFileHelper;
 
 using ZenFulcrum.EmbeddedBrowser;
 
-using MinoLix.CoordinateHelper;
 using MinoLix.Tool;
 using MinoLix.Game.States;
 using MinoLix.Game;

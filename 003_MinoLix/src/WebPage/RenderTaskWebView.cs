@@ -7,7 +7,6 @@ using MinoLix.DatabaseTableObj;
 using MinoLix.DatabaseOption;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.Database.Logical;
 
 namespace MinoLix.WebPage
 {

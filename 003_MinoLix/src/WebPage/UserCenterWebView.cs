@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using ZenFulcrum.EmbeddedBrowser;
-using MinoLix.Network.HTTP;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.Impl;
 using UnityEngine;

@@ -5,7 +5,6 @@ namespace MinoLix.WebPage
     using MinoLix.HUD;
     using MinoLix.Tool;
     using MinoLix.UIMgr;
-    using PritaDexWrapper;
     using System.Collections.Generic;
     using UnityEngine;
     using MinoLix.Game;

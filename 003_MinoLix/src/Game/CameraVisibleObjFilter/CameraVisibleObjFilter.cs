@@ -4,7 +4,6 @@ using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.Exporter;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
-using PritaDexWrapper;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.GPCWrapper;
 using System.Collections.Generic;
-using DrawHouse;
 using System.Linq;
 using MinoLix;
 

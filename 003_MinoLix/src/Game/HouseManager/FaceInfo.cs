@@ -1,5 +1,4 @@
 using UnityEngine;
-using CppGeometric;
 using System.Xml;
 using MinoLix.DataMgr;
 using MinoLix.CPPOPERATIONLAYER;

@@ -6,7 +6,6 @@ using UnityEngine;
 using MinoLix;
 using MinoLix.Tool;
 using MinoLix.Core;
-using MinoLix.Chaos;
 using MinoLix.GPCWrapper;
 using MinoLix.DropCeilings;
 using MinoLix.CPPOPERATIONLAYER;

@@ -15,8 +15,6 @@ using MinoLix.Impl;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Network;
 using MinoLix.RenderView;
-using MinoLix.Game.HouseBuild3D;
-using MinoLix.Network.Http;
 using MinoLix.UIMgr;
 using MinoLix.TileSpace;
 using MinoLix.WebPage;

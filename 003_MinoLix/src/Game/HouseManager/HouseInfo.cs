@@ -1,8 +1,6 @@
 using MinoLix.Core;
-using MinoLix.Core.Network;
 using MinoLix.Core.Xml;
 using MinoLix.UI;
-using MinoLix.UI.Controller;
 using UnityEngine;
 
 namespace MinoLix.Game.HouseManager

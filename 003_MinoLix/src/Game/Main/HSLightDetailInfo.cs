@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MinoLix.Game.Main;
-using MinoLix.Game.Config;
 using LitJson;
 using UnityEngine;
 using System;

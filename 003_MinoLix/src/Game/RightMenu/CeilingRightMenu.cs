@@ -3,7 +3,6 @@ using MinoLix.Core;
 using MinoLix.RenderView;
 using UnityEngine;
 using MinoLix.UIMgr;
-using MinoLix.ChaosDraw2DObject;
 using MinoLix.Game.HouseManager;
 
 namespace MinoLix.Game.RightMenu 

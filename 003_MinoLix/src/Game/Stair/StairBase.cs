@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using MinoLix;
 using MinoLix.Core;
 using MinoLix.UIMgr;
-using MinoLix.LogicObjectMgr;
 using MinoLix.Game.selroRex;
 using MinoLix.Game.HouseManager;
 using System.Xml;
-using MinoLix.Text;
 using MinoLix.DataMgr;
 using CSG_Mode = alteNex.selroRex.BrushType;
 

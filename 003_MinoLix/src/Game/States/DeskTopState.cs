@@ -4,7 +4,6 @@ using MinoLix.Tool;
 using MinoLix.DatabaseOption;
 using MinoLix.CameraMgr;
 using MinoLix.Render;
-using MinoLix.Parameters;
 using UnityEngine;
 using MinoLix.Utility;
 using MinoLix.UIMgr;

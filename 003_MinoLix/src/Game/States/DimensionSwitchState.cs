@@ -7,7 +7,6 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
-using MinoLix.Parameters;
 using MinoLix.Render;
 using MinoLix.Game.UIComponent;
 using MinoLix.SidePanel;

@@ -2,7 +2,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.Game.State;
 using MinoLix.Tool;
 using UnityEngine;
-using MinoLix.Sys2DModel;
 using MinoLix.CursorMgr;
 using MinoLix.CameraMgr;
 using MinoLix.UIMgr;
@@ -13,7 +12,6 @@ using MinoLix.SidePanel;
 using MinoLix.WallFace;
 using MinoLix.Core;
 using UnityEngine.SceneManagement;
-using MinoLix.ResourceMgr;
 using MinoLix.HUD;
 
 namespace MinoLix.Game.States

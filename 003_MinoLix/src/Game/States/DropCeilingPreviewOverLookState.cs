@@ -3,7 +3,6 @@ using MinoLix.Core;
 using MinoLix.Edit3D;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.State;
-using MinoLix.Game.State.Helpers;
 using MinoLix.HSAction;
 using MinoLix.Main;
 using UnityEngine;

@@ -4,7 +4,6 @@ using MinoLix.Game.AreaOpe;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.State;
 using MinoLix.Game.States;
-using MinoLix.Game.Utility;
 using MinoLix.Main;
 using MinoLix.Tool;
 using MinoLix.FloorTile;

@@ -4,9 +4,7 @@ using MinoLix.Tool;
 using MinoLix.DescribeMgr;
 using MinoLix.Game.State;
 using MinoLix.MainBar;
-using MinoLix.States;
 using MinoLix.UIMgr;
-using MinoLix.Game.Print;
 
 namespace MinoLix.Game.States
 {

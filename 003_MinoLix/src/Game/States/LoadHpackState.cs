@@ -9,7 +9,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.Game.State;
 using MinoLix.Impl;
 using MinoLix.LightsEdit;
-using MinoLix.Pattern;
 using MinoLix.Tool;
 using MinoLix.UIMgr;
 using MinoLix.WebPage;

@@ -1,8 +1,5 @@
 using MinoLix.CameraMgr;
-using MinoLix.Decoration;
-using MinoLix.Edit2DModel;
 using MinoLix.Edit3D;
-using MinoLix.Game.Controller;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.State;
 using MinoLix.Main;
@@ -11,7 +8,6 @@ using MinoLix.Tool;
 using MinoLix.UIMgr;
 using UnityEngine;
 using MinoLix.Core;
-using MinoLix.Edit3D.FurnitureMgr;
 
 namespace MinoLix.Game.States
 {

@@ -5,9 +5,7 @@ using UnityEngine;
 using MinoLix.Game.HouseManager;
 using MinoLix.RenderView;
 using MinoLix.UIMgr;
-using MinoLix.Edit2DModel;
 using MinoLix.CameraMgr;
-using MinoLix.Game.Firework;
 
 namespace MinoLix.Game.States
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PritaDex.UI;
 using MinoLix.Core;
 using MinoLix.Impl;
 using MinoLix.Main;

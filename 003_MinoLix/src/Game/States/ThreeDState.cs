@@ -1,4 +1,3 @@
-using MinoLix.ActionRef;
 using MinoLix.CameraMgr;
 using MinoLix.Core;
 using MinoLix.Game.Main;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MinoLix.CameraMgr;
-using MinoLix.Chaos;
 using MinoLix.Core;
 using MinoLix.DescribeMgr;
 using MinoLix.Draw2D;
@@ -8,9 +7,7 @@ using MinoLix.Edit3D;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.State;
 using MinoLix.Main;
-using MinoLix.NewHelper;
 using MinoLix.UIMgr;
-using Tweener;
 using UnityEngine;
 
 namespace MinoLix.Game.States

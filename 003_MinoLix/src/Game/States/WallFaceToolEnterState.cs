@@ -5,11 +5,7 @@ using MinoLix.CameraMgr;
 using MinoLix.UIMgr;
 using MinoLix.WallFace;
 using MinoLix.Main;
-using MinoLix.Parameters;
 using MinoLix.Tool;
-using MinoLix.Box2D;
-using MinoLix.Engine;
-using Tween;
 using MinoLix.Core;
 namespace MinoLix.Game.States
 {

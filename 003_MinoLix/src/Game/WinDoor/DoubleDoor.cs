@@ -1,5 +1,4 @@
 using MinoLix.Core;
-using MinoLix.Deprecated;
 using MinoLix.Game.HouseManager;
 using UnityEngine;
 

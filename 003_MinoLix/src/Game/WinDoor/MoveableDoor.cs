@@ -4,7 +4,6 @@ using MinoLix.Utility;
 using MinoLix.DataMgr;
 using MinoLix.Draw2D;
 using MinoLix.Game.HouseManager;
-using Tween;
 using MinoLix.UIMgr;
 using MinoLix;
 

@@ -3,10 +3,8 @@ using MinoLix.Core;
 using MinoLix.Utility;
 using MinoLix.DataMgr;
 using MinoLix.Draw2D;
-using Tween;
 using MinoLix.UIMgr;
 using MinoLix;
-using MinoLix.Geometry;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.selroRex;
 

@@ -2,7 +2,6 @@ using MinoLix;
 using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.Game.HouseManager;
 using MinoLix.HSAction;
-using MinoLix.UnityHelpUtil;
 using System.Collections.Generic;
 using UnityEngine;
 using MinoLix.DatabaseTableObj;
@@ -10,7 +9,6 @@ using MinoLix.Core;
 using MinoLix.UIMgr;
 using MinoLix.Draw2D;
 using MinoLix.Core.IO;
-using MinoLix.Game.RenderSpawn;
 using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.WinDoor
