@@ -616,7 +616,7 @@ namespace MinoLix
             }
         }
 
-        public static void DrawDashLine2D(Vector2 vStart, Vector2 vEnd, Color color, float fDashLineLength)
+        public static void DrawDashLine2D(Vector2 vStart, Vector2 vEnd, Color color, float fDashLineLength = 10f)
         {
             if (fDashLineLength < 2.0f)
             {

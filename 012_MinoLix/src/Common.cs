@@ -111,7 +111,20 @@ namespace MinoLix
         First,
         Second,
         Third,
-        Fourth
+        Fourth,
+        // The names that the area, drop-ceiling and floor-hole editors of part 003 use.
+        E_First = First,
+        E_Second = Second,
+        E_Third = Third,
+        E_Fourth = Fourth,
+        Quadrant_first = First,
+        Quadrant_second = Second,
+        Quadrant_third = Third,
+        Quadrant_fourth = Fourth,
+        Quadrant1 = First,
+        Quadrant2 = Second,
+        Quadrant3 = Third,
+        Quadrant4 = Fourth
     }
 
     /// <summary>

@@ -42,6 +42,14 @@ namespace MinoLix.Network
             return m_Guid;
         }
 
+        public string GetErrorMsg()
+        {
+            lock (this)
+            {
+                return m_strError;
+            }
+        }
+
         public void SetReadTimeout(int nTimeout)
         {
             m_nReadTimeout = nTimeout;

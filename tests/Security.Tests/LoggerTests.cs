@@ -11,8 +11,12 @@ namespace Security.Tests
     {
         readonly string m_Dir = Path.Combine(Path.GetTempPath(), "logtest-" + Guid.NewGuid().ToString("N"));
 
+        // Where the logger is left between tests, so that a later log line never meets a deleted folder.
+        internal static readonly string s_IdleDir = Path.Combine(Path.GetTempPath(), "security-tests-log");
+
         public void Dispose()
         {
+            Fresh(s_IdleDir);
             Directory.Delete(m_Dir, true);
         }
 

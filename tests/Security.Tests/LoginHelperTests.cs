@@ -7,6 +7,12 @@ namespace Security.Tests
 {
     public class LoginHelperTests
     {
+        public LoginHelperTests()
+        {
+            // LoginHelper logs through the file Logger: keep it writing where no test deletes.
+            LoggerTests.Fresh(LoggerTests.s_IdleDir);
+        }
+
         [Fact]
         public void LoginKeepsTheServersTokenAndUid()
         {

@@ -23,6 +23,7 @@ namespace Security.Tests
 
         public void Dispose()
         {
+            LoggerTests.Fresh(LoggerTests.s_IdleDir);
             Directory.Delete(m_Dir, true);
         }
 

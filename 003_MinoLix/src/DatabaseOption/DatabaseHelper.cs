@@ -1082,9 +1082,9 @@ namespace MinoLix.DatabaseOption
 
 
         /// <summary>
-        /// The singleton's shutdown hook closes the connection.
+        /// Closes the connection, as Close does.
         /// </summary>
-        public override void Finish()
+        public void Finish()
         {
             Close();
         }

@@ -211,7 +211,7 @@ namespace MinoLix.DescribeMgr
 
             switch (type)
             {
-                case WallDesLineType.Whole:
+                case WallDesLineType.Center:
                     {
                         vStart = mWall.GetSegStart();
                         vEnd = mWall.GetSegEnd();
@@ -243,7 +243,7 @@ namespace MinoLix.DescribeMgr
             var type = DescribeManager.Instance().WallDesLineType;
             switch (type)
             {
-                case WallDesLineType.Whole:
+                case WallDesLineType.Center:
                     {
                         vStart = mWall.GetSegStart();
                         vEnd = mWall.GetSegEnd();

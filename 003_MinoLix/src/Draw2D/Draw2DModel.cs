@@ -23,9 +23,9 @@ namespace MinoLix.Draw2D
         public WallHole DragWallHole { get; set; }
 
         private Vector2 m_vCenter;
-        private float m_fMeterPerGrid;
-        private float m_fPixelPerMeter;
-        private float m_fPixelScale;
+        private float m_fMeterPerGrid = 0.5f;
+        private float m_fPixelPerMeter = Game.DefaultProperty.PIXEL_PER_METER;
+        private float m_fPixelScale = 1.0f;
         private const float MIN_PIXEL_SCALE = 0.1f;
         private bool m_bAdjustToCenter = false;
 

@@ -306,7 +306,7 @@ namespace MinoLix.Draw2D
         {
             if (TSingleton<WinDoorOperation>.Instance().IsDragginItem() && m_bMouseMoved)
             {
-                TSingleton<WinDoorOperation>.Instance().EndOperation();
+                TSingleton<WinDoorOperation>.Instance().EndOperation(false);
                 RightMenuCtrl(View2DFlag.None);
                 Draw2DModel.SelectedDragItem = Draw2DModel.HoverDragItem;
                 ShowWindoorRightPanel(pos);
@@ -314,7 +314,7 @@ namespace MinoLix.Draw2D
             }
             else if (!TSingleton<WinDoorOperation>.Instance().IsDragginItem() || m_bMouseMoved)
             {
-                TSingleton<WinDoorOperation>.Instance().EndOperation();
+                TSingleton<WinDoorOperation>.Instance().EndOperation(false);
                 // When no new item was produced the panel stays closed, and capture is still
                 // restored below.
                 var item = TSingleton<WinDoorOperation>.Instance().GetNewDragItem();
@@ -589,7 +589,7 @@ namespace MinoLix.Draw2D
             // Mid-creation past the press stage, a right click restarts the current segment
             // instead of leaving the tool; the measure tool gets its cursor back.
             if (TSingleton<OpVertexManager>.Instance().OpCreateMode != OpVertexManager.CreateMode.None &&
-                TSingleton<OpVertexManager>.Instance().OpClickMode > OpVertexManager.ClickMode.CLICK_DOWN)
+                TSingleton<OpVertexManager>.Instance().OpClickMode > OpVertexManager.ClickMode.First)
             {
                 TSingleton<OpVertexManager>.Instance().RestartOperation();
                 if (TSingleton<OpVertexManager>.Instance().OpCreateMode == OpVertexManager.CreateMode.Measure)
@@ -618,7 +618,7 @@ namespace MinoLix.Draw2D
         {
             EnableCapture(true);
             TSingleton<UIController>.Instance().GetView<MainBarView>().EnableCapture(true);
-            TSingleton<PillarOperation>.Instance().EndOperation();
+            TSingleton<PillarOperation>.Instance().EndOperation(false);
         }
 
         private void OnRClickUpFlueOperation()

@@ -369,7 +369,7 @@ namespace MinoLix.Draw2D
                 if (TSingleton<OpVertexManager>.Instance().IsOperating())
                 {
                     if (TSingleton<OpVertexManager>.Instance().OpCreateMode != OpVertexManager.CreateMode.None
-                        && TSingleton<OpVertexManager>.Instance().OpClickMode > OpVertexManager.ClickMode.Normal)
+                        && TSingleton<OpVertexManager>.Instance().OpClickMode > OpVertexManager.ClickMode.First)
                     {
                         //俯视图画线，按 Esc 后, 重新画线
                         TSingleton<OpVertexManager>.Instance().RestartOperation();
@@ -660,7 +660,7 @@ namespace MinoLix.Draw2D
                 //绘制中线
                 TSingleton<OpVertexManager>.Instance().BeginCreateOperation(OpVertexManager.CreateMode.NewLine, OnFinishOpVertexOperation);
             }
-            else if (Draw2DModel.DragDrawLineModel == DrawLineModelView.DrawLineSchema.DrawLineInnner)
+            else if (Draw2DModel.DragDrawLineModel == DrawLineModelView.DrawLineSchema.DrawLineInner)
             {
                 //绘制内线
                 TSingleton<OpVertexManager>.Instance().BeginCreateOperation(OpVertexManager.CreateMode.NewInnerLine, OnFinishOpVertexOperation);

@@ -352,7 +352,7 @@ namespace MinoLix.Draw2D
             {
                 TSingleton<OM.OpVertexManager>.Instance().BeginCreateOperation(OM.OpVertexManager.CreateMode.NewLine, OnFinishOpVertexOperation);
             }
-            else if (Draw2DModel.DragDrawLineModel == DrawLineModelView.DrawLineSchema.DrawLineInside)
+            else if (Draw2DModel.DragDrawLineModel == DrawLineModelView.DrawLineSchema.DrawLineInner)
             {
                 TSingleton<OM.OpVertexManager>.Instance().BeginCreateOperation(OM.OpVertexManager.CreateMode.NewInnerLine, OnFinishOpVertexOperation);
             }
@@ -414,7 +414,7 @@ namespace MinoLix.Draw2D
             // multi-selection and the right menu are cleared before the state change.
             if (TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor().IsRoomsEmpty())
             {
-                TSingleton<Tool.UIHelper>.Instance().ShowMessageBox("错误", "您还没有创建任何房间.", MessageBox.MessageBoxStyle.MB_OK);
+                TSingleton<Tool.UIHelper>.Instance().ShowMessageBox("错误", "您还没有创建任何房间.", MessageBox.MessageBoxStyle.MB_OK, null);
             }
             else
             {
@@ -483,7 +483,7 @@ namespace MinoLix.Draw2D
             if (TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor().IsEmpty())
             {
                 TSingleton<Tool.UIHelper>.Instance().ShowMessageBox("提示",
-                    "当前户型已为空！", MessageBox.MessageBoxStyle.MB_OK);
+                    "当前户型已为空！", MessageBox.MessageBoxStyle.MB_OK, null);
             }
             else
             {

@@ -35,7 +35,7 @@ namespace MinoLix.Draw2D
 
                 List<Vector2> vertices = null;
                 List<Vector2> uvCoords = null;
-                pillarQuad.GetRenderData(ref vertices, ref uvCoords, MeterToScreen);
+                pillarQuad.GetRenderData(out vertices, out uvCoords, MeterToScreen);
 
                 // An invalid pillar uses the error image unless it is the one being placed. The
                 // current pillar always shows the hover image, while a selected pillar shows it
@@ -399,7 +399,7 @@ namespace MinoLix.Draw2D
             {
                 List<Vector2> vertices = null;
                 List<Vector2> uvCoords = null;
-                drawQuad.GetRenderData(ref vertices, ref uvCoords, MeterToScreen);
+                drawQuad.GetRenderData(out vertices, out uvCoords, MeterToScreen);
                 // This first checks the selected item, despite the variable name. Only the
                 // selection gets the selected image and the corner handles, and only when the item
                 // is valid and no screenshot is being taken.
@@ -456,7 +456,7 @@ namespace MinoLix.Draw2D
             {
                 List<Vector2> vertices = null;
                 List<Vector2> uvCoords = null;
-                pillarQuad.GetRenderData(ref vertices, ref uvCoords, MeterToScreen);
+                pillarQuad.GetRenderData(out vertices, out uvCoords, MeterToScreen);
 
                 // This assumes GetCurrentPillar is not null whenever a draw quad exists.
                 Texture2D texture = (PillarOperation.Instance().GetCurrentPillar().IsValid == false) ?

@@ -122,14 +122,14 @@ namespace MinoLix.Draw2D
 
         private void AddHeightListener()
         {
-            m_txtHeight.AddInputOnEndEdit(OnSetHeightText);
-            m_SliderHeight.gameObject.AddSliderOnValueChanged(HeightValueCheck);
+            UIEventListener.AddInputOnEndEdit(m_txtHeight, OnSetHeightText);
+            UIEventListener.AddSliderOnValueChanged(m_SliderHeight.gameObject, HeightValueCheck);
         }
 
         private void ClearHeightListener()
         {
-            m_txtHeight.AddInputOnEndEdit(null);
-            m_SliderHeight.gameObject.AddSliderOnValueChanged(null);
+            UIEventListener.AddInputOnEndEdit(m_txtHeight, null);
+            UIEventListener.AddSliderOnValueChanged(m_SliderHeight.gameObject, null);
         }
 
         /// <summary>
@@ -195,14 +195,14 @@ namespace MinoLix.Draw2D
 
         private void AddWidthListener()
         {
-            m_txtWidth.AddInputOnEndEdit(OnSetWidthText);
-            m_SliderWidth.gameObject.AddSliderOnValueChanged(WidthValueCheck);
+            UIEventListener.AddInputOnEndEdit(m_txtWidth, OnSetWidthText);
+            UIEventListener.AddSliderOnValueChanged(m_SliderWidth.gameObject, WidthValueCheck);
         }
 
         private void ClearWidthListener()
         {
-            m_txtWidth.AddInputOnEndEdit(null);
-            m_SliderWidth.gameObject.AddSliderOnValueChanged(null);
+            UIEventListener.AddInputOnEndEdit(m_txtWidth, null);
+            UIEventListener.AddSliderOnValueChanged(m_SliderWidth.gameObject, null);
         }
 
         /// <summary>
@@ -261,14 +261,14 @@ namespace MinoLix.Draw2D
 
         private void AddLengthListener()
         {
-            m_txtLength.AddInputOnEndEdit(OnSetLengthText);
-            m_SliderLength.gameObject.AddSliderOnValueChanged(LengthValueCheck);
+            UIEventListener.AddInputOnEndEdit(m_txtLength, OnSetLengthText);
+            UIEventListener.AddSliderOnValueChanged(m_SliderLength.gameObject, LengthValueCheck);
         }
 
         private void ClearLengthListener()
         {
-            m_txtLength.AddInputOnEndEdit(null);
-            m_SliderLength.gameObject.AddSliderOnValueChanged(null);
+            UIEventListener.AddInputOnEndEdit(m_txtLength, null);
+            UIEventListener.AddSliderOnValueChanged(m_SliderLength.gameObject, null);
         }
 
         /// <summary>

@@ -708,7 +708,7 @@ namespace MinoLix.Draw2D
 
             float minLength = 0;
             float maxLength = 0;
-            layer.GetSegmentMinMaxLength(m_SelectedWall.Segment, ref minLength, ref maxLength);
+            layer.GetSegmentMinMaxLength(m_SelectedWall.Segment, out minLength, out maxLength);
             wallLenthSlider.minValue = minLength;
             wallLenthSlider.maxValue = maxLength;
         }

@@ -772,7 +772,7 @@ namespace MinoLix.DropCeilings
             {
                 List<Vector2> vertices = null;
                 List<Vector2> vertUVs = null;
-                quad.GetRenderData(ref vertices, ref vertUVs, MeterToScreen);
+                quad.GetRenderData(out vertices, out vertUVs, MeterToScreen);
                 Texture2D tex = windoor.GetImage();
                 GLDraw.DrawQuad2D(vertices, vertUVs, tex);
             }
@@ -1549,7 +1549,7 @@ namespace MinoLix.DropCeilings
             MinoLix.Game.HouseManager.Room curOpeRoom = m_viewModel.GetCurOpeRoom();
             if(curOpeRoom.GetDropCeils().Count <= 0)
             {
-                TSingleton<UIHelper>.Instance().ShowMessageBox("提示", "您还没有创建任何吊顶！", MessageBox.MessageBoxStyle.MB_OK);
+                TSingleton<UIHelper>.Instance().ShowMessageBox("提示", "您还没有创建任何吊顶！", MessageBox.MessageBoxStyle.MB_OK, null);
                 return;
             }
             TSingleton<UIHelper>.Instance().ShowMessageBox("提示", "是否清空当前数据?", MessageBox.MessageBoxStyle.MB_YESNOCANCEL, OnConfirmClear, true);
@@ -1586,7 +1586,7 @@ namespace MinoLix.DropCeilings
                             dropCeiling.DeleteMe();
                         }
                         curOpeRoom.ClearDropCeils();
-                        TSingleton<DropCeilOpera>.Instance().MarkDirty();
+                        TSingleton<DropCeilOpera>.Instance().MarkDirty(true);
                         ClearDropCeilingDescibe();
                         ClearDropCeilsRelatedInfo();
                         TSingleton<UIHelper>.Instance().ShowLengthInputView(false, MeterToScreen);
@@ -1773,7 +1773,7 @@ namespace MinoLix.DropCeilings
             {
                 TSingleton<DescribeManager>.Instance().Clear();
                 ActionManager.Get(ActionType.AMT_DropCeiling2D).Undo(UpdateUndoRedoBtn);
-                TSingleton<DropCeilOpera>.Instance().MarkDirty();
+                TSingleton<DropCeilOpera>.Instance().MarkDirty(true);
             }
             TSingleton<RightMenuImplement>.Instance().HideMenu();
         }
@@ -1784,7 +1784,7 @@ namespace MinoLix.DropCeilings
             {
                 TSingleton<DescribeManager>.Instance().Clear();
                 ActionManager.Get(ActionType.AMT_DropCeiling2D).Redo(UpdateUndoRedoBtn);
-                TSingleton<DropCeilOpera>.Instance().MarkDirty();
+                TSingleton<DropCeilOpera>.Instance().MarkDirty(true);
 
             }
             TSingleton<RightMenuImplement>.Instance().HideMenu();
@@ -2535,7 +2535,7 @@ namespace MinoLix.DropCeilings
                 m_bAdjustToCenter = true;
                 m_viewModel.SetClickRoom(null);
                 DisableEnterBtn();
-            });
+            }, null);
         }
     }
 }

@@ -334,10 +334,12 @@ namespace MinoLix.DropCeilings
         {
             for(int i =0; i < polygon.NofContours; i++)
             {
-                polygon.Contour[i].MergeSamePoints(0.001f);
+                List<Vector2> points = new List<Vector2>(polygon.GetContour(i));
+                CGMath.MergeSamePoints(ref points, 0.001f);
+                polygon.Contour[i] = new MinoLix.GPCWrapper.VertexList(points);
                 if(!CGMath.IsPolygonInClockOrder(polygon.GetContour(i).ToList()))
                 {
-                    polygon.Contour[i].Reverse();
+                    polygon.Contour[i].arrVertex.Reverse();
                 }
             }
         }

@@ -1223,7 +1223,7 @@ namespace MinoLix.Edit3D
         [ConsoleAttribute]
         public static void CheckWindoor()
         {
-            WinDoor.WinDoorBase winDoor = TSingleton<SelectionManager>.Instance().Selected0 as WinDoor.WinDoorBase;
+            Game.WinDoor.WinDoorBase winDoor = TSingleton<SelectionManager>.Instance().Selected0 as Game.WinDoor.WinDoorBase;
             if (winDoor != null)
             {
                 Vector3 dir;

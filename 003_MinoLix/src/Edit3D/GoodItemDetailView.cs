@@ -147,7 +147,7 @@ namespace MinoLix.Edit3D
 
         IEnumerator DownloadGoodsInfoImg(string url, string ImgPath, Image img)
         {
-            ImageDownload imgDownload = ImageDownload.ImgDownload(url, ImgPath);
+            ImageDownload imgDownload = ImageDownload.ImgDownload(url, ImgPath, 30000, null);
             yield return new AsyncNetOp(imgDownload);
 
             // A cached file at ImgPath is still loaded when the download fails, so a picture seen

@@ -40,6 +40,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
 using MinoLix.PelvaRo;
+using CreateMode = MinoLix.OM.OpVertexManager.CreateMode;
 
 namespace MinoLix.FloorTile
 {
@@ -452,7 +453,7 @@ namespace MinoLix.FloorTile
     {
       Room room = m_FloorTileEditModel.SelectedRoom;
       Floor floor = room.GetOwner<Floor>();
-      if (obj.GetSpawnInfo ().GetPlaceType () == SpawnInfo.ePlaceType.Floor && obj.GetOwner<Room> () == room)
+      if (obj.GetSpawnInfo ().GetPlaceType () == PlaceType.Floor && obj.GetOwner<Room> () == room)
       {
         Vector3 objLoca = obj.GetPosition ();
         Vector2 objPos = CGMath.Vector3ToVector2 (objLoca);
@@ -2297,7 +2298,7 @@ namespace MinoLix.FloorTile
           {
             List<Vector2> points = null;
             List<Vector2> uvs = null;
-            quad.GetRenderData (ref points, ref uvs, MeterToScreen);
+            quad.GetRenderData (out points, out uvs, MeterToScreen);
 
             Texture2D tex = drag.GetImage ();
             GLDraw.DrawQuad2D (points, uvs, tex);

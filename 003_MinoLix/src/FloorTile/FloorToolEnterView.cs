@@ -213,7 +213,7 @@ namespace MinoLix.FloorTile
         private void InitFloorDropDown()
         {
             // Only changes to a floor other than the current one call Init.
-            m_FloorDropDown.InitFloorDropDown(hideCurFloor: false, excuteAction: true, notCurFloorAct: Init, curFloorAct: null);
+            m_FloorDropDown.InitFloorDropDown(false, true, Init, null);
         }
     }
 }

@@ -244,7 +244,7 @@ namespace MinoLix.FloorTile
             Vector2 vDir = line.GetDir();
             Direction dir = GetDir(vDir);
 
-            if (dir != global::Direction.None)
+            if (dir != Direction.None)
             {
                 SetOtherTileSegDes(line, dir);
 

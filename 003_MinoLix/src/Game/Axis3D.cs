@@ -335,17 +335,17 @@ public class Axis3D : Core.TSingleton<Axis3D>,IEventProcessor, IObserver
         Vector3 vForwardInWorld = Vector3.forward;
 
         Color lineColorForX = m_eHoverAxis == EHoverType.X ? Color.yellow : Color.red;
-        GLDraw.DrawThickLine3D(vWorldPos, vWorldPos + vRightInWorld, lineColorForX);
+        GLDraw.DrawThickLine3D(vWorldPos, vWorldPos + vRightInWorld, lineColorForX, 32, LINE_THICKNESS);
         GLDraw.DrawCircleCone(vWorldPos + vRightInWorld, vWorldPos + vRightInWorld * 1.2f, LINE_THICKNESS, lineColorForX, 100);
 
         Color lineColorForY = m_eHoverAxis == EHoverType.Y ? Color.yellow : Color.green;
 
-        GLDraw.DrawThickLine3D(vWorldPos, vWorldPos + vUpInWorld, lineColorForY);
+        GLDraw.DrawThickLine3D(vWorldPos, vWorldPos + vUpInWorld, lineColorForY, 32, LINE_THICKNESS);
         GLDraw.DrawCircleCone(vWorldPos + vUpInWorld, vWorldPos + vUpInWorld * 1.2f, LINE_THICKNESS, lineColorForY, 100);
 
         Color lineColorForZ = m_eHoverAxis == EHoverType.Z ? Color.yellow : Color.blue;
 
-        GLDraw.DrawThickLine3D(vWorldPos, vWorldPos + vForwardInWorld, lineColorForZ);
+        GLDraw.DrawThickLine3D(vWorldPos, vWorldPos + vForwardInWorld, lineColorForZ, 32, LINE_THICKNESS);
         GLDraw.DrawCircleCone(vWorldPos + vForwardInWorld, vWorldPos + vForwardInWorld * 1.2f, LINE_THICKNESS, lineColorForZ, 100);       
     }
 
@@ -366,17 +366,17 @@ public class Axis3D : Core.TSingleton<Axis3D>,IEventProcessor, IObserver
 
         Color lineColorForX = m_eHoverAxis == EHoverType.X ? Color.yellow : Color.red;
         Vector3 vAddRight = vRightInWorld * (1.0f + m_vDScaleInOnceDrag.x) + vWorldPos;
-        GLDraw.DrawThickLine3D(vWorldPos, vAddRight, lineColorForX);
+        GLDraw.DrawThickLine3D(vWorldPos, vAddRight, lineColorForX, 32, LINE_THICKNESS);
         GLDraw.DrawCube(vAddRight, vUpInWorld, vRightInWorld, LINE_THICKNESS, lineColorForX);
 
         Color lineColorForY = m_eHoverAxis == EHoverType.Y ? Color.yellow : Color.green;
         Vector3 vAddUp = vUpInWorld * (1.0f + m_vDScaleInOnceDrag.y) + vWorldPos;
-        GLDraw.DrawThickLine3D(vWorldPos, vAddUp, lineColorForY);
+        GLDraw.DrawThickLine3D(vWorldPos, vAddUp, lineColorForY, 32, LINE_THICKNESS);
         GLDraw.DrawCube(vAddUp, vUpInWorld, vRightInWorld, LINE_THICKNESS, lineColorForY);
 
         Color lineColorForZ = m_eHoverAxis == EHoverType.Z ? Color.yellow : Color.blue;
         Vector3 vAddForward = vForwardInWorld * (1.0f + m_vDScaleInOnceDrag.z) + vWorldPos;
-        GLDraw.DrawThickLine3D(vWorldPos, vAddForward, lineColorForZ);
+        GLDraw.DrawThickLine3D(vWorldPos, vAddForward, lineColorForZ, 32, LINE_THICKNESS);
         GLDraw.DrawCube(vAddForward, vUpInWorld, vForwardInWorld, LINE_THICKNESS, lineColorForZ);      
     }
 

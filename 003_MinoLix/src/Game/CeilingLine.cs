@@ -58,7 +58,7 @@ namespace MinoLix.Game
             // mesh exists.
             if (Material != null)
             {
-                Spawn3DMaterialChange mc = new Spawn3DMaterialChange(this);
+                Spawn3DMaterialChange mc = new Spawn3DMaterialChange(this, 0);
                 mc.ChangeMaterial(Material);
             }
 

@@ -10,6 +10,11 @@ namespace MinoLix.Game
 {
     public static partial class DefaultProperty
     {
+        // A new straight, L, U or 3U stair: 0.9 m wide treads, 0.25 m deep (the width of
+        // LinearStair's default size and the tread its step-count comment divides by).
+        public const float DEFAULT_STEP_LENGTH = 0.9f;
+        public const float DEFAULT_STEP_WIDTH = 0.25f;
+
         static string s_strUnit = string.Empty;
         public static Unit UNIT
         {

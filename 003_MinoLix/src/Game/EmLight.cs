@@ -533,9 +533,9 @@ namespace MinoLix.Game
 
             // Three great circles of radius range, one in each local plane. The camera forward is
             // passed so the side facing away can be drawn differently.
-            GLDraw.DrawCircleWithDarkSide(pos, dirPoint, dirV, m_PointLight.range, 360, line_color, Camera.main.transform.forward);
-            GLDraw.DrawCircleWithDarkSide(pos, dirV, forwardPos, m_PointLight.range, 360, line_color, Camera.main.transform.forward);
-            GLDraw.DrawCircleWithDarkSide(pos, forwardPos, dirPoint, m_PointLight.range, 360, line_color, Camera.main.transform.forward);
+            GLDraw.DrawCircleWithDarkSide(pos, dirPoint, dirV, m_PointLight.range, 360, line_color, Camera.main.transform.forward, 0.5f);
+            GLDraw.DrawCircleWithDarkSide(pos, dirV, forwardPos, m_PointLight.range, 360, line_color, Camera.main.transform.forward, 0.5f);
+            GLDraw.DrawCircleWithDarkSide(pos, forwardPos, dirPoint, m_PointLight.range, 360, line_color, Camera.main.transform.forward, 0.5f);
         }
 
         private void DrawSpotLight()

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Xml;
 using MinoLix;
 using MinoLix.Core;
+using MinoLix.DataMgr;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Core.Xml;
 using MinoLix.ResManager;
@@ -268,7 +269,7 @@ namespace MinoLix.Game
 
         public EmMaterial()
         {
-            // Every constructor except the one taking a ready Material registers the instance with
+            // Every constructor except those taking a ready Material registers the instance with
             // MaterialManager.
             TSingleton<MaterialManager>.Instance().Map(this);
         }
@@ -295,6 +296,13 @@ namespace MinoLix.Game
                 LoadDefaultMaterial(m_strMatName);
             }
             TSingleton<MaterialManager>.Instance().Map(this);
+        }
+
+        /// <summary>
+        /// A model's own material, with no asset ID, name or business of the library.
+        /// </summary>
+        public EmMaterial(UnityEngine.Material mat) : this(mat, "", "", "")
+        {
         }
 
         public EmMaterial(UnityEngine.Material mat,string assetID, string name, string bussiness)

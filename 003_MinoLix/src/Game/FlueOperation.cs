@@ -521,7 +521,7 @@ namespace MinoLix.Game
             {
                 List<Vector2> vScreenPoints = null;
                 List<Vector2> UVs = null;
-                m_DrawData.GetRenderData(ref vScreenPoints, ref UVs, delMeterToScreen);
+                m_DrawData.GetRenderData(out vScreenPoints, out UVs, delMeterToScreen);
                 GLDraw.DrawQuad2D(vScreenPoints, UVs, GetNormalImage());
             }
         }
@@ -532,7 +532,7 @@ namespace MinoLix.Game
             Quad2D drawData = new Quad2D(flue.Get2DPos(), vertices[0], vertices[1], vertices[2], vertices[3]);
             List<Vector2> vScreenPoints = null;
             List<Vector2> UVs = null;
-            drawData.GetRenderData(ref vScreenPoints, ref UVs, delMeterToScreen);
+            drawData.GetRenderData(out vScreenPoints, out UVs, delMeterToScreen);
             Texture2D vTexture;
             // The selected flue is drawn as hovered or as an error, depending on its overlap flag.
             // Unselected flues never show the error image.

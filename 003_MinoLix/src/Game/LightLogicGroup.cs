@@ -91,7 +91,7 @@ namespace MinoLix.Game
 	   
 		private string m_GroupName = "";
 		private string m_GroupCreateTime = "";
-		private UnrealSun.UnrealSunParameters m_UnrealSun = null;
+		private UnrealSun.UnrealSunParameters m_UnrealSun = default;
 		private List<EmLight> m_HSLights = new List<EmLight>();
 		private LightsAutoLayout.LightsLayoutType m_OperationType;
 		private List<ObjectGroup> m_lstHSLightObjectGroup = new List<ObjectGroup>();

@@ -232,7 +232,7 @@ namespace MinoLix.Game
 
         private void OnSetCmdViewSet(ViewPresenter view)
         {
-            InputController.Instance().RegisterProcessLayer(ProcessLayer.Command, view);
+            InputController.Instance().RegisterProcessLayer(ProcessLayer.PL_Console, view);
         }
 
         /// <summary>
@@ -657,7 +657,7 @@ namespace MinoLix.Game
             }
             else if (hit.HitObject3D != null)//墙上已放的模型
             {//争对goods类和windoor类之间做特殊处理
-                LogicObject logicObject = hit.HitObject3D;//选中的模型
+                Spawn3D logicObject = hit.HitObject3D;//选中的模型
                 qRot = logicObject.GetRotation();
                 // When the hit object is not a wall item, the rotation is still copied, with no
                 // owner, and the placement still succeeds.

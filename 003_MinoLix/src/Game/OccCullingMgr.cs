@@ -456,16 +456,17 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// Windows and doors up to WDT_Window_Level_3 become occluders unless a material uses
-        /// premultiplied alpha, which counts as see-through; other windows and doors are neither.
+        /// Doors and windows (drag types up to the third window kind, FrenchWindow) become
+        /// occluders unless a material uses premultiplied alpha, which counts as see-through; wall
+        /// holes and rails are neither.
         /// Every other object becomes an occludee.
         /// </summary>
         public IEnumerator AddObject3D(Spawn3D obj)
         {
             if (obj is WinDoorBase)
             {
-                WinDoorType type = (obj as WinDoorBase).GetDragInfo().m_eType;
-                if (type <= WinDoorType.WDT_Window_Level_3)
+                DragType type = (obj as WinDoorBase).GetDragInfo().m_eType;
+                if (type <= DragType.FrenchWindow)
                 {
                     Renderer[] renderers = obj.GetRoot().GetComponentsInChildren<Renderer>();
                     bool bAddOccluder = true;

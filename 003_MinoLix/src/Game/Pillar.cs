@@ -175,11 +175,11 @@ namespace MinoLix.Game
                 string path = XmlWrapper.GetNodeValue(parent, "Path");
                 if (string.IsNullOrEmpty(path))
                 {
-                    path = PathHelper.GetStreamAssetPath(DefaultProperty.PILLAR_PATH);
+                    path = MinoLix.Core.IO.PathHelper.GetStreamAssetPath(DefaultProperty.PILLAR_PATH);
                 }
                 else
                 {
-                    path = PathHelper.GetStreamAssetPath(path);
+                    path = MinoLix.Core.IO.PathHelper.GetStreamAssetPath(path);
                 }
 
                 TSingleton<SpawnManager>.Instance().ReplaceModel(this, path, size);

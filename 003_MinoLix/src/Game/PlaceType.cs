@@ -23,6 +23,14 @@ namespace MinoLix.Game
         Pillar,         //柱子             9
         HandRail=10,    //扶手             10 
         StairRail=11,   //楼梯栏杆          11
+        // Not used by native code. FloorHoleArea marks a material resource, which is dragged onto
+        // a surface or model rather than placed; the two lights bound the light range of StartLoading.
+        FloorHoleArea = 12,
+        FloorLand = 13,
+        AreaFloor = 14,
+        SimpleDropCeiling = 15,
+        EmLightPointLamp = 16,
+        EmLightAmbientLight = 17,
         /// <summary>
         /// The cabinet parts start at 100 and run on to 104.
         /// </summary>

@@ -475,7 +475,7 @@ namespace MinoLix.Game
                 bool bLineContains = false;
                 for (int j = 0; j < bottomPoints.Count; j++)
                 {
-                    if (Segment.Location.ON_SEGMENT == CGMath.PointLineTest(segment2D.Start, segment2D.Direction(), bottomPoints[j]))
+                    if (0 == CGMath.PointLineTest(segment2D.Start, segment2D.Direction(), bottomPoints[j]))
                     {
                         bLineContains = true;
                         break;

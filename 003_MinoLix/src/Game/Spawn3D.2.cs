@@ -362,6 +362,23 @@ namespace MinoLix.Game
 			return m_SpawnInfo.GetRotation();
 		}
 
+		/// <summary>
+		/// The drag steps MonoActor runs. A plain spawn refuses to move; MovableObject moves.
+		/// </summary>
+		public virtual bool OnMoveBegin(Ray initRay, Vector3 vHit)
+		{
+			return false;
+		}
+
+		public virtual bool OnMoving()
+		{
+			return false;
+		}
+
+		public virtual void OnMoveEnd()
+		{
+		}
+
 		public Transform GetTransform()
 		{
 			if (m_GameObject != null)
@@ -507,7 +524,7 @@ namespace MinoLix.Game
 
 			// On performance levels below Medium, every mesh material switches to a simpler shader
 			// and shadow casting is turned off.
-			if(TSingletonComponent<SystemManager>.Instance().pfLevel < pfStatus.Medium)
+			if(TSingletonComponent<SystemManager>.Instance().pfLevel < PerformanceLevel.PL_MIDDLE)
 			{
 				for (int i = 0; i < m_MeshRoot.GetComponentsInChildren<MeshRenderer>(true).Length; ++i)
 				{

@@ -86,7 +86,7 @@ namespace MinoLix.Game
 
         public string GetSpeedString(string guid)
         {
-            return HttpSpeedWrapper.Instance().GetSubHttpSpeed(guid, HttpSpeedWrapper.HttpDUType.HttpDUDownloadSpeed) + " KiB/s";
+            return HttpSpeedWrapper.Instance().GetSubHttpSpeed(guid, HttpSpeedWrapper.HttpDUType.Download) + " KiB/s";
         }
 
         public string GetSpeedStringOnInit()

@@ -751,7 +751,7 @@ namespace MinoLix.Game
             {
                 List<Vector2> vVertices = null;
                 List<Vector2> vUVs = null;
-                m_DrawData.GetRenderData(ref vVertices, ref vUVs, delMeterToScreen);
+                m_DrawData.GetRenderData(out vVertices, out vUVs, delMeterToScreen);
 
                 switch (m_stairType)
                 {

@@ -109,7 +109,7 @@ namespace MinoLix.HSAction
                 light1.SetSpotAngle(srcLight.GetSpotAngle());
                 light1.SetIES(srcLight.GetIES());
                 // V-Ray shadow fields are copied only for spot lights using the V-Ray generator.
-                if(srcLight.ShadowGenerator == EmLight.ShadowGeneratorType.VRay)
+                if(srcLight.ShadowGenerator == 5)
                 {
                     light1.VrayShadows_TransparentShadows = srcLight.VrayShadows_TransparentShadows;
                     light1.VrayShadows_Bias = srcLight.VrayShadows_Bias;

@@ -4,6 +4,7 @@ using MinoLix.Network;
 using LitJson;
 using System;
 using MinoLix.Tool;
+using MinoLix.Core;
 using MinoLix.Utility;
 using UnityEngine;
 

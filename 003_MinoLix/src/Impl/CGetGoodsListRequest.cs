@@ -146,22 +146,22 @@ namespace MinoLix.Impl
             // Level 2 filters by cid1. Every other level filters by cid2.
             if (m_level == 2)
             {
-                base.AddValue("cid1", m_categoryId, true);
+                base.AddValue("cid1", new DataVariant(m_categoryId), true);
             }
             else
             {
-                base.AddValue("cid2", m_categoryId, true);
+                base.AddValue("cid2", new DataVariant(m_categoryId), true);
             }
 
-            base.AddValue("p", m_pageNum, true);
-            base.AddValue("size", m_pageSize, true);
+            base.AddValue("p", new DataVariant(m_pageNum), true);
+            base.AddValue("size", new DataVariant(m_pageSize), true);
             // Keyword is sent only when it is neither null nor empty.
             if (string.IsNullOrEmpty(m_keyword) == false)
             {
-                base.AddValue("keyword", m_keyword, true);
+                base.AddValue("keyword", new DataVariant(m_keyword), true);
             }
 
-            base.AddValue("official", m_ResourceKind, true);
+            base.AddValue("official", new DataVariant(m_ResourceKind), true);
         }
         protected override UploadState AnalyseResult(string strRecieve)
         {

@@ -58,7 +58,7 @@ namespace MinoLix.Impl
 
         protected override void DownLoadPercent(long lCurDataSize, long lOnceDatasize, float progress)
         {
-            TSingleton<HttpSpeedWrapper>.Instance().UpdateHttpSpeedSubInfo(m_Resource.Guid, lOnceDatasize, HttpSpeedWrapper.HttpDUType.AssetDUType);
+            TSingleton<HttpSpeedWrapper>.Instance().UpdateHttpSpeedSubInfo(m_Resource.Guid, lOnceDatasize, HttpSpeedWrapper.HttpDUType.Download);
 
             string guid = string.IsNullOrEmpty(m_goodsId) ? m_Resource.Guid : m_goodsId;
             TSingleton<DownloadProgressManager>.Instance().SetResDowloadProgress(guid, progress);

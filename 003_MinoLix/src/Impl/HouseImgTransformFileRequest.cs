@@ -28,7 +28,7 @@ namespace MinoLix.Impl
 
         public override void InitValues()
         {
-            base.AddValue("id", m_taskID);
+            base.AddValue("id", new DataVariant(m_taskID));
         }
 
         protected override UploadState AnalyseResult(string strRecieve)

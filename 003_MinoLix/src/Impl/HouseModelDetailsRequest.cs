@@ -37,7 +37,7 @@ namespace MinoLix.Impl
         public override void InitValues()
         {
             base.InitValues();
-            base.AddValue("guid", m_strGuid);
+            base.AddValue("guid", new DataVariant(m_strGuid));
         }
 
         #region 状态操作

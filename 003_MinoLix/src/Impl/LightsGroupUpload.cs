@@ -51,7 +51,7 @@ namespace MinoLix.Impl
 
             foreach (string str in m_Dic.Keys)
             {
-                base.AddValue(str, m_Dic[str]);
+                base.AddValue(str, new DataVariant(m_Dic[str]));
             }
 
             base.AddFile(m_strFilePath, "img", false , "image/jpeg");

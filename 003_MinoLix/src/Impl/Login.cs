@@ -92,17 +92,17 @@ namespace MinoLix.Impl
                     // throws.
                     if (!m_Dic.ContainsKey("user"))
                     {
-                        Dictionary<string, DataVariant> dict = TSingleton<UserHelper>.Instance.ReadUserinfo();
+                        Dictionary<string, DataVariant> dict = TSingleton<UserHelper>.Instance().ReadUserinfo();
                         this.m_Dic.Add("user", (string) dict["username"]);
                     }
                     // The old file is always wiped first, so with neither remember nor auto-login
                     // selected no credentials stay on disk.
-                    TSingleton<UserHelper>.Instance.CleanUserInfoFile();
+                    TSingleton<UserHelper>.Instance().CleanUserInfoFile();
                     if (this.m_isRem || this.m_isAuto)
                     {
-                        TSingleton<UserHelper>.Instance.WriteUserInfo(this.m_uid, this.m_Dic["user"], this.m_token, this.m_token_key, this.m_isRem, this.m_isAuto);
+                        TSingleton<UserHelper>.Instance().WriteUserInfo(this.m_uid, this.m_Dic["user"], this.m_token, this.m_token_key, this.m_isRem, this.m_isAuto);
                     }
-                    TSingleton<UserHelper>.Instance.SetUserInfo(this.m_uid, this.m_token, this.m_token_key);
+                    TSingleton<UserHelper>.Instance().SetUserInfo(this.m_uid, this.m_token, this.m_token_key);
                     return UploadState.US_Done;
                 }
                 Debug.LogError(("errorcode:" + data["errorcode"].ToString()) + "_msg:" + data["msg"].ToString());

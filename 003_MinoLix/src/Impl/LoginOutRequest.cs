@@ -53,7 +53,7 @@ namespace MinoLix.Impl
                 }
                 finally
                 {
-                    TSingleton<EventDispatcher>.Instance.DispatchEvent<LoginOutEvent>(m_outEvent);
+                    TSingleton<EventDispatcher>.Instance().DispatchEvent<LoginOutEvent>(m_outEvent);
                 }
             }
             return UploadState.US_Exception;

@@ -63,7 +63,7 @@ namespace MinoLix.Impl
 
         public static MapIdUrlRequest PostRequest(string mapId)
         {
-            object[] obj = new object[] { TSingleton<URLconfig>.Instance.MapIdUrl, mapId };
+            object[] obj = new object[] { TSingleton<URLconfig>.Instance().MapIdUrl, mapId };
             return ThreadHelper.CreateUploader<MapIdUrlRequest>(obj);
         }
     }

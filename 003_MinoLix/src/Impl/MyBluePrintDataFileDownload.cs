@@ -38,21 +38,21 @@ namespace MinoLix.Impl
                 // the failure reason.
                 if (string.IsNullOrEmpty(strMsg))
                 {
-                    TSingleton<DatabaseHelper>.Instance.MyBluePrintDetailsDataOne(m_Details);
+                    TSingleton<DatabaseHelper>.Instance().MyBluePrintDetailsDataOne(m_Details);
                     m_DownloadEvent.ResponseMsg = ResMessages.Success;
-                    TSingleton<EventDispatcher>.Instance.DispatchEvent<DownloadHouseFileEvent>(m_DownloadEvent);
+                    TSingleton<EventDispatcher>.Instance().DispatchEvent<DownloadHouseFileEvent>(m_DownloadEvent);
                 }
                 else
                 {
                     m_DownloadEvent.ResponseMsg = ResMessages.Unsuccess;
-                    TSingleton<EventDispatcher>.Instance.DispatchEvent<DownloadHouseFileEvent>(m_DownloadEvent);
+                    TSingleton<EventDispatcher>.Instance().DispatchEvent<DownloadHouseFileEvent>(m_DownloadEvent);
                 }
             }
             catch (Exception exception)
             {
                 Debug.Log("Database Download inset MyBluePrintDetails::::::::::::::::::::::::::" + exception.Message);
                 m_DownloadEvent.ResponseMsg = ResMessages.Unsuccess;
-                TSingleton<EventDispatcher>.Instance.DispatchEvent<DownloadHouseFileEvent>(m_DownloadEvent);
+                TSingleton<EventDispatcher>.Instance().DispatchEvent<DownloadHouseFileEvent>(m_DownloadEvent);
             }
         }
     }

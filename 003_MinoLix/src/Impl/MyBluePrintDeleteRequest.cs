@@ -50,7 +50,7 @@ namespace MinoLix.Impl
                     structValue.Add("Guid", m_strGuid);
                     // The local row is removed only on server success, so a failed request leaves
                     // the local list unchanged.
-                    TSingleton<DatabaseHelper>.Instance.DeletData("BluePrintInfo", structValue);
+                    TSingleton<DatabaseHelper>.Instance().DeletData("BluePrintInfo", structValue);
                     return UploadState.US_Done;
                 }
                 Debug.Log(("errorcode:" + data["errorcode"].ToString()) + "_msg:" + data["msg"].ToString());

@@ -74,7 +74,7 @@ namespace MinoLix.Impl
                         this.m_Details.FileUrl = dataNode["file"].ToString();
                         // Example: guid "ab12" becomes "<design pack path>/ab12.hpack". The local
                         // file name depends only on the guid.
-                        string str = Path.Combine(TSingleton<UserHelper>.Instance.GetDesignPackPath(), this.m_Details.Guid + ".hpack");
+                        string str = Path.Combine(TSingleton<UserHelper>.Instance().GetDesignPackPath(), this.m_Details.Guid + ".hpack");
                         this.m_Details.FilePath = str;
                         return UploadState.US_Done;
                     }

@@ -59,7 +59,7 @@ namespace MinoLix.Impl
                     {
                         if (this.m_BluePrintInfo != null)
                         {
-                            TSingleton<DatabaseHelper>.Instance.BulePrintDataOne(this.m_BluePrintInfo);
+                            TSingleton<DatabaseHelper>.Instance().BulePrintDataOne(this.m_BluePrintInfo);
                         }
                     }
                     catch (Exception exception)

@@ -63,7 +63,7 @@ namespace MinoLix.Impl
                     {
                         if (this.m_Info != null)
                         {
-                            TSingleton<DatabaseHelper>.Instance.ScreenShotDataOne(this.m_Info);
+                            TSingleton<DatabaseHelper>.Instance().ScreenShotDataOne(this.m_Info);
                         }
                     }
                     catch (Exception exception)

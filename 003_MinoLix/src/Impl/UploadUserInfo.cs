@@ -3,6 +3,7 @@ using MinoLix.Core;
 using MinoLix.Core.IO;
 using MinoLix.Network;
 using MinoLix.Utility;
+using MinoLix.Tool;
 using LitJson;
 using System;
 using System.Net;

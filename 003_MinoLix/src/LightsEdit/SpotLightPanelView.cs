@@ -17,6 +17,7 @@ using MinoLix.SidePanel;
 using Lights2DOperation = MinoLix.Game.HSLights2D.Lights2DOperation;
 using MinoLix.WebPage;
 using MinoLix.PelvaRo;
+using MinoLix.Core;
 
 namespace MinoLix.LightsEdit
 {

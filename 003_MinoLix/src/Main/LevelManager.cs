@@ -94,7 +94,7 @@ namespace MinoLix.Main
             return m_objSky;
         }
 
-        public void ShowLevel(bool bVisible, bool bShowSun)
+        public void ShowLevel(bool bVisible, bool bShowSun = true)
         {
             // The force-hide flag overrides any request to show the sky.
             m_bVisible = bVisible && !m_bForceHideOutDoorSky;

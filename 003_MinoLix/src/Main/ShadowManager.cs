@@ -10,7 +10,7 @@ namespace MinoLix.Main
         public bool bShow;
         public bool bDirty;
 
-        public ShadowCommand(ShadowType type, bool show)
+        public ShadowCommand(ShadowType type, bool show = true)
         {
             eType = type;
             bShow = show;

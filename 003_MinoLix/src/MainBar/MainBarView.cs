@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using AlertSubPanelView;
+using static AlertSubPanelView;
 using MinoLix.Core;
 using MinoLix.HUD;
 using MinoLix.Game;

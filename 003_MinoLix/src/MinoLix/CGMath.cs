@@ -32,11 +32,12 @@ namespace MinoLix
         }
 
         /// <summary>
-        /// The left-hand normal: v turned a quarter counter-clockwise, (-y, x).
+        /// The left-hand unit normal: v turned a quarter counter-clockwise, (-y, x), of length 1
+        /// (callers scale it by a thickness or width).
         /// </summary>
         public static Vector2 VectorNormal(Vector2 v)
         {
-            return new Vector2(-v.y, v.x);
+            return new Vector2(-v.y, v.x).normalized;
         }
 
         public static Vector3 Vector2ToVector3(this Vector2 v, float fHeight = 0f)

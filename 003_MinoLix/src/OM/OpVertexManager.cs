@@ -30,7 +30,9 @@ namespace MinoLix.OM
             NewLine,
             NewInnerLine,
             NewRectangle,
-            Measure
+            Measure,
+            NewCircle,
+            NewRect = NewRectangle, // spelling the floor-hole editor uses
         }
 
         public enum ClickMode
@@ -46,7 +48,8 @@ namespace MinoLix.OM
         {
             None,
             DragPoint,
-            DragLine
+            DragLine,
+            SelectCurve
         }
 
         public float NewWallThickness { get; set; } = Game.DefaultProperty.WALL_THICKNESS;
@@ -1488,14 +1491,14 @@ namespace MinoLix.OM
             switch (CGMath.GetPointQuadrantRelativeAnotherPoint(mSecondPoint, mFirstPoint))
             {
                 //-
-                case Quadrant.FIRST:
-                case Quadrant.THIRD:
+                case Quadrant.First:
+                case Quadrant.Third:
                     SetLengthInputViewVector(mFirstPoint, vFirst);
                     SetLengthLabelViewVector(vSecond, mFirstPoint, 0);
                     break;
                 //|
-                case Quadrant.SECOND:
-                case Quadrant.FOURTH:
+                case Quadrant.Second:
+                case Quadrant.Fourth:
                     SetLengthInputViewVector(vFirst, mFirstPoint);
                     SetLengthLabelViewVector(mFirstPoint, vSecond, 0);
                     break;
@@ -1512,14 +1515,14 @@ namespace MinoLix.OM
             switch (CGMath.GetPointQuadrantRelativeAnotherPoint(mSecondPoint, mFirstPoint))
             {
                 //_
-                case Quadrant.FIRST:
-                case Quadrant.THIRD:
+                case Quadrant.First:
+                case Quadrant.Third:
                     SetLengthInputViewVector(vFirst, mFirstPoint);
                     SetLengthLabelViewVector(mFirstPoint, vSecond, 0);
                     break;
                 //|
-                case Quadrant.SECOND:
-                case Quadrant.FOURTH:
+                case Quadrant.Second:
+                case Quadrant.Fourth:
                     SetLengthInputViewVector(mFirstPoint, vFirst);
                     SetLengthLabelViewVector(vSecond, mFirstPoint, 0);
                     break;

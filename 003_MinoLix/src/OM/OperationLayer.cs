@@ -1016,7 +1016,7 @@ namespace MinoLix.OM
                         continue;
                     }
 
-                    Vector3 vProject = Vector3.zero;
+                    Vector2 vProject = Vector2.zero;
                     float fDist = CGMath.PointDistToLine(vSegStart, vSegEnd - vSegStart, vPoint, ref vProject);
                     float fHalfExtent = m_arrSegment[i].GetExtent() * 0.5f;
                     // The point snaps to a segment within half its width plus the point radius

@@ -561,7 +561,7 @@ namespace MinoLix.RenderView
         {
 
 
-            var ie = ImageDownload.ImgDownload(imgUrl, imgPath);
+            var ie = ImageDownload.ImgDownload(imgUrl, imgPath, 30000, null);
             yield return new AsyncNetOp(ie);
             // On failure nothing further happens, and the wait animation stays up.
             if (ie.IsDownloadSuccess)

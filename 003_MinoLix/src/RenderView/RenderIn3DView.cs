@@ -104,7 +104,7 @@ namespace MinoLix.RenderView
 
         private void OnClickEnterRender(GameObject obj)
         {
-            ERenderEngine eRenderEngine = m_viewModel.IsVrayRender ? ERenderEngine.VRay : ERenderEngine.RenderServer;
+            ERenderEngine eRenderEngine = m_viewModel.IsVrayRender ? ERenderEngine.VRAY : ERenderEngine.HRAY;
             // 进入到渲染任务
             m_RenderTaskView.EnterRender(eRenderEngine);
         }

@@ -429,7 +429,7 @@ namespace MinoLix.RenderView
             }
             switch (task.Camera.Type)
             {
-                case ECameraType.Roaming:
+                case ECameraType.Roam:
                 case ECameraType.OverLook:
                     sb.Append("N_");
                     break;
@@ -663,7 +663,7 @@ namespace MinoLix.RenderView
             // TopView jobs go to the 360 cube endpoint; any other camera type leaves url null.
             switch (task.Camera.Type)
             {
-                case ECameraType.Roaming:
+                case ECameraType.Roam:
                 case ECameraType.OverLook:
                     url = TSingleton<URLconfig>.Instance().NormalTaskPostUrl;
                     break;

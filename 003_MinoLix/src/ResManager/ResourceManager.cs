@@ -75,6 +75,19 @@ namespace MinoLix.ResManager{
         }
 
         /// <summary>
+        /// Runs LoadAsset as a coroutine on userData when there is one, else on SystemManager.
+        /// </summary>
+        public void LoadAssetAsync<T>(Resource res, OnAssetLoaded cbAssetLoaded, T userData = null) where T : class, ICoroutineHelper
+        {
+            if (userData != null)
+            {
+                userData.StartCoroutine(LoadAsset(res, cbAssetLoaded, userData));
+                return;
+            }
+            TSingletonComponent<SystemManager>.Instance().StartCoroutine(LoadAsset(res, cbAssetLoaded, userData));
+        }
+
+        /// <summary>
         /// Coroutine that loads one bundle unless its key is already cached. The callback gets true
         /// when the asset is now or already cached, and false on any failure.
         /// </summary>

@@ -563,7 +563,7 @@ namespace MinoLix.TileSpace
   {
     float m_RotationAngle;
     Vector2 m_offset;
-    HouseManager.AreaAlignment m_alignment = HouseManager.AreaAlignment.Center;
+    AreaAlignment m_alignment = AreaAlignment.Center;
     LayoutWayStyle m_layoutWayStyle;
 
     /// <summary>
@@ -600,7 +600,7 @@ namespace MinoLix.TileSpace
     public Vector2 Offset { get { return m_offset; } set { m_offset = value; } }
 
     [JsonProperty]
-    public HouseManager.AreaAlignment Alignment { get { return m_alignment; } set { m_alignment = value; } }
+    public AreaAlignment Alignment { get { return m_alignment; } set { m_alignment = value; } }
 
     [JsonProperty]
     public LayoutWayStyle LayoutWayStyle { get { return m_layoutWayStyle; } set { m_layoutWayStyle = value; } }

@@ -155,7 +155,7 @@ namespace MinoLix.TileSpace
                 string mPath = null;
                 int result = StaticFuncs.DisplayFileSelect(MinoLix.Utility.PcWindowsSetting.ParentHandle,
                     "导入地砖文本数据"
-                    , "xml文件|*.xml|", out mPath);
+                    , "xml文件|*.xml|", ref mPath);
                 if (result == 0)
                 {
                     return;
@@ -213,7 +213,7 @@ namespace MinoLix.TileSpace
                 string mPath = null;
                 int result = StaticFuncs.DisplayFileSelect(MinoLix.Utility.PcWindowsSetting.ParentHandle,
                     "导入墙砖文本数据"
-                    , "xml文件|*.xml|", out mPath);
+                    , "xml文件|*.xml|", ref mPath);
                 if (result == 0)
                 {
                     return;
@@ -255,7 +255,7 @@ namespace MinoLix.TileSpace
                     var mapBase = WallFaceOperation.Instance().SelectedWaistLine;
                     if (mapBase != null)
                     {
-                        TSingleton<WallFaceAreaMgr>.Instance().CreateCustomModel(mapBase, tsi);
+                        TSingleton<WallFaceAreaMgr>.Instance().CreateCustomModel(mapBase, tsi, false);
                     }
                     else
                     {

@@ -475,34 +475,34 @@ namespace MinoLix.TileSpace
             UnityEngine.Vector2 MAverage = (ULeft + DLeft) / 2.0f;
             switch (LayoutData.Alignment)
             {
-                case HouseManager.AreaAlignment.UpLeft:
+                case AreaAlignment.UpLeft:
                     // Each alignment picks a box corner or edge midpoint and moves it half a step
                     // along the tile axes, so a tile corner or edge lands on that point.
                     layoutOffset = URight + (m_xIvl - m_yIvl) / 2.0f;
                     break;
-                case HouseManager.AreaAlignment.Left:
+                case AreaAlignment.Left:
                     layoutOffset = LAverage + (m_xIvl / 2);
                     break;
-                case HouseManager.AreaAlignment.DownLeft:
+                case AreaAlignment.DownLeft:
                     layoutOffset = ULeft + (m_xIvl + m_yIvl) / 2.0f;
                     break;
-                case HouseManager.AreaAlignment.Up:
+                case AreaAlignment.Up:
                     layoutOffset = UAverage + ((-m_yIvl) / 2);
                     break;
-                case HouseManager.AreaAlignment.Center:
+                case AreaAlignment.Center:
                     // Centre uses the box midpoint as it is, with no half-step shift.
                     layoutOffset = DAverage;
                     break;
-                case HouseManager.AreaAlignment.Down:
+                case AreaAlignment.Down:
                     layoutOffset = MAverage + (m_yIvl / 2);
                     break;
-                case HouseManager.AreaAlignment.UpRight:
+                case AreaAlignment.UpRight:
                     layoutOffset = (DRight + (-m_xIvl - m_yIvl) / 2.0f);
                     break;
-                case HouseManager.AreaAlignment.Right:
+                case AreaAlignment.Right:
                     layoutOffset = (RAverage + (-m_xIvl / 2));
                     break;
-                case HouseManager.AreaAlignment.DownRight:
+                case AreaAlignment.DownRight:
                     layoutOffset = (DLeft + (-m_xIvl + m_yIvl) / 2.0f);
                     break;
             }

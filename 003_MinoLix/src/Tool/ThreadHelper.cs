@@ -54,7 +54,7 @@ namespace MinoLix.Tool
 			return s_NormalDownloader.CreateAsyncDownloader<T>(args);
 		}
 
-		public static T CreateUploader<T>(params object[] args) where T : BaseEmUploader
+		public static T CreateUploader<T>(params object[] args) where T : Uploader
 		{
 			return s_UploadFactory.CreateAsyncUploader<T>(args);
 		}

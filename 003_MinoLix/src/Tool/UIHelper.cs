@@ -681,13 +681,13 @@ namespace MinoLix.Tool {
             TSingleton<UIController>.Instance().ShowView(typeof(MinoLix.SidePanel.SidePanel3DCtrlView), bShow, ShowManner.Leave);
         }
 
-        public void ShowAlertImgView(bool bShow, Sprite sprite, Vector2 pos) {
+        public void ShowAlertImgView(bool bShow, Sprite sprite = null, Vector2 pos = default) {
             TSingleton<UIController>.Instance().GetView<MinoLix.MainBar.AlertImgView>().Sprite = sprite;
             TSingleton<UIController>.Instance().GetView<MinoLix.MainBar.AlertImgView>().ImgPos = pos;
             TSingleton<UIController>.Instance().ShowView(typeof(MinoLix.MainBar.AlertImgView), bShow, ShowManner.Leave);
         }
 
-        public void ShowAlertSubPanelView(bool bShow, AlertSubPanelView.SubPanelType type, GameObject go) {
+        public void ShowAlertSubPanelView(bool bShow, AlertSubPanelView.SubPanelType type, GameObject go = null) {
             if (bShow) {
                 TSingleton<UIController>.Instance().GetView<AlertSubPanelView>().Type = type;
                 // The panel is placed at, and cloned from, the parent of go, so go must have a
@@ -703,7 +703,7 @@ namespace MinoLix.Tool {
             TSingleton<UIController>.Instance().ShowView(typeof(MinoLix.WebPage.ObjectGroupUploadWebView), bShow, ShowManner.New);
         }
 
-        public void ShowHSLightObjGroupUploadWebView(bool bShow,int upload, ObjectGroup objGroup = null) {
+        public void ShowHSLightObjGroupUploadWebView(bool bShow,int upload = 0, ObjectGroup objGroup = null) {
             // Group and URL parameter are set even when hiding.
             TSingleton<UIController>.Instance().GetView<EmLightObjGroupUploadWebView>().SetObjGroup(objGroup);
             TSingleton<UIController>.Instance().GetView<EmLightObjGroupUploadWebView>().SetURLParameter(upload);

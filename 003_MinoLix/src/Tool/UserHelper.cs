@@ -3,6 +3,7 @@ using MinoLix.Core.IO;
 using MinoLix.Game.HouseManager;
 using MinoLix.HUD;
 using MinoLix.Impl;
+using MinoLix.Network;
 using MinoLix.UIMgr;
 using LitJson;
 using System;

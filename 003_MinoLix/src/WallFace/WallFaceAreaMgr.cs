@@ -434,7 +434,7 @@ namespace MinoLix.WallFace
                     // ignored.
                     if (listRing[i].IsValid())
                     {
-                        Polygon polygon = listRing[i].GetPolyon();
+                        List<Vector2> polygon = listRing[i].GetPolyon();
                         newArea = new WallFaceArea(m_WallFaceData.Seg2D.Copy());
                         newArea.Init(polygon);
                         break;

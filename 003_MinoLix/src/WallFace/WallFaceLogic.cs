@@ -9,6 +9,7 @@ using MinoLix.Game;
 using MinoLix.UIMgr;
 using MinoLix.DescribeMgr;
 using MinoLix.Draw2D;
+using Direction = MinoLix.FloorTile.Direction;
 
 namespace MinoLix.WallFace
 {

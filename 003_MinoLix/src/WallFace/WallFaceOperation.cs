@@ -836,7 +836,7 @@ namespace MinoLix.WallFace
         }
         private void ShowLengthLabelView()
         {
-            UIHelper.Instance().ShowLengthLabelView(show:true, delMeterToScreen: m_MeterToScreen);
+            UIHelper.Instance().ShowLengthLabelView(true, m_MeterToScreen);
         }
         private void SetLengthInputViewVector(Vector2 vStart, Vector2 vEnd, float fDis = 30)
         {
@@ -960,13 +960,13 @@ namespace MinoLix.WallFace
             Quadrant quadrant = CGMath.GetPointQuadrantRelativeAnotherPoint(m_vSecond, m_vFirst);
             switch (quadrant)
             {
-                case Quadrant.first:
-                case Quadrant.third:
+                case Quadrant.First:
+                case Quadrant.Third:
                     SetLengthInputViewVector(m_vFirst, vOtherF);
                     SetLengthLabelViewVector(vOtherS, m_vFirst);
                     break;
-                case Quadrant.second:
-                case Quadrant.fourth:
+                case Quadrant.Second:
+                case Quadrant.Fourth:
                     SetLengthInputViewVector(vOtherF, m_vFirst);
                     SetLengthLabelViewVector(m_vFirst, vOtherS);
                     break;
@@ -979,13 +979,13 @@ namespace MinoLix.WallFace
             Quadrant quadrant = CGMath.GetPointQuadrantRelativeAnotherPoint(m_vSecond, m_vFirst);
             switch (quadrant)
             {
-                case Quadrant.first:
-                case Quadrant.third:
+                case Quadrant.First:
+                case Quadrant.Third:
                     SetLengthInputViewVector(vOtherF, m_vFirst);
                     SetLengthLabelViewVector(m_vFirst, vOtherS);
                     break;
-                case Quadrant.second:
-                case Quadrant.fourth:
+                case Quadrant.Second:
+                case Quadrant.Fourth:
                     SetLengthInputViewVector(m_vFirst, vOtherF);
                     SetLengthLabelViewVector(vOtherS, m_vFirst);
                     break;

@@ -80,7 +80,7 @@ namespace MinoLix.WallFace
                 float fHeight = mSelectedWallFaceData.Height;
                 Vector3 vStartTop = CGMath.Vector2ToVector3(s, startHeight + fHeight);
                 Vector3 vEndTop = CGMath.Vector2ToVector3(e, startHeight + fHeight);
-                GLDraw.DrawThickLine3Ds(new Vector3[]{vStart, vEnd, vEndTop, vStartTop, vStart}, m_colWallSelected, 32);
+                GLDraw.DrawThickLine3Ds(new Vector3[]{vStart, vEnd, vEndTop, vStartTop, vStart}, m_colWallSelected, 32, 0.05f);
             }
         }
 

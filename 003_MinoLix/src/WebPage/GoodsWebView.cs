@@ -655,7 +655,7 @@ namespace MinoLix.WebPage
                     if (changeMat.Owner is SkirtingLine)
                     {
                         //如果是踢脚线改变
-                        List<SkirtingLine> skirtingList = ((changeMat.Owner as SkirtingLine).GetTopOwner() as HouseManager.Floor).GetAllSkirtingLine();
+                        List<SkirtingLine> skirtingList = ((changeMat.Owner as SkirtingLine).GetTopOwner() as MinoLix.Game.HouseManager.Floor).GetAllSkirtingLine();
 
                         List<Spawn3DMaterialChange> changeList = new List<Spawn3DMaterialChange>();
                         for (int i = 0; i < skirtingList.Count; i++)

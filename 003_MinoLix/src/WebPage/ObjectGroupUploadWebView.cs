@@ -270,7 +270,7 @@ namespace MinoLix.WebPage
             m_CameraShot.cullingMask = 1 << m_objGrpLayer;
             //设置摄像机位置
             PlaceType pType = m_objGroup.DataInfo.PlaceType;
-            if (PlaceType.WallWithHole == pType ||
+            if (PlaceType.DoorAndWindow == pType ||
                PlaceType.Wall == pType)
             {
                 //物体是在墙上的家具 家具成组时定义的方向

@@ -10,7 +10,11 @@ namespace MinoLix.Game
     {
         PL_LOW = 1,
         PL_MIDDLE = 2,
-        PL_HIGH = 3
+        PL_HIGH = 3,
+        // Spellings the settings view uses.
+        Low = PL_LOW,
+        Normal = PL_MIDDLE,
+        High = PL_HIGH,
     }
 
     [RequireComponent(typeof(BaseGameLoop))]

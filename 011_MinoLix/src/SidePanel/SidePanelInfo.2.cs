@@ -12,6 +12,13 @@ namespace MinoLix.SidePanel
         None,
         Shrink,
         Unwind,
+        // Other spellings used by the views: open/maximised is Unwind, closed/normal is Shrink.
+        Expand = Unwind,
+        eOpen = Unwind,
+        MaxState = Unwind,
+        MAXIMUM = Unwind,
+        eClose = Shrink,
+        NormalState = Shrink,
     };
 
     public enum SidePanelType
@@ -21,5 +28,8 @@ namespace MinoLix.SidePanel
         /// </summary>
         Left = 0,
         Right = 1,
+        // Older spellings by the same stored numbers: the single column is the left one.
+        Single = Left,
+        Double = Right,
     }
 }

@@ -12,6 +12,12 @@ namespace MinoLix.UIMgr
         Replace,//替换
         Popup,//弹出
         Topmost,
+        // Spellings UIHelper uses: the main slot (login, main bar), the state-main slot (mode
+        // views), a normal window laid over the others, and a modal popup.
+        Old = Main,
+        Module = StateMain,
+        Leave = OverLapped,
+        New = Popup,
     }
 
     public enum ViewType

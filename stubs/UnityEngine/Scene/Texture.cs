@@ -40,11 +40,35 @@ namespace UnityEngine
 
         public TextureFormat format => m_Format;
 
-        private void Resize(int width, int height)
+        // As in the engine, the pixels after a resize are undefined until set (here: blank).
+        public bool Resize(int width, int height)
         {
             m_Width = Math.Max(width, 0);
             m_Height = Math.Max(height, 0);
             m_Pixels = new Color32[m_Width * m_Height];
+            return true;
+        }
+
+        public Color[] GetPixels()
+        {
+            Color[] colors = new Color[m_Pixels.Length];
+            for (int i = 0; i < colors.Length; i++)
+            {
+                colors[i] = m_Pixels[i];
+            }
+            return colors;
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors == null || colors.Length < m_Pixels.Length)
+            {
+                throw new ArgumentException("Array size must be at least width*height");
+            }
+            for (int i = 0; i < m_Pixels.Length; i++)
+            {
+                m_Pixels[i] = colors[i];
+            }
         }
 
         internal Color32 GetPixel32(int x, int y)

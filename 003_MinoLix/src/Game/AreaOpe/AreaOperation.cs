@@ -25,8 +25,9 @@ using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.AreaOpe
 {
-    enum ClickMode
+    public enum ClickMode
     {
+        None = -1,
         First = 0,
         Second,
         Third,

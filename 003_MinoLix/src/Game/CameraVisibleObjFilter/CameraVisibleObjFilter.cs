@@ -159,8 +159,8 @@ namespace MinoLix.Game.CameraVisibleObjFilter
                             // three points that fix the wall's plane.
                             Vector2 StartPos = floor.OpLayer.GetSegmentStartPoint(wall.Segment);
                             Vector2 EndPos = floor.OpLayer.GetSegmentEndPoint(wall.Segment);
-                            Vector3 SPos = Vector2ToVector3(StartPos, 0);
-                            Vector3 EPos = Vector2ToVector3(EndPos, 0);
+                            Vector3 SPos = CGMath.Vector2ToVector3(StartPos, 0);
+                            Vector3 EPos = CGMath.Vector2ToVector3(EndPos, 0);
                             Vector3 SEHigh = new Vector3(SPos.x, SPos.y + wall.Height, SPos.z);
                             Vector3 EEHigh = new Vector3(EPos.x, EPos.y + wall.Height, EPos.z);
 
@@ -317,6 +317,19 @@ namespace MinoLix.Game.CameraVisibleObjFilter
             // Results are complete only from here on. Until then the getters can return partial or
             // empty lists.
             m_isFinished = true;
+        }
+
+        /// <summary>
+        /// Runs beside the filtering and logs how long it took, once it has finished.
+        /// </summary>
+        IEnumerator TimePiece()
+        {
+            System.DateTime dtStart = System.DateTime.Now;
+            while (!m_isFinished)
+            {
+                yield return null;
+            }
+            Debug.Log("CameraVisibleObjFilter: filtered in " + (System.DateTime.Now - dtStart).TotalMilliseconds + " ms");
         }
 
         void VisibleHSLights(Vector3 cameraPos, Room currentRoom, Dictionary<WallHole, Room> dicWallHole, Dictionary<Wall, Room> dicWall, Dictionary<WinDoorBase, Room> dicWinDoors)

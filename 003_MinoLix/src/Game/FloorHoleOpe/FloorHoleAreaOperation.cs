@@ -14,6 +14,8 @@ using MinoLix.DescribeMgr;
 using MinoLix.UIMgr;
 using AOT;
 using MinoLix.PelvaRo;
+using CreateMode = MinoLix.OM.OpVertexManager.CreateMode;
+using DragMode = MinoLix.OM.OpVertexManager.DragMode;
 
 namespace MinoLix.Game.FloorHoleOpe
 {
@@ -557,7 +559,7 @@ namespace MinoLix.Game.FloorHoleOpe
             DestroyDescribeSegment2Ds();
             if (area.Layer.IsValid())
             {
-                List<CppSegment> segments = area.Layer.GetSegments();
+                List<CppSegment> segments = area.Layer.GetSegments().ToList();
                 for (int i = 0; i < segments.Count; i++)
                 {
                     var segment = segments[i];

@@ -510,7 +510,7 @@ namespace MinoLix.Game.HouseManager
                 // polygon, not just the brush input.
                 if (!CGMath.IsPolygonInClockOrder(src.Contour[i].ToPoints().ToList()))
                 {
-                    src.Contour[i].Reverse();
+                    src.Contour[i].arrVertex.Reverse();
                 }
 
                 BrushData brushData = null;

@@ -385,7 +385,7 @@ namespace MinoLix.Game.HouseManager
 	        Vector2 norm_ab = (b - a).normalized;
 	        float ab_dis = Vector2.Distance(a, b);        
 	        
-	        List<CppOperationVertex> lstLinked = start.GetLinkedVertices();
+	        CppOperationVertex[] lstLinked = start.GetLinkedVertices();
 	        foreach(var linked in lstLinked)
 	        {
 	            if(linked.Equals(end))

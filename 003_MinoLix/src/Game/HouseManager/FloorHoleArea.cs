@@ -5,8 +5,10 @@ using UnityEngine;
 using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.GPCWrapper;
 using MinoLix.Core;
+using MinoLix.DataMgr;
 using MinoLix.Core.Xml;
 using alteNex.selroRex;
+using Polygon = MinoLix.GPCWrapper.Polygon;
 
 namespace MinoLix.Game.HouseManager
 {
@@ -169,7 +171,7 @@ namespace MinoLix.Game.HouseManager
                 if (Layer.IsValid())
                 {
                     EmMaterial mat;
-                    if (XmlWrapper.GetObject<EmMaterial>(parent, "Material", out mat))
+                    if (XmlWrapper.GetMaterial(parent, "Material", out mat))
                     {
                         m_Material = mat;
                     }
@@ -190,7 +192,7 @@ namespace MinoLix.Game.HouseManager
                 parent.AppendChild(layerNode);
                 Layer.SerializeOut(doc, layerNode);
                 
-                XmlWrapper.CreateObjectNode<EmMaterial>(doc, parent, "Material", m_Material);
+                XmlWrapper.CreateMaterialNode(doc, parent, "Material", m_Material);
             }
         }
     }

@@ -622,13 +622,13 @@ namespace MinoLix.Game.HouseManager
         public void AddTempFurniture(Furniture fur)
         {
             PritaDex.Utility.StaticFuncs.ListAddUnique<Furniture>(ref m_OuterTempFurnitures, fur);
-            fur.SetOwner<Room>(null);
+            fur.SetOwner(null);
         }
 
         public void AddTempObjGroup(ObjectGroup objgrp)
         {
             PritaDex.Utility.StaticFuncs.ListAddUnique<ObjectGroup>(ref m_OuterTempObjGroups, objgrp);
-            objgrp.SetOwner<Room>(null);
+            objgrp.SetOwner(null);
         }
 
         public void UpdateOwner(Vector3 offset,bool IsNotify, float tempDis = 0)
@@ -1784,7 +1784,7 @@ namespace MinoLix.Game.HouseManager
             Room room = GetObjectOwner(objgrp, out floor);
             if (null != room)
             {
-                objgrp.SetOwner<Room>(room);
+                objgrp.SetOwner(room);
                 if (objgrp.IsHSLightObjectGroup())
                 {
                     room.GetOwner<Floor>().AddLightsObjectGroup(objgrp);
@@ -2543,7 +2543,7 @@ namespace MinoLix.Game.HouseManager
             Room room = GetObjectOwner(fur, out floor);
             if (null != room)
             {
-                fur.SetOwner<Room>(room);
+                fur.SetOwner(room);
                 room.GetOwner<Floor>().AddFurniture(fur);
             }
             else
@@ -2580,7 +2580,7 @@ namespace MinoLix.Game.HouseManager
             Room room = GetObjectOwner(light, out floor);
             if (null != room)
             {
-                light.SetOwner<Room>(room);
+                light.SetOwner(room);
                 room.GetOwner<Floor>().AddLight(light);
             }
             else

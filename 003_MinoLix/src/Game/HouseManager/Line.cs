@@ -70,7 +70,7 @@ namespace MinoLix.Game.HouseManager
                 // depend on the segment's direction.
                 if (!CGMath.IsPolygonInClockOrder(m_Polygon.Contour[0].ToPoints().ToList()))
                 {
-                    m_Polygon.Contour[0].Reverse();
+                    m_Polygon.Contour[0].arrVertex.Reverse();
                 }
 
                 int i = 0;

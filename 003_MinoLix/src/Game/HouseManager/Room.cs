@@ -22,6 +22,7 @@ using PritaDex;
 using MinoLix.TileSpace;
 using MinoLix.WallFace;
 using alteNex.selroRex;
+using Polygon = MinoLix.GPCWrapper.Polygon;
 
 namespace MinoLix.Game.HouseManager
 {
@@ -200,7 +201,7 @@ namespace MinoLix.Game.HouseManager
 
         public void AddDropCeil(DropCeiling dropCeiling)
         {
-            mDropCeils.ListAddUnique(dropCeiling);
+            PritaDex.Utility.StaticFuncs.ListAddUnique(ref mDropCeils, dropCeiling);
         }
 
         public void ClearDropCeils()
@@ -1665,7 +1666,7 @@ namespace MinoLix.Game.HouseManager
 
         public void AddSubTile(TileArea tileArea)
         {
-            mSubTiles.ListAddUnique(tileArea);
+            PritaDex.Utility.StaticFuncs.ListAddUnique(ref mSubTiles, tileArea);
         }
 
         public TileArea MainTile
@@ -2066,7 +2067,7 @@ namespace MinoLix.Game.HouseManager
 
         public void AddWallFaceAreaGroup(WallFaceAreaGroup areaGroup)
         {
-            mWallFaceAreaGroup.ListAddUnique(areaGroup);
+            PritaDex.Utility.StaticFuncs.ListAddUnique(ref mWallFaceAreaGroup, areaGroup);
         }
 
         public void DeleteAllWallFaceAreaGroup()
@@ -2145,7 +2146,7 @@ namespace MinoLix.Game.HouseManager
 
         public void AddSkirtingLine(SkirtingLine skirtingLine)
         {
-            mSkirtingLines.ListAddUnique(skirtingLine);
+            PritaDex.Utility.StaticFuncs.ListAddUnique(ref mSkirtingLines, skirtingLine);
         }
 
         public bool HasSkirtingLines()

@@ -526,7 +526,7 @@ namespace MinoLix.Game.HouseManager
                 var cppCurve = Segment as CppCircleCurve;
                 var opLayer = GetOwner<Floor>().OpLayer;
                 Vector2 startP = default, endP = default;
-                opLayer.GetCurveEndPoints(cppCurve, ref startP, ref endP);
+                opLayer.GetCurveEndPoints(cppCurve, out startP, out endP);
                 Vector2 normal1, normal2;
                 var faceNormal = GetNormal();
                 if (opLayer.IsNegativeCurveSide(cppCurve, startP, endP))

@@ -1,7 +1,6 @@
 using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.Draw2D;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.Furniture.Background;
 using MinoLix.Game.Stair;
 using MinoLix.OM;
 using UnityEngine.Events;

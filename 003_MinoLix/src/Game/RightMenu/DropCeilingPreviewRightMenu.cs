@@ -4,7 +4,6 @@ using MinoLix.RenderView;
 using UnityEngine;
 using MinoLix.UIMgr;
 using MinoLix.Edit3D;
-using MinoLix.Game.Furniture.Background;
 using MinoLix.HSAction;
 
 namespace MinoLix.Game.RightMenu

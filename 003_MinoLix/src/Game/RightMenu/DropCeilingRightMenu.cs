@@ -8,7 +8,6 @@ using MinoLix.Edit3D;
 using MinoLix.Game.Stair;
 using MinoLix.HSAction;
 using MinoLix.Tool;
-using MinoLix.Game.Furniture.Background;
 using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.RightMenu
@@ -71,7 +70,7 @@ namespace MinoLix.Game.RightMenu
                 _data.IsAttachLamp = true;
                 // Thickness is converted from meters to millimeters for the description.
                 TSingleton<DescribeMgr.DropCeilDescribrMgr>.Instance().GetDescribe(_data).SetThickness(_data.Data.Thickness*1000);
-                TSingleton<DropCeilOpera>.Instance().MarkDirty();
+                TSingleton<DropCeilOpera>.Instance().MarkDirty(true);
                 ActionManager.Get(ActionType.AMT_DropCeiling2D).End(TSingleton<UIController>.Instance().GetView<DropCeilings.DropCeilingEditView>().UpdateUndoRedoBtn);
             }
         }
@@ -83,7 +82,7 @@ namespace MinoLix.Game.RightMenu
                 ActionManager.Get(ActionType.AMT_DropCeiling2D).Begin<DropCeiling2DAction>(_data.AttachRoom);
                 _data.IsAttachLamp = false;
                 TSingleton<DescribeMgr.DropCeilDescribrMgr>.Instance().GetDescribe(_data).SetThickness(_data.Data.Thickness*1000);
-                TSingleton<DropCeilOpera>.Instance().MarkDirty();
+                TSingleton<DropCeilOpera>.Instance().MarkDirty(true);
                 ActionManager.Get(ActionType.AMT_DropCeiling2D).End(TSingleton<UIController>.Instance().GetView<DropCeilings.DropCeilingEditView>().UpdateUndoRedoBtn);
             }
         }

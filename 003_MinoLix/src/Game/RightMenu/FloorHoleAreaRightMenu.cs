@@ -5,7 +5,6 @@ using UnityEngine;
 using MinoLix.UIMgr;
 using MinoLix.MessageBox;
 using MinoLix.Game.HouseManager;
-using MinoLix.Game.Furniture.Background;
 using MinoLix.Game.Stair;
 using MinoLix.HSAction;
 using MinoLix.Tool;

@@ -4,7 +4,7 @@ using MinoLix.Draw2D;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.selroRex;
 using MinoLix.Game.WinDoor;
-using MinoLix.Quad2D;
+using static MinoLix.Quad2D;
 using MinoLix.UIMgr;
 using System;
 using System.Collections.Generic;

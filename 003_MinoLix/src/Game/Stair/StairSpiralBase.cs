@@ -250,7 +250,7 @@ namespace MinoLix.Game.Stair
             Quad2D quad2D = new Quad2D(m_vPos, lstSize[0], lstSize[1], lstSize[2], lstSize[3]);
             List<Vector2> vertices = null;
             List<Vector2> lstUVs = null;
-            quad2D.GetRenderData(ref vertices, ref lstUVs, delMeterToScreen);
+            quad2D.GetRenderData(out vertices, out lstUVs, delMeterToScreen);
             // A right-turning stair swaps its UV corners (0 with 3, 1 with 2), so the plan icon
             // shows mirrored.
             if (!this.m_bTurnLeft)

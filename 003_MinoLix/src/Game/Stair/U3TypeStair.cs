@@ -1,4 +1,4 @@
-using MinoLix.Quad2D;
+using static MinoLix.Quad2D;
 using MinoLix.DataMgr;
 using MinoLix.Core;
 using UnityEngine;

@@ -24,7 +24,7 @@ namespace MinoLix.Game.States
             if (!(PreState is SaveState saveState && saveState.PreState == this))
             {
                 CameraManager.Instance().SwitchCamera(CameraState.OverlookState);
-                LevelManager.Instance().ShowLevel();
+                LevelManager.Instance().ShowLevel(false);
                 UIController.Instance().GetView<LightsEditView>().ShowInOverlookState();
                 InitFloorAndCamera();
                 // Window and door shadows are passed false here but not in the walk-through mode,

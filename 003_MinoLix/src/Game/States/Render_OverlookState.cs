@@ -79,7 +79,7 @@ namespace MinoLix.Game.States
                     Vector2 deltaa = (((Vector2)pos) - m_vMidPos) / 50f;
                     m_vMidPos = (Vector2)pos;
                     m_bMovingCamera = true;
-                    TSingleton<CameraManager>.Instance().Current.CameraPositionMove(deltaa);
+                    TSingleton<CameraManager>.Instance().Current.CameraPositionMove(deltaa, Space.Self);
 
 
 

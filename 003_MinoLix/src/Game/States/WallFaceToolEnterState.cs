@@ -7,6 +7,7 @@ using MinoLix.WallFace;
 using MinoLix.Main;
 using MinoLix.Tool;
 using MinoLix.Core;
+using MinoLix.Edit3D;
 namespace MinoLix.Game.States
 {
     /// <summary>

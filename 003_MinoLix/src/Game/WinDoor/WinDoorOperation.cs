@@ -327,7 +327,7 @@ namespace MinoLix.Game.WinDoor
         public void CopyFloorWinDoorToNewFloor(Floor srcFloor, Floor destFloor)
         {
             CppOperationLayer opLayer = destFloor.OpLayer;
-            List<CppSegment> segs = opLayer.GetSegments();
+            CppSegment[] segs = opLayer.GetSegments();
 
             List<Draggable2DItem> objs = new List<Draggable2DItem>();
             objs.AddRange(srcFloor.GetWinDoors(null));
