@@ -15,6 +15,7 @@ namespace Player
     public static class Program
     {
         static readonly Assembly s_Program = typeof(MinoLix.Core.ScriptOrderAttribute).Assembly;
+        static readonly System.Diagnostics.Stopwatch s_Clock = System.Diagnostics.Stopwatch.StartNew();
 
         public static int Main(string[] args)
         {
@@ -41,10 +42,9 @@ namespace Player
             reader.IsBackground = true;
             reader.Start();
 
-            var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!EngineHost.HasQuit)
             {
-                EngineHost.RunFrame();
+                Frame();
                 while (!EngineHost.HasQuit && lines.TryTake(out string line))
                 {
                     if (!Apply(line, Console.Out))
@@ -52,10 +52,6 @@ namespace Player
                 }
                 if (lines.IsCompleted)
                     break;
-                int wait = (int)(EngineHost.FrameTime * 1000) - (int)clock.ElapsedMilliseconds;
-                if (wait > 0)
-                    System.Threading.Thread.Sleep(wait);
-                clock.Restart();
             }
             EngineHost.Shutdown();
             return 0;
@@ -124,7 +120,8 @@ namespace Player
                 switch (words[0])
                 {
                     case "frames":
-                        EngineHost.RunFrames(int.Parse(words[1], CultureInfo.InvariantCulture));
+                        for (int n = int.Parse(words[1], CultureInfo.InvariantCulture); n > 0 && !EngineHost.HasQuit; --n)
+                            Frame();
                         break;
                     case "tree":
                         output.Write(EngineHost.Tree(words.Length > 1 ? string.Join(" ", words.Skip(1)) : null));
@@ -180,6 +177,16 @@ namespace Player
                 output.WriteLine(words[0] + ": " + e.Message);
             }
             return true;
+        }
+
+        // One frame at the fixed frame time: what the program waits for (replies, threads) has the time it would have.
+        static void Frame()
+        {
+            EngineHost.RunFrame();
+            int wait = (int)(EngineHost.FrameTime * 1000) - (int)s_Clock.ElapsedMilliseconds;
+            if (wait > 0)
+                System.Threading.Thread.Sleep(wait);
+            s_Clock.Restart();
         }
 
         static string Rest(string line)

@@ -12,7 +12,7 @@ namespace Security.Tests
         [Fact]
         public void DefaultPropertyReadsItsValuesFromDefaultPropertyXml()
         {
-            EngineHost.Reset();
+            using var root = new ProgramRoot();
             Assert.Null(Player.Program.MakeScene("main"));
             EngineHost.RunFrame();
             XmlDocument doc = new XmlDocument();

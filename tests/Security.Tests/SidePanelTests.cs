@@ -36,7 +36,7 @@ namespace Security.Tests
             UIController ui = UIControllerTests.FreshUI();
             // The item prefab: its rect is its own, its title bar 30 high.
             GameObject itemPrefab = Resources.Load<GameObject>("Prefab/UI/SubUI/SidePanelItem");
-            SidePanelItem proto = itemPrefab.AddComponent<SidePanelItem>();
+            SidePanelItem proto = itemPrefab.GetComponent<SidePanelItem>();
             typeof(SidePanelItem).GetField("m_rectTransform", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(proto, itemPrefab.GetComponent<RectTransform>());
             Field<RectTransform>(proto, "m_TitleRectTransform").sizeDelta = new Vector2(0, 30);
             ViewPrefab("PanelA");

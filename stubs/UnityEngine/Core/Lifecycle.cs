@@ -237,6 +237,12 @@ namespace UnityEngine
                     }
                 }
                 go.m_Transform.Detach();
+                // As in the engine, every OnDestroy of the tree runs before any of its components is gone.
+                foreach (GameObject g in tree)
+                {
+                    foreach (Component c in g.m_Components.ToArray())
+                        WillDestroy(c);
+                }
                 foreach (GameObject g in tree)
                 {
                     foreach (Component c in g.m_Components.ToArray())
@@ -264,7 +270,7 @@ namespace UnityEngine
             }
         }
 
-        static void DestroyComponent(Component c)
+        static void WillDestroy(Component c)
         {
             if (c.m_Destroyed)
                 return;
@@ -274,7 +280,17 @@ namespace UnityEngine
                 Invokes.Cancel(mb);
             }
             if (c.m_Awoken)
+            {
+                c.m_Awoken = false;
                 Messages.Call(c, Messages.For(c.GetType()).OnDestroy);
+            }
+        }
+
+        static void DestroyComponent(Component c)
+        {
+            if (c.m_Destroyed)
+                return;
+            WillDestroy(c);
             c.m_Destroyed = true;
             if (c is Behaviour b)
             {

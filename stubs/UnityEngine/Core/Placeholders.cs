@@ -1,5 +1,6 @@
 // Engine stand-in: blank placeholders standing in for prefabs and editor-wired references (art not written).
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 
 namespace UnityEngine
@@ -59,6 +60,12 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     Type ft = f.FieldType;
+                    if (Copier.IsSerialized(f) && f.GetValue(c) == null && (ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
+                    {
+                        // A saved prefab's array or list is at least empty.
+                        f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
+                        continue;
+                    }
                     if (!Copier.IsSerialized(f) || !(ft == typeof(GameObject) || MayInvent(ft) || typeof(Transform).IsAssignableFrom(ft)))
                         continue;
                     if (!Object.IsNull(f.GetValue(c) as Object))

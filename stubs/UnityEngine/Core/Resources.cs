@@ -1,6 +1,7 @@
-// Engine stand-in: UnityEngine.Resources; art is not written, so every load gives a blank placeholder.
+// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder (a prefab may name its scripts).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -10,9 +11,12 @@ namespace UnityEngine
     {
         static readonly Dictionary<(string, Type), Object> s_Loaded = new Dictionary<(string, Type), Object>();
 
+        // Without a type the blank is what the path's top folder holds: Textures/, Materials/, Prefab/.
         public static Object Load(string path)
         {
-            return Load(path, typeof(Object));
+            string top = path == null || path.IndexOf('/') < 0 ? "" : path.Substring(0, path.IndexOf('/'));
+            Type kind = top == "Textures" ? typeof(Texture2D) : top == "Materials" ? typeof(Material) : top == "Prefab" ? typeof(GameObject) : typeof(Object);
+            return Load(path, kind);
         }
 
         public static T Load<T>(string path) where T : Object
@@ -31,7 +35,7 @@ namespace UnityEngine
                 if (s_Loaded.TryGetValue(key, out Object done) && !Object.IsNull(done))
                     return done;
                 string name = path.Substring(path.LastIndexOf('/') + 1);
-                Object made = Blank(systemTypeInstance, name);
+                Object made = systemTypeInstance == typeof(GameObject) ? Prefab(path, name) : Blank(systemTypeInstance, name);
                 if (made != null)
                     made.name = name;
                 s_Loaded[key] = made;
@@ -39,10 +43,30 @@ namespace UnityEngine
             }
         }
 
+        // A blank prefab, laid out by a RectTransform under Prefab/UI/; Assets/Resources/<path>.prefab,
+        // where the program needs a prefab's scripts, names them (full type names, one a line).
+        static GameObject Prefab(string path, string name)
+        {
+            GameObject go = Placeholders.MakeAsset(name);
+            if (path.StartsWith("Prefab/UI/", StringComparison.Ordinal))
+                RectTransform.Replace(go);
+            string file = Application.dataPath + "/Resources/" + path + ".prefab";
+            if (!File.Exists(file))
+                return go;
+            foreach (string line in File.ReadAllLines(file))
+            {
+                if (line.Trim().Length == 0)
+                    continue;
+                Type t = null;
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                    t = t ?? a.GetType(line.Trim());
+                Placeholders.Fill(Lifecycle.AddComponent(go, t ?? throw new TypeLoadException(file + ": no type " + line.Trim()), false));
+            }
+            return go;
+        }
+
         static Object Blank(Type type, string name)
         {
-            if (type == typeof(GameObject))
-                return Placeholders.MakeAsset(name);
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (!Placeholders.MayInvent(type))

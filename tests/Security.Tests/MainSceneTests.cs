@@ -1,0 +1,168 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using MinoLix.Core;
+using MinoLix.Core.IO;
+using MinoLix.Game.State;
+using MinoLix.LoginUI;
+using MinoLix.UIMgr;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// The start's main scene against the server stand-in on the URLConfig port, in a fresh data
+    /// root (a copy of the tree's data files) where the program writes what it writes.
+    /// </summary>
+    public sealed class MainSceneTests : IDisposable
+    {
+        const string kLogin = "LoginCanvas(Clone)/";
+        ProgramRoot m_Root;
+        Server.ServerHost m_Server;
+
+        void Start(string versions = null)
+        {
+            m_Root = new ProgramRoot();
+            string data = Path.Combine(m_Root.Path, "server");
+            Directory.CreateDirectory(data);
+            File.Copy(Path.Combine(m_Root.Tree, "stubs", "server", "users.json"), Path.Combine(data, "users.json"));
+            if (versions != null)
+                File.WriteAllText(Path.Combine(data, "versions.json"), versions);
+            m_Server = Server.Program.Start(Server.Program.DefaultPrefix, data);
+            Assert.Null(Player.Program.MakeScene("main"));
+        }
+
+        public void Dispose()
+        {
+            m_Root?.Dispose();
+            m_Server?.Stop();
+        }
+
+        // Frames until done, the replies from the server taking the time they take (10 s at most).
+        static void RunUntil(Func<bool> done)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && !EngineHost.HasQuit && clock.ElapsedMilliseconds < 10000)
+            {
+                EngineHost.RunFrame();
+                Thread.Sleep(5);
+            }
+            Assert.True(done());
+        }
+
+        static string State()
+        {
+            return TSingleton<StateManager>.Instance().GetCurState()?.GetType().Name;
+        }
+
+        // A member of one of the program's internal singletons.
+        static object Call(string type, string method)
+        {
+            Type t = typeof(TSingleton<>).Assembly.GetTypes().Single(c => c.FullName == type);
+            object single = typeof(TSingleton<>).MakeGenericType(t).GetMethod("Instance").Invoke(null, null);
+            return t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(single, null);
+        }
+
+        static bool Shown<T>() where T : ViewPresenter
+        {
+            return TSingleton<UIController>.Instance().IsViewVisible<T>();
+        }
+
+        // Up to the login view, its widgets awake and bound.
+        void ToLogin()
+        {
+            Start();
+            RunUntil(() => State() == "LoginState" && Shown<LoginView>());
+            EngineHost.RunFrames(2);
+        }
+
+        void LogIn(string user, string password)
+        {
+            EngineHost.Type(kLogin + "NameFed", user);
+            EngineHost.Type(kLogin + "PwdFed", password);
+            EngineHost.Click(kLogin + "LoginBtn");
+        }
+
+        [Fact]
+        public void StartsPassesTheVersionCheckAndShowsTheLoginView()
+        {
+            ToLogin();
+            Assert.Contains(m_Server.Received, r => r.Route == "VersionInfo/CheckVersionUrl");
+            Assert.False(EngineHost.HasQuit);
+        }
+
+        [Fact]
+        public void AListedUserLogsInToTheDesktop()
+        {
+            ToLogin();
+            LogIn("demo", "secret");
+            RunUntil(() => State() == "DeskTopState");
+            Assert.Equal("demo", Call("MinoLix.Tool.UserHelper", "GetUserName"));
+            Assert.Equal(1001, Call("MinoLix.Tool.UserHelper", "GetUid"));
+            Assert.Contains(m_Server.Received, r => r.Route == "User/UserInfo");
+            // The page config had every page the views look up (the kept ones come after those).
+            var pages = TSingleton<MinoLix.WebPage.WebPageManager>.Instance().GetAllPageInfo();
+            Assert.Equal(Server.Program.DefaultPrefix + "?r=Page/user_guide_url", pages["user_guide_url"].Url);
+            // The user's database, made with its tables where nothing is there to copy.
+            Assert.True(File.Exists(Path.Combine(m_Root.Path, "UserData", "1001", "huanwuvr.db")));
+        }
+
+        static string Text(string path)
+        {
+            return EngineHost.Find(path).GetComponent<Text>().text;
+        }
+
+        [Fact]
+        public void AnEmptyUserNameShowsTheCheckOfTheLoginViewAndStays()
+        {
+            ToLogin();
+            LogIn("", "secret");
+            EngineHost.RunFrames(30);
+            Assert.Equal("用户名或密码不能为空", Text(kLogin + "ErrorMsg"));
+            Assert.Equal("LoginState", State());
+            Assert.DoesNotContain(m_Server.Received, r => r.Route == "Login/LoginUrl");
+        }
+
+        [Fact]
+        public void AnUnknownUserIsRefusedWithTheServersMessage()
+        {
+            ToLogin();
+            LogIn("nobody", "secret");
+            RunUntil(() => Text(kLogin + "ErrorMsg") != "");
+            Assert.Equal("用户名或密码错误", Text(kLogin + "ErrorMsg"));
+            Assert.Equal("LoginState", State());
+            Assert.Equal("nobody", m_Server.Received.Single(r => r.Route == "Login/LoginUrl").Get("user"));
+        }
+
+        [Fact]
+        public void ANewerVersionOnTheServerShowsTheTipAndQuits()
+        {
+            Start("{\"Security\": {\"latest_version\": \"1.0.1.0\", \"force_update\": 1}}");
+            RunUntil(() => Shown<TipsView>());
+            EngineHost.RunFrames(2);
+            Assert.Equal("检测到有新版本，请先更新！", Text("TipsCanvas(Clone)/m_textMessageContent"));
+            Assert.False(Shown<LoginView>());
+            EngineHost.Click("TipsCanvas(Clone)/m_closeBtn");
+            Assert.True(EngineHost.HasQuit);
+            Assert.False(File.Exists(Path.Combine(m_Root.Path, "LogInfo", "exception.log")));
+        }
+
+        [Fact]
+        public void TheWindowsCloseExitsThroughTheProgramsExit()
+        {
+            ToLogin();
+            FieldInfo hook = typeof(MinoLix.Utility.Win32Wrapper).GetField("s_WndProc", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.NotNull(hook.GetValue(null));
+            Assert.True(Player.Program.Apply("close", new StringWriter()));
+            Assert.True(EngineHost.HasQuit);
+            Assert.False(File.Exists(Path.Combine(m_Root.Path, "LogInfo", "exception.log")));
+            // The program's exit gives the window's messages back before it quits.
+            Assert.Null(hook.GetValue(null));
+        }
+    }
+}
