@@ -8,8 +8,17 @@ namespace MinoLix.DataMgr
     /// Values are stored as child elements holding text. Vectors, rotations and colours become one
     /// sub-element per component.
     /// </summary>
-    internal partial class XmlWrapper
+    internal class XmlWrapper
     {
+        /// <summary>
+        /// The element has no namespace. Setting InnerText escapes markup characters in value.
+        /// </summary>
+        public static void CreateNode(XmlDocument xmlDoc, XmlNode parentNode, string name, string value)
+        {
+            XmlNode createNode = xmlDoc.CreateNode(XmlNodeType.Element, name, null);
+            createNode.InnerText = value;
+            parentNode.AppendChild(createNode);
+        }
         public static string GetNodeValue(XmlNode parentNode, string name)
         {
             XmlNode selectedNode = parentNode.SelectSingleNode(name);
@@ -196,6 +205,15 @@ namespace MinoLix.DataMgr
             return true;
         }
 
+        /// <summary>
+        /// Returns the new element so callers can append components to it.
+        /// </summary>
+        public static XmlNode CreateSubNode(XmlDocument xmlDoc, XmlNode parentNode, string name)
+        {
+            XmlNode createNode = xmlDoc.CreateNode(XmlNodeType.Element, name, null);
+            parentNode.AppendChild(createNode);
+            return createNode;
+        }
         public static void CreateAttribute(XmlDocument doc, XmlNode node, string key, string value)
         {
             XmlAttribute attr = doc.CreateAttribute(key);
@@ -268,6 +286,23 @@ namespace MinoLix.DataMgr
             CreateNode(xmlDoc, colorNode, "b", color.b.ToString());
             CreateNode(xmlDoc, colorNode, "a", color.a.ToString());
             return colorNode;
+        }
+
+        public static XmlDocument NewDocument(out XmlNode rootNode)
+        {
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.AppendChild(xmlDoc.CreateXmlDeclaration("1.0", "utf-8", null));
+            rootNode = xmlDoc.CreateElement("Config");
+            xmlDoc.AppendChild(rootNode);
+            return xmlDoc;
+        }
+
+        /// <summary>
+        /// Null when the document has no root element.
+        /// </summary>
+        public static XmlNode GetRootNode(XmlDocument xmlDoc)
+        {
+            return xmlDoc.DocumentElement;
         }
     }
 }

@@ -20,7 +20,7 @@ using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {
-    class Draw2DGlobalView : SidePanelViewPresenter
+    class Draw2DGlobalView : AbstractSidePanelViewPresenter
     {
         public bool IsCopyingEdit
         {

@@ -9,7 +9,7 @@ using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {
-    class FlueEditView : SidePanelViewPresenter, IObserver
+    class FlueEditView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField]
         Slider m_SliderLength;

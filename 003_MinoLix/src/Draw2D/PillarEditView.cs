@@ -10,7 +10,7 @@ using MinoLix.Tool;
 
 namespace MinoLix.Draw2D
 {
-    class PillarEditView : SidePanelViewPresenter, IObserver
+    class PillarEditView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField]
         private Slider m_SliderHeight;

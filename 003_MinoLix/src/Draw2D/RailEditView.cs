@@ -16,7 +16,7 @@ namespace MinoLix.Draw2D
     /// Side panel for the selected rail. It keeps its sliders and text fields in step with the rail
     /// and turns every edit into an undoable action.
     /// </summary>
-    class RailEditView : SidePanelViewPresenter, IObserver
+    class RailEditView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField]
         private Slider   m_sliderWidth = null;

@@ -19,7 +19,7 @@ namespace MinoLix.Draw2D
     /// writes user edits back through undoable actions, and rebuilds itself when the stair notifies
     /// it of a change.
     /// </summary>
-    public class StairBaseEditView : SidePanelViewPresenter, IObserver
+    public class StairBaseEditView : AbstractSidePanelViewPresenter, IObserver
     {
         #region UI变量区域
         // 面板UI

@@ -18,7 +18,7 @@ namespace MinoLix.Draw2D
     /// edits size, depth and base height through sliders and input fields. Each edit runs inside a
     /// 2D undo action, and the view stops observing the hole for the length of that action.
     /// </summary>
-    class WallHoleView : SidePanelViewPresenter, IObserver
+    class WallHoleView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField] public GameObject m_panelDraw2DWallHole;
         [SerializeField] public GameObject m_btnAddHoleLenght;

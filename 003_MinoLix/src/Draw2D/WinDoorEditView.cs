@@ -20,7 +20,7 @@ namespace MinoLix.Draw2D
     /// Side panel for the selected door or window. Every edit goes through an undo action, and the
     /// panel watches the item so it refreshes when the item is dragged elsewhere.
     /// </summary>
-    class WinDoorEditView : SidePanelViewPresenter, IObserver
+    class WinDoorEditView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField]
         private GameObject m_btnRotate;

@@ -17,7 +17,7 @@ namespace MinoLix.Draw2D
     /// Side panel for the selected wall. It observes that wall so edits made elsewhere refresh the
     /// controls, and it routes every edit through an undoable action.
     /// </summary>
-    class WallEditView : SidePanelViewPresenter, IObserver
+    class WallEditView : AbstractSidePanelViewPresenter, IObserver
     {
         private Color32 colUsedText = new Color32(51, 51, 51, 255);
         private Color32 colUnUsedText = new Color32(51, 51, 51, 76);

@@ -13,7 +13,7 @@ namespace MinoLix.Edit3D
 	/// Side panel that keeps the scene references and passes them into Edit3DSettingPanel, which
 	/// holds the logic.
 	/// </summary>
-	internal class Edit3DSettingView : SidePanelViewPresenter
+	internal class Edit3DSettingView : AbstractSidePanelViewPresenter
 	{
 
 

@@ -18,7 +18,7 @@ namespace MinoLix.Edit3D
     /// brand, price and picture, and a one-line tip. Each item is keyed by its guid, either in this
     /// view's own dictionaries or in a caller-supplied GoodItemDetailModel.
     /// </summary>
-    class GoodItemDetailView : SidePanelViewPresenter
+    class GoodItemDetailView : AbstractSidePanelViewPresenter
     {
         private Dictionary<string, GoodDetailModel> m_dicGoodItemDetails = new Dictionary<string, GoodDetailModel>();
         private Dictionary<string, GoodTipModel> m_dicGoodItemTips = new Dictionary<string, GoodTipModel>();

@@ -24,7 +24,7 @@ namespace MinoLix.Edit3D
     /// active (3D edit, render, lights edit, suspended-ceiling preview), drives the floor dropdown,
     /// and draws the walking camera's marker.
     /// </summary>
-    class MiniMapView : SidePanelViewPresenter
+    class MiniMapView : AbstractSidePanelViewPresenter
     {
         [SerializeField]
         private GameObject m_PerspectiveBtn;

@@ -20,7 +20,7 @@ using MinoLix.PelvaRo;
 
 namespace MinoLix.GoodsContextMenu
 {
-	class GoodsContextMenuView : SidePanelViewPresenter, IObserver
+	class GoodsContextMenuView : AbstractSidePanelViewPresenter, IObserver
 	{
 		//场景 上方
 		//旋转

@@ -16,7 +16,7 @@ namespace MinoLix.GoodsContextMenu
     /// Side panel for the selected object group: edits its name, rotation and height above the
     /// floor, and observes the group so outside changes refresh the controls.
     /// </summary>
-    class GroupContextMenuView : SidePanelViewPresenter, IObserver
+    class GroupContextMenuView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField]
         private Slider m_RotateSlider;

@@ -21,7 +21,7 @@ namespace MinoLix.LightsEdit
     /// press on a slider opens an undoable action that the matching release closes. It also
     /// observes the light so that changes made elsewhere show up in the panel.
     /// </summary>
-    class AreaLightPanelView : SidePanelViewPresenter, IObserver
+    class AreaLightPanelView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField] GameObject m_AreaColorImg;//灯光颜色
 

@@ -10,7 +10,7 @@ using MinoLix.Game.HouseManager;
 using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit {
-    internal class LightsHeightPanelView : SidePanelViewPresenter, IObserver {
+    internal class LightsHeightPanelView : AbstractSidePanelViewPresenter, IObserver {
         [SerializeField]
         private Slider m_LightsHeightSlider;
         [SerializeField]

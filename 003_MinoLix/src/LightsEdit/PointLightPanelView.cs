@@ -13,7 +13,7 @@ using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {
-    internal class PointLightPanelView : SidePanelViewPresenter, IObserver
+    internal class PointLightPanelView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField] GameObject m_PointColorImg;
 

@@ -21,7 +21,7 @@ using MinoLix.Core;
 
 namespace MinoLix.LightsEdit
 {
-    class SpotLightPanelView : SidePanelViewPresenter, IObserver
+    class SpotLightPanelView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField]
         GameObject m_SpotColorImg;

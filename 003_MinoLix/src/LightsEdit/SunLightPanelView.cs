@@ -16,7 +16,7 @@ namespace MinoLix.LightsEdit
     /// Side panel that edits the house's sun colour, intensity and elevation, and registers as an
     /// observer of the sun while visible so its controls follow changes made elsewhere.
     /// </summary>
-    class SunLightPanelView : SidePanelViewPresenter, IObserver
+    class SunLightPanelView : AbstractSidePanelViewPresenter, IObserver
     {
         [SerializeField] private Slider m_SunIntensitySlider;
         [SerializeField] private InputField m_SunIntensityInputField;

@@ -17,7 +17,7 @@ namespace MinoLix.RenderView
     /// Side panel for the render camera: height sliders, field-of-view presets, panorama flag
     /// buttons, and saving or loading viewpoints.
     /// </summary>
-    internal class RenderCameraSettingView : SidePanelViewPresenter
+    internal class RenderCameraSettingView : AbstractSidePanelViewPresenter
     {
         [SerializeField]
         Slider m_camrHeightSimpleSlider;

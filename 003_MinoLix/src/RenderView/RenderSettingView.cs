@@ -17,7 +17,7 @@ using MinoLix.Exporter;
 
 namespace MinoLix.RenderView
 {
-    class RenderSettingView : SidePanelViewPresenter
+    class RenderSettingView : AbstractSidePanelViewPresenter
     {
         [SerializeField]
         private Button m_vraySettingBtn = null;

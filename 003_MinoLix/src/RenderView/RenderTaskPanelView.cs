@@ -29,7 +29,7 @@ namespace MinoLix.RenderView
     /// Side panel that prices and submits a render job; the job's camera type comes from
     /// CameraType, which must be set before EnterRender is called.
     /// </summary>
-    class RenderTaskPanelView : SidePanelViewPresenter
+    class RenderTaskPanelView : AbstractSidePanelViewPresenter
     {
         /// <summary>
         /// 截屏相机prefab路径

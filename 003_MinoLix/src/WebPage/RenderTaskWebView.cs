@@ -17,7 +17,7 @@ namespace MinoLix.WebPage
 	public class RenderTaskWebView : WebPanel
 	{
 		[SerializeField]
-		private SidePanelViewPresenter	m_slideParent;
+		private AbstractSidePanelViewPresenter	m_slideParent;
 
 		[SerializeField]
 		private string m_houseGuid;

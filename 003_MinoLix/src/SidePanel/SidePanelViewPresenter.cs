@@ -1,2 +1,0 @@
-// The side-panel views name 011's AbstractSidePanelViewPresenter SidePanelViewPresenter.
-global using SidePanelViewPresenter = MinoLix.UIMgr.AbstractSidePanelViewPresenter;
