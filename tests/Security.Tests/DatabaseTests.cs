@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using System.IO;
+using MinoLix.Core;
+using MinoLix.DatabaseOption;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Sqlite;
 using Xunit;
 
 namespace Security.Tests
 {
-    // DatabaseHelper waits for the rest of part 003; these go through SqliteHelper as it calls it.
     public class DatabaseTests
     {
         private static string NewDatabase()
@@ -15,41 +16,31 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void RowIsWrittenReadUpdatedAndDeleted()
+        public void RowIsWrittenReadUpdatedAndDeletedThroughDatabaseHelper()
         {
-            string file = NewDatabase();
-            SqliteHelper sql = new SqliteHelper(string.Format(@"data source={0}", file));
-            SqliteTable table = new SqliteTable("GoodsItem");
-            table.Columns.Add(new SqliteColumn("Id", true));
-            table.Columns.Add(new SqliteColumn("Name"));
-            table.Columns.Add(new SqliteColumn("ResGuid"));
-            table.Columns.Add(new SqliteColumn("X", ColType.Float));
-            table.Columns.Add(new SqliteColumn("UpdateTime", ColType.Int));
-            sql.BeginTransaction();
-            sql.CreateTable(table);
-            sql.Commit();
+            using var root = new ProgramRoot();
+            DatabaseHelper db = TSingleton<DatabaseHelper>.Instance();
+            // No bundled database here: the user's copy is made with its tables.
+            db.InitDatabase();
 
             // A value with SQL in it stays a value.
             GoodsItem item = new GoodsItem { Name = "sofa'; DROP TABLE GoodsItem; --", ResGuid = "g1", X = 1.5f, UpdateTime = 7 };
-            sql.BeginTransaction();
-            sql.Insert(item.GetTableName(), new Dictionary<string, object> { { "Name", item.Name }, { "ResGuid", item.ResGuid }, { "X", item.X }, { "UpdateTime", item.UpdateTime } });
-            sql.Commit();
+            db.InsertDataOne(item);
 
             var key = new Dictionary<string, object> { { "ResGuid", "g1" } };
-            GoodsItem read = sql.SelectOne<GoodsItem>("GoodsItem", key);
+            GoodsItem read = db.SelectDataOne<GoodsItem>("GoodsItem", key);
             Assert.Equal(item.Name, read.Name);
             Assert.Equal(1.5f, read.X);
             Assert.Equal(7, read.UpdateTime);
             Assert.True(read.Id > 0);
 
-            sql.Update("GoodsItem", new Dictionary<string, object> { { "UpdateTime", 8 } }, key);
-            Assert.Equal(8, sql.SelectOne<GoodsItem>("GoodsItem", key).UpdateTime);
+            db.UpdateValue("GoodsItem", new Dictionary<string, object> { { "UpdateTime", 8 } }, key);
+            Assert.Equal(8, db.SelectDataOne<GoodsItem>("GoodsItem", key).UpdateTime);
 
-            sql.Delete("GoodsItem", key);
-            Assert.Null(sql.SelectOne<GoodsItem>("GoodsItem", key));
-            Assert.Empty(sql.SelectTable<GoodsItem>("GoodsItem"));
-            sql.CloseConnection();
-            File.Delete(file);
+            db.DeletData("GoodsItem", key);
+            Assert.Null(db.SelectDataOne<GoodsItem>("GoodsItem", key));
+            Assert.Empty(db.ReadTables<GoodsItem>("GoodsItem"));
+            db.Close();
         }
 
         [Fact]

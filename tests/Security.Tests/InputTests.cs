@@ -196,6 +196,13 @@ namespace Security.Tests
                 Assert.EndsWith("[Console.ExecuteCommand] arguments does not match.", lines[1]);
                 Assert.EndsWith("[Console.ExecuteCommand] command nothing is not found.", lines[2]);
             }
+
+            // A number typed at the console reaches the command as its parameter's type.
+            var angle = typeof(MinoLix.Game.States.ThreeDState).GetField("s_fRotateAngle", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+            console.ExecuteCommand(new[] { "rspeed", "22.5" });
+            Assert.Equal(22.5f, (float)angle.GetValue(null));
+            console.ExecuteCommand(new[] { "rspeed", "0" });
+            Assert.Equal(10f, (float)angle.GetValue(null));
         }
     }
 }

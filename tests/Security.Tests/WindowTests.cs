@@ -1,28 +1,25 @@
-using System;
-using System.Runtime.InteropServices;
+using MinoLix.Game;
 using MinoLix.Utility;
+using UnityEngine;
 using Xunit;
 
 namespace Security.Tests
 {
     public class WindowTests
     {
-        // As MainGameLoop.CheckMultiInstance asks: the second start sees "already exists" (183).
         [Fact]
         public void ASecondStartFindsTheMutexTaken()
         {
-            string name = "security-tests-" + Guid.NewGuid().ToString("N");
-            IntPtr first = Win32Wrapper.CreateMutexW(IntPtr.Zero, 0, name);
-            Assert.Equal(0, Marshal.GetLastWin32Error());
-            IntPtr second = Win32Wrapper.CreateMutexW(IntPtr.Zero, 0, name);
-            Assert.Equal(183, Marshal.GetLastWin32Error());
-            Win32Wrapper.ReleaseMutex(second);
-            Win32Wrapper.ReleaseMutex(first);
+            EngineHost.Reset();
+            MainGameLoop first = new GameObject("First").AddComponent<MainGameLoop>();
+            Assert.True(first.CheckMultiInstance());
+            MainGameLoop second = new GameObject("Second").AddComponent<MainGameLoop>();
+            Assert.False(second.CheckMultiInstance());
 
             // Once the first start has let it go, the next start is alone again.
-            IntPtr third = Win32Wrapper.CreateMutexW(IntPtr.Zero, 0, name);
-            Assert.Equal(0, Marshal.GetLastWin32Error());
-            Win32Wrapper.ReleaseMutex(third);
+            Win32Wrapper.ReleaseMutex(first.procMutex);
+            Assert.True(second.CheckMultiInstance());
+            Win32Wrapper.ReleaseMutex(second.procMutex);
         }
     }
 }
