@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using MinoLix.Core;
 using MinoLix.Core.IO;
 using Object = UnityEngine.Object;
@@ -19,10 +18,7 @@ namespace MinoLix.UI
         private const string PREFAB_EXT = ".prefab";
         private const string DEFUALT_UIROOT_URL = "BasicUI/UIRoot";
 
-        /// <summary>
-        /// className is the view class the skin names, given to a prefab that has no view.
-        /// </summary>
-        public BaseView LoadView(string prefab, string className = null)
+        public BaseView LoadView(string prefab)
         {
             if (string.IsNullOrEmpty(prefab)) return null;
 
@@ -30,7 +26,7 @@ namespace MinoLix.UI
 
             // Returns the cached prefab component, not an instance; callers must instantiate it
             // themselves.
-            var tmpl = LoadTemplate(m_ViewTemplates, tmplURL, string.IsNullOrEmpty(className) ? null : typeof(BaseView).Assembly.GetType(className));
+            var tmpl = LoadTemplate(m_ViewTemplates, tmplURL);
 
             if (tmpl != null)
                 InitViewTemplate(tmpl, tmplURL);
@@ -70,7 +66,7 @@ namespace MinoLix.UI
             return root;
         }
 
-        private T LoadTemplate<T>(Dictionary<string, T> templates, string prefab, System.Type type = null) where T : UIBase
+        private T LoadTemplate<T>(Dictionary<string, T> templates, string prefab) where T : UIBase
         {
             // Resources.Load takes paths without extensions, so ".prefab" is stripped, e.g.
             // "UI/Shop.prefab" becomes "UI/Shop".
@@ -87,12 +83,6 @@ namespace MinoLix.UI
             if (asset != null)
             {
                 template = asset.GetComponent<T>();
-                // A prefab shipped without its art is blank: it is given the component it stands
-                // for, of the named type where that is a T.
-                if (template == null)
-                {
-                    template = (T)asset.AddComponent(type != null && typeof(T).IsAssignableFrom(type) ? type : typeof(T));
-                }
                 if (template != null)
                 {
                     template.prefabUrl = prefab;
@@ -103,7 +93,7 @@ namespace MinoLix.UI
             }
             else
             {
-                // A missing prefab is logged and gives null.
+                // A prefab without a T component logs nothing and returns null.
                 StaticLogger.Error("No prefab named " + prefab + ".");
             }
             return template;
@@ -118,27 +108,6 @@ namespace MinoLix.UI
 
         private void InitRootTemplate(UIRoot root)
         {
-            // A blank root prefab gets the layer nodes UIRoot takes by child index (main, overlaps,
-            // topmost, popup, HUD), each spanning the root, and the popup layer's dialog mask.
-            if (root.GetComponentInChildren<UIMask>(true) == null)
-            {
-                string[] layers = { "main", "overlaps", "topmost", "popup", "hud" };
-                for (int i = 0; i < layers.Length; i++)
-                {
-                    if (i == root.transform.childCount)
-                    {
-                        new GameObject(layers[i]).transform.SetParent(root.transform, false);
-                    }
-                    var rect = root.transform.GetChild(i).gameObject.AddComponent<RectTransform>();
-                    rect.anchorMin = Vector2.zero;
-                    rect.anchorMax = Vector2.one;
-                    rect.sizeDelta = Vector2.zero;
-                }
-                var mask = new GameObject("mask", typeof(RectTransform), typeof(Image));
-                mask.transform.SetParent(root.transform.GetChild(3), false);
-                mask.AddComponent<UIMask>();
-                mask.SetActive(false);
-            }
             root.enabled = true;
             root.gameObject.SetActive(true);
         }

@@ -305,8 +305,7 @@ namespace MinoLix.UI
                 return null;
             }
 
-            allViewsConfig.TryGetValue(id, out ViewConfig config);
-            BaseView tmp = TSingleton<UIResource>.Instance().LoadView(prefab, config?.ClassName);
+            BaseView tmp = TSingleton<UIResource>.Instance().LoadView(prefab);
             if (null == tmp)
             {
                 StaticLogger.Error("Prefab " + prefab + "doesn't contain BaseView!");

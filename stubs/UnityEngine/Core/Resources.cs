@@ -1,6 +1,7 @@
-// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder (a prefab may name its scripts).
+// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]".
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -43,8 +44,9 @@ namespace UnityEngine
             }
         }
 
-        // A blank prefab, laid out by a RectTransform under Prefab/UI/; Assets/Resources/<path>.prefab,
-        // where the program needs a prefab's scripts, names them (full type names, one a line).
+        // A blank prefab, laid out by a RectTransform under Prefab/UI/. A line of its file puts the component
+        // of that full type name on the prefab or on the child (made if missing; UnityEngine.GameObject is the
+        // object itself) and sets its fields as a saved prefab does (numbers, true/false, x,y).
         static GameObject Prefab(string path, string name)
         {
             GameObject go = Placeholders.MakeAsset(name);
@@ -55,14 +57,43 @@ namespace UnityEngine
                 return go;
             foreach (string line in File.ReadAllLines(file))
             {
-                if (line.Trim().Length == 0)
+                int colon = line.IndexOf(':');
+                GameObject target = colon < 0 ? go : go.transform.Find(line.Substring(0, colon).Trim()).gameObject;
+                string[] words = line.Substring(colon + 1).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
                     continue;
                 Type t = null;
                 foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-                    t = t ?? a.GetType(line.Trim());
-                Placeholders.Fill(Lifecycle.AddComponent(go, t ?? throw new TypeLoadException(file + ": no type " + line.Trim()), false));
+                    t = t ?? a.GetType(words[0]);
+                if (t == null)
+                    throw new TypeLoadException(file + ": no type " + words[0]);
+                object o = target;
+                if (t != typeof(GameObject))
+                {
+                    Component c = Lifecycle.AddComponent(target, t, false);
+                    Placeholders.Fill(c);
+                    o = c;
+                }
+                for (int i = 1; i < words.Length; ++i)
+                {
+                    string[] kv = words[i].Split('=');
+                    FieldInfo f = null;
+                    for (Type ot = o.GetType(); f == null && ot != null; ot = ot.BaseType)
+                        f = ot.GetField(kv[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (f == null)
+                        throw new MissingFieldException(file + ": no field " + kv[0] + " in " + t);
+                    f.SetValue(o, Value(f.FieldType, kv[1]));
+                }
             }
             return go;
+        }
+
+        static object Value(Type type, string text)
+        {
+            if (type != typeof(Vector2))
+                return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            string[] xy = text.Split(',');
+            return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
         }
 
         static Object Blank(Type type, string name)
