@@ -167,6 +167,9 @@ namespace Player
                     case "quit":
                         Application.Quit();
                         return false;
+                    case "file":
+                        PickNextDialog(Path.GetFullPath(Rest(line)));
+                        break;
                     default:
                         output.WriteLine("unknown line: " + line);
                         break;
@@ -188,6 +191,10 @@ namespace Player
                 System.Threading.Thread.Sleep(wait);
             s_Clock.Restart();
         }
+
+        // The native dialogs' host side (stubs/native/VisionAPI): the user's pick in the next one.
+        [System.Runtime.InteropServices.DllImport("VisionAPI", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        static extern void PickNextDialog(string path);
 
         static string Rest(string line)
         {

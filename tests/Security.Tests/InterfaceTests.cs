@@ -44,8 +44,6 @@ namespace Security.Tests
         public void HudShowsLoggedMessagesForTheirHoldTime()
         {
             UIController ui = UIControllerTests.FreshUI();
-            HUDView proto = Resources.Load<GameObject>("Prefab/UI/HUDCanvas").AddComponent<HUDView>();
-            typeof(ViewPresenter).GetField("m_Topmost", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(proto, true);
             HUDModel model = new HUDModel();
             Assert.True(ui.Bind<HUDView>("HUDCanvas", model));
             HUDView hud = ui.GetView<HUDView>();

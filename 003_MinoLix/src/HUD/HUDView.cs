@@ -1,14 +1,20 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
+using MinoLix.Core;
+using MinoLix.Game;
 using MinoLix.UIMgr;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace MinoLix.HUD
 {
     /// <summary>
     /// Heads-up display (prefab HUDCanvas): the logged messages, each for its hold time, the
-    /// resource loading and statistics lines, and the busy panel.
+    /// resource loading and statistics lines, and the busy panel. It is the topmost view, the
+    /// input layer PL_Console: BackQuote or F1 opens and closes its command line, and Enter runs
+    /// the line as a console command.
     /// </summary>
     public class HUDView : ViewPresenter
     {
@@ -22,6 +28,8 @@ namespace MinoLix.HUD
         private Text m_txtResStatistical;
         [SerializeField]
         private GameObject m_WaitingPanel;
+        [SerializeField]
+        private InputField m_CommandLine;
 
         private class ShownMessage
         {
@@ -86,6 +94,26 @@ namespace MinoLix.HUD
             {
                 Refresh();
             }
+        }
+
+        public override bool OnKeyDown(KeyCode key, PressedKey eKeyStat)
+        {
+            if (KeyCode.BackQuote == key || KeyCode.F1 == key)
+            {
+                bool bOpen = !m_CommandLine.gameObject.activeSelf;
+                m_CommandLine.text = "";
+                m_CommandLine.gameObject.SetActive(bOpen);
+                EventSystem.current.SetSelectedGameObject(bOpen ? m_CommandLine.gameObject : null);
+                return true;
+            }
+            if ((KeyCode.Return == key || KeyCode.KeypadEnter == key) && m_CommandLine.gameObject.activeSelf)
+            {
+                string[] args = m_CommandLine.text.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                m_CommandLine.text = "";
+                TSingleton<ConsoleHelper>.Instance().ExecuteCommand(args);
+                return true;
+            }
+            return base.OnKeyDown(key, eKeyStat);
         }
 
         private static ShownMessage Shown(HUDModel.HUDMessage msg)

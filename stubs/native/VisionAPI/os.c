@@ -22,7 +22,7 @@ typedef struct
 
 typedef struct
 {
-    char16_t path[1];
+    char16_t *path;
 } OsDialog;
 
 API void *CreateProcessInstance(void) { return calloc(1, sizeof(OsProc)); }
@@ -165,7 +165,21 @@ API void Terminate(void *id)
 
 API int32_t GetCurrentProgressID(void) { return (int32_t)getpid(); }
 
-/* ---- dialogs: no desktop to show them on, so every dialog is cancelled ---- */
+/* ---- dialogs: no desktop to show them on; the next one answers the host's pick, else it is cancelled ---- */
+
+static char16_t *s_Pick;
+
+/* The host's side: the user's pick in the next dialog (NULL: none, that dialog is cancelled). */
+API void PickNextDialog(const char16_t *path)
+{
+    free(s_Pick);
+    s_Pick = NULL;
+    if (!path) return;
+    size_t n = 0;
+    while (path[n]) n++;
+    s_Pick = malloc((n + 1) * sizeof(char16_t));
+    if (s_Pick) memcpy(s_Pick, path, (n + 1) * sizeof(char16_t));
+}
 
 API void *CreateFolderDialog(void) { return calloc(1, sizeof(OsDialog)); }
 API void *CreateFolderDialogEx(void) { return calloc(1, sizeof(OsDialog)); }
@@ -177,7 +191,18 @@ API void *CreateSaveDialog(const char16_t *path, const char16_t *file, const cha
     return calloc(1, sizeof(OsDialog));
 }
 
-API int32_t DoModal(void *dlg, void *parent, const char16_t *title) { (void)dlg; (void)parent; (void)title; return 0; }
+/* Returns 1 with the pick as the selected path, 0 (cancelled) without one; a pick answers one dialog. */
+API int32_t DoModal(void *dlg, void *parent, const char16_t *title)
+{
+    OsDialog *d = dlg;
+    (void)parent; (void)title;
+    if (!d || !s_Pick) return 0;
+    free(d->path);
+    d->path = s_Pick;
+    s_Pick = NULL;
+    return 1;
+}
+
 API void *GetSelectedPath(void *dlg) { return dlg ? ((OsDialog *)dlg)->path : NULL; }
-API void DestroyDialog(void *dlg) { free(dlg); }
+API void DestroyDialog(void *dlg) { if (dlg) free(((OsDialog *)dlg)->path); free(dlg); }
 API void DumpFile(void *info, const char16_t *path) { (void)info; (void)path; }
