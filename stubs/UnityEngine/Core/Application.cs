@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Application (paths under the data root, Quit, the log event).
+// Engine stand-in: UnityEngine.Application (paths under the data root, OpenURL, Quit, the log event).
 namespace UnityEngine
 {
     public enum LogType
@@ -31,9 +31,11 @@ namespace UnityEngine
             get { return true; }
         }
 
+        // The system browser is the host's: the URL is recorded (EngineHost.BrowserUrls) and printed.
         public static void OpenURL(string url)
         {
-            Debug.Log("Application.OpenURL: " + url);
+            EngineHost.OpenUrl(url);
+            System.Console.WriteLine("System browser: " + url);
         }
 
         public static void Quit()

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine.EventSystems;
 
@@ -12,12 +13,47 @@ namespace UnityEngine
         internal static bool s_Quit;
         static string s_DataRoot;
         static int s_MainThread = -1;
+        static readonly List<string> s_BrowserUrls = new List<string>();
+        static int s_LaunchesSeen;
+
+        [DllImport("VisionAPI", CallingConvention = CallingConvention.Cdecl)]
+        static extern IntPtr LaunchedUrl(int i);
 
         public static float FrameTime { get; set; } = 1f / 30f;
 
         public static bool HasQuit
         {
             get { return s_Quit; }
+        }
+
+        // The URLs given to the system browser, in order: by Application.OpenURL and by the program's
+        // native shell launch (VisionAPI's Launch, which records them for the host).
+        public static IReadOnlyList<string> BrowserUrls
+        {
+            get
+            {
+                TakeLaunches();
+                return s_BrowserUrls.ToArray();
+            }
+        }
+
+        internal static void OpenUrl(string url)
+        {
+            TakeLaunches();
+            s_BrowserUrls.Add(url);
+        }
+
+        static void TakeLaunches()
+        {
+            try
+            {
+                for (IntPtr url; (url = LaunchedUrl(s_LaunchesSeen)) != IntPtr.Zero; ++s_LaunchesSeen)
+                    s_BrowserUrls.Add(Marshal.PtrToStringUTF8(url));
+            }
+            catch (DllNotFoundException)
+            {
+                // A host without the program's native libraries has no launches to read.
+            }
         }
 
         public static IReadOnlyList<GameObject> Roots
@@ -234,6 +270,8 @@ namespace UnityEngine
             Time.s_FrameCount = 0;
             Event.s_Current = null;
             s_Quit = false;
+            TakeLaunches();
+            s_BrowserUrls.Clear();
         }
 
         // The scene, or the subtree at path: one object a line, indented by depth, with its active flag,

@@ -1,4 +1,6 @@
-/* Stand-in for the VisionAPI OS helpers: real process launch, dialogs that answer "cancelled", no crash dumps. */
+/* Stand-in for the VisionAPI OS helpers: real process start, a shell launch that hands the URL to the host
+   (recorded and printed), dialogs that answer "cancelled", no crash dumps. */
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 #include <stdint.h>
@@ -40,20 +42,62 @@ API void DestroyProcessInstance(void *id)
     free(p);
 }
 
-API void SetPath(void *id, const char *path)
+/* The C# side passes its strings as UTF-16 (CharSet.Unicode); this makes a new UTF-8 copy. */
+static char *os_utf8(const char16_t *s)
+{
+    if (!s) return NULL;
+    size_t n = 0;
+    while (s[n]) n++;
+    char *out = malloc(n * 3 + 1), *w = out;
+    if (!out) return NULL;
+    for (size_t i = 0; i < n; i++)
+    {
+        uint32_t c = s[i];
+        if (c >= 0xD800 && c < 0xDC00 && i + 1 < n && s[i + 1] >= 0xDC00 && s[i + 1] < 0xE000)
+        {
+            c = 0x10000 + ((c - 0xD800) << 10) + (s[++i] - 0xDC00);
+        }
+        if (c < 0x80)
+        {
+            *w++ = (char)c;
+        }
+        else if (c < 0x800)
+        {
+            *w++ = (char)(0xC0 | c >> 6);
+            *w++ = (char)(0x80 | (c & 0x3F));
+        }
+        else if (c < 0x10000)
+        {
+            *w++ = (char)(0xE0 | c >> 12);
+            *w++ = (char)(0x80 | (c >> 6 & 0x3F));
+            *w++ = (char)(0x80 | (c & 0x3F));
+        }
+        else
+        {
+            *w++ = (char)(0xF0 | c >> 18);
+            *w++ = (char)(0x80 | (c >> 12 & 0x3F));
+            *w++ = (char)(0x80 | (c >> 6 & 0x3F));
+            *w++ = (char)(0x80 | (c & 0x3F));
+        }
+    }
+    *w = 0;
+    return out;
+}
+
+API void SetPath(void *id, const char16_t *path)
 {
     OsProc *p = id;
     if (!p) return;
     free(p->path);
-    p->path = path ? strdup(path) : NULL;
+    p->path = os_utf8(path);
 }
 
-API void SetArguments(void *id, const char *args)
+API void SetArguments(void *id, const char16_t *args)
 {
     OsProc *p = id;
     if (!p) return;
     free(p->args);
-    p->args = args ? strdup(args) : NULL;
+    p->args = os_utf8(args);
 }
 
 API void SetCreateFlag(void *id, uint64_t flag) { (void)id; (void)flag; }
@@ -107,24 +151,31 @@ API int32_t Start(void *id)
     return os_spawn(&p->pid, p->path, p->args) == 0;
 }
 
-/* Opens a file or URL through the desktop; the grandchild is left to init so no zombie remains. */
-API int32_t Launch(const char *path)
+static char **s_Launched;
+static int32_t s_LaunchedCount;
+
+/* Opens a file or URL through the desktop, which is the host's: the URL is recorded, for the host to
+   read with LaunchedUrl, and printed. */
+API int32_t Launch(const char16_t *path)
 {
-    if (!path)
+    char *url = os_utf8(path);
+    char **grown = url ? realloc(s_Launched, (s_LaunchedCount + 1) * sizeof(char *)) : NULL;
+    if (!grown)
     {
+        free(url);
         return 0;
     }
-    pid_t pid = fork();
-    if (pid == 0)
-    {
-        if (fork() == 0)
-        {
-            execlp("xdg-open", "xdg-open", path, (char *)NULL);
-            _exit(127);
-        }
-        _exit(0);
-    }
-    return pid > 0 && waitpid(pid, NULL, 0) == pid;
+    s_Launched = grown;
+    s_Launched[s_LaunchedCount++] = url;
+    printf("System browser: %s\n", url);
+    fflush(stdout);
+    return 1;
+}
+
+/* The host's side: the i-th URL given to Launch, or NULL. */
+API const char *LaunchedUrl(int32_t i)
+{
+    return i >= 0 && i < s_LaunchedCount ? s_Launched[i] : NULL;
 }
 
 /* Returns 0 once the process has exited, 258 (WAIT_TIMEOUT) when the time runs out. */
