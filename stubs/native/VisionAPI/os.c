@@ -1,5 +1,6 @@
 /* Stand-in for the VisionAPI OS helpers: real process start, a shell launch that hands the URL to the host
-   (recorded and printed), dialogs that answer the host's pick (PickNextDialog) or "cancelled", no crash dumps. */
+   (recorded and printed), dialogs that answer the host's pick (PickNextDialog) or "cancelled", no
+   crash dumps. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
