@@ -44,6 +44,8 @@ namespace Server
             m_Routes["User/ShareNumUrl"] = r => WithUser(r, a => Reply.Ok(m_Host.Store.Records(a.Uid, "share").Count));
             m_Routes["User/Getssourl"] = r => WithUser(r, a => Reply.Ok(PageUrl("backstage")));
             m_Routes["User/UserLoginOutUrl"] = Logout;
+            m_Routes["HouseModel/Home2DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
+            m_Routes["HouseModel/Home3DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
         }
 
         public Reply Answer(Request request)

@@ -23,7 +23,7 @@ namespace Security.Tests
     {
         const string kLogin = "LoginCanvas(Clone)/";
         ProgramRoot m_Root;
-        Server.ServerHost m_Server;
+        internal Server.ServerHost m_Server;
 
         void Start(string versions = null)
         {
@@ -44,7 +44,7 @@ namespace Security.Tests
         }
 
         // Frames until done, the replies from the server taking the time they take (10 s at most).
-        static void RunUntil(Func<bool> done)
+        internal static void RunUntil(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
             while (!done() && !EngineHost.HasQuit && clock.ElapsedMilliseconds < 10000)
@@ -55,7 +55,7 @@ namespace Security.Tests
             Assert.True(done());
         }
 
-        static string State()
+        internal static string State()
         {
             return TSingleton<StateManager>.Instance().GetCurState()?.GetType().Name;
         }
@@ -68,20 +68,20 @@ namespace Security.Tests
             return t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(single, null);
         }
 
-        static bool Shown<T>() where T : ViewPresenter
+        internal static bool Shown<T>() where T : ViewPresenter
         {
             return TSingleton<UIController>.Instance().IsViewVisible<T>();
         }
 
         // Up to the login view, its widgets awake and bound.
-        void ToLogin()
+        internal void ToLogin()
         {
             Start();
             RunUntil(() => State() == "LoginState" && Shown<LoginView>());
             EngineHost.RunFrames(2);
         }
 
-        void LogIn(string user, string password)
+        internal void LogIn(string user, string password)
         {
             EngineHost.Type(kLogin + "NameFed", user);
             EngineHost.Type(kLogin + "PwdFed", password);

@@ -72,6 +72,8 @@ namespace UnityEngine
             Lifecycle.RunUpdate();
             Coroutines.Run(false);
             Invokes.Run();
+            // What was enabled during Update or a coroutine starts before the frame's LateUpdate.
+            Lifecycle.RunStarts();
             Lifecycle.RunLateUpdate();
             Lifecycle.RunOnGUI();
             Coroutines.Run(true);

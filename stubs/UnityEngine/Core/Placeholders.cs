@@ -66,7 +66,9 @@ namespace UnityEngine
                         f.SetValue(c, ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
                         continue;
                     }
-                    if (!Copier.IsSerialized(f) || !(ft == typeof(GameObject) || MayInvent(ft) || typeof(Transform).IsAssignableFrom(ft)))
+                    bool invent = ft == typeof(GameObject) || MayInvent(ft) || typeof(Transform).IsAssignableFrom(ft);
+                    // The program's own component is never made, but the one a prefab file put on the child named after the field is bound.
+                    if (!Copier.IsSerialized(f) || !(invent || typeof(Component).IsAssignableFrom(ft)))
                         continue;
                     if (!Object.IsNull(f.GetValue(c) as Object))
                         continue;
@@ -79,6 +81,8 @@ namespace UnityEngine
                             break;
                         }
                     }
+                    if (child == null && !invent)
+                        continue;
                     if (child == null)
                         child = MakeChild(c.transform, f.Name);
                     object value = ft == typeof(GameObject) ? child : (object)child.GetComponent(ft);
