@@ -25,7 +25,7 @@ namespace Player
                 if (args[i] == "--scene")
                     scene = args[i + 1];
             }
-            EngineHost.SetScreenSize(1280, 720);
+            EngineHost.SetScreenSize(1920, 1080);
             string missing = MakeScene(scene);
             if (missing != null)
                 Console.WriteLine("No game loop in the build: " + missing + " is not compiled yet.");

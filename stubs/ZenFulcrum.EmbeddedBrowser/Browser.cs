@@ -1,5 +1,6 @@
 // Embedded browser stand-in: Browser renders nothing; a page "loads" on the next frame it is active, and the
-// host calls the registered global functions as the page would (HostCall).
+// host calls the registered global functions as the page would (HostCall). Loads and the program's calls to
+// the page are printed.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -108,6 +109,7 @@ namespace ZenFulcrum.EmbeddedBrowser
             m_bLoadPending = false;
             m_bLoaded = true;
             m_LoadSeq = ++s_LastLoad;
+            Console.WriteLine("Page loaded: " + m_Url);
             var status = new Dictionary<string, JSONNode>();
             status["status"] = 200;
             status["url"] = m_Url;
@@ -144,6 +146,7 @@ namespace ZenFulcrum.EmbeddedBrowser
             for (int i = 0; i < arguments.Length; ++i)
                 sb.Append(i > 0 ? "," : "").Append((arguments[i] ?? new JSONNode(null)).AsJSON);
             m_PageCalls.Add(sb.Append(')').ToString());
+            Console.WriteLine("Page call: " + sb);
             // The page defines no functions, so each call answers undefined.
             return new Promise<JSONNode>(new JSONNode(null));
         }

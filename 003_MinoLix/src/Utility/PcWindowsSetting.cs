@@ -4,8 +4,8 @@ using UnityEngine;
 namespace MinoLix.Utility
 {
     /// <summary>
-    /// The program's desktop window. There is no desktop here: the screen is the engine's, with no
-    /// task bar or caption, and the title is only kept.
+    /// The program's desktop window. The desktop is the engine's screen, with no task bar or
+    /// caption, and the title is only kept.
     /// </summary>
     public static class PcWindowsSetting
     {
@@ -21,7 +21,7 @@ namespace MinoLix.Utility
 
         public static Vector2 GetScreenSize()
         {
-            return new Vector2(Screen.width, Screen.height);
+            return new Vector2(Screen.currentResolution.width, Screen.currentResolution.height);
         }
 
         public static int GetTaskMenuHeight()

@@ -86,8 +86,10 @@ namespace UnityEngine
                 RunFrame();
         }
 
+        // The desktop, and a window that fills it until the program sizes its own.
         public static void SetScreenSize(int w, int h)
         {
+            Screen.currentResolution = new Resolution { width = w, height = h };
             Screen.s_Width = w;
             Screen.s_Height = h;
         }

@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Screen, sized by EngineHost.
+// Engine stand-in: UnityEngine.Screen (the window) and its desktop, sized by EngineHost.
 namespace UnityEngine
 {
     public enum FullScreenMode
@@ -26,12 +26,24 @@ namespace UnityEngine
 
         public static bool fullScreen { get; set; }
 
+        // The desktop's size, which a windowed program's own SetResolution leaves as it is.
+        public static Resolution currentResolution { get; internal set; } = new Resolution { width = 1280, height = 720 };
+
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
         {
             s_Width = width;
             s_Height = height;
             fullScreen = fullscreenMode != FullScreenMode.Windowed;
+            // The window is the host's: its new size is shown.
+            System.Console.WriteLine("Window: " + width + "x" + height);
         }
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+
+        public int height { get; set; }
     }
 
     public enum CursorMode
