@@ -44,7 +44,7 @@ namespace Security.Tests
         }
 
         // Frames until done, the replies from the server taking the time they take (10 s at most).
-        static void RunUntil(Func<bool> done)
+        internal static void RunUntil(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
             while (!done() && !EngineHost.HasQuit && clock.ElapsedMilliseconds < 10000)
@@ -55,20 +55,20 @@ namespace Security.Tests
             Assert.True(done());
         }
 
-        static string State()
+        internal static string State()
         {
             return TSingleton<StateManager>.Instance().GetCurState()?.GetType().Name;
         }
 
         // A member of one of the program's internal singletons.
-        static object Call(string type, string method)
+        internal static object Call(string type, string method)
         {
             Type t = typeof(TSingleton<>).Assembly.GetTypes().Single(c => c.FullName == type);
             object single = typeof(TSingleton<>).MakeGenericType(t).GetMethod("Instance").Invoke(null, null);
             return t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(single, null);
         }
 
-        static bool Shown<T>() where T : ViewPresenter
+        internal static bool Shown<T>() where T : ViewPresenter
         {
             return TSingleton<UIController>.Instance().IsViewVisible<T>();
         }

@@ -27,6 +27,17 @@ namespace Security.Tests
             ForgetSingletons();
         }
 
+        /// <summary>
+        /// The program started again on the same data root: the scene, the singletons and the
+        /// settings it keeps in statics are gone, its files stay.
+        /// </summary>
+        public void Restart()
+        {
+            EngineHost.Shutdown();
+            EngineHost.Reset();
+            ForgetSingletons();
+        }
+
         public void Dispose()
         {
             EngineHost.Shutdown();
@@ -47,6 +58,7 @@ namespace Security.Tests
 
         static void ForgetSingletons()
         {
+            ForgetSettings();
             foreach (Type t in typeof(TSingleton<>).Assembly.GetTypes())
             {
                 for (Type b = t.BaseType; b != null; b = b.BaseType)
@@ -55,6 +67,22 @@ namespace Security.Tests
                         b.GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 }
             }
+        }
+
+        // The user's settings that DefaultProperty keeps in statics once read: back to not read.
+        static void ForgetSettings()
+        {
+            foreach (string name in new[] { "s_strUnit", "s_strResolution", "s_strResolutionList", "s_strAutoSaveInterval", "s_strIsOpenAutoSave", "s_strIgnoreLayerCollision", "s_fRender_Model" })
+                Setting(name).SetValue(null, "");
+            Setting("n_defaultFov").SetValue(null, 0);
+            Setting("lst_vResolution").SetValue(null, null);
+            foreach (string name in new[] { "s_appInit_State", "s_fRender_MeshLevel", "s_presetMeshLevel" })
+                Setting(name).SetValue(null, -1);
+        }
+
+        static FieldInfo Setting(string name)
+        {
+            return typeof(MinoLix.Game.DefaultProperty).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
         }
 
         static void CopyDir(string from, string to)
