@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]" (a reference's value is a path under the prefab).
+// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,8 +46,7 @@ namespace UnityEngine
 
         // A blank prefab, laid out by a RectTransform under Prefab/UI/. A line of its file puts the component
         // of that full type name on the prefab or on the child (made if missing; UnityEngine.GameObject is the
-        // object itself) and sets its fields as a saved prefab does (numbers, true/false, x,y, a path under
-        // the prefab for a reference).
+        // object itself) and sets its fields as a saved prefab does (numbers, true/false, x,y).
         static GameObject Prefab(string path, string name)
         {
             GameObject go = Placeholders.MakeAsset(name);
@@ -70,7 +69,11 @@ namespace UnityEngine
                     throw new TypeLoadException(file + ": no type " + words[0]);
                 object o = target;
                 if (t != typeof(GameObject))
-                    o = Lifecycle.AddComponent(target, t, false);
+                {
+                    Component c = Lifecycle.AddComponent(target, t, false);
+                    Placeholders.Fill(c);
+                    o = c;
+                }
                 for (int i = 1; i < words.Length; ++i)
                 {
                     string[] kv = words[i].Split('=');
@@ -79,23 +82,14 @@ namespace UnityEngine
                         f = ot.GetField(kv[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     if (f == null)
                         throw new MissingFieldException(file + ": no field " + kv[0] + " in " + t);
-                    f.SetValue(o, Value(f.FieldType, kv[1], go));
+                    f.SetValue(o, Value(f.FieldType, kv[1]));
                 }
-                // The references the line leaves unset are blanks, as on any placeholder.
-                if (o is Component c)
-                    Placeholders.Fill(c);
             }
             return go;
         }
 
-        static object Value(Type type, string text, GameObject root)
+        static object Value(Type type, string text)
         {
-            // A reference is the path of an object under the prefab.
-            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-            {
-                GameObject child = root.transform.Find(text).gameObject;
-                return type == typeof(GameObject) ? child : (object)child.GetComponent(type);
-            }
             if (type != typeof(Vector2))
                 return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
             string[] xy = text.Split(',');
