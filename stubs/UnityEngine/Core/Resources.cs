@@ -71,7 +71,6 @@ namespace UnityEngine
                 if (t != typeof(GameObject))
                 {
                     Component c = Lifecycle.AddComponent(target, t, false);
-                    Placeholders.Fill(c);
                     o = c;
                 }
                 for (int i = 1; i < words.Length; ++i)
@@ -84,6 +83,10 @@ namespace UnityEngine
                         throw new MissingFieldException(file + ": no field " + kv[0] + " in " + t);
                     f.SetValue(o, Value(f.FieldType, kv[1], go));
                 }
+                // Blanks only for the references the line leaves unset, so that none stands beside an
+                // object the line names.
+                if (o is Component made)
+                    Placeholders.Fill(made);
             }
             return go;
         }
