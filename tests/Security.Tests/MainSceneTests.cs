@@ -61,7 +61,7 @@ namespace Security.Tests
         }
 
         // A member of one of the program's internal singletons.
-        static object Call(string type, string method)
+        internal static object Call(string type, string method)
         {
             Type t = typeof(TSingleton<>).Assembly.GetTypes().Single(c => c.FullName == type);
             object single = typeof(TSingleton<>).MakeGenericType(t).GetMethod("Instance").Invoke(null, null);
