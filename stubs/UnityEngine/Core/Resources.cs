@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]".
+// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]" (a reference's value is the path of its object in the prefab).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -82,10 +82,33 @@ namespace UnityEngine
                         f = ot.GetField(kv[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     if (f == null)
                         throw new MissingFieldException(file + ": no field " + kv[0] + " in " + t);
-                    f.SetValue(o, Value(f.FieldType, kv[1]));
+                    f.SetValue(o, Value(f.FieldType, kv[1], go));
                 }
             }
             return go;
+        }
+
+        // A reference field (an object, or an array or list of them) names its objects by their paths in
+        // the prefab, comma-separated; a component type takes that component of the object.
+        static object Value(Type type, string text, GameObject prefab)
+        {
+            bool list = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
+            Type element = type.IsArray ? type.GetElementType() : list ? type.GetGenericArguments()[0] : type;
+            if (!typeof(Object).IsAssignableFrom(element))
+                return Value(type, text);
+            var found = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+            foreach (string path in text.Split(','))
+            {
+                GameObject target = prefab.transform.Find(path).gameObject;
+                found.Add(element == typeof(GameObject) ? target : (object)target.GetComponent(element));
+            }
+            if (list)
+                return found;
+            if (!type.IsArray)
+                return found[0];
+            Array array = Array.CreateInstance(element, found.Count);
+            found.CopyTo(array, 0);
+            return array;
         }
 
         static object Value(Type type, string text)
