@@ -13,6 +13,10 @@ namespace Server
         public string Code = "0";
         public string ContentType = "application/json; charset=utf-8";
         public string Body = "";
+        /// <summary>
+        /// The body's bytes when it isn't text (a picture); else Body is sent.
+        /// </summary>
+        public byte[] Data;
 
         public static Reply Ok(JsonNode data)
         {
@@ -33,6 +37,14 @@ namespace Server
             Reply reply = new Reply();
             reply.ContentType = "text/html; charset=utf-8";
             reply.Body = "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>" + System.Net.WebUtility.HtmlEncode(title) + "</title></head><body></body></html>";
+            return reply;
+        }
+
+        public static Reply Picture(string path)
+        {
+            Reply reply = new Reply();
+            reply.ContentType = path.EndsWith(".png") ? "image/png" : "image/jpeg";
+            reply.Data = System.IO.File.ReadAllBytes(path);
             return reply;
         }
 

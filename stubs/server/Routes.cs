@@ -57,12 +57,32 @@ namespace Server
             {
                 return Reply.Html(request.Route.Substring("Page/".Length));
             }
+            if (request.Route.StartsWith("File/"))
+            {
+                return HeldFile(request.Route.Substring("File/".Length));
+            }
             return Reply.Error("404", "no such route: r=" + request.Route, 404);
         }
 
         private string PageUrl(string name)
         {
             return m_Host.Prefix + "?r=Page/" + name;
+        }
+
+        // A file the stand-in holds in its data folder (a user's avatar), by its plain name.
+        private string FileUrl(string name)
+        {
+            return name == "" ? "" : m_Host.Prefix + "?r=File/" + name;
+        }
+
+        private Reply HeldFile(string name)
+        {
+            string path = Path.Combine(m_Host.DataDir, Path.GetFileName(name));
+            if (name != Path.GetFileName(name) || !File.Exists(path))
+            {
+                return Reply.Error("404", "no such file: " + name, 404);
+            }
+            return Reply.Picture(path);
         }
 
         private Reply WithUser(Request request, Func<Account, Reply> answer)
@@ -152,7 +172,7 @@ namespace Server
                 ["company_id"] = account.CompanyId.ToString(),
                 ["admin"] = account.Admin.ToString(),
                 ["official"] = account.Official.ToString(),
-                ["avatar"] = account.Avatar,
+                ["avatar"] = FileUrl(account.Avatar),
                 ["logo"] = account.Logo
             });
         }
