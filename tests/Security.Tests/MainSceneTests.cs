@@ -21,20 +21,27 @@ namespace Security.Tests
     /// </summary>
     public sealed class MainSceneTests : IDisposable
     {
-        const string kLogin = "LoginCanvas(Clone)/";
+        internal const string kLogin = "LoginCanvas(Clone)/";
         ProgramRoot m_Root;
         Server.ServerHost m_Server;
 
         void Start(string versions = null)
         {
             m_Root = new ProgramRoot();
-            string data = Path.Combine(m_Root.Path, "server");
+            m_Server = StartServer(m_Root, versions);
+            Assert.Null(Player.Program.MakeScene("main"));
+        }
+
+        // The server stand-in with its data files in a folder of the root.
+        internal static Server.ServerHost StartServer(ProgramRoot root, string versions = null)
+        {
+            string data = Path.Combine(root.Path, "server");
             Directory.CreateDirectory(data);
-            File.Copy(Path.Combine(m_Root.Tree, "stubs", "server", "users.json"), Path.Combine(data, "users.json"));
+            foreach (string file in new[] { "users.json", "avatar.png" })
+                File.Copy(Path.Combine(root.Tree, "stubs", "server", file), Path.Combine(data, file));
             if (versions != null)
                 File.WriteAllText(Path.Combine(data, "versions.json"), versions);
-            m_Server = Server.Program.Start(Server.Program.DefaultPrefix, data);
-            Assert.Null(Player.Program.MakeScene("main"));
+            return Server.Program.Start(Server.Program.DefaultPrefix, data);
         }
 
         public void Dispose()
@@ -44,7 +51,7 @@ namespace Security.Tests
         }
 
         // Frames until done, the replies from the server taking the time they take (10 s at most).
-        static void RunUntil(Func<bool> done)
+        internal static void RunUntil(Func<bool> done)
         {
             var clock = Stopwatch.StartNew();
             while (!done() && !EngineHost.HasQuit && clock.ElapsedMilliseconds < 10000)
@@ -55,20 +62,20 @@ namespace Security.Tests
             Assert.True(done());
         }
 
-        static string State()
+        internal static string State()
         {
             return TSingleton<StateManager>.Instance().GetCurState()?.GetType().Name;
         }
 
         // A member of one of the program's internal singletons.
-        static object Call(string type, string method)
+        internal static object Call(string type, string method)
         {
             Type t = typeof(TSingleton<>).Assembly.GetTypes().Single(c => c.FullName == type);
             object single = typeof(TSingleton<>).MakeGenericType(t).GetMethod("Instance").Invoke(null, null);
             return t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes).Invoke(single, null);
         }
 
-        static bool Shown<T>() where T : ViewPresenter
+        internal static bool Shown<T>() where T : ViewPresenter
         {
             return TSingleton<UIController>.Instance().IsViewVisible<T>();
         }
@@ -81,7 +88,7 @@ namespace Security.Tests
             EngineHost.RunFrames(2);
         }
 
-        void LogIn(string user, string password)
+        internal static void LogIn(string user, string password)
         {
             EngineHost.Type(kLogin + "NameFed", user);
             EngineHost.Type(kLogin + "PwdFed", password);
@@ -112,7 +119,7 @@ namespace Security.Tests
             Assert.True(File.Exists(Path.Combine(m_Root.Path, "UserData", "1001", "huanwuvr.db")));
         }
 
-        static string Text(string path)
+        internal static string Text(string path)
         {
             return EngineHost.Find(path).GetComponent<Text>().text;
         }

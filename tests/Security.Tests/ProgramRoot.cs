@@ -37,6 +37,18 @@ namespace Security.Tests
                 Directory.Delete(Path, true);
         }
 
+        /// <summary>
+        /// The program's next start on the same files: it shuts down through its own exit and every
+        /// singleton is made again.
+        /// </summary>
+        public void Restart()
+        {
+            EngineHost.Shutdown();
+            EngineHost.Reset();
+            EngineHost.SetScreenSize(1280, 720);
+            ForgetSingletons();
+        }
+
         void SetPaths(string root, string writable)
         {
             EngineHost.DataRoot = root;

@@ -70,9 +70,7 @@ namespace UnityEngine
                 object o = target;
                 if (t != typeof(GameObject))
                 {
-                    Component c = Lifecycle.AddComponent(target, t, false);
-                    Placeholders.Fill(c);
-                    o = c;
+                    o = Lifecycle.AddComponent(target, t, false);
                 }
                 for (int i = 1; i < words.Length; ++i)
                 {
@@ -84,6 +82,9 @@ namespace UnityEngine
                         throw new MissingFieldException(file + ": no field " + kv[0] + " in " + t);
                     f.SetValue(o, Value(f.FieldType, kv[1], go));
                 }
+                // The references the line leaves unset get their placeholders.
+                if (o is Component component)
+                    Placeholders.Fill(component);
             }
             return go;
         }
