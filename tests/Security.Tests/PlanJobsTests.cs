@@ -43,7 +43,7 @@ namespace Security.Tests
         void NewHouse()
         {
             m_Scene.ToLogin();
-            m_Scene.LogIn("demo", "secret");
+            MainSceneTests.LogIn("demo", "secret");
             MainSceneTests.RunUntil(() => MainSceneTests.State() == "DeskTopState" && MainSceneTests.Shown<MinoLix.WebPage.DesignNavWebView>());
             EngineHost.RunFrames(2);
             Line("js MH_CreateHouseModel []");
