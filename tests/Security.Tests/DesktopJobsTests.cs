@@ -29,18 +29,13 @@ namespace Security.Tests
             if (m_Root == null)
             {
                 m_Root = new ProgramRoot();
-                string data = Path.Combine(m_Root.Path, "server");
-                Directory.CreateDirectory(data);
-                File.Copy(Path.Combine(m_Root.Tree, "stubs", "server", "users.json"), Path.Combine(data, "users.json"));
-                m_Server = Server.Program.Start(Server.Program.DefaultPrefix, data);
+                m_Server = StartServer(m_Root, null);
             }
             EngineHost.SetScreenSize(1920, 1080);
             Assert.Null(Player.Program.MakeScene("main"));
             RunUntil(() => State() == "LoginState" && Shown<MinoLix.LoginUI.LoginView>());
             EngineHost.RunFrames(2);
-            EngineHost.Type("LoginCanvas(Clone)/NameFed", "demo");
-            EngineHost.Type("LoginCanvas(Clone)/PwdFed", "secret");
-            EngineHost.Click("LoginCanvas(Clone)/LoginBtn");
+            LogIn("demo", "secret");
             RunUntil(() => State() == "DeskTopState" && Shown<MainBarView>());
             EngineHost.RunFrames(2);
         }

@@ -27,17 +27,6 @@ namespace Security.Tests
             ForgetSingletons();
         }
 
-        /// <summary>
-        /// The program started again on the same data root: the scene, the singletons and the
-        /// settings it keeps in statics are gone, its files stay.
-        /// </summary>
-        public void Restart()
-        {
-            EngineHost.Shutdown();
-            EngineHost.Reset();
-            ForgetSingletons();
-        }
-
         public void Dispose()
         {
             EngineHost.Shutdown();
@@ -46,6 +35,18 @@ namespace Security.Tests
             SetPaths(Tree, "");
             if (Directory.Exists(Path))
                 Directory.Delete(Path, true);
+        }
+
+        /// <summary>
+        /// The program's next start on the same files: it shuts down through its own exit and every
+        /// singleton is made again.
+        /// </summary>
+        public void Restart()
+        {
+            EngineHost.Shutdown();
+            EngineHost.Reset();
+            EngineHost.SetScreenSize(1280, 720);
+            ForgetSingletons();
         }
 
         void SetPaths(string root, string writable)
