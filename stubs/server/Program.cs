@@ -10,7 +10,7 @@ namespace Server
         public const string DefaultPrefix = "http://127.0.0.1:18765/";
 
         /// <summary>
-        /// Serves at prefix (loopback only). dataDir holds users.json and, optionally,
+        /// Serves at prefix (loopback only). dataDir holds users.json, catalogue/ and, optionally,
         /// versions.json; what is kept goes to storeDir (default dataDir/store).
         /// </summary>
         public static ServerHost Start(string prefix, string dataDir, string storeDir = null)

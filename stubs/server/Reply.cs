@@ -13,6 +13,10 @@ namespace Server
         public string Code = "0";
         public string ContentType = "application/json; charset=utf-8";
         public string Body = "";
+        /// <summary>
+        /// A file's bytes, sent instead of Body when set.
+        /// </summary>
+        public byte[] Data;
 
         public static Reply Ok(JsonNode data)
         {

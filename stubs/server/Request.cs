@@ -21,6 +21,7 @@ namespace Server
     {
         public string Method;
         public string Route = "";
+        public string UrlPath = "/";
         public string Token = "";
         public Dictionary<string, string> Query = new Dictionary<string, string>();
         public Dictionary<string, string> Fields = new Dictionary<string, string>();
@@ -51,6 +52,7 @@ namespace Server
                 }
             }
             request.Route = request.Get("r");
+            request.UrlPath = http.Url.AbsolutePath;
             request.Token = ReadToken(http.Headers["Authorization"]);
 
             byte[] body;

@@ -29,6 +29,7 @@ namespace Server
 
         private readonly ServerHost m_Host;
         private readonly Dictionary<string, Func<Request, Reply>> m_Routes = new Dictionary<string, Func<Request, Reply>>();
+        private readonly Catalogue m_Catalogue;
 
         public Routes(ServerHost host)
         {
@@ -46,6 +47,11 @@ namespace Server
             m_Routes["User/UserLoginOutUrl"] = Logout;
             m_Routes["HouseModel/Home2DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
             m_Routes["HouseModel/Home3DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
+            m_Catalogue = new Catalogue(host);
+            m_Routes["Resources/ResourceDetails"] = m_Catalogue.Details;
+            m_Routes["Resources/ResourcesInfoById"] = m_Catalogue.DetailsByGoodsId;
+            m_Routes["MapId/MapIdUrl"] = m_Catalogue.MapIdUrl;
+            m_Routes["GoodsInfo/GoodsInfoDetail"] = m_Catalogue.GoodsInfo;
         }
 
         public Reply Answer(Request request)
@@ -58,6 +64,10 @@ namespace Server
             if (request.Route.StartsWith("Page/"))
             {
                 return Reply.Html(request.Route.Substring("Page/".Length));
+            }
+            if (request.Route == "" && m_Catalogue.File(request) is Reply file)
+            {
+                return file;
             }
             return Reply.Error("404", "no such route: r=" + request.Route, 404);
         }

@@ -113,13 +113,13 @@ namespace Server
             {
                 lock (log)
                 {
-                    log.WriteLine("server: " + context.Request.HttpMethod + " " + (request?.Route ?? context.Request.RawUrl) + " -> " + reply.Status + " " + reply.Code);
+                    log.WriteLine("server: " + context.Request.HttpMethod + " " + (string.IsNullOrEmpty(request?.Route) ? context.Request.RawUrl : request.Route) + " -> " + reply.Status + " " + reply.Code);
                 }
             }
 
             try
             {
-                byte[] body = Encoding.UTF8.GetBytes(reply.Body);
+                byte[] body = reply.Data ?? Encoding.UTF8.GetBytes(reply.Body);
                 context.Response.StatusCode = reply.Status;
                 context.Response.ContentType = reply.ContentType;
                 context.Response.ContentLength64 = body.Length;

@@ -31,6 +31,7 @@ namespace Security.Tests
             string data = Path.Combine(m_Root.Path, "server");
             Directory.CreateDirectory(data);
             File.Copy(Path.Combine(m_Root.Tree, "stubs", "server", "users.json"), Path.Combine(data, "users.json"));
+            ProgramRoot.CopyDir(Path.Combine(m_Root.Tree, "stubs", "server", "catalogue"), Path.Combine(data, "catalogue"));
             if (versions != null)
                 File.WriteAllText(Path.Combine(data, "versions.json"), versions);
             m_Server = Server.Program.Start(Server.Program.DefaultPrefix, data);

@@ -85,7 +85,7 @@ namespace Security.Tests
             return typeof(MinoLix.Game.DefaultProperty).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
         }
 
-        static void CopyDir(string from, string to)
+        internal static void CopyDir(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string f in Directory.GetFiles(from))

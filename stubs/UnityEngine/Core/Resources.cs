@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]" (a reference's value is the path of its object in the prefab).
+// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]" (a reference's value is the path of its object in the prefab; a mesh's is a box's two corners, a material's its name).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -53,12 +53,19 @@ namespace UnityEngine
             if (path.StartsWith("Prefab/UI/", StringComparison.Ordinal))
                 RectTransform.Replace(go);
             string file = Application.dataPath + "/Resources/" + path + ".prefab";
-            if (!File.Exists(file))
-                return go;
-            foreach (string line in File.ReadAllLines(file))
+            if (File.Exists(file))
+                Read(go, File.ReadAllLines(file), file);
+            return go;
+        }
+
+        // The lines of a prefab file (or of a text asset bundle, see AssetBundle) applied to go in order;
+        // a child path that go lacks is made.
+        internal static void Read(GameObject go, string[] lines, string file)
+        {
+            foreach (string line in lines)
             {
                 int colon = line.IndexOf(':');
-                GameObject target = colon < 0 ? go : go.transform.Find(line.Substring(0, colon).Trim()).gameObject;
+                GameObject target = colon < 0 ? go : Child(go.transform, line.Substring(0, colon).Trim());
                 string[] words = line.Substring(colon + 1).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0)
                     continue;
@@ -85,10 +92,16 @@ namespace UnityEngine
                 }
                 // Blanks only for the references the line leaves unset, so that none stands beside an
                 // object the line names.
-                if (o is Component made)
+                if (o is Component made && go.m_Placeholder)
                     Placeholders.Fill(made);
             }
-            return go;
+        }
+
+        static GameObject Child(Transform t, string path)
+        {
+            foreach (string part in path.Split('/'))
+                t = t.Find(part) ?? Placeholders.MakeChild(t, part).transform;
+            return t.gameObject;
         }
 
         // A reference field (an object, or an array or list of them) names its objects by their paths in
@@ -99,9 +112,16 @@ namespace UnityEngine
             Type element = type.IsArray ? type.GetElementType() : list ? type.GetGenericArguments()[0] : type;
             if (!typeof(Object).IsAssignableFrom(element))
                 return Value(type, text);
+            if (element == typeof(Mesh))
+                return Box(text);
             var found = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
             foreach (string path in text.Split(','))
             {
+                if (element == typeof(Material))
+                {
+                    found.Add(MakeMaterial(path));
+                    continue;
+                }
                 GameObject target = prefab.transform.Find(path).gameObject;
                 found.Add(element == typeof(GameObject) ? target : (object)target.GetComponent(element));
             }
@@ -112,6 +132,20 @@ namespace UnityEngine
             Array array = Array.CreateInstance(element, found.Count);
             found.CopyTo(array, 0);
             return array;
+        }
+
+        // A mesh no prefab path holds: "x0,y0,z0,x1,y1,z1" is the box between those two corners.
+        static Mesh Box(string text)
+        {
+            string[] n = text.Split(',');
+            Func<int, float> at = i => float.Parse(n[i], CultureInfo.InvariantCulture);
+            return Primitives.Box(new Vector3(at(0), at(1), at(2)), new Vector3(at(3), at(4), at(5)));
+        }
+
+        // A material no prefab path holds: named by the text, its texture a blank of that name (art is not written).
+        static Material MakeMaterial(string name)
+        {
+            return new Material(Shader.Find("Standard")) { name = name, mainTexture = new Texture2D(1, 1) { name = name } };
         }
 
         static object Value(Type type, string text)
