@@ -142,13 +142,16 @@ namespace Player
                         EngineHost.Select(words[1], int.Parse(words[2], CultureInfo.InvariantCulture));
                         break;
                     case "key":
-                        EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+                        // A combination such as LeftControl+Z: the keys go down together.
+                        foreach (string key in words[1].Split('+'))
+                            EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), key, true));
                         break;
                     case "mouse":
                         string[] m = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
                         EngineHost.SetMouse(float.Parse(m[1], CultureInfo.InvariantCulture), float.Parse(m[2], CultureInfo.InvariantCulture));
+                        // The button as the engine numbers it: 0 left (the default), 1 right, 2 middle.
                         if (m.Length > 3)
-                            EngineHost.SetMouseButton(0, m[3] == "down");
+                            EngineHost.SetMouseButton(m.Length > 4 ? int.Parse(m[4], CultureInfo.InvariantCulture) : 0, m[3] == "down");
                         break;
                     case "js":
                         if (!ZenFulcrum.EmbeddedBrowser.Browser.HostCall(words[1], words.Length > 2 ? words[2] : "[]"))
@@ -208,9 +211,12 @@ namespace Player
                 foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
                     if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("Camera", StringComparison.Ordinal)
-                        && f.GetValue(c) is GameObject camera && camera.GetComponent<Camera>() == null)
+                        && f.GetValue(c) is GameObject camera)
                     {
-                        camera.AddComponent<Camera>();
+                        if (camera.GetComponent<Camera>() == null)
+                            camera.AddComponent<Camera>();
+                        // The scene's view cameras carry the program's CameraRender, which draws the views after the camera renders.
+                        camera.AddComponent(s_Program.GetType("MinoLix.Game.CameraRender"));
                     }
                 }
             }

@@ -144,7 +144,8 @@ namespace MinoLix.Draw2D
 
         public bool PositionChanged { get; set; }
 
-        public List<float> LstWallExtents;
+        // The wall thicknesses that the line and rectangle tools offer; the first is the default.
+        public List<float> LstWallExtents = new List<float> { Game.DefaultProperty.WALL_THICKNESS };
         int m_WallThicknessindex;
         public int WallThicknessIndex
         {

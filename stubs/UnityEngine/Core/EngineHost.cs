@@ -75,6 +75,7 @@ namespace UnityEngine
             // What was enabled during Update or a coroutine starts before the frame's LateUpdate.
             Lifecycle.RunStarts();
             Lifecycle.RunLateUpdate();
+            Lifecycle.RunPostRender();
             Lifecycle.RunOnGUI();
             Coroutines.Run(true);
             Lifecycle.RunDestroyQueue();
@@ -133,31 +134,32 @@ namespace UnityEngine
             return new GameObject(name) { m_Placeholder = true };
         }
 
-        // The object at "Root/Child/Sub", inactive ones included.
+        // The object at "Root/Child/Sub", inactive ones included; "Name[2]" is the third object of that name there.
         public static GameObject Find(string path)
         {
             if (string.IsNullOrEmpty(path))
                 return null;
-            string[] parts = path.Trim('/').Split('/');
+            var roots = new List<Transform>();
             foreach (GameObject root in Lifecycle.s_Roots.ToArray())
-            {
-                GameObject found = Walk(root.m_Transform, parts, 0);
-                if (found != null)
-                    return found;
-            }
-            return null;
+                roots.Add(root.m_Transform);
+            return Walk(roots, path.Trim('/').Split('/'), 0);
         }
 
-        static GameObject Walk(Transform t, string[] parts, int i)
+        static GameObject Walk(List<Transform> level, string[] parts, int i)
         {
-            if (t.m_GameObject.name != parts[i])
-                return null;
-            if (i == parts.Length - 1)
-                return t.m_GameObject;
-            foreach (Transform c in t.m_Children.ToArray())
+            string name = parts[i];
+            int open = name.EndsWith("]", StringComparison.Ordinal) ? name.LastIndexOf('[') : -1;
+            int nth = -1;
+            if (open > 0 && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out nth))
+                name = name.Substring(0, open);
+            else
+                nth = -1;
+            foreach (Transform t in level.ToArray())
             {
-                GameObject found = Walk(c, parts, i + 1);
-                if (found != null)
+                if (t.m_GameObject.name != name || (nth > 0 && nth-- > 0))
+                    continue;
+                GameObject found = i == parts.Length - 1 ? t.m_GameObject : Walk(t.m_Children, parts, i + 1);
+                if (found != null || nth == 0)
                     return found;
             }
             return null;

@@ -204,6 +204,18 @@ namespace UnityEngine
             }
         }
 
+        // Each enabled camera renders (drawing nothing), then calls OnPostRender of the behaviours beside it.
+        internal static void RunPostRender()
+        {
+            foreach (Behaviour b in s_PerFrame.ToArray())
+            {
+                System.Reflection.MethodInfo post = Messages.For(b.GetType()).OnPostRender;
+                Camera camera = b.m_GameObject?.Own<Camera>();
+                if (post != null && b.m_EnabledCalled && b.m_Started && !b.m_Destroyed && camera != null && camera.isActiveAndEnabled)
+                    Messages.Call(b, post);
+            }
+        }
+
         internal static void QueueDestroy(Object obj)
         {
             if (!s_DestroyQueue.Contains(obj))

@@ -18,13 +18,14 @@ namespace UnityEngine
         public MethodInfo Update;
         public MethodInfo LateUpdate;
         public MethodInfo OnGUI;
+        public MethodInfo OnPostRender;
         public MethodInfo OnDisable;
         public MethodInfo OnDestroy;
         public MethodInfo OnApplicationQuit;
 
         public bool PerFrame
         {
-            get { return Update != null || LateUpdate != null || OnGUI != null; }
+            get { return Update != null || LateUpdate != null || OnGUI != null || OnPostRender != null; }
         }
 
         public static Messages For(Type type)
@@ -41,6 +42,7 @@ namespace UnityEngine
                         Update = Find(type, "Update"),
                         LateUpdate = Find(type, "LateUpdate"),
                         OnGUI = Find(type, "OnGUI"),
+                        OnPostRender = Find(type, "OnPostRender"),
                         OnDisable = Find(type, "OnDisable"),
                         OnDestroy = Find(type, "OnDestroy"),
                         OnApplicationQuit = Find(type, "OnApplicationQuit")

@@ -39,6 +39,9 @@ namespace UnityEngine
                 Object made = systemTypeInstance == typeof(GameObject) ? Prefab(path, name) : Blank(systemTypeInstance, name);
                 if (made != null)
                     made.name = name;
+                // A material asset always has a shader; the blank one has the Standard shader it is taken to have.
+                if (made is Material material && material.shader == null)
+                    material.shader = Shader.Find("Standard");
                 s_Loaded[key] = made;
                 return made;
             }
@@ -46,7 +49,7 @@ namespace UnityEngine
 
         // A blank prefab, laid out by a RectTransform under Prefab/UI/. A line of its file puts the component
         // of that full type name on the prefab or on the child (made if missing; UnityEngine.GameObject is the
-        // object itself) and sets its fields as a saved prefab does (numbers, true/false, x,y).
+        // object itself) and sets its fields as a saved prefab does (numbers, true/false, x,y; a|b|c for a list).
         static GameObject Prefab(string path, string name)
         {
             GameObject go = Placeholders.MakeAsset(name);
@@ -90,6 +93,14 @@ namespace UnityEngine
 
         static object Value(Type type, string text)
         {
+            // A list of what is made from text, such as a dropdown's options: the items separated by '|'.
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var list = (System.Collections.IList)Activator.CreateInstance(type);
+                foreach (string item in text.Split('|'))
+                    list.Add(Activator.CreateInstance(type.GetGenericArguments()[0], item));
+                return list;
+            }
             if (type != typeof(Vector2))
                 return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
             string[] xy = text.Split(',');
