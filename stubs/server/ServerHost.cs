@@ -113,7 +113,7 @@ namespace Server
             {
                 lock (log)
                 {
-                    log.WriteLine("server: " + context.Request.HttpMethod + " " + (request?.Route ?? context.Request.RawUrl) + " -> " + reply.Status + " " + reply.Code);
+                    log.WriteLine("server: " + context.Request.HttpMethod + " " + (string.IsNullOrEmpty(request?.Route) ? context.Request.RawUrl : request.Route) + " -> " + reply.Status + " " + reply.Code);
                 }
             }
 

@@ -106,7 +106,7 @@ namespace Security.Tests
             Assert.Equal(1001, Call("MinoLix.Tool.UserHelper", "GetUid"));
             // MainBar shows the picture the server holds for the user.
             RunUntil(() => EngineHost.Find("MainBarCanvas(Clone)/m_Avatar").GetComponent<Image>().overrideSprite != null);
-            Assert.Equal(new FileInfo(Path.Combine(m_Root.Tree, "stubs", "server", "avatar.png")).Length,
+            Assert.Equal(new FileInfo(Path.Combine(m_Root.Tree, "stubs", "server", "catalogue", "avatar.png")).Length,
                 new FileInfo(Path.Combine(m_Root.Path, "UserData", "1001", "avatar.jpg")).Length);
         }
 

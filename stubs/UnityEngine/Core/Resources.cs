@@ -1,4 +1,4 @@
-// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]" (a reference's value is the path of its object in the prefab).
+// Engine stand-in: UnityEngine.Resources; art is not written, so a load gives a blank placeholder, filled by Assets/Resources/<path>.prefab a line each in order: "[child/path: ]Type [m_field=value ...]" (a reference's value is the path of its object in the prefab; a mesh's is a box's two corners, a material's its name).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -39,6 +39,9 @@ namespace UnityEngine
                 Object made = systemTypeInstance == typeof(GameObject) ? Prefab(path, name) : Blank(systemTypeInstance, name);
                 if (made != null)
                     made.name = name;
+                // A material asset always has a shader; the blank one has the Standard shader it is taken to have.
+                if (made is Material material && material.shader == null)
+                    material.shader = Shader.Find("Standard");
                 s_Loaded[key] = made;
                 return made;
             }
@@ -46,19 +49,26 @@ namespace UnityEngine
 
         // A blank prefab, laid out by a RectTransform under Prefab/UI/. A line of its file puts the component
         // of that full type name on the prefab or on the child (made if missing; UnityEngine.GameObject is the
-        // object itself) and sets its fields as a saved prefab does (numbers, true/false, x,y).
+        // object itself) and sets its fields as a saved prefab does (numbers, true/false, x,y; a|b|c for a list).
         static GameObject Prefab(string path, string name)
         {
             GameObject go = Placeholders.MakeAsset(name);
             if (path.StartsWith("Prefab/UI/", StringComparison.Ordinal))
                 RectTransform.Replace(go);
             string file = Application.dataPath + "/Resources/" + path + ".prefab";
-            if (!File.Exists(file))
-                return go;
-            foreach (string line in File.ReadAllLines(file))
+            if (File.Exists(file))
+                Read(go, File.ReadAllLines(file), file);
+            return go;
+        }
+
+        // The lines of a prefab file (or of a text asset bundle, see AssetBundle) applied to go in order;
+        // a child path that go lacks is made.
+        internal static void Read(GameObject go, string[] lines, string file)
+        {
+            foreach (string line in lines)
             {
                 int colon = line.IndexOf(':');
-                GameObject target = colon < 0 ? go : go.transform.Find(line.Substring(0, colon).Trim()).gameObject;
+                GameObject target = colon < 0 ? go : Child(go.transform, line.Substring(0, colon).Trim());
                 string[] words = line.Substring(colon + 1).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
                 if (words.Length == 0)
                     continue;
@@ -70,7 +80,8 @@ namespace UnityEngine
                 object o = target;
                 if (t != typeof(GameObject))
                 {
-                    o = Lifecycle.AddComponent(target, t, false);
+                    Component c = Lifecycle.AddComponent(target, t, false);
+                    o = c;
                 }
                 for (int i = 1; i < words.Length; ++i)
                 {
@@ -82,11 +93,18 @@ namespace UnityEngine
                         throw new MissingFieldException(file + ": no field " + kv[0] + " in " + t);
                     f.SetValue(o, Value(f.FieldType, kv[1], go));
                 }
-                // The references the line leaves unset get their placeholders.
-                if (o is Component component)
-                    Placeholders.Fill(component);
+                // Blanks only for the references the line leaves unset, so that none stands beside an
+                // object the line names.
+                if (o is Component made && go.m_Placeholder)
+                    Placeholders.Fill(made);
             }
-            return go;
+        }
+
+        static GameObject Child(Transform t, string path)
+        {
+            foreach (string part in path.Split('/'))
+                t = t.Find(part) ?? Placeholders.MakeChild(t, part).transform;
+            return t.gameObject;
         }
 
         // A reference field (an object, or an array or list of them) names its objects by their paths in
@@ -97,9 +115,16 @@ namespace UnityEngine
             Type element = type.IsArray ? type.GetElementType() : list ? type.GetGenericArguments()[0] : type;
             if (!typeof(Object).IsAssignableFrom(element))
                 return Value(type, text);
+            if (element == typeof(Mesh))
+                return Box(text);
             var found = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
             foreach (string path in text.Split(','))
             {
+                if (element == typeof(Material))
+                {
+                    found.Add(MakeMaterial(path));
+                    continue;
+                }
                 GameObject target = prefab.transform.Find(path).gameObject;
                 found.Add(element == typeof(GameObject) ? target : (object)target.GetComponent(element));
             }
@@ -112,8 +137,30 @@ namespace UnityEngine
             return array;
         }
 
+        // A mesh no prefab path holds: "x0,y0,z0,x1,y1,z1" is the box between those two corners.
+        static Mesh Box(string text)
+        {
+            string[] n = text.Split(',');
+            Func<int, float> at = i => float.Parse(n[i], CultureInfo.InvariantCulture);
+            return Primitives.Box(new Vector3(at(0), at(1), at(2)), new Vector3(at(3), at(4), at(5)));
+        }
+
+        // A material no prefab path holds: named by the text, its texture a blank of that name (art is not written).
+        static Material MakeMaterial(string name)
+        {
+            return new Material(Shader.Find("Standard")) { name = name, mainTexture = new Texture2D(1, 1) { name = name } };
+        }
+
         static object Value(Type type, string text)
         {
+            // A list of what is made from text, such as a dropdown's options: the items separated by '|'.
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var list = (System.Collections.IList)Activator.CreateInstance(type);
+                foreach (string item in text.Split('|'))
+                    list.Add(Activator.CreateInstance(type.GetGenericArguments()[0], item));
+                return list;
+            }
             if (type != typeof(Vector2))
                 return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
             string[] xy = text.Split(',');
