@@ -148,8 +148,8 @@ namespace Security.Tests
             Keys("Escape", "Escape");
             Assert.Equal(4, CurrentFloor.GetWalls().Count);
             Assert.Single(CurrentFloor.GetRooms());
-            var messages = TSingleton<UIController>.Instance().GetModel<MinoLix.HUD.HUDView, MinoLix.HUD.HUDModel>().TakeMessages(out _, out _);
-            Assert.Contains(messages, m => m.Text == "输入超出限制");
+            // The HUD, the topmost view, shows the message.
+            Assert.Contains("输入超出限制", EngineHost.Find("HUDCanvas(Clone)/m_txtMessage").GetComponent<UnityEngine.UI.Text>().text);
         }
 
         [Fact]
