@@ -46,6 +46,7 @@ namespace Server
             m_Routes["User/UserLoginOutUrl"] = Logout;
             m_Routes["HouseModel/Home2DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
             m_Routes["HouseModel/Home3DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
+            m_Routes["Address/AddressPidInfoUrl"] = Addresses;
         }
 
         public Reply Answer(Request request)
@@ -157,6 +158,26 @@ namespace Server
                 ["avatar"] = account.Avatar,
                 ["logo"] = account.Logo
             });
+        }
+
+        // addresses.json (the data dir's, else the one beside the server): [{"id", "pid", "name"}],
+        // pid "0" for a province. The reply lists the places under the asked pid.
+        private Reply Addresses(Request request)
+        {
+            string path = Path.Combine(m_Host.DataDir, "addresses.json");
+            if (!File.Exists(path))
+            {
+                path = Path.Combine(AppContext.BaseDirectory, "addresses.json");
+            }
+            JsonArray found = new JsonArray();
+            foreach (JsonNode place in JsonNode.Parse(File.ReadAllText(path)).AsArray())
+            {
+                if ((string)place["pid"] == request.Get("pid"))
+                {
+                    found.Add(new JsonObject { ["id"] = (string)place["id"], ["name"] = (string)place["name"] });
+                }
+            }
+            return Reply.Ok(found);
         }
 
         private Reply PageConfig(Request request)
