@@ -13,6 +13,7 @@ namespace Server
         public string Code = "0";
         public string ContentType = "application/json; charset=utf-8";
         public string Body = "";
+        public byte[] Data;
 
         public static Reply Ok(JsonNode data)
         {
@@ -33,6 +34,14 @@ namespace Server
             Reply reply = new Reply();
             reply.ContentType = "text/html; charset=utf-8";
             reply.Body = "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>" + System.Net.WebUtility.HtmlEncode(title) + "</title></head><body></body></html>";
+            return reply;
+        }
+
+        public static Reply File(byte[] data)
+        {
+            Reply reply = new Reply();
+            reply.ContentType = "application/octet-stream";
+            reply.Data = data;
             return reply;
         }
 

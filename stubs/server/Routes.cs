@@ -47,6 +47,13 @@ namespace Server
             m_Routes["HouseModel/Home2DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
             m_Routes["HouseModel/Home3DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
             m_Routes["Address/AddressPidInfoUrl"] = Addresses;
+            m_Routes["HouseModel/Upload2DImage"] = r => WithUser(r, a => Images(a, r, "image2d"));
+            m_Routes["MyBluePrint/Upload3DImage"] = r => WithUser(r, a => Images(a, r, "image3d"));
+            m_Routes["HouseModel/Upload2DHouse"] = r => WithUser(r, a => Design(a, r, "house2d"));
+            m_Routes["HouseModel/Modify2DHouse"] = r => WithUser(r, a => Design(a, r, "house2d"));
+            m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
+            m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
+            m_Routes["Store/File"] = StoredFile;
         }
 
         public Reply Answer(Request request)
@@ -158,6 +165,36 @@ namespace Server
                 ["avatar"] = account.Avatar,
                 ["logo"] = account.Logo
             });
+        }
+
+        // Each image of img[] kept as its own record; data.url lists their urls in the order sent, and
+        // data.data (handed back with the design) the same list.
+        private Reply Images(Account account, Request request, string kind)
+        {
+            JsonArray urls = new JsonArray();
+            foreach (UploadedFile file in request.Files)
+            {
+                string path = m_Host.Store.Add(account.Uid, kind, new Dictionary<string, string>(), new List<UploadedFile> { file })[file.Field];
+                urls.Add(m_Host.Prefix + "?r=Store/File&file=" + Uri.EscapeDataString(Path.GetRelativePath(m_Host.StoreDir, path)));
+            }
+            return Reply.Ok(new JsonObject { ["url"] = urls, ["data"] = urls.DeepClone() });
+        }
+
+        // A design (its fields and its file) kept under its guid, a new version on each modify; data is the guid.
+        private Reply Design(Account account, Request request, string kind)
+        {
+            m_Host.Store.Add(account.Uid, kind, request.Fields, request.Files);
+            return Reply.Ok(request.Get("guid"));
+        }
+
+        private Reply StoredFile(Request request)
+        {
+            string path = Path.GetFullPath(Path.Combine(m_Host.StoreDir, request.Get("file")));
+            if (!path.StartsWith(Path.GetFullPath(m_Host.StoreDir) + Path.DirectorySeparatorChar) || !File.Exists(path))
+            {
+                return Reply.Error("404", "no such file", 404);
+            }
+            return Reply.File(File.ReadAllBytes(path));
         }
 
         // addresses.json (the data dir's, else the one beside the server): [{"id", "pid", "name"}],

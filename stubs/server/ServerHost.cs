@@ -119,7 +119,7 @@ namespace Server
 
             try
             {
-                byte[] body = Encoding.UTF8.GetBytes(reply.Body);
+                byte[] body = reply.Data ?? Encoding.UTF8.GetBytes(reply.Body);
                 context.Response.StatusCode = reply.Status;
                 context.Response.ContentType = reply.ContentType;
                 context.Response.ContentLength64 = body.Length;

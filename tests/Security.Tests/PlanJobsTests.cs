@@ -17,7 +17,7 @@ namespace Security.Tests
     /// </summary>
     public sealed class PlanJobsTests : IDisposable
     {
-        readonly MainSceneTests m_Scene = new MainSceneTests();
+        internal readonly MainSceneTests m_Scene = new MainSceneTests();
 
         public void Dispose()
         {
@@ -25,7 +25,7 @@ namespace Security.Tests
         }
 
         // A typed line that the start takes without a word back.
-        static void Line(string line)
+        internal static void Line(string line)
         {
             var output = new StringWriter();
             Assert.True(Player.Program.Apply(line, output));
@@ -40,7 +40,7 @@ namespace Security.Tests
         }
 
         // Logged in on the desktop, then a new house from the page's MH_CreateHouseModel.
-        void NewHouse()
+        internal void NewHouse()
         {
             m_Scene.ToLogin();
             m_Scene.LogIn("demo", "secret");

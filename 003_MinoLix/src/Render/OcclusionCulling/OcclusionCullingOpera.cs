@@ -24,7 +24,7 @@ namespace MinoLix.Render.OcclusionCulling
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_Init(IntPtr inst, int width, int height);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-        private static extern void OCC_SetCameraPostion(IntPtr inst, [MarshalAs(UnmanagedType.LPStruct)] Vector3 pos);
+        private static extern void OCC_SetCameraPostion(IntPtr inst, in Vector3 pos);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_SetCameraFov(IntPtr inst, float fov);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
@@ -34,27 +34,27 @@ namespace MinoLix.Render.OcclusionCulling
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_SetCameraFarClip(IntPtr inst, float farClip);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-        private static extern void OCC_SetCameraParentMatrix(IntPtr inst, [MarshalAs(UnmanagedType.LPStruct)] Matrix4x4 matrix);
+        private static extern void OCC_SetCameraParentMatrix(IntPtr inst, in Matrix4x4 matrix);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_AddDBRModel(IntPtr inst, int indexCount, int vertexCount, IntPtr indices, IntPtr vertices,
-                                                   [MarshalAs(UnmanagedType.LPStruct)]Matrix4x4 matrix, [MarshalAs(UnmanagedType.LPStruct)] Vector3 boundCenter,
-                                                   [MarshalAs(UnmanagedType.LPStruct)]Vector3 boundHalfSize);
+                                                   in Matrix4x4 matrix, in Vector3 boundCenter,
+                                                   in Vector3 boundHalfSize);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_DeleteDBRModel(IntPtr inst, int modelIndex);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_DeleteDBRAllModel(IntPtr inst);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_AddAABBModel(IntPtr inst, int indexCount, int vertexCount, IntPtr indices, IntPtr vertices,
-                                                    [MarshalAs(UnmanagedType.LPStruct)]Matrix4x4 matrix, [MarshalAs(UnmanagedType.LPStruct)] Vector3 boundCenter,
-                                                    [MarshalAs(UnmanagedType.LPStruct)] Vector3 boundHalfSize);
+                                                    in Matrix4x4 matrix, in Vector3 boundCenter,
+                                                    in Vector3 boundHalfSize);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_DeleteAABBModel(IntPtr inst, int modelIndex);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_DeleteAABBAllModel(IntPtr inst);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_UpdateAABBModelInfo(IntPtr inst, int modelIndex, IntPtr vertices,
-                                                           [MarshalAs(UnmanagedType.LPStruct)]Matrix4x4 matrix, [MarshalAs(UnmanagedType.LPStruct)] Vector3 boundCenter,
-                                                           [MarshalAs(UnmanagedType.LPStruct)] Vector3 boundHalfSize);
+                                                           in Matrix4x4 matrix, in Vector3 boundCenter,
+                                                           in Vector3 boundHalfSize);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern int OCC_GetAABBModelsCount(IntPtr inst);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
@@ -75,8 +75,8 @@ namespace MinoLix.Render.OcclusionCulling
         private static extern void OCC_DestroyMeshTessJob();
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern void OCC_AddMeshTessJob(int index,int vertexCount, IntPtr vertices, int idxCount, IntPtr indices,
-                                                           [MarshalAs(UnmanagedType.LPStruct)]Matrix4x4 matrix, [MarshalAs(UnmanagedType.LPStruct)] Vector3 boundCenter,
-                                                           [MarshalAs(UnmanagedType.LPStruct)] Vector3 boundHalfSize);
+                                                           in Matrix4x4 matrix, in Vector3 boundCenter,
+                                                           in Vector3 boundHalfSize);
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         private static extern bool OCC_MeshTessComplete();
         [DllImport("OcclusionCullingLibrary", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
