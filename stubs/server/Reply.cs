@@ -40,6 +40,14 @@ namespace Server
             return reply;
         }
 
+        public static Reply File(byte[] data)
+        {
+            Reply reply = new Reply();
+            reply.ContentType = "application/octet-stream";
+            reply.Data = data;
+            return reply;
+        }
+
         private static Reply Json(string code, string msg, JsonNode data, int status)
         {
             JsonObject body = new JsonObject
