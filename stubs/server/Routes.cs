@@ -60,6 +60,8 @@ namespace Server
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["Store/File"] = StoredFile;
+            m_Routes["HouseModel/DetailsInfo"] = r => WithUser(r, a => Details(a, r, "house2d"));
+            m_Routes["MyBluePrint/DetailsInfo"] = r => WithUser(r, a => Details(a, r, "house3d"));
         }
 
         public Reply Answer(Request request)
@@ -195,6 +197,33 @@ namespace Server
         {
             m_Host.Store.Add(account.Uid, kind, request.Fields, request.Files);
             return Reply.Ok(request.Get("guid"));
+        }
+
+        // The design of that guid as last saved: its fields, its pictures (imgs) and the url of its
+        // file; add_time and mdy_time are when its first and last version came in.
+        private Reply Details(Account account, Request request, string kind)
+        {
+            List<Dictionary<string, string>> versions = m_Host.Store.Records(account.Uid, kind).FindAll(d => d.GetValueOrDefault("guid") == request.Get("guid"));
+            if (versions.Count == 0)
+            {
+                return Reply.Error("40001", "数据不存在");
+            }
+            Dictionary<string, string> last = versions[versions.Count - 1];
+            JsonObject data = new JsonObject();
+            foreach (KeyValuePair<string, string> field in last)
+            {
+                data[field.Key] = field.Value;
+            }
+            data["imgs"] = JsonNode.Parse(last.GetValueOrDefault("img", "[]"));
+            data["file"] = StoredUrl(last["file"]);
+            data["add_time"] = new DateTimeOffset(File.GetLastWriteTimeUtc(versions[0]["file"])).ToUnixTimeSeconds().ToString();
+            data["mdy_time"] = new DateTimeOffset(File.GetLastWriteTimeUtc(last["file"])).ToUnixTimeSeconds().ToString();
+            return Reply.Ok(data);
+        }
+
+        private string StoredUrl(string path)
+        {
+            return m_Host.Prefix + "?r=Store/File&file=" + Uri.EscapeDataString(Path.GetRelativePath(m_Host.StoreDir, path));
         }
 
         private Reply StoredFile(Request request)

@@ -48,19 +48,21 @@ static void append(BList *dst, BList *src)
     src->n = src->cap = 0;
 }
 
-/* Newell normal; returns 0 for a degenerate polygon. */
+/* Newell normal; returns 0 for a degenerate polygon: one thinner than bsp_eps (twice its area
+   below its perimeter times bsp_eps), whose normal would be rounding noise. */
 int bsp_plane(BPoly *p)
 {
-    double n[3] = { 0, 0, 0 };
+    double n[3] = { 0, 0, 0 }, per = 0;
     for (int i = 0; i < p->n; i++)
     {
         const double *a = p->v[i].p, *b = p->v[(i + 1) % p->n].p;
         n[0] += (a[1] - b[1]) * (a[2] + b[2]);
         n[1] += (a[2] - b[2]) * (a[0] + b[0]);
         n[2] += (a[0] - b[0]) * (a[1] + b[1]);
+        per += sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[1] - b[1]) * (a[1] - b[1]) + (a[2] - b[2]) * (a[2] - b[2]));
     }
     double len = sqrt(n[0] * n[0] + n[1] * n[1] + n[2] * n[2]);
-    if (len < 1e-12)
+    if (len < 1e-12 || len < per * bsp_eps)
     {
         return 0;
     }
