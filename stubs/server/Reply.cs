@@ -13,6 +13,9 @@ namespace Server
         public string Code = "0";
         public string ContentType = "application/json; charset=utf-8";
         public string Body = "";
+        /// <summary>
+        /// The body's bytes when it isn't text (a picture); else Body is sent.
+        /// </summary>
         public byte[] Data;
 
         public static Reply Ok(JsonNode data)
@@ -37,11 +40,11 @@ namespace Server
             return reply;
         }
 
-        public static Reply File(byte[] data)
+        public static Reply Picture(string path)
         {
             Reply reply = new Reply();
-            reply.ContentType = "application/octet-stream";
-            reply.Data = data;
+            reply.ContentType = path.EndsWith(".png") ? "image/png" : "image/jpeg";
+            reply.Data = System.IO.File.ReadAllBytes(path);
             return reply;
         }
 
