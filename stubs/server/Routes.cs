@@ -53,7 +53,7 @@ namespace Server
             m_Routes["HouseModel/Modify2DHouse"] = r => WithUser(r, a => Design(a, r, "house2d"));
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
-            m_Routes["Store/File"] = StoredFile;
+            m_Routes["HouseModel/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house2d"));
         }
 
         public Reply Answer(Request request)
@@ -70,6 +70,10 @@ namespace Server
             if (request.Route.StartsWith("File/"))
             {
                 return HeldFile(request.Route.Substring("File/".Length));
+            }
+            if (request.Route.StartsWith("Store/"))
+            {
+                return StoredFile(request.Route.Substring("Store/".Length));
             }
             return Reply.Error("404", "no such route: r=" + request.Route, 404);
         }
@@ -188,14 +192,13 @@ namespace Server
         }
 
         // Each image of img[] kept as its own record; data.url lists their urls in the order sent, and
-        // data.data (handed back with the design) the same list.
+        // data.data (handed back with the design as its img) the same list.
         private Reply Images(Account account, Request request, string kind)
         {
             JsonArray urls = new JsonArray();
             foreach (UploadedFile file in request.Files)
             {
-                string path = m_Host.Store.Add(account.Uid, kind, new Dictionary<string, string>(), new List<UploadedFile> { file })[file.Field];
-                urls.Add(m_Host.Prefix + "?r=Store/File&file=" + Uri.EscapeDataString(Path.GetRelativePath(m_Host.StoreDir, path)));
+                urls.Add(StoreUrl(m_Host.Store.Add(account.Uid, kind, new Dictionary<string, string>(), new List<UploadedFile> { file })[file.Field]));
             }
             return Reply.Ok(new JsonObject { ["url"] = urls, ["data"] = urls.DeepClone() });
         }
@@ -203,16 +206,51 @@ namespace Server
         // A design (its fields and its file) kept under its guid, a new version on each modify; data is the guid.
         private Reply Design(Account account, Request request, string kind)
         {
-            m_Host.Store.Add(account.Uid, kind, request.Fields, request.Files);
+            Dictionary<string, string> fields = new Dictionary<string, string>(request.Fields);
+            fields["mdy_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+            m_Host.Store.Add(account.Uid, kind, fields, request.Files);
             return Reply.Ok(request.Get("guid"));
         }
 
-        private Reply StoredFile(Request request)
+        // The latest version of the user's design of that guid, with the time of its first.
+        private Reply Details(Account account, string guid, string kind)
         {
-            string path = Path.GetFullPath(Path.Combine(m_Host.StoreDir, request.Get("file")));
-            if (!path.StartsWith(Path.GetFullPath(m_Host.StoreDir) + Path.DirectorySeparatorChar) || !File.Exists(path))
+            List<Dictionary<string, string>> versions = m_Host.Store.Records(account.Uid, kind).FindAll(d => d.GetValueOrDefault("guid") == guid);
+            if (versions.Count == 0)
             {
-                return Reply.Error("404", "no such file", 404);
+                return Reply.Error("40001", "数据不存在");
+            }
+            Dictionary<string, string> last = versions[versions.Count - 1];
+            float area;
+            float.TryParse(last.GetValueOrDefault("area"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out area);
+            return Reply.Ok(new JsonObject
+            {
+                ["guid"] = guid,
+                ["title"] = last.GetValueOrDefault("title", ""),
+                ["city"] = last.GetValueOrDefault("city", ""),
+                ["area"] = area,
+                ["room"] = last.GetValueOrDefault("room", "0"),
+                ["loupan_title"] = last.GetValueOrDefault("loupan_title", ""),
+                ["imgs"] = JsonNode.Parse(last.GetValueOrDefault("img", "[]")),
+                ["file"] = last.ContainsKey("file") ? StoreUrl(last["file"]) : "",
+                ["add_time"] = versions[0]["mdy_time"],
+                ["mdy_time"] = last["mdy_time"]
+            });
+        }
+
+        // A kept file's url: ?r=Store/<uid>/<kind>/<name>, so its last segment is its own name.
+        private string StoreUrl(string path)
+        {
+            return m_Host.Prefix + "?r=Store/" + Path.GetRelativePath(m_Host.StoreDir, path).Replace(Path.DirectorySeparatorChar, '/');
+        }
+
+        private Reply StoredFile(string name)
+        {
+            string store = Path.GetFullPath(m_Host.StoreDir) + Path.DirectorySeparatorChar;
+            string path = Path.GetFullPath(Path.Combine(store, name));
+            if (!path.StartsWith(store) || !File.Exists(path))
+            {
+                return Reply.Error("404", "no such file: " + name, 404);
             }
             return Reply.Picture(path);
         }

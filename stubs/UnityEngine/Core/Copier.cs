@@ -170,8 +170,13 @@ namespace UnityEngine
                 return v;
             if (v is Delegate)
                 return fresh;
-            if (v is UnityEventBase)
-                return fresh ?? Activator.CreateInstance(vt, true);
+            // Runtime listeners stay behind; the persistent calls go with the copy, pointing into it.
+            if (v is UnityEventBase ev)
+            {
+                var copy = (UnityEventBase)(fresh ?? Activator.CreateInstance(vt, true));
+                copy.m_PersistentCalls = (List<PersistentCall>)CopyValue(ev.m_PersistentCalls, null, true, map);
+                return copy;
+            }
             if (map.TryGetValue(v, out object done))
                 return done;
             if (v is Array arr)

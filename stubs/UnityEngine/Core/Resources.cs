@@ -3,7 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine.Events;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -59,8 +62,11 @@ namespace UnityEngine
             {
                 int colon = line.IndexOf(':');
                 GameObject target = colon < 0 ? go : go.transform.Find(line.Substring(0, colon).Trim()).gameObject;
-                string[] words = line.Substring(colon + 1).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0)
+                // A value with spaces (a path through "Item Label") is written in double quotes.
+                var words = new List<string>();
+                foreach (Match m in Regex.Matches(line.Substring(colon + 1), "[^\\s\"]+(\"[^\"]*\")?"))
+                    words.Add(m.Value.Replace("\"", ""));
+                if (words.Count == 0)
                     continue;
                 Type t = null;
                 foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
@@ -72,15 +78,15 @@ namespace UnityEngine
                 {
                     o = Lifecycle.AddComponent(target, t, false);
                 }
-                for (int i = 1; i < words.Length; ++i)
+                for (int i = 1; i < words.Count; ++i)
                 {
-                    string[] kv = words[i].Split('=');
+                    string[] kv = words[i].Split('=', 2);
                     FieldInfo f = null;
                     for (Type ot = o.GetType(); f == null && ot != null; ot = ot.BaseType)
                         f = ot.GetField(kv[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     if (f == null)
                         throw new MissingFieldException(file + ": no field " + kv[0] + " in " + t);
-                    f.SetValue(o, Value(f.FieldType, kv[1], go));
+                    f.SetValue(o, typeof(UnityEventBase).IsAssignableFrom(f.FieldType) ? Call(f.FieldType, kv[1], target, go) : Value(f.FieldType, kv[1], go));
                 }
                 // The references the line leaves unset get their placeholders.
                 if (o is Component component)
@@ -110,6 +116,23 @@ namespace UnityEngine
             Array array = Array.CreateInstance(element, found.Count);
             found.CopyTo(array, 0);
             return array;
+        }
+
+        // An event's persistent call, "Type.Method(path)": the method of the nearest component of that full type
+        // name at or above the line's object, given the object at path in the prefab ("()" for none).
+        static object Call(Type type, string text, GameObject target, GameObject prefab)
+        {
+            var e = (UnityEventBase)Activator.CreateInstance(type, true);
+            int open = text.IndexOf('(');
+            int dot = text.LastIndexOf('.', open);
+            var call = new PersistentCall { m_MethodName = text.Substring(dot + 1, open - dot - 1) };
+            for (Transform t = target.transform; Object.IsNull(call.m_Target) && t != null; t = t.parent)
+                call.m_Target = t.GetComponents<Component>().FirstOrDefault(c => c.GetType().FullName == text.Substring(0, dot));
+            string arg = text.Substring(open + 1, text.Length - open - 2);
+            if (arg != "")
+                call.m_ObjectArgument = prefab.transform.Find(arg).gameObject;
+            e.m_PersistentCalls.Add(call);
+            return e;
         }
 
         static object Value(Type type, string text)

@@ -1,6 +1,7 @@
-// Engine stand-in: persistent-less UnityEvents holding runtime listeners, and the UnityAction delegates.
+// Engine stand-in: UnityEvents holding runtime listeners and the persistent calls a prefab sets, and the UnityAction delegates.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -10,9 +11,37 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    // A call saved with the event: the target component's method, given the object argument if it takes one.
+    [Serializable]
+    internal sealed class PersistentCall
+    {
+        public Object m_Target;
+        public string m_MethodName;
+        public Object m_ObjectArgument;
+
+        internal void Invoke()
+        {
+            if (m_Target == null)
+            {
+                return;
+            }
+            foreach (MethodInfo m in m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            {
+                ParameterInfo[] ps = m.GetParameters();
+                if (m.Name == m_MethodName && (ps.Length == 0 || ps.Length == 1 && ps[0].ParameterType.IsInstanceOfType(m_ObjectArgument)))
+                {
+                    m.Invoke(m_Target, ps.Length == 0 ? null : new object[] { m_ObjectArgument });
+                    return;
+                }
+            }
+        }
+    }
+
     public abstract class UnityEventBase
     {
         private readonly List<Delegate> m_Calls = new List<Delegate>();
+        [SerializeField]
+        internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
 
         internal void AddCall(Delegate call)
         {
@@ -62,6 +91,10 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                call.Invoke();
+            }
             foreach (Delegate call in PrepareInvoke())
             {
                 ((UnityAction)call)();
@@ -83,6 +116,10 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                call.Invoke();
+            }
             foreach (Delegate call in PrepareInvoke())
             {
                 ((UnityAction<T0>)call)(arg0);

@@ -1,4 +1,5 @@
-// Engine stand-in: a dropdown keeping its options and value, showing the chosen option in its caption.
+// Engine stand-in: a dropdown keeping its options and value, showing the chosen option in its caption; a click
+// shows its list, "Dropdown List", made from its template with an item (a toggle) for each option.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -33,6 +34,11 @@ namespace UnityEngine.UI
 
         [SerializeField]
         private Text m_CaptionText = null;
+        [SerializeField]
+        private RectTransform m_Template = null;
+        [SerializeField]
+        private Text m_ItemText = null;
+        private GameObject m_Dropdown;
         private List<OptionData> m_Options = new List<OptionData>();
         private int m_Value;
         private readonly DropdownEvent m_OnValueChanged = new DropdownEvent();
@@ -108,17 +114,72 @@ namespace UnityEngine.UI
             RefreshShownValue();
         }
 
-        // The option list is never drawn, so there is nothing to show or hide.
+        // The list is a copy of the template beside it; each item a copy of the template's toggle, named
+        // "Item N: text", its label (where m_ItemText is in the template's item) showing the option.
+        public void Show()
+        {
+            if (!IsActive() || !IsInteractable() || m_Dropdown != null || m_Template == null)
+            {
+                return;
+            }
+            m_Dropdown = (GameObject)Instantiate(m_Template.gameObject, m_Template.parent, false);
+            m_Dropdown.name = "Dropdown List";
+            m_Dropdown.SetActive(true);
+            Toggle itemTemplate = m_Dropdown.GetComponentInChildren<Toggle>(true);
+            if (itemTemplate == null)
+            {
+                return;
+            }
+            string label = null;
+            for (Transform t = m_ItemText == null ? null : m_ItemText.transform; t != null && t != m_Template.transform; t = t.parent)
+            {
+                if (t.GetComponents<Toggle>().Length > 0)
+                {
+                    break;
+                }
+                label = label == null ? t.name : t.name + "/" + label;
+            }
+            for (int i = 0; i < m_Options.Count; ++i)
+            {
+                GameObject item = (GameObject)Instantiate(itemTemplate.gameObject, itemTemplate.transform.parent, false);
+                item.name = "Item " + i + ": " + m_Options[i].text;
+                item.SetActive(true);
+                Transform text = label == null ? null : item.transform.Find(label);
+                if (text != null)
+                {
+                    text.GetComponent<Text>().text = m_Options[i].text;
+                }
+                Toggle toggle = item.GetComponent<Toggle>();
+                toggle.isOn = i == m_Value;
+                int index = i;
+                toggle.onValueChanged.AddListener(on => OnSelectItem(index));
+            }
+            itemTemplate.gameObject.SetActive(false);
+        }
+
+        private void OnSelectItem(int index)
+        {
+            value = index;
+            Hide();
+        }
+
         public void Hide()
         {
+            if (m_Dropdown != null)
+            {
+                Destroy(m_Dropdown);
+            }
+            m_Dropdown = null;
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
+            Show();
         }
 
         public virtual void OnSubmit(BaseEventData eventData)
         {
+            Show();
         }
 
         public virtual void OnCancel(BaseEventData eventData)
