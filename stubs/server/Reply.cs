@@ -14,7 +14,7 @@ namespace Server
         public string ContentType = "application/json; charset=utf-8";
         public string Body = "";
         /// <summary>
-        /// The body's bytes when it isn't text (a picture); else Body is sent.
+        /// A file's bytes, sent instead of Body when set.
         /// </summary>
         public byte[] Data;
 
@@ -40,11 +40,11 @@ namespace Server
             return reply;
         }
 
-        public static Reply Picture(string path)
+        public static Reply File(byte[] data)
         {
             Reply reply = new Reply();
-            reply.ContentType = path.EndsWith(".png") ? "image/png" : "image/jpeg";
-            reply.Data = System.IO.File.ReadAllBytes(path);
+            reply.ContentType = "application/octet-stream";
+            reply.Data = data;
             return reply;
         }
 

@@ -29,6 +29,7 @@ namespace Server
 
         private readonly ServerHost m_Host;
         private readonly Dictionary<string, Func<Request, Reply>> m_Routes = new Dictionary<string, Func<Request, Reply>>();
+        private readonly Catalogue m_Catalogue;
 
         public Routes(ServerHost host)
         {
@@ -46,6 +47,11 @@ namespace Server
             m_Routes["User/UserLoginOutUrl"] = Logout;
             m_Routes["HouseModel/Home2DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
             m_Routes["HouseModel/Home3DGuidUrl"] = r => WithUser(r, a => Reply.Ok(Guid.NewGuid().ToString()));
+            m_Catalogue = new Catalogue(host);
+            m_Routes["Resources/ResourceDetails"] = m_Catalogue.Details;
+            m_Routes["Resources/ResourcesInfoById"] = m_Catalogue.DetailsByGoodsId;
+            m_Routes["MapId/MapIdUrl"] = m_Catalogue.MapIdUrl;
+            m_Routes["GoodsInfo/GoodsInfoDetail"] = m_Catalogue.GoodsInfo;
             m_Routes["Address/AddressPidInfoUrl"] = Addresses;
             m_Routes["HouseModel/Upload2DImage"] = r => WithUser(r, a => Images(a, r, "image2d"));
             m_Routes["MyBluePrint/Upload3DImage"] = r => WithUser(r, a => Images(a, r, "image3d"));
@@ -67,9 +73,9 @@ namespace Server
             {
                 return Reply.Html(request.Route.Substring("Page/".Length));
             }
-            if (request.Route.StartsWith("File/"))
+            if (request.Route == "" && m_Catalogue.File(request) is Reply file)
             {
-                return HeldFile(request.Route.Substring("File/".Length));
+                return file;
             }
             if (request.Route.StartsWith("Store/"))
             {
@@ -81,22 +87,6 @@ namespace Server
         private string PageUrl(string name)
         {
             return m_Host.Prefix + "?r=Page/" + name;
-        }
-
-        // A file the stand-in holds in its data folder (a user's avatar), by its plain name.
-        private string FileUrl(string name)
-        {
-            return name == "" ? "" : m_Host.Prefix + "?r=File/" + name;
-        }
-
-        private Reply HeldFile(string name)
-        {
-            string path = Path.Combine(m_Host.DataDir, Path.GetFileName(name));
-            if (name != Path.GetFileName(name) || !File.Exists(path))
-            {
-                return Reply.Error("404", "no such file: " + name, 404);
-            }
-            return Reply.Picture(path);
         }
 
         private Reply WithUser(Request request, Func<Account, Reply> answer)
@@ -186,7 +176,7 @@ namespace Server
                 ["company_id"] = account.CompanyId.ToString(),
                 ["admin"] = account.Admin.ToString(),
                 ["official"] = account.Official.ToString(),
-                ["avatar"] = FileUrl(account.Avatar),
+                ["avatar"] = account.Avatar == "" ? "" : m_Catalogue.Url(account.Avatar),
                 ["logo"] = account.Logo
             });
         }
@@ -252,7 +242,7 @@ namespace Server
             {
                 return Reply.Error("404", "no such file: " + name, 404);
             }
-            return Reply.Picture(path);
+            return Reply.File(File.ReadAllBytes(path));
         }
 
         // addresses.json (the data dir's, else the one beside the server): [{"id", "pid", "name"}],

@@ -37,8 +37,8 @@ namespace Security.Tests
         {
             string data = Path.Combine(root.Path, "server");
             Directory.CreateDirectory(data);
-            foreach (string file in new[] { "users.json", "avatar.png" })
-                File.Copy(Path.Combine(root.Tree, "stubs", "server", file), Path.Combine(data, file));
+            File.Copy(Path.Combine(root.Tree, "stubs", "server", "users.json"), Path.Combine(data, "users.json"));
+            ProgramRoot.CopyDir(Path.Combine(root.Tree, "stubs", "server", "catalogue"), Path.Combine(data, "catalogue"));
             if (versions != null)
                 File.WriteAllText(Path.Combine(data, "versions.json"), versions);
             return Server.Program.Start(Server.Program.DefaultPrefix, data);
