@@ -7,7 +7,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.MessageBox;
 using MinoLix.PelvaRo;
 using MinoLix.SidePanel;
-using MinoLix.UIMgr;
 using UnityEngine;
 using Xunit;
 using static Security.Tests.MainSceneTests;
@@ -102,10 +101,15 @@ namespace Security.Tests
             Assert.True(walls.size.x > 4f && walls.size.z > 3f);
             Assert.Equal(CurrentFloor.GetHeight(), walls.max.y, 3);
             Assert.NotEmpty(EngineHost.Find("HouseBsp_FloorCeiling").GetComponentsInChildren<MeshFilter>());
+            // The day sky, and a skirting board along each wall of the room.
+            Assert.NotNull(EngineHost.Find("daysky(Clone)"));
+            Assert.Equal(4, EngineHost.Find("SkirtingLineParent").transform.childCount);
             // The new plan went up to the server before the switch.
             Assert.Contains(m_Plan.m_Scene.m_Server.Received, r => r.Route == "HouseModel/Upload2DHouse" && r.Get("loupan_title") == "阳光小区");
 
+            // Back to 2D, the 3D design saved first.
             Switch("Edit3DCanvas(Clone)/m_2DDraw", "Draw2DState");
+            Assert.Contains(m_Plan.m_Scene.m_Server.Received, r => r.Route == "MyBluePrint/Upload3DHouse");
             Assert.True(Shown<MinoLix.Draw2D.Draw2DView>());
             Assert.False(Shown<Edit3DView>());
             Assert.Equal(1, CurrentFloor.GetRoomsCount());
