@@ -142,9 +142,16 @@ namespace Player
                         EngineHost.Select(words[1], int.Parse(words[2], CultureInfo.InvariantCulture));
                         break;
                     case "key":
-                        // A combination such as LeftControl+Z: the keys go down together.
+                        // A combination such as LeftControl+Z: the keys go down together. With "down"
+                        // after it they stay held until the same line with "up".
                         foreach (string key in words[1].Split('+'))
-                            EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), key, true));
+                        {
+                            KeyCode code = (KeyCode)Enum.Parse(typeof(KeyCode), key, true);
+                            if (words.Length > 2)
+                                EngineHost.SetKey(code, words[2] == "down");
+                            else
+                                EngineHost.PressKey(code);
+                        }
                         break;
                     case "mouse":
                         string[] m = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);

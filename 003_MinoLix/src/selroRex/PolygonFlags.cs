@@ -54,15 +54,19 @@ namespace MinoLix.Game.selroRex
         SC_CoveredEdge,
         SC_Indent,
         SC_LampSide,
-        GP_DOOR_HOLE_FACE,
-        GP_DOOR_SIDE_FACE,
-        GP_DOOR_BOTTM_FACE,
-        INVISIBILITY_SEPARATOR,
-        VISIBILITY_SEPARATOR,
-        VISIBILITY_WALL_SIDE,
-        ENTITY,
-        PF_Wall_P,
-        PF_CeilIng_P,
-        PF_Out_Wall_N
+        // The names that the brush setters give a face, each the part that the readers of the
+        // flag test: a wall side with no room is an outer wall, one with a room a wall, an
+        // upward wall face its top; a door's or window's hole sides and bottom; a column's cap
+        // and sides.
+        GP_DOOR_HOLE_FACE = OuterWall,
+        GP_DOOR_SIDE_FACE = WinDoorHole,
+        GP_DOOR_BOTTM_FACE = WinDoorHole_Bottom,
+        INVISIBILITY_SEPARATOR = Wall,
+        VISIBILITY_SEPARATOR = 52,
+        VISIBILITY_WALL_SIDE = Wall_Side,
+        ENTITY = Wall_Top,
+        PF_Wall_P = Column_Top,
+        PF_CeilIng_P = Column_Bottom,
+        PF_Out_Wall_N = Column_Side
     }
 }

@@ -313,6 +313,16 @@ namespace UnityEngine
             string shown = field != null ? field.text : text?.text;
             if (shown != null)
                 sb.Append(" \"").Append(shown.Replace("\n", "\\n")).Append('"');
+            // A scene object (not a UI one) away from the origin: where it stands in the world, and its turn and size when it has them.
+            Transform t = go.m_Transform;
+            if (!(t is RectTransform) && (t.position != Vector3.zero || t.rotation != Quaternion.identity || t.lossyScale != Vector3.one))
+            {
+                sb.Append(" @").Append(t.position.ToString("F2"));
+                if (t.rotation != Quaternion.identity)
+                    sb.Append(" rot").Append(t.eulerAngles.ToString("F1"));
+                if (t.lossyScale != Vector3.one)
+                    sb.Append(" scale").Append(t.lossyScale.ToString("F2"));
+            }
             sb.Append('\n');
             foreach (Transform c in go.m_Transform.m_Children)
                 Print(sb, c.m_GameObject, depth + 1);

@@ -173,14 +173,19 @@ static void build(BNode *nd, BList *in)
         free(in->a);
         return;
     }
+    int first = 0;
     if (!nd->has)
     {
         memcpy(nd->n, in->a[0].nrm, sizeof(nd->n));
         nd->w = in->a[0].w;
         nd->has = 1;
+        /* The polygon that gives the plane lies in it, even where rounding puts a corner past
+           bsp_eps: split, its pieces would carry the same plane down without end. */
+        bsp_push(&nd->polys, in->a[0]);
+        first = 1;
     }
     BList f = { 0 }, b = { 0 };
-    for (int i = 0; i < in->n; i++)
+    for (int i = first; i < in->n; i++)
     {
         split(nd->n, nd->w, &in->a[i], &nd->polys, &nd->polys, &f, &b);
     }
