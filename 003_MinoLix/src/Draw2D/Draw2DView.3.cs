@@ -639,8 +639,8 @@ namespace MinoLix.Draw2D
 
         /// <summary>
         /// Multi-selection takes priority. After it, object menus win over structure menus, and
-        /// structure menus go in the order previous-floor stair, corner, wall, room. The object
-        /// hover checks presumably open their own menus.
+        /// structure menus go in the order previous-floor stair, corner, wall, room. A hovered
+        /// door or window, wall hole, rail, pillar or flue opens its own menu; a stair none.
         /// </summary>
         private void ShowRightMenu(Vector2 vMeterPos)
         {
@@ -649,12 +649,27 @@ namespace MinoLix.Draw2D
                 ShowMultipleSelectMenu(vMeterPos);
                 return;
             }
-            if (!IsHoverOnDragItemWindoor(vMeterPos) &&
-                !IsHoverOnDragItemWallHole(vMeterPos) &&
-                !IsHoverOnDragItemRail(vMeterPos) &&
-                !IsHoverOnPillar(vMeterPos) &&
-                !IsHoverOnFlue(vMeterPos) &&
-                !IsHoverOnStairBase(vMeterPos))
+            if (IsHoverOnDragItemWindoor(vMeterPos))
+            {
+                ShowWinDoorRightMenu(vMeterPos);
+            }
+            else if (IsHoverOnDragItemWallHole(vMeterPos))
+            {
+                ShowWallHoleRightMenu(vMeterPos);
+            }
+            else if (IsHoverOnDragItemRail(vMeterPos))
+            {
+                ShowRailRightMenu(vMeterPos);
+            }
+            else if (IsHoverOnPillar(vMeterPos))
+            {
+                ShowPillarRightMenu(vMeterPos);
+            }
+            else if (IsHoverOnFlue(vMeterPos))
+            {
+                ShowFlueRightMenu(vMeterPos);
+            }
+            else if (!IsHoverOnStairBase(vMeterPos))
             {
                 if (IsHoverOnPreFloorStair(vMeterPos))
                 {

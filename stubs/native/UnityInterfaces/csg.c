@@ -48,7 +48,7 @@ static void append(BList *dst, BList *src)
     src->n = src->cap = 0;
 }
 
-/* Newell normal; returns 0 for a degenerate polygon. */
+/* Newell normal; returns 0 for a degenerate or non-planar polygon. */
 int bsp_plane(BPoly *p)
 {
     double n[3] = { 0, 0, 0 };
@@ -69,6 +69,15 @@ int bsp_plane(BPoly *p)
         p->nrm[k] = n[k] / len;
     }
     p->w = p->nrm[0] * p->v[0].p[0] + p->nrm[1] * p->v[0].p[1] + p->nrm[2] * p->v[0].p[2];
+    /* A sliver whose normal is rounding noise does not hold its own points: no plane (else the
+       tree would split it without end). */
+    for (int i = 1; i < p->n; i++)
+    {
+        if (fabs(p->nrm[0] * p->v[i].p[0] + p->nrm[1] * p->v[i].p[1] + p->nrm[2] * p->v[i].p[2] - p->w) > bsp_eps)
+        {
+            return 0;
+        }
+    }
     return 1;
 }
 
