@@ -168,6 +168,26 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void OneCtrlZUndoesTheWallEditAndOneCtrlYRedoesIt()
+        {
+            NewPlan();
+            DrawRoom();
+            Wall top = WallAt(new Vector2(-2, 1.5f), new Vector2(2, 1.5f));
+            ClickAt(new Vector2(0, 1.5f));
+            Line("type " + kWallPanel + "m_txtWallThickness 120");
+            EngineHost.RunFrames(2);
+            Keys("LeftControl+Z");
+            // One step back: the thickness, and the room drawn before it still there.
+            Assert.Equal(0.24f, top.Thickness, 4);
+            Assert.Single(CurrentFloor.GetRooms());
+            Assert.Equal(4, CurrentFloor.GetWalls().Count);
+            Keys("LeftControl+Y");
+            Assert.Equal(0.12f, top.Thickness, 4);
+            Keys("LeftControl+Y");
+            Assert.Equal(0.12f, top.Thickness, 4);
+        }
+
+        [Fact]
         public void ANewHouseGetsBothGuidsAndItsInfoViewsCancelGoesBackToTheDesktop()
         {
             NewHouse();

@@ -978,8 +978,8 @@ namespace MinoLix.Edit3D
         }
 
         /// <summary>
-        /// Y and Z are consumed on press and on release, so Redo or Undo is requested twice per
-        /// keystroke; the button interactable guard stops the second call when the stack is empty.
+        /// Y and Z with either Ctrl key held (PressedKey's Released and Pressed) redo and undo once a
+        /// keystroke: key-down comes once a press.
         /// </summary>
         public override bool OnKeyDown(KeyCode key, PressedKey eKeyStat)
         {
