@@ -48,21 +48,19 @@ static void append(BList *dst, BList *src)
     src->n = src->cap = 0;
 }
 
-/* Newell normal; returns 0 for a degenerate polygon: one thinner than bsp_eps (twice its area
-   below its perimeter times bsp_eps), whose normal would be rounding noise. */
+/* Newell normal; returns 0 for a degenerate or non-planar polygon. */
 int bsp_plane(BPoly *p)
 {
-    double n[3] = { 0, 0, 0 }, per = 0;
+    double n[3] = { 0, 0, 0 };
     for (int i = 0; i < p->n; i++)
     {
         const double *a = p->v[i].p, *b = p->v[(i + 1) % p->n].p;
         n[0] += (a[1] - b[1]) * (a[2] + b[2]);
         n[1] += (a[2] - b[2]) * (a[0] + b[0]);
         n[2] += (a[0] - b[0]) * (a[1] + b[1]);
-        per += sqrt((a[0] - b[0]) * (a[0] - b[0]) + (a[1] - b[1]) * (a[1] - b[1]) + (a[2] - b[2]) * (a[2] - b[2]));
     }
     double len = sqrt(n[0] * n[0] + n[1] * n[1] + n[2] * n[2]);
-    if (len < 1e-12 || len < per * bsp_eps)
+    if (len < 1e-12)
     {
         return 0;
     }
@@ -71,6 +69,15 @@ int bsp_plane(BPoly *p)
         p->nrm[k] = n[k] / len;
     }
     p->w = p->nrm[0] * p->v[0].p[0] + p->nrm[1] * p->v[0].p[1] + p->nrm[2] * p->v[0].p[2];
+    /* A sliver whose normal is rounding noise does not hold its own points: no plane (else the
+       tree would split it without end). */
+    for (int i = 1; i < p->n; i++)
+    {
+        if (fabs(p->nrm[0] * p->v[i].p[0] + p->nrm[1] * p->v[i].p[1] + p->nrm[2] * p->v[i].p[2] - p->w) > bsp_eps)
+        {
+            return 0;
+        }
+    }
     return 1;
 }
 
@@ -175,14 +182,19 @@ static void build(BNode *nd, BList *in)
         free(in->a);
         return;
     }
+    int first = 0;
     if (!nd->has)
     {
         memcpy(nd->n, in->a[0].nrm, sizeof(nd->n));
         nd->w = in->a[0].w;
         nd->has = 1;
+        /* The polygon that gives the plane lies in it, even where rounding puts a corner past
+           bsp_eps: split, its pieces would carry the same plane down without end. */
+        bsp_push(&nd->polys, in->a[0]);
+        first = 1;
     }
     BList f = { 0 }, b = { 0 };
-    for (int i = 0; i < in->n; i++)
+    for (int i = first; i < in->n; i++)
     {
         split(nd->n, nd->w, &in->a[i], &nd->polys, &nd->polys, &f, &b);
     }
