@@ -233,7 +233,8 @@ namespace Server
         // A kept file's url: ?r=Store/<uid>/<kind>/<name>, so its last segment is its own name.
         private string StoreUrl(string path)
         {
-            return m_Host.Prefix + "?r=Store/" + Path.GetRelativePath(m_Host.StoreDir, path).Replace(Path.DirectorySeparatorChar, '/');
+            // Escaped: a design's file is named by its save time in Chinese, which a query carries only escaped.
+            return m_Host.Prefix + "?r=Store/" + Uri.EscapeDataString(Path.GetRelativePath(m_Host.StoreDir, path).Replace(Path.DirectorySeparatorChar, '/')).Replace("%2F", "/");
         }
 
         private Reply StoredFile(string name)
