@@ -20,7 +20,7 @@ namespace Security.Tests
     /// </summary>
     public sealed class Design3DJobsTests : IDisposable
     {
-        readonly PlanJobsTests m_Plan = new PlanJobsTests();
+        internal readonly PlanJobsTests m_Plan = new PlanJobsTests();
         readonly List<string> m_Exceptions = new List<string>();
         readonly ITestOutputHelper m_Out;
 
@@ -75,7 +75,7 @@ namespace Security.Tests
 
         // The page's first click downloads the piece, the second starts its drag; the mouse lets
         // it go over the point.
-        Furniture Place(string guid, Vector3 world)
+        internal Furniture Place(string guid, Vector3 world)
         {
             int before = TSingleton<House>.Instance().GetAllFurnitures().Count;
             string click = "js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]";

@@ -21,11 +21,17 @@ namespace Security.Tests
     /// </summary>
     public sealed class DesignFileJobsTests : IDisposable
     {
-        readonly PlanJobsTests m_Plan = new PlanJobsTests();
+        // Design3DJobsTests' scene, whose catalogue pieces are placed as its tests place them.
+        readonly Design3DJobsTests m_3D = new Design3DJobsTests(null);
 
         public void Dispose()
         {
-            m_Plan.Dispose();
+            m_3D.Dispose();
+        }
+
+        PlanJobsTests m_Plan
+        {
+            get { return m_3D.m_Plan; }
         }
 
         static House House
@@ -137,11 +143,12 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void ADesignSavedIn3DOpensBackWithItsWalls()
+        public void ADesignSavedIn3DOpensBackWithItsWallsAndPieces()
         {
             NewRoom(4, 3);
             To3D();
             Bounds walls = StoreyAnd3DJobsTests.WallBounds();
+            Vector3 at = m_3D.Place("sofa01", new Vector3(3f, 0f, 1f)).GetPosition();
             Line("click Edit3DCanvas(Clone)/m_SaveBtn");
             RunUntil(() => Received("MyBluePrint/Upload3DHouse"));
             RunUntil(() => Hud().Contains("方案保存成功"));
@@ -157,6 +164,9 @@ namespace Security.Tests
             Assert.Single(CurrentFloor.GetRooms());
             Assert.Equal(walls.center, StoreyAnd3DJobsTests.WallBounds().center);
             Assert.Equal(walls.size, StoreyAnd3DJobsTests.WallBounds().size);
+            Furniture sofa = Assert.Single(House.GetAllFurnitures());
+            Assert.Equal("sofa01", ((MinoLix.DatabaseTableObj.Resource)sofa.GetSpawnInfo().GetUserData()).Guid);
+            Assert.True(Vector3.Distance(at, sofa.GetPosition()) < 0.001f);
         }
 
         [Fact]
