@@ -60,6 +60,7 @@ namespace Server
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["HouseModel/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house2d"));
+            m_Routes["ObjGroup/UploadObjGroupInfo"] = r => WithUser(r, a => ObjectGroup(a, r));
         }
 
         public Reply Answer(Request request)
@@ -263,6 +264,16 @@ namespace Server
                 }
             }
             return Reply.Ok(found);
+        }
+
+        // An uploaded group of furniture (the page's fields, its ext and its picture) kept under a new
+        // guid; data is the guid.
+        private Reply ObjectGroup(Account account, Request request)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>(request.Fields);
+            fields["guid"] = Guid.NewGuid().ToString("N");
+            m_Host.Store.Add(account.Uid, "objgroup", fields, request.Files);
+            return Reply.Ok(fields["guid"]);
         }
 
         private Reply PageConfig(Request request)

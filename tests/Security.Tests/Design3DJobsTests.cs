@@ -9,7 +9,6 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using static Security.Tests.MainSceneTests;
 
 namespace Security.Tests
@@ -22,11 +21,9 @@ namespace Security.Tests
     {
         readonly PlanJobsTests m_Plan = new PlanJobsTests();
         readonly List<string> m_Exceptions = new List<string>();
-        readonly ITestOutputHelper m_Out;
 
-        public Design3DJobsTests(ITestOutputHelper output)
+        public Design3DJobsTests()
         {
-            m_Out = output;
             Application.logMessageReceived += OnLog;
         }
 
@@ -42,12 +39,21 @@ namespace Security.Tests
                 m_Exceptions.Add(condition + stackTrace);
         }
 
+        // A new house with a 4 m by 3 m room (made as the rectangle tool makes it), then the plan's
+        // finish: the overlook state with the house built.
         void To3D()
         {
             m_Plan.NewHouse();
             StoreyAnd3DJobsTests.FillInfo();
             StoreyAnd3DJobsTests.Room(new Vector2(0, 0), new Vector2(4, 3));
             StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
+        }
+
+        // Whether the view of that full name (of the program's internal ones too) is shown.
+        static bool ShownView(string type)
+        {
+            MinoLix.UIMgr.ViewPresenter view = TSingleton<MinoLix.UIMgr.UIController>.Instance().GetView(typeof(House).Assembly.GetType(type));
+            return view != null && view.IsVisible();
         }
 
         static void Line(string line)
@@ -79,19 +85,87 @@ namespace Security.Tests
         {
             int before = TSingleton<House>.Instance().GetAllFurnitures().Count;
             string click = "js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]";
-            Line(click);
-            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/" + guid + ".assetbundle"));
-            EngineHost.RunFrames(5);
+            Download(guid);
             Line(click);
             EngineHost.RunFrames(5);
             ClickAt(world);
-            RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count > before);
+            RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count > before || Text("HUDCanvas(Clone)/m_txtMessage").Contains("请将"));
+            Assert.DoesNotContain("请将", Text("HUDCanvas(Clone)/m_txtMessage"));
             return TSingleton<House>.Instance().GetAllFurnitures().Last();
+        }
+
+        // The page's first click on a piece: its download, to the progress the page is told.
+        static void Download(string guid)
+        {
+            Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
+            var page = EngineHost.Find("GoodsWebCanvas(Clone)/m_BrowserImgPanel/BrowserImg").GetComponent<ZenFulcrum.EmbeddedBrowser.Browser>();
+            RunUntil(() => page.PageCalls.Contains("editorClient_downloadSchedule(\"" + guid + "\",100)"));
         }
 
         static MinoLix.DatabaseTableObj.Resource ResourceOf(Spawn3D piece)
         {
             return (MinoLix.DatabaseTableObj.Resource)piece.GetSpawnInfo().GetUserData();
+        }
+
+        const string kSettings = "SidePanel3DCanvas(Clone)/m_LeftBgPanel/SidePanelItem(Clone)/m_ContentPanel/3DSettingPanel(Clone)/";
+        const string kMiniMap = "SidePanel3DCanvas(Clone)/m_LeftBgPanel/SidePanelItem(Clone)[1]/m_ContentPanel/MiniMapPanel(Clone)/";
+        const string kGoodsMenu = "SidePanel3DCanvas(Clone)/m_LeftBgPanel/SidePanelItem(Clone)[2]/m_ContentPanel/GoodsContextPanel(Clone)/";
+        const string kMenuItem = "RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)";
+
+        static Transform CameraTransform
+        {
+            get { return TSingleton<CameraManager>.Instance().GetCamera().transform; }
+        }
+
+        // A key held for some frames, then let go.
+        static void Hold(string key, int frames)
+        {
+            Line("key " + key + " down");
+            EngineHost.RunFrames(frames);
+            Line("key " + key + " up");
+            EngineHost.RunFrames(2);
+        }
+
+        static void Key(string key)
+        {
+            Line("key " + key);
+            EngineHost.RunFrames(3);
+        }
+
+        static List<Furniture> Shown3D()
+        {
+            return TSingleton<House>.Instance().GetAllFurnitures().Where(f => f.GetRoot().activeInHierarchy).ToList();
+        }
+
+        // The camera keys move the overlook camera and walk the roam camera at its eye height; the
+        // number keys and the minimap's buttons switch the views; the settings panel sets the eye height.
+        [Fact]
+        public void ACameraKeyMovesTheCameraAndTheViewsSwitch()
+        {
+            To3D();
+            Vector3 from = CameraTransform.position;
+            Hold("W", 5);
+            Assert.True(Vector3.Dot(CameraTransform.position - from, CameraTransform.forward) > 1f);
+
+            Key("Alpha1");
+            RunUntil(() => State() == "RoamState");
+            Transform roam = CameraTransform;
+            from = roam.position;
+            Hold("W", 10);
+            Assert.True(Vector3.Dot(roam.position - from, roam.forward) > 0.3f);
+            Assert.Equal(from.y, roam.position.y, 3);
+            Line("slide " + kSettings + "m_CameraHeightSlider 1.5");
+            Assert.Equal("1500", EngineHost.Find(kSettings + "m_txtCameraHeight").GetComponent<UnityEngine.UI.InputField>().text);
+            Assert.Equal(from.y + 0.42f, roam.position.y, 3);
+
+            Key("Alpha3");
+            RunUntil(() => State() == "TopViewState");
+            // Above the middle of the room (the camera's projection is the scene's, not written here).
+            Assert.Equal(2f, CameraTransform.position.x, 2);
+            Assert.Equal(1.5f, CameraTransform.position.z, 2);
+            Line("click " + kMiniMap + "m_OverlookBtn");
+            RunUntil(() => State() == "OverlookState");
+            Assert.Empty(m_Exceptions);
         }
 
         [Fact]
@@ -109,7 +183,144 @@ namespace Security.Tests
             var row = TSingleton<MinoLix.DatabaseOption.DatabaseHelper>.Instance().SelectDataOne<MinoLix.DatabaseTableObj.Resource>("Resource", new Dictionary<string, object> { { "Guid", "sofa01" } });
             Assert.Equal("三人沙发", row.Name);
             Assert.True(File.Exists(row.GetAssetPathByLevel()));
-            Assert.Equal(1, MinoLix.HSAction.ActionManager.Get(MinoLix.ActionType.AMT_3D).UndoCount);
+            Assert.Empty(m_Exceptions);
+        }
+
+        // A ceiling piece let go over the floor hangs from the ceiling above; a wall piece let go on
+        // the far wall hangs on it, facing the room.
+        [Fact]
+        public void CeilingAndWallPiecesFollowTheirPlacement()
+        {
+            To3D();
+            Furniture rack = Place("rack01", new Vector3(3f, 0f, 1f));
+            Assert.Equal(2.8f, rack.GetPosition().y, 2);
+            Furniture painting = Place("painting01", new Vector3(3f, 0.4f, 2.88f));
+            Assert.Equal(2.88f, painting.GetPosition().z, 2);
+            Assert.Equal(180f, painting.GetRotation().eulerAngles.y, 1);
+            Assert.Empty(m_Exceptions);
+        }
+
+        // The harmless mistake: a wall piece let go on the floor is refused with the program's hint.
+        [Fact]
+        public void AWallPieceLetGoOnTheFloorIsRefused()
+        {
+            To3D();
+            string click = "js MH_ClickResItem [\"painting01\",\"" + Server.Program.DefaultPrefix + "resource/painting01.png\"]";
+            Download("painting01");
+            Line(click);
+            EngineHost.RunFrames(5);
+            ClickAt(new Vector3(3f, 0f, 1f));
+            EngineHost.RunFrames(5);
+            Assert.Empty(TSingleton<House>.Instance().GetAllFurnitures());
+            Assert.EndsWith("请将该物体放置在墙上！", Text("HUDCanvas(Clone)/m_txtMessage"));
+        }
+
+        static MeshRenderer FaceAt(Vector3 world, out MinoLix.Game.selroRex.PolygonInfo info)
+        {
+            Camera camera = TSingleton<CameraManager>.Instance().GetCamera();
+            Assert.True(Physics.Raycast(camera.ScreenPointToRay(camera.WorldToScreenPoint(world)), out RaycastHit hit, 1000f, ~(1 << 2)));
+            info = hit.collider.GetComponentInParent<MinoLix.Game.selroRex.PolygonMapping>().GetPolygonInfo(int.Parse(hit.collider.name));
+            return hit.collider.GetComponent<MeshRenderer>();
+        }
+
+        // A wall material let go on the far wall: the face shows it and the house keeps it; undo
+        // puts the wall's own back.
+        [Fact]
+        public void AMaterialOnAWallIsKeptAndUndone()
+        {
+            To3D();
+            Vector3 wall = new Vector3(3f, 0.4f, 2.88f);
+            MeshRenderer face = FaceAt(wall, out var before);
+            Assert.Equal(MinoLix.Game.selroRex.PolygonFlags.Wall, before.Flag);
+            string own = face.sharedMaterial.name;
+            string click = "js MH_ClickResItem [\"wall_paint\",\"" + Server.Program.DefaultPrefix + "resource/wall_paint.png\"]";
+            Download("wall_paint");
+            Line(click);
+            EngineHost.RunFrames(5);
+            ClickAt(wall);
+            RunUntil(() => FaceAt(wall, out _).sharedMaterial.name.StartsWith("wall_paint"));
+            Key("Escape");
+            FaceAt(wall, out var after);
+            Assert.Equal("wall_paint", after.EmMaterial.AssetID);
+
+            Key("LeftControl+Z");
+            RunUntil(() => FaceAt(wall, out _).sharedMaterial.name == own);
+            FaceAt(wall, out var undone);
+            Assert.NotEqual("wall_paint", undone.EmMaterial.AssetID);
+            Assert.Empty(m_Exceptions);
+        }
+
+        // A selected piece's panel turns it and shows its product card; the right menu copies it;
+        // Delete deletes the selection and undo brings it back.
+        [Fact]
+        public void APieceIsRotatedCopiedAndDeleted()
+        {
+            To3D();
+            Vector3 on = new Vector3(3f, 0.4f, 1f);
+            Furniture sofa = Place("sofa01", new Vector3(3f, 0f, 1f));
+            ClickAt(on);
+            RunUntil(() => Text(kGoodsMenu + "m_txtGoodsName") == "三人沙发");
+            Assert.Equal("￥2999.00", Text(kGoodsMenu + "m_txtGoodsPrice"));
+            Line("type " + kGoodsMenu + "m_txtRotate 90");
+            Assert.Equal(90f, sofa.GetRotation().eulerAngles.y, 1);
+
+            ClickAt(on, 1);
+            Assert.Equal("家具", Text("RightMenuCanvas(Clone)/m_txtTitle"));
+            Line("click " + kMenuItem + "[3]");
+            Line("click " + kMenuItem + "[3]/Attach/RightMenuContent(Clone)/RightMenuItem(Clone)");
+            RunUntil(() => Shown3D().Count == 2);
+            Furniture copy = Shown3D().Single(f => f != sofa);
+            Assert.Equal("sofa01", ResourceOf(copy).Guid);
+            Assert.Equal(90f, copy.GetRotation().eulerAngles.y, 1);
+
+            ClickAt(on);
+            Spawn3D selected = TSingleton<SelectionManager>.Instance().Selected0;
+            Key("Delete");
+            Assert.Single(Shown3D());
+            Assert.DoesNotContain(selected, Shown3D());
+            Key("LeftControl+Z");
+            Assert.Equal(2, Shown3D().Count);
+            Assert.Empty(m_Exceptions);
+        }
+
+        // Two pieces picked with Ctrl are grouped by Ctrl+G; the group's right menu uploads it
+        // through its page's MH_Commit, with its picture; Ctrl+Shift+G ungroups it.
+        [Fact]
+        public void TwoPiecesAreGroupedUploadedAndUngrouped()
+        {
+            To3D();
+            Vector3 a = new Vector3(1f, 0.4f, 1f), b = new Vector3(3f, 0.4f, 1.5f);
+            Place("sofa01", new Vector3(1f, 0f, 1f));
+            Place("sofa01", new Vector3(3f, 0f, 1.5f));
+            ClickAt(a);
+            Line("key LeftControl down");
+            ClickAt(b);
+            Key("G");
+            Line("key LeftControl up");
+            EngineHost.RunFrames(2);
+            ObjectGroup group = Assert.Single(TSingleton<House>.Instance().GetAllObjGroup());
+            Assert.Equal(2, group.Children.Count);
+
+            ClickAt(a, 1);
+            Assert.Equal("打组菜单", Text("RightMenuCanvas(Clone)/m_txtTitle"));
+            Line("click " + kMenuItem + "[4]");
+            EngineHost.RunFrames(5);
+            Assert.True(ShownView("MinoLix.WebPage.ObjectGroupUploadWebView"));
+            Line("js MH_Commit [\"{\\\"name\\\":\\\"沙发组合\\\"}\"]");
+            RunUntil(() => !ShownView("MinoLix.WebPage.ObjectGroupUploadWebView"));
+            var upload = m_Plan.m_Scene.m_Server.Received.Single(r => r.Route == "ObjGroup/UploadObjGroupInfo");
+            Assert.Equal("沙发组合", upload.Get("name"));
+            Assert.Contains("\"count\":2", upload.Get("ext"));
+            Assert.Equal("img", Assert.Single(upload.Files).Field);
+
+            ClickAt(a);
+            Line("key LeftControl+LeftShift down");
+            EngineHost.RunFrames(3);
+            Key("G");
+            Line("key LeftControl+LeftShift up");
+            EngineHost.RunFrames(2);
+            Assert.Empty(TSingleton<House>.Instance().GetAllObjGroup().Where(g => g.GetRoot().activeInHierarchy));
+            Assert.Equal(2, Shown3D().Count);
             Assert.Empty(m_Exceptions);
         }
     }

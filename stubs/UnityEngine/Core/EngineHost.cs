@@ -305,6 +305,9 @@ namespace UnityEngine
             {
                 if (!(c is Transform) && !c.m_Destroyed)
                     names.Add(c is Behaviour b && !b.m_Enabled ? c.GetType().Name + "(off)" : c.GetType().Name);
+                // A renderer with the names of its materials.
+                if (c is Renderer r && !c.m_Destroyed)
+                    names[names.Count - 1] += "(" + string.Join(",", Array.ConvertAll(r.sharedMaterials, m => m == null ? "" : m.name)) + ")";
             }
             if (names.Count > 0)
                 sb.Append(" : ").Append(string.Join(", ", names));
