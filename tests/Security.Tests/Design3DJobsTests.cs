@@ -64,7 +64,7 @@ namespace Security.Tests
         static string At(Vector3 world)
         {
             Vector3 p = TSingleton<CameraManager>.Instance().GetCamera().WorldToScreenPoint(world);
-            return p.x.ToString("F0", CultureInfo.InvariantCulture) + " " + p.y.ToString("F0", CultureInfo.InvariantCulture);
+            return p.x.ToString("F2", CultureInfo.InvariantCulture) + " " + p.y.ToString("F2", CultureInfo.InvariantCulture);
         }
 
         // The mouse to the screen point of a world point, pressed and let go there.
@@ -256,13 +256,30 @@ namespace Security.Tests
         public void APieceIsRotatedCopiedAndDeleted()
         {
             To3D();
-            Vector3 on = new Vector3(3f, 0.4f, 1f);
-            Furniture sofa = Place("sofa01", new Vector3(3f, 0f, 1f));
+            Vector3 on = new Vector3(2.85f, 0.4f, 1.5f);
+            Furniture sofa = Place("sofa01", new Vector3(2.85f, 0f, 1.5f));
             ClickAt(on);
             RunUntil(() => Text(kGoodsMenu + "m_txtGoodsName") == "三人沙发");
             Assert.Equal("￥2999.00", Text(kGoodsMenu + "m_txtGoodsPrice"));
             Line("type " + kGoodsMenu + "m_txtRotate 90");
             Assert.Equal(90f, sofa.GetRotation().eulerAngles.y, 1);
+
+            // 移动 shows the move axis; its X arrow dragged 20 pixels to the left moves the piece along x.
+            ClickAt(on, 1);
+            Line("click " + kMenuItem);
+            Vector3 before = sofa.GetPosition();
+            string arrow = At(before + Vector3.right * 0.6f);
+            Line("mouse " + arrow);
+            EngineHost.RunFrames(2);
+            Line("mouse " + arrow + " down");
+            EngineHost.RunFrames(2);
+            Vector3 p = TSingleton<CameraManager>.Instance().GetCamera().WorldToScreenPoint(before + Vector3.right * 0.6f);
+            Line("mouse " + (p.x - 20).ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture));
+            EngineHost.RunFrames(2);
+            Line("mouse " + (p.x - 20).ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture) + " up");
+            EngineHost.RunFrames(2);
+            Assert.True(sofa.GetPosition().x < before.x - 0.2f);
+            Assert.Equal(before.z, sofa.GetPosition().z, 3);
 
             ClickAt(on, 1);
             Assert.Equal("家具", Text("RightMenuCanvas(Clone)/m_txtTitle"));
