@@ -78,7 +78,7 @@ namespace Security.Tests
         }
 
         // The mouse to the screen point of a plan point (metres), pressed and released there.
-        static void ClickAt(Vector2 meters)
+        internal static void ClickAt(Vector2 meters)
         {
             Vector2 p = Plan.MeterToScreen(meters);
             string at = "mouse " + p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -165,6 +165,26 @@ namespace Security.Tests
             EngineHost.RunFrames(2);
             Assert.Equal(0.12f, top.Thickness, 4);
             Assert.Equal(3.76f * 2.82f, CurrentFloor.GetRooms().Single().FloorAcreage, 3);
+        }
+
+        [Fact]
+        public void OneCtrlZUndoesTheWallEditAndOneCtrlYRedoesIt()
+        {
+            NewPlan();
+            DrawRoom();
+            Wall top = WallAt(new Vector2(-2, 1.5f), new Vector2(2, 1.5f));
+            ClickAt(new Vector2(0, 1.5f));
+            Line("type " + kWallPanel + "m_txtWallThickness 120");
+            EngineHost.RunFrames(2);
+            Keys("LeftControl+Z");
+            // One step back: the thickness, and the room drawn before it still there.
+            Assert.Equal(0.24f, top.Thickness, 4);
+            Assert.Single(CurrentFloor.GetRooms());
+            Assert.Equal(4, CurrentFloor.GetWalls().Count);
+            Keys("LeftControl+Y");
+            Assert.Equal(0.12f, top.Thickness, 4);
+            Keys("LeftControl+Y");
+            Assert.Equal(0.12f, top.Thickness, 4);
         }
 
         [Fact]
