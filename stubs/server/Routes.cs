@@ -30,6 +30,7 @@ namespace Server
         private readonly ServerHost m_Host;
         private readonly Dictionary<string, Func<Request, Reply>> m_Routes = new Dictionary<string, Func<Request, Reply>>();
         private readonly Catalogue m_Catalogue;
+        private readonly RenderFarm m_Farm;
 
         public Routes(ServerHost host)
         {
@@ -60,6 +61,13 @@ namespace Server
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["Store/File"] = StoredFile;
+            m_Farm = new RenderFarm(host);
+            m_Routes["Render/NormalPostUrl"] = r => WithUser(r, a => m_Farm.Submit(a, r));
+            m_Routes["Render/Cube360PostUrl"] = r => WithUser(r, a => m_Farm.Submit(a, r));
+            m_Routes["Render/QueueUrl"] = r => WithUser(r, a => m_Farm.Queue(a, r));
+            // The price page's recharge is billing, a plain stand-in: it always answers unpaid.
+            m_Routes["Pay/RechargeUrl"] = r => Reply.Ok(new JsonObject { ["paid"] = 0, ["msg"] = "未支付" });
+            m_Routes["HSLightGroup/AddLightsGroupUrl"] = r => WithUser(r, a => LightGroup(a, r));
         }
 
         public Reply Answer(Request request)
@@ -195,6 +203,16 @@ namespace Server
         {
             m_Host.Store.Add(account.Uid, kind, request.Fields, request.Files);
             return Reply.Ok(request.Get("guid"));
+        }
+
+        // A light group uploaded from the lights editor (its fields, ext and picture), kept under a new
+        // guid, which data answers.
+        private Reply LightGroup(Account account, Request request)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>(request.Fields);
+            fields["guid"] = Guid.NewGuid().ToString();
+            m_Host.Store.Add(account.Uid, "light_group", fields, request.Files);
+            return Reply.Ok(fields["guid"]);
         }
 
         private Reply StoredFile(Request request)
