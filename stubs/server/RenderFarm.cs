@@ -3,7 +3,6 @@
 // finished at once and its picture is the preview shot the job carried.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json.Nodes;
 
 namespace Server
@@ -13,10 +12,12 @@ namespace Server
         private const string kKind = "render";
 
         private readonly ServerHost m_Host;
+        private readonly Func<string, string> m_StoreUrl;
 
-        public RenderFarm(ServerHost host)
+        public RenderFarm(ServerHost host, Func<string, string> storeUrl)
         {
             m_Host = host;
+            m_StoreUrl = storeUrl;
         }
 
         /// <summary>
@@ -59,7 +60,7 @@ namespace Server
                     ["level"] = job.GetValueOrDefault("level", ""),
                     ["engine"] = job.GetValueOrDefault("engine", ""),
                     ["state"] = 1,
-                    ["img"] = job.TryGetValue("preview", out preview) ? m_Host.Prefix + "?r=Store/File&file=" + Uri.EscapeDataString(Path.GetRelativePath(m_Host.StoreDir, preview)) : ""
+                    ["img"] = job.TryGetValue("preview", out preview) ? m_StoreUrl(preview) : ""
                 });
             }
             return Reply.Ok(jobs);
