@@ -48,7 +48,14 @@ namespace UnityEngine
             get { return this; }
         }
 
-        public int layer { get; set; }
+        // A field, so that a prefab file's line may set it (m_Layer=N).
+        int m_Layer;
+
+        public int layer
+        {
+            get { return m_Layer; }
+            set { m_Layer = value; }
+        }
 
         public string tag
         {
