@@ -231,6 +231,12 @@ namespace Player
                             camera.AddComponent<Camera>();
                         // The scene's view cameras carry the program's CameraRender, which draws the views after the camera renders.
                         camera.AddComponent(s_Program.GetType("MinoLix.Game.CameraRender"));
+                        // The top view's camera looks straight down through an orthographic lens.
+                        if (f.Name == "m_TopViewCamera")
+                        {
+                            camera.GetComponent<Camera>().orthographic = true;
+                            camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+                        }
                     }
                 }
             }

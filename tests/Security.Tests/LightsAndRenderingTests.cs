@@ -72,8 +72,14 @@ namespace Security.Tests
             EngineHost.RunFrames(5);
             Camera cam = TSingleton<MinoLix.CameraMgr.CameraManager>.Instance().GetCamera();
             CameraFlag flag = ((List<CameraFlag>)Call("MinoLix.RenderView.RenderCameraFlagMgr", "GetCameraFlags"))[0];
-            Console.WriteLine("fwd " + cam.transform.forward + " rot " + cam.transform.rotation + " px " + cam.rect + " name " + cam.name + " ortho " + cam.orthographicSize + " fov " + cam.fieldOfView);
-            Console.WriteLine("flag " + flag.Position + " screen " + cam.WorldToScreenPoint(flag.Position) + " cam " + cam.transform.position + " " + cam.orthographic + " " + Screen.width + "x" + Screen.height);
+            Vector3 p = cam.WorldToScreenPoint(flag.Position);
+            Console.WriteLine("flag " + flag.Position + " screen " + p + " " + Screen.width + "x" + Screen.height);
+            string at = "mouse " + (int)p.x + " " + (int)p.y;
+            Line(at); EngineHost.RunFrames(2);
+            Line(at + " down 1"); EngineHost.RunFrame();
+            Line(at + " up 1"); EngineHost.RunFrames(3);
+            
+            var o = new StringWriter(); Player.Program.Apply("tree RightMenuCanvas(Clone)", o); Console.WriteLine(o);
             Assert.Empty(m_Exceptions);
         }
     }
