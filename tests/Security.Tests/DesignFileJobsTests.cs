@@ -22,7 +22,7 @@ namespace Security.Tests
     public sealed class DesignFileJobsTests : IDisposable
     {
         // Design3DJobsTests' scene, whose catalogue pieces are placed as its tests place them.
-        readonly Design3DJobsTests m_3D = new Design3DJobsTests(null);
+        readonly Design3DJobsTests m_3D = new Design3DJobsTests();
 
         public void Dispose()
         {
