@@ -222,6 +222,8 @@ namespace Player
                     {
                         if (camera.GetComponent<Camera>() == null)
                             camera.AddComponent<Camera>();
+                        // The scene's view cameras are its main cameras (Camera.main: the one enabled).
+                        camera.tag = "MainCamera";
                         // The scene's view cameras carry the program's CameraRender, which draws the views after the camera renders.
                         camera.AddComponent(s_Program.GetType("MinoLix.Game.CameraRender"));
                     }

@@ -27,6 +27,9 @@ namespace Server
             ("home_panorama_url", 1000, 640, "全景图"), ("user_guide_url", 1000, 640, "新手引导")
         };
 
+        // The preset room names that the 2D plan's room panel offers.
+        private static readonly string[] s_RoomNames = { "客厅", "餐厅", "卧室", "厨房", "卫生间", "书房", "阳台" };
+
         private readonly ServerHost m_Host;
         private readonly Dictionary<string, Func<Request, Reply>> m_Routes = new Dictionary<string, Func<Request, Reply>>();
         private readonly Catalogue m_Catalogue;
@@ -60,6 +63,10 @@ namespace Server
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["Store/File"] = StoredFile;
+            PlanRecognition plans = new PlanRecognition(host);
+            m_Routes["HouseModel/HouseImgUploadUrl"] = r => WithUser(r, a => plans.Upload(a, r));
+            m_Routes["HouseModel/HouseImgTransformFileRequestUrl"] = r => WithUser(r, a => plans.Result(a, r));
+            m_Routes["HouseModel/RoomTypeUrl"] = r => Reply.Ok(new JsonArray(Array.ConvertAll(s_RoomNames, n => (JsonNode)n)));
         }
 
         public Reply Answer(Request request)

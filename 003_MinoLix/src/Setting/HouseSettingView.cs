@@ -86,7 +86,11 @@ namespace MinoLix.Setting
             {
                 return;
             }
+            // One undoable 2D step, kept only when the name differs.
+            ActionManager actMgr = ActionManager.Get(ActionType.AMT_2D);
+            actMgr.Begin<RoomNameSetAction>(m_Room);
             m_Room.RoomName = m_ddRoomName.options[index].text;
+            actMgr.End();
             TSingleton<House>.Instance().MarkDirty();
         }
     }
