@@ -59,7 +59,7 @@ namespace Server
             {
                 return Reply.Error("40000", "户型图识别失败");
             }
-            return Reply.Ok(m_Host.Prefix + "?r=Store/File&file=" + Uri.EscapeDataString(Path.GetRelativePath(m_Host.StoreDir, plan)));
+            return Reply.Ok(m_Host.Prefix + "?r=Store/" + Path.GetRelativePath(m_Host.StoreDir, plan).Replace(Path.DirectorySeparatorChar, '/'));
         }
 
         private static JsonArray Wall(int x0, int y0, int x1, int y1)
