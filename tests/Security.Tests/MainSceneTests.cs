@@ -22,7 +22,7 @@ namespace Security.Tests
     public sealed partial class MainSceneTests : IDisposable
     {
         internal const string kLogin = "LoginCanvas(Clone)/";
-        ProgramRoot m_Root;
+        internal ProgramRoot m_Root;
         internal Server.ServerHost m_Server;
 
         void Start(string versions = null)

@@ -78,7 +78,7 @@ namespace Security.Tests
         }
 
         // The mouse to the screen point of a plan point (metres), pressed and released there.
-        static void ClickAt(Vector2 meters)
+        internal static void ClickAt(Vector2 meters)
         {
             Vector2 p = Plan.MeterToScreen(meters);
             string at = "mouse " + p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
