@@ -23,10 +23,24 @@ namespace Security.Tests
         const string kRoomPanel = "SidePanel2DCanvas(Clone)/m_LeftBgPanel/SidePanelItem(Clone)/m_ContentPanel/2DSettingPanel(Clone)/";
         const string kImport = "ImportImageCanvas(Clone)/";
         readonly PlanJobsTests m_Plan = new PlanJobsTests();
+        readonly System.Collections.Generic.List<string> m_Errors = new System.Collections.Generic.List<string>();
+
+        public PlanMaterialsAndPicturesTests()
+        {
+            Application.logMessageReceived += OnLog;
+        }
 
         public void Dispose()
         {
+            Application.logMessageReceived -= OnLog;
             m_Plan.Dispose();
+        }
+
+        // What the program reports as an error: a drawing that throws is caught and logged.
+        void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception)
+                m_Errors.Add(condition);
         }
 
         static Floor CurrentFloor
@@ -80,6 +94,9 @@ namespace Security.Tests
 
             Line("js MH_ClickFastMat [\"floor_oak\"]");
             RunUntil(() => room.FloorMaterial.AssetID == "floor_oak");
+            // The plan draws the room with its new floor's texture.
+            EngineHost.RunFrames(2);
+            Assert.Empty(m_Errors);
             Assert.Contains(m_Plan.m_Scene.m_Server.Received, r => r.UrlPath == "/resource/floor_oak.assetbundle");
 
             // The preset names come from the server; the third is a bedroom.
@@ -150,6 +167,65 @@ namespace Security.Tests
             Assert.Equal("img", upload.Files.Single().Field);
             Assert.Contains(m_Plan.m_Scene.m_Server.Received, r => r.Route == "HouseModel/HouseImgTransformFileRequestUrl" && r.Get("id") != "");
             Assert.True(File.Exists(Path.Combine(m_Plan.m_Scene.m_Root.Path, "UserData", "1001", "Cache", "HouseGenerateData.txt")));
+        }
+        // A catalogue item as its page calls it: the first click downloads it, the next one, once
+        // it is kept, starts the drag.
+        void DragFromCatalogue(string guid)
+        {
+            Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
+            string file = Path.Combine(m_Plan.m_Scene.m_Root.Path, "CompaData", "Resource", "1", "resource", guid + ".assetbundle");
+            RunUntil(() => File.Exists(file));
+            EngineHost.RunFrames(5);
+            Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
+            EngineHost.RunFrames(2);
+        }
+
+        static void Press(Vector3 at, string button = "")
+        {
+            string xy = FormattableString.Invariant($"mouse {at.x} {at.y}");
+            Line(xy);
+            EngineHost.RunFrames(2);
+            Line(xy + " down" + button);
+            EngineHost.RunFrame();
+            Line(xy + " up" + button);
+            EngineHost.RunFrames(2);
+        }
+
+        [Fact]
+        public void ADoorsRightMenuFindsItsKindInTheCatalogueWhoseDoorReplacesItsModelAndAWindowIsRefused()
+        {
+            m_Plan.NewHouse();
+            StoreyAnd3DJobsTests.FillInfo();
+            StoreyAnd3DJobsTests.Room(new Vector2(0, 0), new Vector2(4, 3));
+            // A single door on the wall nearest the 3D camera, as the door tool puts it there.
+            Floor floor = CurrentFloor;
+            Wall wall = floor.GetWalls().Single(w => floor.OpLayer.GetSegmentStartPoint(w.Segment).y < 0.1f && floor.OpLayer.GetSegmentEndPoint(w.Segment).y < 0.1f);
+            Drag2DInfo info = new Drag2DInfo(DragType.SingleDoor);
+            info.AttachSegmentPure(wall.Segment, new Vector2(1, 0));
+            WinDoorBase door = (WinDoorBase)TSingleton<WinDoorOperation>.Instance().CreateNewWinDoor(floor, info);
+            StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
+            Camera camera = TSingleton<MinoLix.CameraMgr.CameraManager>.Instance().GetCamera();
+            Vector3 at = camera.WorldToScreenPoint(door.GetRoot().GetComponentInChildren<MeshRenderer>().bounds.center);
+
+            Press(at, " 1");
+            Assert.Equal("门窗", Text("RightMenuCanvas(Clone)/m_txtTitle"));
+            Assert.Equal("替换(查找同类物品)", Text("RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)[1]/Text"));
+            Line("click RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)[1]");
+            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.Route == "MapId/MapIdUrl" && r.Get("index") == "110400"));
+
+            // A window dropped on the door is refused: the door keeps its model.
+            DragFromCatalogue("window01");
+            Press(at);
+            Assert.EndsWith("请将该物体放置在普通窗上！", Text("HUDCanvas(Clone)/m_txtMessage"));
+            Assert.Null(door.Resource);
+
+            DragFromCatalogue("door01");
+            Press(at);
+            Assert.EndsWith("模型已替换！", Text("HUDCanvas(Clone)/m_txtMessage"));
+            Assert.Equal("door01", door.Resource.Guid);
+            // The new model loads in the frames that follow, in place of the default one.
+            RunUntil(() => door.GetRoot().transform.Find("door01(Clone)") != null);
+            Assert.Null(door.GetRoot().transform.Find("singledoor(Clone)"));
         }
     }
 }
