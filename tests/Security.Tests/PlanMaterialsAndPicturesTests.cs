@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MinoLix.Core;
@@ -23,7 +24,7 @@ namespace Security.Tests
         const string kRoomPanel = "SidePanel2DCanvas(Clone)/m_LeftBgPanel/SidePanelItem(Clone)/m_ContentPanel/2DSettingPanel(Clone)/";
         const string kImport = "ImportImageCanvas(Clone)/";
         readonly PlanJobsTests m_Plan = new PlanJobsTests();
-        readonly System.Collections.Generic.List<string> m_Errors = new System.Collections.Generic.List<string>();
+        readonly List<string> m_Errors = new List<string>();
 
         public PlanMaterialsAndPicturesTests()
         {
@@ -67,16 +68,14 @@ namespace Security.Tests
         }
 
         // A new house with its information given, the plan picture picked in the file dialog.
-        string PickPlanPicture()
+        void PickPlanPicture()
         {
             m_Plan.NewHouse();
             StoreyAnd3DJobsTests.FillInfo();
-            string picture = Path.Combine(m_Plan.m_Scene.m_Root.Tree, "examples", "plan.png");
-            Line("file " + picture);
+            Line("file " + Path.Combine(m_Plan.m_Scene.m_Root.Tree, "examples", "plan.png"));
             Line("click Draw2DCanvas(Clone)/m_HouseModelPic");
             EngineHost.RunFrames(2);
             Assert.True(Shown<HouseImgAreaSelectView>());
-            return picture;
         }
 
         [Fact]
@@ -168,6 +167,7 @@ namespace Security.Tests
             Assert.Contains(m_Plan.m_Scene.m_Server.Received, r => r.Route == "HouseModel/HouseImgTransformFileRequestUrl" && r.Get("id") != "");
             Assert.True(File.Exists(Path.Combine(m_Plan.m_Scene.m_Root.Path, "UserData", "1001", "Cache", "HouseGenerateData.txt")));
         }
+
         // A catalogue item as its page calls it: the first click downloads it, the next one, once
         // it is kept, starts the drag.
         void DragFromCatalogue(string guid)
@@ -177,9 +177,12 @@ namespace Security.Tests
             RunUntil(() => File.Exists(file));
             EngineHost.RunFrames(5);
             Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
-            EngineHost.RunFrames(2);
+            // Once its details are asked again, the item's picture follows the mouse.
+            GameObject picture = EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj");
+            RunUntil(() => picture.activeSelf && picture.GetComponent<ZenFulcrum.EmbeddedBrowser.Browser>().Url.EndsWith(guid + ".png"));
         }
 
+        // A click at a screen point, with the left button or (" 1") the right one.
         static void Press(Vector3 at, string button = "")
         {
             string xy = FormattableString.Invariant($"mouse {at.x} {at.y}");
