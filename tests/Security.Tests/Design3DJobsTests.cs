@@ -80,10 +80,10 @@ namespace Security.Tests
             int before = TSingleton<House>.Instance().GetAllFurnitures().Count;
             string click = "js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]";
             Line(click);
-            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/" + guid + ".assetbundle"));
-            EngineHost.RunFrames(5);
+            RunUntil(() => PlanMaterialsAndPicturesTests.Downloaded(guid));
             Line(click);
-            EngineHost.RunFrames(5);
+            GameObject picture = EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj");
+            RunUntil(() => picture.activeSelf);
             ClickAt(world);
             RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count > before);
             return TSingleton<House>.Instance().GetAllFurnitures().Last();

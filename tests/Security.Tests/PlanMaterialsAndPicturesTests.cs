@@ -173,13 +173,18 @@ namespace Security.Tests
         void DragFromCatalogue(string guid)
         {
             Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
-            string file = Path.Combine(m_Plan.m_Scene.m_Root.Path, "CompaData", "Resource", "1", "resource", guid + ".assetbundle");
-            RunUntil(() => File.Exists(file));
-            EngineHost.RunFrames(5);
+            RunUntil(() => Downloaded(guid));
             Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
             // Once its details are asked again, the item's picture follows the mouse.
             GameObject picture = EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj");
             RunUntil(() => picture.activeSelf && picture.GetComponent<ZenFulcrum.EmbeddedBrowser.Browser>().Url.EndsWith(guid + ".png"));
+        }
+
+        // The page is told the item is kept, as its download ends.
+        internal static bool Downloaded(string guid)
+        {
+            string call = "editorClient_downloadSchedule(\"" + guid + "\",100)";
+            return UnityEngine.Object.FindObjectsOfType<ZenFulcrum.EmbeddedBrowser.Browser>().Any(b => b.PageCalls.Contains(call));
         }
 
         // A click at a screen point, with the left button or (" 1") the right one.
