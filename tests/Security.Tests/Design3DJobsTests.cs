@@ -87,7 +87,8 @@ namespace Security.Tests
             string click = "js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]";
             Download(guid);
             Line(click);
-            EngineHost.RunFrames(5);
+            GameObject picture = EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj");
+            RunUntil(() => picture.activeSelf);
             ClickAt(world);
             RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count > before || Text("HUDCanvas(Clone)/m_txtMessage").Contains("请将"));
             Assert.DoesNotContain("请将", Text("HUDCanvas(Clone)/m_txtMessage"));
