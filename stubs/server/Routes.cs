@@ -60,6 +60,7 @@ namespace Server
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["HouseModel/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house2d"));
+            m_Routes["Render/MaxScenePostUrl"] = r => WithUser(r, a => MaxScene(a, r));
         }
 
         public Reply Answer(Request request)
@@ -200,6 +201,15 @@ namespace Server
             fields["mdy_time"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
             m_Host.Store.Add(account.Uid, kind, fields, request.Files);
             return Reply.Ok(request.Get("guid"));
+        }
+
+        // A scene exported for 3ds Max, kept with its fields and file as a task of its own; data.guid is the task's.
+        private Reply MaxScene(Account account, Request request)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>(request.Fields);
+            fields["task_guid"] = Guid.NewGuid().ToString();
+            m_Host.Store.Add(account.Uid, "max_scene", fields, request.Files);
+            return Reply.Ok(new JsonObject { ["guid"] = fields["task_guid"] });
         }
 
         // The latest version of the user's design of that guid, with the time of its first.
