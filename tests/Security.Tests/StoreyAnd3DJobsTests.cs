@@ -47,7 +47,7 @@ namespace Security.Tests
         }
 
         // A rectangle room as the rectangle tool's second click adds it: one 2D undo step.
-        static void Room(Vector2 a, Vector2 b)
+        internal static void Room(Vector2 a, Vector2 b)
         {
             FloorBaseStructureChangeAction.Begin(CurrentFloor);
             bool added = CurrentFloor.OpLayer.AddRectangle(a, b);
@@ -57,7 +57,7 @@ namespace Security.Tests
 
         // The house information that a new house asks for: the first place of each address list
         // (once the server's lists are in), a community, and its OK.
-        static void FillInfo()
+        internal static void FillInfo()
         {
             RunUntil(() => EngineHost.Find(kInfo + "m_AreaDropdown/m_inputField").GetComponent<UnityEngine.UI.InputField>().text != "");
             PlanJobsTests.Line("type " + kInfo + "m_CommunityNameInput 阳光小区");
@@ -66,7 +66,7 @@ namespace Security.Tests
             Assert.False(Shown<MinoLix.Draw2D.HouseInfoEditorView>());
         }
 
-        static void Switch(string button, string state)
+        internal static void Switch(string button, string state)
         {
             PlanJobsTests.Line("click " + button);
             RunUntil(() => State() == state);
