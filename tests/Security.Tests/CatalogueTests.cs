@@ -39,7 +39,7 @@ namespace Security.Tests
         }
 
         // A member of the program's internal ResourceManager.
-        internal static object Manager(string method, params object[] args)
+        static object Manager(string method, params object[] args)
         {
             Type t = typeof(OnAssetLoaded).Assembly.GetType("MinoLix.ResManager.ResourceManager");
             object single = typeof(TSingleton<>).MakeGenericType(t).GetMethod("Instance").Invoke(null, null);

@@ -20,7 +20,7 @@ namespace Security.Tests
     /// </summary>
     public sealed class Design3DJobsTests : IDisposable
     {
-        readonly PlanJobsTests m_Plan = new PlanJobsTests();
+        internal readonly PlanJobsTests m_Plan = new PlanJobsTests();
         readonly List<string> m_Exceptions = new List<string>();
         readonly ITestOutputHelper m_Out;
 
@@ -42,7 +42,7 @@ namespace Security.Tests
                 m_Exceptions.Add(condition + stackTrace);
         }
 
-        void To3D()
+        internal void To3D()
         {
             m_Plan.NewHouse();
             StoreyAnd3DJobsTests.FillInfo();
@@ -62,7 +62,7 @@ namespace Security.Tests
         }
 
         // The mouse to the screen point of a world point, pressed and let go there.
-        static void ClickAt(Vector3 world, int button = 0)
+        internal static void ClickAt(Vector3 world, int button = 0)
         {
             string at = "mouse " + At(world);
             Line(at);
@@ -75,15 +75,17 @@ namespace Security.Tests
 
         // The page's first click downloads the piece, the second starts its drag; the mouse lets
         // it go over the point.
-        Furniture Place(string guid, Vector3 world)
+        internal Furniture Place(string guid, Vector3 world)
         {
             int before = TSingleton<House>.Instance().GetAllFurnitures().Count;
             string click = "js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]";
             Line(click);
-            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/" + guid + ".assetbundle"));
-            EngineHost.RunFrames(5);
+            // Done when the page is told so (the server's having been asked is too early: a click
+            // while the file still comes is dropped).
+            RunUntil(() => TSingleton<MinoLix.UIMgr.UIController>.Instance().GetView<MinoLix.WebPage.GoodsWebView>().GetBrowserPanel().GetComponentInChildren<ZenFulcrum.EmbeddedBrowser.Browser>().PageCalls.Contains("editorClient_downloadSchedule(\"" + guid + "\",100)"));
             Line(click);
-            EngineHost.RunFrames(5);
+            // The drag starts once the piece's details are back from the server.
+            RunUntil(() => EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj").activeSelf);
             ClickAt(world);
             RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count > before);
             return TSingleton<House>.Instance().GetAllFurnitures().Last();

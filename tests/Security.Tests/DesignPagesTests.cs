@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using MinoLix;
 using MinoLix.Core;
-using MinoLix.DatabaseTableObj;
 using MinoLix.Edit3D;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.HSAction;
 using MinoLix.UIMgr;
 using MinoLix.WebPage;
 using UnityEngine;
@@ -20,15 +17,15 @@ namespace Security.Tests
 {
     /// <summary>
     /// The 3D design's pages (packages, cost list and order, export for 3ds Max, panorama list,
-    /// one-key VR) on a new house switched to 3D as StoreyAnd3DJobsTests does, its pieces put in
-    /// through the program's own spawn calls.
+    /// one-key VR) on a new house's room in 3D, furnished from the catalogue page as
+    /// Design3DJobsTests places its pieces.
     /// </summary>
     public sealed class DesignPagesTests : IDisposable
     {
         const string kEdit = "Edit3DCanvas(Clone)/";
-        const string kFaces = "http://127.0.0.1:18765/resource/";
+        const string kResource = "http://127.0.0.1:18765/resource/";
         static readonly string[] s_Faces = { "sofa01", "painting01", "rack01", "door01", "window01", "lamp01" };
-        readonly PlanJobsTests m_Plan = new PlanJobsTests();
+        readonly Design3DJobsTests m_Design = new Design3DJobsTests(null);
         readonly List<string> m_Exceptions = new List<string>();
 
         public DesignPagesTests()
@@ -39,7 +36,7 @@ namespace Security.Tests
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;
-            m_Plan.Dispose();
+            m_Design.Dispose();
         }
 
         void OnLog(string condition, string stackTrace, LogType type)
@@ -50,7 +47,7 @@ namespace Security.Tests
 
         Server.ServerHost Server
         {
-            get { return m_Plan.m_Scene.m_Server; }
+            get { return m_Design.m_Plan.m_Scene.m_Server; }
         }
 
         static string FileGuid
@@ -58,39 +55,26 @@ namespace Security.Tests
             get { return TSingleton<House>.Instance().GetHouseInfoCopy().m_strFileGuid; }
         }
 
-        // A 4 m by 3 m room in 3D.
         void To3D()
         {
-            m_Plan.NewHouse();
-            StoreyAnd3DJobsTests.FillInfo();
-            StoreyAnd3DJobsTests.Room(new Vector2(0, 0), new Vector2(4, 3));
-            StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
+            m_Design.To3D();
         }
 
-        // Two sofas and a pendant lamp of the catalogue in the room, each as a drop from the
-        // catalogue spawns it: one 3D undo step with the resource's row as its data.
+        // Two sofas of the catalogue dragged into the 4 m by 3 m room: once downloaded, one click
+        // of the page starts the drag of the next.
         void Furnish()
         {
             To3D();
-            bool downloaded = false;
-            TSingletonComponent<SystemManager>.Instance().StartCoroutine(new MultiDownloads("", new List<string> { "sofa01", "lamp01" }, (guid, ok) => downloaded = ok).BeginMultiDownloads());
-            RunUntil(() => downloaded);
-            Room room = TSingleton<House>.Instance().GetCurrentFloor().GetRooms()[0];
-            foreach ((string guid, Vector3 at) in new[] { ("sofa01", new Vector3(1, 0, 1)), ("sofa01", new Vector3(3, 0, 1)), ("lamp01", new Vector3(2, 2.6f, 1.5f)) })
-            {
-                Resource res = (Resource)CatalogueTests.Manager("GetResourcesByGuid", guid);
-                ActionManager actions = ActionManager.Get(ActionType.AMT_3D);
-                Spawn3DCreateAction act = actions.Begin<Spawn3DCreateAction>(room);
-                act.Spawn<Furniture>(res.GetAssetPathByLevel(), res.GetSize(), at, Quaternion.identity, Vector3.one, res.DeepCopy(), (PlaceType)res.Position);
-                actions.End(act, null);
-            }
-            EngineHost.RunFrames(10);
-            Assert.Equal(3, room.GetRoomFurnitures().Count);
+            m_Design.Place("sofa01", new Vector3(3f, 0f, 1f));
+            PlanJobsTests.Line("js MH_ClickResItem [\"sofa01\",\"" + kResource + "sofa01.png\"]");
+            RunUntil(() => EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj").activeSelf);
+            Design3DJobsTests.ClickAt(new Vector3(1f, 0f, 2f));
+            Assert.Equal(2, TSingleton<House>.Instance().GetCurrentFloor().GetRooms()[0].GetRoomFurnitures().Count);
         }
 
-        static IReadOnlyList<string> Calls<T>() where T : ViewPresenter
+        static IReadOnlyList<string> Calls<T>() where T : WebView
         {
-            return TSingleton<UIController>.Instance().GetView<T>().GetComponentInChildren<ZenFulcrum.EmbeddedBrowser.Browser>().PageCalls;
+            return TSingleton<UIController>.Instance().GetView<T>().GetBrowserPanel().GetComponentInChildren<ZenFulcrum.EmbeddedBrowser.Browser>().PageCalls;
         }
 
         static string Url<T>() where T : WebView
@@ -99,7 +83,7 @@ namespace Security.Tests
         }
 
         // The JSON of the last call of that name the program made to the view's page.
-        static JsonNode Sent<T>(string function) where T : ViewPresenter
+        static JsonNode Sent<T>(string function) where T : WebView
         {
             string call = Calls<T>().Last(c => c.StartsWith(function + "("));
             string argument = (string)JsonNode.Parse("[" + call.Substring(function.Length + 1, call.Length - function.Length - 2) + "]")[0];
@@ -125,7 +109,7 @@ namespace Security.Tests
             JsonNode combo = Sent<GeneralWebView>("editorClient_setComboExt");
             Assert.Equal((FileGuid, "", 1), ((string)combo["fileGuid"], (string)combo["comboGuid"], (int)combo["floorCount"]));
             JsonArray furs = combo["floors"][0]["rooms"][0]["furs"].AsArray();
-            Assert.Equal(3, furs.Count);
+            Assert.Equal(2, furs.Count);
             PlanJobsTests.Line("js MH_HideSaveCombo []");
             Assert.False(Shown<GeneralWebView>());
 
@@ -154,7 +138,7 @@ namespace Security.Tests
             JsonNode list = Sent<HouseQuotationWebView>("editorClient_setListData");
             Assert.Equal(FileGuid, (string)list["guid"]);
             JsonArray furniture = list["floors"][0]["rooms"][0]["furniture"].AsArray();
-            Assert.Equal(new[] { "sofa01:2", "lamp01:1" }, furniture.Select(f => (string)f["guid"] + ":" + (int)f["count"]));
+            Assert.Equal(new[] { "sofa01:2" }, furniture.Select(f => (string)f["guid"] + ":" + (int)f["count"]));
             Assert.Equal("2000*900*850", (string)furniture[0]["size"]);
             PlanJobsTests.Line("click HouseQuotationWebCanvas(Clone)/m_CloseBtn");
 
@@ -174,7 +158,7 @@ namespace Security.Tests
             AnswerYes();
             RunUntil(() => Shown<Export3DmaxWebView>() && Url<Export3DmaxWebView>().Contains("home_guid=" + FileGuid) && FileGuid != "");
             JsonNode models = Sent<Export3DmaxWebView>("EC_SetModelList");
-            Assert.Equal("sofa01:2,lamp01:1", string.Join(",", models["fur"].AsArray().Select(f => (string)f["guid"] + ":" + (int)f["count"])));
+            Assert.Equal("sofa01:2", string.Join(",", models["fur"].AsArray().Select(f => (string)f["guid"] + ":" + (int)f["count"])));
 
             PlanJobsTests.Line("js MH_OnClickExport [[\"sofa01\"],true,7]");
             RunUntil(() => Calls<Export3DmaxWebView>().Any(c => c.StartsWith("EC_SetSceneGuid(")));
@@ -213,7 +197,7 @@ namespace Security.Tests
             var faces = new JsonObject();
             string[] keys = { "left", "right", "up", "down", "front", "back" };
             for (int i = 0; i < keys.Length; ++i)
-                faces[keys[i]] = kFaces + s_Faces[i] + ".png";
+                faces[keys[i]] = kResource + s_Faces[i] + ".png";
             JsonNode json = roam ? new JsonObject { ["pano1"] = new JsonObject { ["imgs"] = faces } } : faces;
             return new JsonArray(json.ToJsonString()).ToJsonString();
         }

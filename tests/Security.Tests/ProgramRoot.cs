@@ -68,6 +68,8 @@ namespace Security.Tests
                         b.GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 }
             }
+            // The undo histories, one kept per category in a static map.
+            typeof(MinoLix.HSAction.ActionManager).GetField("m_ActionManagers", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Collections.Generic.Dictionary<Enum, MinoLix.HSAction.ActionManager>());
         }
 
         // The user's settings that DefaultProperty keeps in statics once read: back to not read.
