@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using MinoLix.Core;
 using MinoLix.Edit3D;
-using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.UIMgr;
 using MinoLix.WebPage;
@@ -55,16 +54,11 @@ namespace Security.Tests
             get { return TSingleton<House>.Instance().GetHouseInfoCopy().m_strFileGuid; }
         }
 
-        void To3D()
-        {
-            m_Design.To3D();
-        }
-
         // Two sofas of the catalogue dragged into the 4 m by 3 m room: once downloaded, one click
         // of the page starts the drag of the next.
         void Furnish()
         {
-            To3D();
+            m_Design.To3D();
             m_Design.Place("sofa01", new Vector3(3f, 0f, 1f));
             PlanJobsTests.Line("js MH_ClickResItem [\"sofa01\",\"" + kResource + "sofa01.png\"]");
             RunUntil(() => EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj").activeSelf);
@@ -178,7 +172,7 @@ namespace Security.Tests
         [Fact]
         public void ThePanoramaListOpensWithTheSavedDesignsGuid()
         {
-            To3D();
+            m_Design.To3D();
             PlanJobsTests.Line("click " + kEdit + "m_SaveBtn");
             RunUntil(() => FileGuid != "" && State() == "OverlookState");
             PlanJobsTests.Line("click " + kEdit + "m_ShowPanoramaList");
@@ -210,7 +204,7 @@ namespace Security.Tests
         [Fact]
         public void OneKeyVRDownloadsTheSixFacesWritesItsJsonAndFindsNoEm720()
         {
-            To3D();
+            m_Design.To3D();
             PlanJobsTests.Line("click " + kEdit + "m_ShowPanoramaList");
             EngineHost.RunFrames(2);
             PlanJobsTests.Line("js MH_OneKeyVR_Roam " + Faces(true));
@@ -233,7 +227,7 @@ namespace Security.Tests
         [Fact]
         public void ASecondOneKeyVRWhileTheFirstLoadsIsAskedToWait()
         {
-            To3D();
+            m_Design.To3D();
             PlanJobsTests.Line("click " + kEdit + "m_ShowPanoramaList");
             EngineHost.RunFrames(2);
             PlanJobsTests.Line("js MH_OneKeyVR " + Faces(false));
