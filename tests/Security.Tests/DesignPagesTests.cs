@@ -24,7 +24,7 @@ namespace Security.Tests
         const string kEdit = "Edit3DCanvas(Clone)/";
         const string kResource = "http://127.0.0.1:18765/resource/";
         static readonly string[] s_Faces = { "sofa01", "painting01", "rack01", "door01", "window01", "lamp01" };
-        readonly Design3DJobsTests m_Design = new Design3DJobsTests(null);
+        readonly Design3DJobsTests m_Design = new Design3DJobsTests();
         readonly List<string> m_Exceptions = new List<string>();
 
         public DesignPagesTests()
