@@ -118,6 +118,14 @@ namespace Security.Tests
             Assert.Equal("combo-7", (string)Sent<GeneralWebView>("editorClient_setComboExt")["comboGuid"]);
             PlanJobsTests.Line("js MH_CombosCancelBtn []");
             Assert.False(Shown<GeneralWebView>());
+
+            // The design saved, a new package's page opens at once; its 立即渲染 goes to rendering.
+            PlanJobsTests.Line("click " + kEdit + "m_NewCombosBtn");
+            EngineHost.RunFrames(2);
+            Assert.True(Shown<GeneralWebView>());
+            PlanJobsTests.Line("js MH_GotoRender []");
+            RunUntil(() => State() == "Render_RoamState");
+            Assert.False(Shown<GeneralWebView>());
             Assert.Empty(m_Exceptions);
         }
 
@@ -166,6 +174,11 @@ namespace Security.Tests
             Assert.True(mask.activeSelf);
             PlanJobsTests.Line("js MH_GetExportTaskState [false]");
             Assert.False(mask.activeSelf);
+            // On to V-Ray rendering: each floor takes its V-Ray light group.
+            PlanJobsTests.Line("js MH_GotoHrayRender []");
+            RunUntil(() => State() == "Render_RoamState");
+            Assert.False(Shown<Export3DmaxWebView>());
+            Assert.Equal(LightAppliedType.Applied3dMaxVary, TSingleton<House>.Instance().GetCurrentFloor().CurrentLightAppliedType);
             Assert.Empty(m_Exceptions);
         }
 
