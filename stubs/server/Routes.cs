@@ -61,6 +61,7 @@ namespace Server
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["HouseModel/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house2d"));
+            m_Routes["MyBluePrint/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house3d"));
             m_Routes["ObjGroup/UploadObjGroupInfo"] = r => WithUser(r, a => ObjectGroup(a, r));
             m_Farm = new RenderFarm(host, StoreUrl);
             m_Routes["Render/NormalPostUrl"] = r => WithUser(r, a => m_Farm.Submit(a, r));
@@ -250,6 +251,7 @@ namespace Server
                 ["area"] = area,
                 ["room"] = last.GetValueOrDefault("room", "0"),
                 ["loupan_title"] = last.GetValueOrDefault("loupan_title", ""),
+                ["desc"] = last.GetValueOrDefault("desc", ""),
                 ["imgs"] = JsonNode.Parse(last.GetValueOrDefault("img", "[]")),
                 ["file"] = last.ContainsKey("file") ? StoreUrl(last["file"]) : "",
                 ["add_time"] = versions[0]["mdy_time"],
@@ -260,7 +262,8 @@ namespace Server
         // A kept file's url: ?r=Store/<uid>/<kind>/<name>, so its last segment is its own name.
         private string StoreUrl(string path)
         {
-            return m_Host.Prefix + "?r=Store/" + Path.GetRelativePath(m_Host.StoreDir, path).Replace(Path.DirectorySeparatorChar, '/');
+            // Escaped: a design's file is named by its save time in Chinese, which a query carries only escaped.
+            return m_Host.Prefix + "?r=Store/" + Uri.EscapeDataString(Path.GetRelativePath(m_Host.StoreDir, path).Replace(Path.DirectorySeparatorChar, '/')).Replace("%2F", "/");
         }
 
         private Reply StoredFile(string name)
