@@ -77,6 +77,7 @@ namespace Server
             m_Routes["HouseModel/HouseImgUploadUrl"] = r => WithUser(r, a => plans.Upload(a, r));
             m_Routes["HouseModel/HouseImgTransformFileRequestUrl"] = r => WithUser(r, a => plans.Result(a, r));
             m_Routes["HouseModel/RoomTypeUrl"] = r => Reply.Ok(new JsonArray(Array.ConvertAll(s_RoomNames, n => (JsonNode)n)));
+            m_Routes["Render/MaxScenePostUrl"] = r => WithUser(r, a => MaxScene(a, r));
         }
 
         public Reply Answer(Request request)
@@ -227,6 +228,15 @@ namespace Server
             fields["guid"] = Guid.NewGuid().ToString();
             m_Host.Store.Add(account.Uid, "light_group", fields, request.Files);
             return Reply.Ok(fields["guid"]);
+        }
+
+        // A scene exported for 3ds Max, kept with its fields and file as a task of its own; data.guid is the task's.
+        private Reply MaxScene(Account account, Request request)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>(request.Fields);
+            fields["task_guid"] = Guid.NewGuid().ToString();
+            m_Host.Store.Add(account.Uid, "max_scene", fields, request.Files);
+            return Reply.Ok(new JsonObject { ["guid"] = fields["task_guid"] });
         }
 
         // The latest version of the user's design of that guid, with the time of its first.

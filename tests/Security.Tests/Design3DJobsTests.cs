@@ -41,7 +41,7 @@ namespace Security.Tests
 
         // A new house with a 4 m by 3 m room (made as the rectangle tool makes it), then the plan's
         // finish: the overlook state with the house built.
-        void To3D()
+        internal void To3D()
         {
             m_Plan.NewHouse();
             StoreyAnd3DJobsTests.FillInfo();
@@ -68,7 +68,7 @@ namespace Security.Tests
         }
 
         // The mouse to the screen point of a world point, pressed and let go there.
-        static void ClickAt(Vector3 world, int button = 0)
+        internal static void ClickAt(Vector3 world, int button = 0)
         {
             string at = "mouse " + At(world);
             Line(at);
