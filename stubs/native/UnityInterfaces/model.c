@@ -436,7 +436,10 @@ static void push_poly(Ctx *c, BVert *v, int n, int face)
     memcpy(p.v, v, sizeof(BVert) * n);
     p.n = n;
     p.face = face;
-    if (bsp_plane(&p))
+    /* A sliver (collinear points, its normal mere rounding) lies off its own plane: dropped. */
+    int flat = bsp_plane(&p);
+    for (int i = 0; flat && i < n; i++) flat = fabs(v_dot(p.nrm, p.v[i].p) - p.w) <= bsp_eps;
+    if (flat)
     {
         bsp_push(&c->piece, p);
     }
