@@ -60,6 +60,11 @@ namespace Server
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["Store/File"] = StoredFile;
+            TileStyles tileStyles = new TileStyles(host);
+            m_Routes["FloorTool/TileStyleBrandUrl"] = tileStyles.Brands;
+            m_Routes["FloorTool/TileStyleStyleUrl"] = tileStyles.Styles;
+            m_Routes["FloorTool/UploadTileStyle"] = r => WithUser(r, a => tileStyles.Upload(a, r));
+            m_Routes["FloorTool/TileStyleDetailUrl"] = r => WithUser(r, a => tileStyles.Detail(a, r));
         }
 
         public Reply Answer(Request request)

@@ -1,18 +1,19 @@
 namespace MinoLix
 {
     /// <summary>
-    /// Where a pattern is anchored in an area; the number is the alignment button's user data, row by row.
+    /// Where a pattern is anchored in an area; the number is the alignment button's user data, row by row from 1
+    /// (the tile views' alignment lists hold the buttons from child 0 in this order).
     /// </summary>
     public enum AreaAlignment
     {
-        UpLeft = 0,
-        Up = 1,
-        UpRight = 2,
-        Left = 3,
-        Center = 4,
-        Right = 5,
-        DownLeft = 6,
-        Down = 7,
-        DownRight = 8
+        UpLeft = 1,
+        Up = 2,
+        UpRight = 3,
+        Left = 4,
+        Center = 5,
+        Right = 6,
+        DownLeft = 7,
+        Down = 8,
+        DownRight = 9
     }
 }
