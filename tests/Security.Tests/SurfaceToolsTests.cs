@@ -1,0 +1,307 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using MinoLix.CameraMgr;
+using MinoLix.Core;
+using MinoLix.DropCeilings;
+using MinoLix.FloorTile;
+using MinoLix.Game.HouseManager;
+using MinoLix.Game.selroRex;
+using MinoLix.UIMgr;
+using MinoLix.WallFace;
+using UnityEngine;
+using Xunit;
+using static Security.Tests.MainSceneTests;
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// The surface tools of the 3D state (jobs 41-43) through the start's typed lines, on a new
+    /// house with one 4 m by 3 m room (StoreyAnd3DJobsTests' way there): floor tiles, wall faces
+    /// and skirting, drop ceilings.
+    /// </summary>
+    public sealed class SurfaceToolsTests : IDisposable
+    {
+        const string kFloorEdit = "FloorTileEditCanvas(Clone)/";
+        readonly PlanJobsTests m_Plan = new PlanJobsTests();
+        readonly List<string> m_Exceptions = new List<string>();
+
+        public SurfaceToolsTests()
+        {
+            Application.logMessageReceived += OnLog;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            m_Plan.Dispose();
+        }
+
+        void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+                m_Exceptions.Add(condition + stackTrace);
+        }
+
+        static Floor CurrentFloor
+        {
+            get { return TSingleton<House>.Instance().GetCurrentFloor(); }
+        }
+
+        static Room TheRoom
+        {
+            get { return CurrentFloor.GetRooms().Single(); }
+        }
+
+        void To3D()
+        {
+            m_Plan.NewHouse();
+            StoreyAnd3DJobsTests.FillInfo();
+            StoreyAnd3DJobsTests.Room(new Vector2(0, 0), new Vector2(4, 3));
+            StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
+        }
+
+        static void Line(string line)
+        {
+            PlanJobsTests.Line(line);
+        }
+
+        static string Pos(Vector2 p)
+        {
+            return p.x.ToString("F0", CultureInfo.InvariantCulture) + " " + p.y.ToString("F0", CultureInfo.InvariantCulture);
+        }
+
+        // The mouse moved to a screen point, pressed and let go there (1 the right button).
+        static void ClickAt(Vector2 screen, int button = 0)
+        {
+            string at = "mouse " + Pos(screen);
+            Line("mouse " + Pos(screen + new Vector2(3, 3)));
+            EngineHost.RunFrames(2);
+            Line(at);
+            EngineHost.RunFrames(2);
+            Line(at + " down" + (button == 0 ? "" : " " + button));
+            EngineHost.RunFrame();
+            Line(at + " up" + (button == 0 ? "" : " " + button));
+            EngineHost.RunFrames(2);
+        }
+
+        static Vector2 Screen3D(Vector3 world)
+        {
+            return TSingleton<CameraManager>.Instance().GetCamera().WorldToScreenPoint(world);
+        }
+
+        static string Page(string name, params string[] args)
+        {
+            return "js " + name + " " + new JsonArray(args.Select(a => (JsonNode)a).ToArray()).ToJsonString();
+        }
+
+        // The room picked by mouse on the floor tool's top view, and the tile editor entered.
+        static FloorTileEditView EnterFloorTool()
+        {
+            Line("click Edit3DCanvas(Clone)/m_FlootBtn");
+            RunUntil(() => State() == "FloorToolEnterState");
+            EngineHost.RunFrames(2);
+            ClickAt(Screen3D(new Vector3(2f, 0f, 1.5f)));
+            Line("click FloorToolEnterCanvas(Clone)/m_EnterBtn");
+            RunUntil(() => State() == "FloorTileEditState" && Shown<MinoLix.WebPage.FloorTileWebView>());
+            EngineHost.RunFrames(3);
+            return TSingleton<UIController>.Instance().GetView<FloorTileEditView>();
+        }
+
+        // The page's tile style ts_grey of the server stand-in's list, as the page sends it.
+        static string TileStyleItem()
+        {
+            string path = Path.Combine(EngineHost.DataRoot, "server", "catalogue", "tilestyles.json");
+            JsonObject style = JsonNode.Parse(File.ReadAllText(path))["tilestyles"][0].AsObject();
+            style["img"] = Server.Program.DefaultPrefix + "resource/tile_grey.png";
+            return Page("MH_ClickFloorItems", "ts_grey", (string)style["img"], style.ToJsonString());
+        }
+
+        [Fact]
+        public void ARoomsFloorPavedWithATileStyleKeepsItsGapWidthAndAHoleIsCutInIt()
+        {
+            To3D();
+            FloorTileEditView view = EnterFloorTool();
+            Line(TileStyleItem());
+            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/tile_grey.assetbundle"));
+            EngineHost.RunFrames(10);
+            Vector2 centre = view.MeterToScreen(new Vector2(2f, 1.5f));
+            ClickAt(centre);
+            Area area = TheRoom.MainTile.InnerArea;
+            Assert.NotNull(area.TileZone);
+            Assert.Equal("tile_grey", area.TileData.MatData.MatInfos[0].Guid);
+            Assert.Equal(0.002f, area.TileData.GapData.Width, 4);
+
+            // The area picked, its gap typed in millimetres, and the tiles saved.
+            ClickAt(centre);
+            Line("type " + kFloorEdit + "m_txtGapWidth 3");
+            Line("click " + kFloorEdit + "m_BtnSave");
+            EngineHost.RunFrames(2);
+            Assert.Equal(0.003f, area.TileData.GapData.Width, 4);
+            Assert.True(TSingleton<House>.Instance().IsDirty());
+
+            // A hole drawn as a rectangle by two clicks of the page's hole tool.
+            Line("js MH_ClickDrawHoleRect []");
+            EngineHost.RunFrames(2);
+            ClickAt(view.MeterToScreen(new Vector2(1.5f, 1f)));
+            ClickAt(view.MeterToScreen(new Vector2(2.5f, 2f)));
+            FloorHoleArea hole = Assert.Single(CurrentFloor.GetFloorHoleAreas());
+            Assert.Equal(1f, MinoLix.CGMath.PolyArea(hole.GetPolygon().GetContour(0)), 2);
+
+            // Back in the editor the kept gap is shown again.
+            Line("click " + kFloorEdit + "m_BtnExit");
+            EngineHost.RunFrames(2);
+            Line("click MessageBoxCanvas(Clone)/YesBtn");
+            RunUntil(() => State() == "OverlookState");
+            EnterFloorTool();
+            ClickAt(centre + new Vector2(-100, 0));
+            Assert.Equal("3", Text(kFloorEdit + "m_txtGapWidth/m_TextComponent"));
+            Assert.Empty(m_Exceptions);
+        }
+
+        [Fact]
+        public void ATileStyleIsUploadedWithTheChosenBrandAndRefusedWithoutOne()
+        {
+            To3D();
+            FloorTileEditView view = EnterFloorTool();
+            Line(TileStyleItem());
+            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/tile_grey.assetbundle"));
+            EngineHost.RunFrames(10);
+            Vector2 centre = view.MeterToScreen(new Vector2(2f, 1.5f));
+            ClickAt(centre);
+            ClickAt(centre);
+            Line("click " + kFloorEdit + "m_StyleSaveBtn");
+            EngineHost.RunFrames(2);
+            // The brand list's caption still reads 品牌 (no brand): the code refuses the upload.
+            Line("click " + kFloorEdit + "m_ConfirmStyleSaveBtn");
+            EngineHost.RunFrames(2);
+            Assert.Equal("请选择品牌！", Text("MessageBoxCanvas(Clone)/m_textMessageContent"));
+            Assert.DoesNotContain(m_Plan.m_Scene.m_Server.Received, r => r.Route == "FloorTool/UploadTileStyle");
+            Line("click MessageBoxCanvas(Clone)/m_btnOK");
+
+            Line("select " + kFloorEdit + "m_DropDownBrand 1");
+            Line("select " + kFloorEdit + "m_DropDownStyle 1");
+            Line("type " + kFloorEdit + "m_txtTileStyleTitle 我的灰砖");
+            Line("click " + kFloorEdit + "m_ConfirmStyleSaveBtn");
+            RunUntil(() => Shown<MinoLix.MessageBox.MessageBoxView>() && Text("MessageBoxCanvas(Clone)/m_textMessageContent") == "上传成功！");
+            var upload = m_Plan.m_Scene.m_Server.Received.Single(r => r.Route == "FloorTool/UploadTileStyle");
+            Assert.Equal("我的灰砖", upload.Get("title"));
+            Assert.Equal("2", upload.Get("brand"));
+            Assert.Equal("2", upload.Get("style"));
+            Assert.Equal("lianxuzhipu", upload.Get("type"));
+            Assert.Equal("600", upload.Get("width"));
+            Assert.Single(upload.Files);
+            // The server keeps it: its details answer under the guid it gave back.
+            string guid = TheRoom.MainTile.InnerArea.StyleInfo.Guid;
+            Assert.Contains(m_Plan.m_Scene.m_Server.Store.Records(1001, "tilestyle"), r => r["guid"] == guid && r["title"] == "我的灰砖");
+            Assert.Empty(m_Exceptions);
+        }
+
+        // The first screen point, down the middle column, whose ray meets the inside of the wall
+        // along the room's far side (z = 3).
+        static Vector2 FarWallFace()
+        {
+            Camera camera = TSingleton<CameraManager>.Instance().GetCamera();
+            for (float y = Screen.height; y > 0; y -= 5)
+            {
+                RaycastHit hit;
+                Vector2 at = new Vector2(Screen.width / 2f, y);
+                if (Physics.Raycast(camera.ScreenPointToRay(at), out hit, 1000f, 1 << LayerMask.NameToLayer("BSP"))
+                    && hit.normal.z < -0.99f && hit.point.z > 2.5f)
+                    return at;
+            }
+            throw new InvalidOperationException("no far wall in view");
+        }
+
+        [Fact]
+        public void AWallFaceTakesAMaterialAndTheRoomsSkirtingIsDeletedAndMadeAgain()
+        {
+            To3D();
+            Line("click Edit3DCanvas(Clone)/m_WallFaceToolBtn");
+            RunUntil(() => State() == "WallFaceToolEnterState");
+            EngineHost.RunFrames(2);
+            Vector2 face = FarWallFace();
+            ClickAt(face);
+            Line("click WallFaceToolEnterCanvas(Clone)/m_EnterBtn");
+            RunUntil(() => State() == "WallFaceEditState" && Shown<MinoLix.WebPage.WallFaceLeftPanelWebView>());
+            EngineHost.RunFrames(3);
+
+            string click = Page("MH_ClickResItem", "wall_paint", Server.Program.DefaultPrefix + "resource/wall_paint.png");
+            Line(click);
+            RunUntil(() => TSingleton<UIController>.Instance().GetView<MinoLix.WebPage.WallFaceLeftPanelWebView>().IsDragMoveItemImg);
+            WallFaceEditView edit = TSingleton<UIController>.Instance().GetView<WallFaceEditView>();
+            WallFaceData data = TSingleton<WallFaceOperation>.Instance().WallFaceData;
+            ClickAt(edit.MeterToScreen(data.GetCenter()));
+            WallFaceArea area = Assert.Single(data.AreaGroup.GetAllWallFaceArea());
+            Assert.Equal(new[] { "wall_paint" }, area.GetMatGuids());
+
+            Line("click WallFaceEditCanvas(Clone)/m_BtnSave");
+            Line("click WallFaceEditCanvas(Clone)/m_BtnExit");
+            RunUntil(() => State() == "OverlookState");
+            Assert.True(TSingleton<House>.Instance().IsDirty());
+            Assert.Single(TheRoom.GetAllWallFaceAreaGroup());
+
+            // The WallFace right menu: the room's skirting deleted, then made again.
+            Line("click Edit3DCanvas(Clone)/m_WallFaceToolBtn");
+            RunUntil(() => State() == "WallFaceToolEnterState");
+            EngineHost.RunFrames(2);
+            Assert.Equal(4, CurrentFloor.GetAllSkirtingLine().Count);
+            ClickAt(face, 1);
+            Assert.Equal("删除房间踢脚线", Text("RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)[2]/Text"));
+            Line("click RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)[2]");
+            EngineHost.RunFrames(2);
+            Assert.Empty(CurrentFloor.GetAllSkirtingLine());
+            Assert.False(TheRoom.HasSkirtingLines());
+            ClickAt(face, 1);
+            Line("click RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)[3]");
+            EngineHost.RunFrames(2);
+            Assert.Equal(4, CurrentFloor.GetAllSkirtingLine().Count);
+            Assert.Empty(m_Exceptions);
+        }
+
+        [Fact]
+        public void ADropCeilingDrawnInARoomIsBuiltInThePreview()
+        {
+            To3D();
+            Line("click Edit3DCanvas(Clone)/m_CondoletopBtn");
+            RunUntil(() => State() == "DropCeilingEditState");
+            EngineHost.RunFrames(3);
+            DropCeilingEditView view = TSingleton<UIController>.Instance().GetView<DropCeilingEditView>();
+            // The room picked on the room-select panel, then drawn in: a rectangle by two clicks,
+            // the right button ending the tool.
+            ClickAt(view.MeterToScreen(new Vector2(2f, 1.5f)));
+            Line("click DropCeilingCanvas(Clone)/m_BtnEnter");
+            RunUntil(() => Shown<MinoLix.WebPage.DropCeilWebView>());
+            EngineHost.RunFrames(3);
+            Line("js MH_ClickDrawRect []");
+            EngineHost.RunFrames(2);
+            ClickAt(view.MeterToScreen(new Vector2(1f, 2.5f)));
+            Vector2 corner = view.MeterToScreen(new Vector2(3f, 0.5f));
+            ClickAt(corner);
+            ClickAt(corner, 1);
+            DropCeiling ceiling = Assert.Single(TheRoom.GetDropCeils());
+            Assert.Equal(4f, MinoLix.CGMath.PolyArea(ceiling.GetPolygonCopy().GetContour(0)), 2);
+
+            // Its right menu gives it a lamp strip, one undoable step.
+            ClickAt(view.MeterToScreen(new Vector2(2f, 1.5f)), 1);
+            Line("click RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)[2]");
+            EngineHost.RunFrames(2);
+            Assert.True(ceiling.IsAttachLamp);
+            Line("click DropCeilingCanvas(Clone)/m_BtnUndo");
+            EngineHost.RunFrames(2);
+            Assert.False(TheRoom.GetDropCeils().Single().IsAttachLamp);
+
+            Line("click DropCeilingCanvas(Clone)/m_BtnSave");
+            Line("click DropCeilingCanvas(Clone)/m_BtnPreviewMode");
+            RunUntil(() => State() == "DropCeilingPreviewRoamState" && Shown<MinoLix.Edit3D.DropCeilingPreview3DView>());
+            EngineHost.RunFrames(5);
+            Model model = ModelFactory.GetModel(ModelType.HouseBsp_FloorCeiling);
+            Assert.NotEmpty(model.GetFlagMeshObjects(PolygonFlags.SC_CeilingSide));
+            Assert.Single(CurrentFloor.GetDropCeilingBrushDatas(), b => b.m_eFlag == MinoLix.Game.BrushFlag.SC_Body);
+            Assert.Empty(m_Exceptions);
+        }
+    }
+}
