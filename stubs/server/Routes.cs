@@ -27,9 +27,13 @@ namespace Server
             ("home_panorama_url", 1000, 640, "全景图"), ("user_guide_url", 1000, 640, "新手引导")
         };
 
+        // The preset room names that the 2D plan's room panel offers.
+        private static readonly string[] s_RoomNames = { "客厅", "餐厅", "卧室", "厨房", "卫生间", "书房", "阳台" };
+
         private readonly ServerHost m_Host;
         private readonly Dictionary<string, Func<Request, Reply>> m_Routes = new Dictionary<string, Func<Request, Reply>>();
         private readonly Catalogue m_Catalogue;
+        private readonly RenderFarm m_Farm;
 
         public Routes(ServerHost host)
         {
@@ -65,6 +69,20 @@ namespace Server
             m_Routes["FloorTool/TileStyleStyleUrl"] = tileStyles.Styles;
             m_Routes["FloorTool/UploadTileStyle"] = r => WithUser(r, a => tileStyles.Upload(a, r));
             m_Routes["FloorTool/TileStyleDetailUrl"] = r => WithUser(r, a => tileStyles.Detail(a, r));
+            m_Routes["MyBluePrint/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house3d"));
+            m_Routes["ObjGroup/UploadObjGroupInfo"] = r => WithUser(r, a => ObjectGroup(a, r));
+            m_Farm = new RenderFarm(host, StoreUrl);
+            m_Routes["Render/NormalPostUrl"] = r => WithUser(r, a => m_Farm.Submit(a, r));
+            m_Routes["Render/Cube360PostUrl"] = r => WithUser(r, a => m_Farm.Submit(a, r));
+            m_Routes["Render/QueueUrl"] = r => WithUser(r, a => m_Farm.Queue(a, r));
+            // The price page's recharge is billing, a plain stand-in: it always answers unpaid.
+            m_Routes["Pay/RechargeUrl"] = r => Reply.Ok(new JsonObject { ["paid"] = 0, ["msg"] = "未支付" });
+            m_Routes["HSLightGroup/AddLightsGroupUrl"] = r => WithUser(r, a => LightGroup(a, r));
+            PlanRecognition plans = new PlanRecognition(host);
+            m_Routes["HouseModel/HouseImgUploadUrl"] = r => WithUser(r, a => plans.Upload(a, r));
+            m_Routes["HouseModel/HouseImgTransformFileRequestUrl"] = r => WithUser(r, a => plans.Result(a, r));
+            m_Routes["HouseModel/RoomTypeUrl"] = r => Reply.Ok(new JsonArray(Array.ConvertAll(s_RoomNames, n => (JsonNode)n)));
+            m_Routes["Render/MaxScenePostUrl"] = r => WithUser(r, a => MaxScene(a, r));
         }
 
         public Reply Answer(Request request)
@@ -207,6 +225,25 @@ namespace Server
             return Reply.Ok(request.Get("guid"));
         }
 
+        // A light group uploaded from the lights editor (its fields, ext and picture), kept under a new
+        // guid, which data answers.
+        private Reply LightGroup(Account account, Request request)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>(request.Fields);
+            fields["guid"] = Guid.NewGuid().ToString();
+            m_Host.Store.Add(account.Uid, "light_group", fields, request.Files);
+            return Reply.Ok(fields["guid"]);
+        }
+
+        // A scene exported for 3ds Max, kept with its fields and file as a task of its own; data.guid is the task's.
+        private Reply MaxScene(Account account, Request request)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>(request.Fields);
+            fields["task_guid"] = Guid.NewGuid().ToString();
+            m_Host.Store.Add(account.Uid, "max_scene", fields, request.Files);
+            return Reply.Ok(new JsonObject { ["guid"] = fields["task_guid"] });
+        }
+
         // The latest version of the user's design of that guid, with the time of its first.
         private Reply Details(Account account, string guid, string kind)
         {
@@ -226,6 +263,7 @@ namespace Server
                 ["area"] = area,
                 ["room"] = last.GetValueOrDefault("room", "0"),
                 ["loupan_title"] = last.GetValueOrDefault("loupan_title", ""),
+                ["desc"] = last.GetValueOrDefault("desc", ""),
                 ["imgs"] = JsonNode.Parse(last.GetValueOrDefault("img", "[]")),
                 ["file"] = last.ContainsKey("file") ? StoreUrl(last["file"]) : "",
                 ["add_time"] = versions[0]["mdy_time"],
@@ -236,7 +274,8 @@ namespace Server
         // A kept file's url: ?r=Store/<uid>/<kind>/<name>, so its last segment is its own name.
         private string StoreUrl(string path)
         {
-            return m_Host.Prefix + "?r=Store/" + Path.GetRelativePath(m_Host.StoreDir, path).Replace(Path.DirectorySeparatorChar, '/');
+            // Escaped: a design's file is named by its save time in Chinese, which a query carries only escaped.
+            return m_Host.Prefix + "?r=Store/" + Uri.EscapeDataString(Path.GetRelativePath(m_Host.StoreDir, path).Replace(Path.DirectorySeparatorChar, '/')).Replace("%2F", "/");
         }
 
         private Reply StoredFile(string name)
@@ -268,6 +307,16 @@ namespace Server
                 }
             }
             return Reply.Ok(found);
+        }
+
+        // An uploaded group of furniture (the page's fields, its ext and its picture) kept under a new
+        // guid; data is the guid.
+        private Reply ObjectGroup(Account account, Request request)
+        {
+            Dictionary<string, string> fields = new Dictionary<string, string>(request.Fields);
+            fields["guid"] = Guid.NewGuid().ToString("N");
+            m_Host.Store.Add(account.Uid, "objgroup", fields, request.Files);
+            return Reply.Ok(fields["guid"]);
         }
 
         private Reply PageConfig(Request request)

@@ -73,7 +73,7 @@ namespace Security.Tests
             EngineHost.RunFrames(10);
         }
 
-        static Bounds WallBounds()
+        internal static Bounds WallBounds()
         {
             MeshFilter[] meshes = EngineHost.Find("HouseBsp_Wall").GetComponentsInChildren<MeshFilter>();
             Assert.NotEmpty(meshes);
