@@ -64,6 +64,11 @@ namespace Server
             m_Routes["MyBluePrint/Upload3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["MyBluePrint/Modify3DHouse"] = r => WithUser(r, a => Design(a, r, "house3d"));
             m_Routes["HouseModel/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house2d"));
+            TileStyles tileStyles = new TileStyles(host);
+            m_Routes["FloorTool/TileStyleBrandUrl"] = tileStyles.Brands;
+            m_Routes["FloorTool/TileStyleStyleUrl"] = tileStyles.Styles;
+            m_Routes["FloorTool/UploadTileStyle"] = r => WithUser(r, a => tileStyles.Upload(a, r));
+            m_Routes["FloorTool/TileStyleDetailUrl"] = r => WithUser(r, a => tileStyles.Detail(a, r));
             m_Routes["MyBluePrint/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house3d"));
             m_Routes["ObjGroup/UploadObjGroupInfo"] = r => WithUser(r, a => ObjectGroup(a, r));
             m_Farm = new RenderFarm(host, StoreUrl);
