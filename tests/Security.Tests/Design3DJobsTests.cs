@@ -84,15 +84,19 @@ namespace Security.Tests
         internal Furniture Place(string guid, Vector3 world)
         {
             int before = TSingleton<House>.Instance().GetAllFurnitures().Count;
-            string click = "js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]";
-            Download(guid);
-            Line(click);
-            GameObject picture = EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj");
-            RunUntil(() => picture.activeSelf);
+            Drag(guid);
             ClickAt(world);
             RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count > before || Text("HUDCanvas(Clone)/m_txtMessage").Contains("请将"));
             Assert.DoesNotContain("请将", Text("HUDCanvas(Clone)/m_txtMessage"));
             return TSingleton<House>.Instance().GetAllFurnitures().Last();
+        }
+
+        // The page's click on a downloaded piece starts its drag once its details are back.
+        static void Drag(string guid)
+        {
+            Download(guid);
+            Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
+            RunUntil(() => EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj").activeSelf);
         }
 
         // The page's first click on a piece: its download, to the progress the page is told.
@@ -206,10 +210,7 @@ namespace Security.Tests
         public void AWallPieceLetGoOnTheFloorIsRefused()
         {
             To3D();
-            string click = "js MH_ClickResItem [\"painting01\",\"" + Server.Program.DefaultPrefix + "resource/painting01.png\"]";
-            Download("painting01");
-            Line(click);
-            EngineHost.RunFrames(5);
+            Drag("painting01");
             ClickAt(new Vector3(3f, 0f, 1f));
             EngineHost.RunFrames(5);
             Assert.Empty(TSingleton<House>.Instance().GetAllFurnitures());
@@ -234,10 +235,7 @@ namespace Security.Tests
             MeshRenderer face = FaceAt(wall, out var before);
             Assert.Equal(MinoLix.Game.selroRex.PolygonFlags.Wall, before.Flag);
             string own = face.sharedMaterial.name;
-            string click = "js MH_ClickResItem [\"wall_paint\",\"" + Server.Program.DefaultPrefix + "resource/wall_paint.png\"]";
-            Download("wall_paint");
-            Line(click);
-            EngineHost.RunFrames(5);
+            Drag("wall_paint");
             ClickAt(wall);
             RunUntil(() => FaceAt(wall, out _).sharedMaterial.name.StartsWith("wall_paint"));
             Key("Escape");
