@@ -108,8 +108,8 @@ namespace Security.Tests
         {
             ToLogin();
             LogIn("demo", "secret");
-            RunUntil(() => State() == "DeskTopState");
-            Assert.Equal("demo", Call("MinoLix.Tool.UserHelper", "GetUserName"));
+            // The user's name comes with the user's information, after the desktop is entered.
+            RunUntil(() => State() == "DeskTopState" && (string)Call("MinoLix.Tool.UserHelper", "GetUserName") == "demo");
             Assert.Equal(1001, Call("MinoLix.Tool.UserHelper", "GetUid"));
             Assert.Contains(m_Server.Received, r => r.Route == "User/UserInfo");
             // The page config had every page the views look up (the kept ones come after those).

@@ -32,10 +32,12 @@ namespace Security.Tests
             m_Server?.Stop();
         }
 
+        // The login view, once the pages' addresses are back from the server (a page shown
+        // before them has no size to take).
         void ToLogin()
         {
             Start();
-            RunUntil(() => State() == "LoginState" && Shown<LoginView>());
+            RunUntil(() => State() == "LoginState" && Shown<LoginView>() && MinoLix.Core.TSingleton<MinoLix.WebPage.WebPageManager>.Instance().GetAllPageInfo().Count > 0);
             EngineHost.RunFrames(2);
         }
 
