@@ -262,6 +262,27 @@ namespace Security.Tests
             Assert.Empty(m_Exceptions);
         }
 
+        // The roam view's right click on the room's ceiling: its menu makes the ceiling line, and
+        // once made, deletes it.
+        [Fact]
+        public void TheCeilingsRightMenuInTheRoamViewMakesAndDeletesTheCeilingLine()
+        {
+            To3D();
+            Line("key Alpha1");
+            RunUntil(() => State() == "RoamState");
+            EngineHost.RunFrames(2);
+            Vector2 ceiling = new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height * 0.8f);
+            ClickAt(ceiling, 1);
+            Assert.Equal("顶面", Text("RightMenuCanvas(Clone)/m_txtTitle"));
+            Line("click RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)");
+            EngineHost.RunFrames(2);
+            Assert.True(TheRoom.IsExistCeilingLine());
+            ClickAt(ceiling, 1);
+            Line("click RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)[1]");
+            EngineHost.RunFrames(2);
+            Assert.False(TheRoom.IsExistCeilingLine());
+        }
+
         [Fact]
         public void ADropCeilingDrawnInARoomIsBuiltInThePreview()
         {

@@ -512,6 +512,9 @@ static void push_convex(Ctx *c, BVert *v, int n, const double *nrm, int face)
     }
 }
 
+/* Where set, the normal that OnPolygonCreated is told instead of the face's own. */
+static const double *s_told_normal;
+
 /* Reports one face of a brush through OnPolygonCreated, records its attributes and adds its
    native-space polygon to the current piece. Points are brush-local. */
 static void add_face(Ctx *c, const char *item, double (*p)[3], int n)
@@ -521,7 +524,8 @@ static void add_face(Ctx *c, const char *item, double (*p)[3], int n)
     {
         return;
     }
-    float pts[3 * n], uvs[2 * n], fn[3] = { (float)nrm[0], (float)nrm[1], (float)nrm[2] };
+    const double *told = s_told_normal ? s_told_normal : nrm;
+    float pts[3 * n], uvs[2 * n], fn[3] = { (float)told[0], (float)told[1], (float)told[2] };
     for (int i = 0; i < n; i++)
     {
         double uv[2];
@@ -572,6 +576,9 @@ static void end_piece(Ctx *c)
 
 typedef void (*SideName)(char *buf, const double *outward, const double *center, int idx, const void *ud);
 
+/* Where set, the normal both caps of the next prism are told (see add_face). */
+static const double *s_caps_told;
+
 /* A prism: bottom polygon p (its outward normal points away from d), top = p + d. */
 static void prism(Ctx *c, double (*p)[3], int n, const double *d, const char *bottom, const char *top, SideName sn, const void *ud, int idx)
 {
@@ -579,8 +586,10 @@ static void prism(Ctx *c, double (*p)[3], int n, const double *d, const char *bo
     char name[64];
     for (int i = 0; i < n; i++) v_mad(q[i], p[i], d, 1);
     for (int i = 0; i < n; i++) memcpy(rq[i], q[n - 1 - i], sizeof(rq[i]));
+    s_told_normal = s_caps_told;
     add_face(c, bottom, p, n);
     add_face(c, top, rq, n);
+    s_told_normal = NULL;
     for (int i = 0; i < n; i++)
     {
         int j = (i + 1) % n;
@@ -753,7 +762,11 @@ static void build_brush(Ctx *c)
         if (!face_normal(p, n, nrm)) break;
         /* The input polygon is the bottom; it faces away from the extrusion. */
         for (int k = 0; k < 3; k++) d[k] = -nrm[k] * ap->Height;
+        /* Both caps are told the extrusion's direction, as the caps' flag setters read it. */
+        double up[3] = { -nrm[0], -nrm[1], -nrm[2] };
+        s_caps_told = up;
         prism(c, p, n, d, "Bottom", "Top", NULL, NULL, 0);
+        s_caps_told = NULL;
         break;
     }
     case B_CUBE:
