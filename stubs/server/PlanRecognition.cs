@@ -31,7 +31,8 @@ namespace Server
             }
             List<UploadedFile> files = new List<UploadedFile> { img };
             int w, h;
-            if (ImageSize(img.Data, out w, out h))
+            bool png;
+            if (UnityEngine.ImageHeader.Size(img.Data, out w, out h, out png) && w > 0 && h > 0)
             {
                 JsonArray walls = new JsonArray(Wall(0, 0, w, 0), Wall(w, 0, w, h), Wall(w, h, 0, h), Wall(0, h, 0, 0));
                 JsonObject plan = new JsonObject
@@ -65,45 +66,6 @@ namespace Server
         private static JsonArray Wall(int x0, int y0, int x1, int y1)
         {
             return new JsonArray(x0, y0, x1, y1);
-        }
-
-        // The size of a PNG or a JPEG (its first frame header).
-        private static bool ImageSize(byte[] d, out int w, out int h)
-        {
-            w = h = 0;
-            if (d.Length > 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
-            {
-                w = BigEndian(d, 16, 4);
-                h = BigEndian(d, 20, 4);
-                return w > 0 && h > 0;
-            }
-            if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8)
-            {
-                return false;
-            }
-            int i = 2;
-            while (i + 9 < d.Length && d[i] == 0xFF)
-            {
-                byte marker = d[i + 1];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    h = BigEndian(d, i + 5, 2);
-                    w = BigEndian(d, i + 7, 2);
-                    return w > 0 && h > 0;
-                }
-                i += 2 + BigEndian(d, i + 2, 2);
-            }
-            return false;
-        }
-
-        private static int BigEndian(byte[] d, int at, int count)
-        {
-            int v = 0;
-            for (int i = 0; i < count; i++)
-            {
-                v = (v << 8) | d[at + i];
-            }
-            return v;
         }
     }
 }

@@ -110,55 +110,15 @@ namespace UnityEngine
         public bool LoadImage(byte[] data, bool markNonReadable)
         {
             int w, h;
-            if (data != null && data.Length > 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-            {
-                w = BigEndian(data, 16, 4);
-                h = BigEndian(data, 20, 4);
-                m_Format = TextureFormat.RGBA32;
-            }
-            else if (!JpegSize(data, out w, out h))
+            bool png;
+            if (!ImageHeader.Size(data, out w, out h, out png))
             {
                 Resize(8, 8);
                 return false;
             }
-            else
-            {
-                m_Format = TextureFormat.RGB24;
-            }
+            m_Format = png ? TextureFormat.RGBA32 : TextureFormat.RGB24;
             Resize(w, h);
             return true;
-        }
-
-        private static int BigEndian(byte[] d, int at, int count)
-        {
-            int v = 0;
-            for (int i = 0; i < count; i++)
-            {
-                v = (v << 8) | d[at + i];
-            }
-            return v;
-        }
-
-        private static bool JpegSize(byte[] d, out int w, out int h)
-        {
-            w = h = 0;
-            if (d == null || d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8)
-            {
-                return false;
-            }
-            int i = 2;
-            while (i + 9 < d.Length && d[i] == 0xFF)
-            {
-                byte marker = d[i + 1];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    h = BigEndian(d, i + 5, 2);
-                    w = BigEndian(d, i + 7, 2);
-                    return w > 0 && h > 0;
-                }
-                i += 2 + BigEndian(d, i + 2, 2);
-            }
-            return false;
         }
 
         // Shelf packing into the smallest power-of-two square that holds them all; the rects are in 0..1.
