@@ -20,23 +20,12 @@ namespace Security.Tests
     public sealed class Design3DJobsTests : IDisposable
     {
         internal readonly PlanJobsTests m_Plan = new PlanJobsTests();
-        readonly List<string> m_Exceptions = new List<string>();
-
-        public Design3DJobsTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
+        readonly LoggedExceptions m_Exceptions = new LoggedExceptions();
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
+            m_Exceptions.Dispose();
             m_Plan.Dispose();
-        }
-
-        void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-                m_Exceptions.Add(condition + stackTrace);
         }
 
         // A new house with a 4 m by 3 m room (made as the rectangle tool makes it), then the plan's
@@ -100,7 +89,7 @@ namespace Security.Tests
         }
 
         // The page's first click on a piece: its download, to the progress the page is told.
-        static void Download(string guid)
+        internal static void Download(string guid)
         {
             Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
             var page = EngineHost.Find("GoodsWebCanvas(Clone)/m_BrowserImgPanel/BrowserImg").GetComponent<ZenFulcrum.EmbeddedBrowser.Browser>();

@@ -25,23 +25,12 @@ namespace Security.Tests
         const string kResource = "http://127.0.0.1:18765/resource/";
         static readonly string[] s_Faces = { "sofa01", "painting01", "rack01", "door01", "window01", "lamp01" };
         readonly Design3DJobsTests m_Design = new Design3DJobsTests();
-        readonly List<string> m_Exceptions = new List<string>();
-
-        public DesignPagesTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
+        readonly LoggedExceptions m_Exceptions = new LoggedExceptions();
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
+            m_Exceptions.Dispose();
             m_Design.Dispose();
-        }
-
-        void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-                m_Exceptions.Add(condition);
         }
 
         Server.ServerHost Server

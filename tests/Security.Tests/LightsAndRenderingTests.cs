@@ -28,23 +28,12 @@ namespace Security.Tests
         const string kLights = "LightsEditCanvas(Clone)/";
         const string kMenu = "RightMenuCanvas(Clone)/m_BaseMenu/RightMenuItem(Clone)";
         readonly PlanJobsTests m_Plan = new PlanJobsTests();
-        readonly List<string> m_Exceptions = new List<string>();
-
-        public LightsAndRenderingTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
+        readonly LoggedExceptions m_Exceptions = new LoggedExceptions();
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
+            m_Exceptions.Dispose();
             m_Plan.Dispose();
-        }
-
-        void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-                m_Exceptions.Add(condition);
         }
 
         Server.ServerHost Farm

@@ -15,6 +15,30 @@ using Xunit;
 
 namespace Security.Tests
 {
+    // What the program logs as an exception while a test runs (and, where asked, as an error),
+    // with its stack trace.
+    internal sealed class LoggedExceptions : System.Collections.Generic.List<string>, IDisposable
+    {
+        readonly LogType m_Also;
+
+        public LoggedExceptions(LogType also = LogType.Exception)
+        {
+            m_Also = also;
+            Application.logMessageReceived += OnLog;
+        }
+
+        void OnLog(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception || type == m_Also)
+                Add(condition + stackTrace);
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+        }
+    }
+
     /// <summary>
     /// The start's main scene against the server stand-in on the URLConfig port, in a fresh data
     /// root (a copy of the tree's data files) where the program writes what it writes.

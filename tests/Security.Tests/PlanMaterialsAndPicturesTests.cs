@@ -24,24 +24,13 @@ namespace Security.Tests
         const string kRoomPanel = "SidePanel2DCanvas(Clone)/m_LeftBgPanel/SidePanelItem(Clone)/m_ContentPanel/2DSettingPanel(Clone)/";
         const string kImport = "ImportImageCanvas(Clone)/";
         readonly PlanJobsTests m_Plan = new PlanJobsTests();
-        readonly List<string> m_Errors = new List<string>();
-
-        public PlanMaterialsAndPicturesTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
+        // Errors too: a drawing that throws is caught and logged as one.
+        readonly LoggedExceptions m_Errors = new LoggedExceptions(LogType.Error);
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
+            m_Errors.Dispose();
             m_Plan.Dispose();
-        }
-
-        // What the program reports as an error: a drawing that throws is caught and logged.
-        void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Error || type == LogType.Exception)
-                m_Errors.Add(condition);
         }
 
         static Floor CurrentFloor
@@ -172,19 +161,11 @@ namespace Security.Tests
         // it is kept, starts the drag.
         void DragFromCatalogue(string guid)
         {
-            Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
-            RunUntil(() => Downloaded(guid));
+            Design3DJobsTests.Download(guid);
             Line("js MH_ClickResItem [\"" + guid + "\",\"" + Server.Program.DefaultPrefix + "resource/" + guid + ".png\"]");
             // Once its details are asked again, the item's picture follows the mouse.
             GameObject picture = EngineHost.Find("GoodsWebCanvas(Clone)/m_dragImgObj");
             RunUntil(() => picture.activeSelf && picture.GetComponent<ZenFulcrum.EmbeddedBrowser.Browser>().Url.EndsWith(guid + ".png"));
-        }
-
-        // The page is told the item is kept, as its download ends.
-        internal static bool Downloaded(string guid)
-        {
-            string call = "editorClient_downloadSchedule(\"" + guid + "\",100)";
-            return UnityEngine.Object.FindObjectsOfType<ZenFulcrum.EmbeddedBrowser.Browser>().Any(b => b.PageCalls.Contains(call));
         }
 
         // A click at a screen point, with the left button or (" 1") the right one.

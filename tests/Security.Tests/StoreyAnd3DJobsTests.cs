@@ -22,23 +22,12 @@ namespace Security.Tests
         const string kInfo = "HouseInfoCanvas(Clone)/";
         const string kGlobal = "SidePanel2DCanvas(Clone)/m_LeftBgPanel/SidePanelItem(Clone)/m_ContentPanel/2DGlobalPanel(Clone)/";
         readonly PlanJobsTests m_Plan = new PlanJobsTests();
-        readonly List<string> m_Exceptions = new List<string>();
-
-        public StoreyAnd3DJobsTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
+        readonly LoggedExceptions m_Exceptions = new LoggedExceptions();
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
+            m_Exceptions.Dispose();
             m_Plan.Dispose();
-        }
-
-        void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-                m_Exceptions.Add(condition);
         }
 
         static Floor CurrentFloor

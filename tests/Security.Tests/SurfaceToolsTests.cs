@@ -27,23 +27,12 @@ namespace Security.Tests
     {
         const string kFloorEdit = "FloorTileEditCanvas(Clone)/";
         readonly PlanJobsTests m_Plan = new PlanJobsTests();
-        readonly List<string> m_Exceptions = new List<string>();
-
-        public SurfaceToolsTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
+        readonly LoggedExceptions m_Exceptions = new LoggedExceptions();
 
         public void Dispose()
         {
-            Application.logMessageReceived -= OnLog;
+            m_Exceptions.Dispose();
             m_Plan.Dispose();
-        }
-
-        void OnLog(string condition, string stackTrace, LogType type)
-        {
-            if (type == LogType.Exception)
-                m_Exceptions.Add(condition + stackTrace);
         }
 
         static Floor CurrentFloor
@@ -120,16 +109,25 @@ namespace Security.Tests
             return Page("MH_ClickFloorItems", "ts_grey", (string)style["img"], style.ToJsonString());
         }
 
-        [Fact]
-        public void ARoomsFloorPavedWithATileStyleKeepsItsGapWidthAndAHoleIsCutInIt()
+        // The room paved, on the floor tool, with the page's tile style once its tile is downloaded;
+        // the room's centre on the tool's screen.
+        Vector2 Pave(out FloorTileEditView view)
         {
             To3D();
-            FloorTileEditView view = EnterFloorTool();
+            view = EnterFloorTool();
             Line(TileStyleItem());
             RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/tile_grey.assetbundle"));
             EngineHost.RunFrames(10);
             Vector2 centre = view.MeterToScreen(new Vector2(2f, 1.5f));
             ClickAt(centre);
+            return centre;
+        }
+
+        [Fact]
+        public void ARoomsFloorPavedWithATileStyleKeepsItsGapWidthAndAHoleIsCutInIt()
+        {
+            FloorTileEditView view;
+            Vector2 centre = Pave(out view);
             Area area = TheRoom.MainTile.InnerArea;
             Assert.NotNull(area.TileZone);
             Assert.Equal("tile_grey", area.TileData.MatData.MatInfos[0].Guid);
@@ -165,13 +163,7 @@ namespace Security.Tests
         [Fact]
         public void ATileStyleIsUploadedWithTheChosenBrandAndRefusedWithoutOne()
         {
-            To3D();
-            FloorTileEditView view = EnterFloorTool();
-            Line(TileStyleItem());
-            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/tile_grey.assetbundle"));
-            EngineHost.RunFrames(10);
-            Vector2 centre = view.MeterToScreen(new Vector2(2f, 1.5f));
-            ClickAt(centre);
+            Vector2 centre = Pave(out _);
             ClickAt(centre);
             Line("click " + kFloorEdit + "m_StyleSaveBtn");
             EngineHost.RunFrames(2);
