@@ -20,19 +20,20 @@ namespace Security.Tests
 {
     /// <summary>
     /// The surface tools of the 3D state (jobs 41-43) through the start's typed lines, on a new
-    /// house with one 4 m by 3 m room (StoreyAnd3DJobsTests' way there): floor tiles, wall faces
+    /// house with one 4 m by 3 m room (Design3DJobsTests' way there): floor tiles, wall faces
     /// and skirting, drop ceilings.
     /// </summary>
     public sealed class SurfaceToolsTests : IDisposable
     {
         const string kFloorEdit = "FloorTileEditCanvas(Clone)/";
-        readonly PlanJobsTests m_Plan = new PlanJobsTests();
+        // Design3DJobsTests' scene and its way to 3D.
+        readonly Design3DJobsTests m_Design = new Design3DJobsTests();
         readonly LoggedExceptions m_Exceptions = new LoggedExceptions();
 
         public void Dispose()
         {
             m_Exceptions.Dispose();
-            m_Plan.Dispose();
+            m_Design.Dispose();
         }
 
         static Floor CurrentFloor
@@ -45,12 +46,14 @@ namespace Security.Tests
             get { return CurrentFloor.GetRooms().Single(); }
         }
 
+        PlanJobsTests m_Plan
+        {
+            get { return m_Design.m_Plan; }
+        }
+
         void To3D()
         {
-            m_Plan.NewHouse();
-            StoreyAnd3DJobsTests.FillInfo();
-            StoreyAnd3DJobsTests.Room(new Vector2(0, 0), new Vector2(4, 3));
-            StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
+            m_Design.To3D();
         }
 
         static void Line(string line)
