@@ -159,6 +159,9 @@ namespace Security.Tests
             Assert.Equal(1.5f, CameraTransform.position.z, 2);
             Line("click " + kMiniMap + "m_OverlookBtn");
             RunUntil(() => State() == "OverlookState");
+            // The click's release clears the button's selection, so the next key reaches the camera.
+            Key("Alpha1");
+            RunUntil(() => State() == "RoamState");
             Assert.Empty(m_Exceptions);
         }
 

@@ -202,7 +202,8 @@ namespace UnityEngine
             return Lifecycle.AddComponent(this, componentType, true);
         }
 
-        // The first component of the type; a placeholder gets any engine component it lacks.
+        // The first component of the type. Asked by a type held in a variable, as a check whether the
+        // object has one, a placeholder is given none.
         public Component GetComponent(Type type)
         {
             foreach (Component c in m_Components)
@@ -210,14 +211,21 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(c) && !c.m_Destroyed)
                     return c;
             }
-            if (Placeholders.MayInvent(type) && IsPlaceholder)
-                return AddComponent(type);
             return null;
         }
 
         public T GetComponent<T>()
         {
-            return (T)(object)GetComponent(typeof(T));
+            return (T)(object)GetOrInvent(typeof(T));
+        }
+
+        // The first component of the type; a placeholder gets any engine component it lacks.
+        internal Component GetOrInvent(Type type)
+        {
+            Component c = GetComponent(type);
+            if (c == null && Placeholders.MayInvent(type) && IsPlaceholder)
+                return AddComponent(type);
+            return c;
         }
 
         internal T Own<T>() where T : class

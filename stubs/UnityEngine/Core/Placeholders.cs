@@ -85,7 +85,7 @@ namespace UnityEngine
                         continue;
                     if (child == null)
                         child = MakeChild(c.transform, f.Name);
-                    object value = ft == typeof(GameObject) ? child : (object)child.GetComponent(ft);
+                    object value = ft == typeof(GameObject) ? child : (object)child.GetOrInvent(ft);
                     f.SetValue(c, value);
                 }
             }

@@ -132,7 +132,7 @@ namespace UnityEngine
                     continue;
                 }
                 GameObject target = prefab.transform.Find(path).gameObject;
-                found.Add(element == typeof(GameObject) ? target : (object)target.GetComponent(element));
+                found.Add(element == typeof(GameObject) ? target : (object)target.GetOrInvent(element));
             }
             if (list)
                 return found;

@@ -54,7 +54,7 @@ namespace UnityEngine.EventSystems
         public bool IsPointerOverGameObject()
         {
             Vector3 mouse = Input.mousePosition;
-            return HostPointer.Raycast(new Vector2(mouse.x, mouse.y)) != null;
+            return HostPointer.Over(new Vector2(mouse.x, mouse.y)) != null;
         }
 
         protected override void OnEnable()

@@ -10,21 +10,41 @@ namespace UnityEngine.EventSystems
 
         private static readonly PointerEventData[] s_Pointers = new PointerEventData[3];
 
-        // A pointer click on the object: the pointer moves onto it, then presses and releases the left button.
+        // The object a host click is aimed at, under the pointer for the click's frames.
+        private static GameObject s_Clicked;
+
+        // A pointer click on the object, as a mouse makes it over the frames it takes: the pointer moves
+        // to the object's centre, then the left button goes down and, a frame later, up. The event
+        // system hands the press and the release to the object; the program reads both through Input.
         public static void Click(GameObject go)
         {
             if (go == null || !go.activeInHierarchy)
             {
                 return;
             }
+            // The art's clickable objects are widgets that the press selects, so the program, seeing a
+            // selection, leaves the click to the interface; a blank placeholder for one is given a Button.
+            GameObject handler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            if (handler != null && handler.IsPlaceholder && handler.Own<Selectable>() == null)
+            {
+                handler.AddComponent<Button>();
+            }
             Canvas.DriveRootCanvases();
-            PointerEventData data = Pointer(0);
-            Vector2 pos = ScreenCenter(go, data.position);
-            data.delta = pos - data.position;
-            data.position = pos;
-            MoveTo(data, go);
-            Press(data, go);
-            Release(data, go);
+            Vector2 pos = ScreenCenter(go, Pointer(0).position);
+            s_Clicked = go;
+            try
+            {
+                Input.SetMouse(pos.x, pos.y);
+                EngineHost.RunFrames(1);
+                Input.SetButton(0, true);
+                EngineHost.RunFrames(1);
+                Input.SetButton(0, false);
+                EngineHost.RunFrames(1);
+            }
+            finally
+            {
+                s_Clicked = null;
+            }
         }
 
         public static void Update()
@@ -38,7 +58,7 @@ namespace UnityEngine.EventSystems
             }
             Vector3 mouse = Input.mousePosition;
             Vector2 pos = new Vector2(mouse.x, mouse.y);
-            GameObject hit = Raycast(pos);
+            GameObject hit = Over(pos);
             for (int button = 0; button < s_Pointers.Length; button++)
             {
                 PointerEventData data = Pointer(button);
@@ -57,6 +77,12 @@ namespace UnityEngine.EventSystems
                     Release(data, hit);
                 }
             }
+        }
+
+        // What the pointer is over: the object a host click is aimed at, else what the raycast hits.
+        internal static GameObject Over(Vector2 pos)
+        {
+            return s_Clicked != null ? s_Clicked : Raycast(pos);
         }
 
         // The topmost raycast-target graphic under the point: root canvases by sortingOrder, then hierarchy draw order.
