@@ -180,6 +180,24 @@ namespace Security.Tests
             Assert.Empty(m_Exceptions);
         }
 
+        // The catalogue takes only what is let go over its page, on the left: on the start's 1920 by
+        // 1080 screen a piece let go at the centre, over the room, is placed.
+        [Fact]
+        public void ACataloguePieceLetGoAtTheScreensCentreIsPlaced()
+        {
+            To3D();
+            EngineHost.SetScreenSize(1920, 1080);
+            Drag("sofa01");
+            Line("mouse 960 540");
+            EngineHost.RunFrames(2);
+            Line("mouse 960 540 down");
+            EngineHost.RunFrames(2);
+            Line("mouse 960 540 up");
+            RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count == 1);
+            Assert.Equal("sofa01", ResourceOf(TSingleton<House>.Instance().GetAllFurnitures()[0]).Guid);
+            Assert.Empty(m_Exceptions);
+        }
+
         // A ceiling piece let go over the floor hangs from the ceiling above; a wall piece let go on
         // the far wall hangs on it, facing the room.
         [Fact]
