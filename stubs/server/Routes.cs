@@ -71,12 +71,9 @@ namespace Server
             m_Routes["FloorTool/TileStyleDetailUrl"] = r => WithUser(r, a => tileStyles.Detail(a, r));
             m_Routes["MyBluePrint/DetailsInfo"] = r => WithUser(r, a => Details(a, r.Get("guid"), "house3d"));
             m_Routes["ObjGroup/UploadObjGroupInfo"] = r => WithUser(r, a => ObjectGroup(a, r));
-            m_Farm = new RenderFarm(host, StoreUrl);
+            m_Farm = new RenderFarm(host);
             m_Routes["Render/NormalPostUrl"] = r => WithUser(r, a => m_Farm.Submit(a, r));
             m_Routes["Render/Cube360PostUrl"] = r => WithUser(r, a => m_Farm.Submit(a, r));
-            m_Routes["Render/QueueUrl"] = r => WithUser(r, a => m_Farm.Queue(a, r));
-            // The price page's recharge is billing, a plain stand-in: it always answers unpaid.
-            m_Routes["Pay/RechargeUrl"] = r => Reply.Ok(new JsonObject { ["paid"] = 0, ["msg"] = "未支付" });
             m_Routes["HSLightGroup/AddLightsGroupUrl"] = r => WithUser(r, a => LightGroup(a, r));
             PlanRecognition plans = new PlanRecognition(host);
             m_Routes["HouseModel/HouseImgUploadUrl"] = r => WithUser(r, a => plans.Upload(a, r));

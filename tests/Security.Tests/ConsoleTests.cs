@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -10,8 +11,15 @@ namespace Security.Tests
     /// The console, the topmost view of the main scene: BackQuote opens its command line, and
     /// Return runs the typed line through ConsoleHelper, as the start's typed lines give them.
     /// </summary>
-    public sealed partial class MainSceneTests
+    public sealed class ConsoleTests : IDisposable
     {
+        readonly MainSceneTests m_Scene = new MainSceneTests();
+
+        public void Dispose()
+        {
+            m_Scene.Dispose();
+        }
+
         // What the commands log, while the typed lines run.
         static List<string> Typed(params string[] lines)
         {
@@ -41,7 +49,7 @@ namespace Security.Tests
         [Fact]
         public void ATypedCommandLineRunsTheCommandWithItsArgumentsConverted()
         {
-            ToLogin();
+            m_Scene.ToLogin();
             FieldInfo angle = typeof(MinoLix.Game.States.ThreeDState).GetField("s_fRotateAngle", BindingFlags.NonPublic | BindingFlags.Static);
             Typed("key BackQuote");
             List<string> log = Typed(CommandLine("rspeed 22.5"));
@@ -56,7 +64,7 @@ namespace Security.Tests
         [Fact]
         public void AnUnknownCommandOrAWrongArgumentCountIsRefused()
         {
-            ToLogin();
+            m_Scene.ToLogin();
             List<string> log = Typed("key BackQuote");
             log.AddRange(Typed(CommandLine("nothing 1")));
             log.AddRange(Typed(CommandLine("Test hello world")));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MinoLix;
 using MinoLix.Core;
-using MinoLix.Game;
 using MinoLix.Game.Event;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -177,32 +176,6 @@ namespace Security.Tests
             Assert.Equal(new[] { typeof(Ping).FullName, "second" }, got);
             dispatcher.Tick();
             Assert.Equal(2, got.Count);
-        }
-
-        [Fact]
-        public void ConsoleRunsACommandOfTheProgramWithItsArguments()
-        {
-            ConsoleHelper console = TSingleton<ConsoleHelper>.Instance();
-            console.Init();
-            console.Init();
-            using (var log = new LogCapture())
-            {
-                console.ExecuteCommand(new[] { "TEST", "hello" });
-                console.ExecuteCommand(new[] { "test" });
-                console.ExecuteCommand(new[] { "nothing" });
-                string[] lines = log.Text.Split('\n');
-                Assert.Equal(3, lines.Length);
-                Assert.EndsWith("Test Command: hello", lines[0]);
-                Assert.EndsWith("[Console.ExecuteCommand] arguments does not match.", lines[1]);
-                Assert.EndsWith("[Console.ExecuteCommand] command nothing is not found.", lines[2]);
-            }
-
-            // A number typed at the console reaches the command as its parameter's type.
-            var angle = typeof(MinoLix.Game.States.ThreeDState).GetField("s_fRotateAngle", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-            console.ExecuteCommand(new[] { "rspeed", "22.5" });
-            Assert.Equal(22.5f, (float)angle.GetValue(null));
-            console.ExecuteCommand(new[] { "rspeed", "0" });
-            Assert.Equal(10f, (float)angle.GetValue(null));
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using MinoLix;
 using MinoLix.CameraMgr;
 using MinoLix.Core;
@@ -182,9 +181,9 @@ namespace Security.Tests
         }
 
         // The render button, the price page's render: the job (the house's guid, its scene file,
-        // the picture size of the chosen level) kept by the farm and listed in the house's queue.
+        // the picture size of the chosen level) reaches the farm; the queue page is told the house.
         [Fact]
-        public void ARenderJobReachesTheFarmAndShowsInTheQueue()
+        public void ARenderJobReachesTheFarmWithTheHousesScene()
         {
             EnterRendering();
             string house = TSingleton<House>.Instance().GetHouseFileGuid();
@@ -205,16 +204,6 @@ namespace Security.Tests
             Assert.StartsWith("scene", System.Text.Encoding.UTF8.GetString(job.Files.Single(f => f.Field == "file").Data));
             Assert.False(Shown("RenderPriceWebView"));
 
-            using (var http = new HttpClient())
-            {
-                http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "token=" + job.Token);
-                string queue = http.GetStringAsync(Farm.Prefix + "?r=Render/QueueUrl&home_guid=" + house).Result;
-                LitJson.JsonData listed = LitJson.JsonMapper.ToObject(queue)["data"];
-                Assert.Equal(1, listed.Count);
-                // Finished at once, its picture the preview shot the job carried.
-                byte[] picture = http.GetByteArrayAsync(listed[0]["img"].ToString()).Result;
-                Assert.Equal(job.Files.Single(f => f.Field == "preview").Data, picture);
-            }
             Assert.Empty(m_Exceptions);
         }
 

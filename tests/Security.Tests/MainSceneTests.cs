@@ -43,7 +43,7 @@ namespace Security.Tests
     /// The start's main scene against the server stand-in on the URLConfig port, in a fresh data
     /// root (a copy of the tree's data files) where the program writes what it writes.
     /// </summary>
-    public sealed partial class MainSceneTests : IDisposable
+    public sealed class MainSceneTests : IDisposable
     {
         internal const string kLogin = "LoginCanvas(Clone)/";
         internal ProgramRoot m_Root;

@@ -1,7 +1,7 @@
+// Engine stand-in: the size of a PNG or a JPEG (its first frame header), read from the file's header
+// alone, for Texture2D.LoadImage; the server stand-in compiles this file too.
 namespace UnityEngine
 {
-    // The size of a PNG or a JPEG (its first frame header), read from the file's header alone; the
-    // server stand-in compiles this file too.
     internal static class ImageHeader
     {
         public static bool Size(byte[] d, out int w, out int h, out bool png)
