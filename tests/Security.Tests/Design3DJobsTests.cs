@@ -59,7 +59,13 @@ namespace Security.Tests
         // The mouse to the screen point of a world point, pressed and let go there.
         internal static void ClickAt(Vector3 world, int button = 0)
         {
-            string at = "mouse " + At(world);
+            ClickAt(At(world), button);
+        }
+
+        // The mouse to a screen point ("x y"), pressed and let go there.
+        static void ClickAt(string point, int button = 0)
+        {
+            string at = "mouse " + point;
             Line(at);
             EngineHost.RunFrames(2);
             Line(at + " down" + (button == 0 ? "" : " " + button));
@@ -191,11 +197,7 @@ namespace Security.Tests
             To3D();
             EngineHost.SetScreenSize(1920, 1080);
             Drag("sofa01");
-            Line("mouse 960 540");
-            EngineHost.RunFrames(2);
-            Line("mouse 960 540 down");
-            EngineHost.RunFrames(2);
-            Line("mouse 960 540 up");
+            ClickAt("960 540");
             RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count == 1);
             Assert.Equal("sofa01", ResourceOf(TSingleton<House>.Instance().GetAllFurnitures()[0]).Guid);
             Assert.Empty(m_Exceptions);
