@@ -96,6 +96,8 @@ namespace Player
                     if (t.Name == "ExceptionHandler")
                         ((Behaviour)c).enabled = false;
                 }
+                if (name == "GlobalObjectHelper")
+                    GiveRoamBody(go);
                 made.Add((go, components.Min(ScriptOrder)));
             }
             foreach (var (go, _) in made.OrderBy(m => m.order))
@@ -218,6 +220,17 @@ namespace Player
             return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
         }
 
+        // As in the scene, the roam camera hangs under a body of its own on the character layer, which
+        // RoamCamera takes from the camera's parent and walks.
+        static void GiveRoamBody(GameObject go)
+        {
+            GameObject body = new GameObject("Character");
+            body.layer = (int)MinoLix.SystemSettings.CollisionLayer.Character;
+            body.AddComponent<CharacterController>();
+            body.transform.SetParent(go.transform, false);
+            go.GetComponent<MinoLix.Game.GlobalObjectHelper>().m_RoamCamera.transform.SetParent(body.transform, false);
+        }
+
         static void GiveCameras(GameObject go)
         {
             foreach (Component c in go.GetComponents<MonoBehaviour>())
@@ -229,8 +242,9 @@ namespace Player
                     {
                         if (camera.GetComponent<Camera>() == null)
                             camera.AddComponent<Camera>();
-                        // The scene's view cameras are its main cameras (Camera.main: the one enabled).
+                        // The scene's view cameras are its main cameras (Camera.main: the one enabled); they don't show the roam body.
                         camera.tag = "MainCamera";
+                        camera.GetComponent<Camera>().cullingMask = ~(1 << (int)MinoLix.SystemSettings.CollisionLayer.Character);
                         // The scene's view cameras carry the program's CameraRender, which draws the views after the camera renders.
                         camera.AddComponent(s_Program.GetType("MinoLix.Game.CameraRender"));
                         // The top view's camera looks straight down through an orthographic lens.

@@ -190,16 +190,28 @@ namespace Security.Tests
         }
 
         // The catalogue takes only what is let go over its page, on the left: on the start's 1920 by
-        // 1080 screen a piece let go at the centre, over the room, is placed.
+        // 1080 screen a piece let go at the centre, over a room around the origin, is placed (the roam
+        // view's body there takes none of the overlook's picks). A walk moves that body alone.
         [Fact]
-        public void ACataloguePieceLetGoAtTheScreensCentreIsPlaced()
+        public void APieceLetGoAtTheScreensCentreIsPlacedAndAWalkLeavesTheOverlookWhereItWas()
         {
-            To3D();
+            m_Plan.NewHouse();
+            StoreyAnd3DJobsTests.FillInfo();
+            StoreyAnd3DJobsTests.Room(new Vector2(-2, -1.5f), new Vector2(2, 1.5f));
+            StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
             EngineHost.SetScreenSize(1920, 1080);
             Drag("sofa01");
             ClickAt("960 540");
             RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count == 1);
             Assert.Equal("sofa01", ResourceOf(TSingleton<House>.Instance().GetAllFurnitures()[0]).Guid);
+            Vector3 overlook = CameraTransform.position;
+            Key("Alpha1");
+            RunUntil(() => State() == "RoamState");
+            Hold("W", 20);
+            Hold("D", 20);
+            Line("click " + kMiniMap + "m_OverlookBtn");
+            RunUntil(() => State() == "OverlookState");
+            Assert.Equal(overlook, CameraTransform.position);
             Assert.Empty(m_Exceptions);
         }
 

@@ -5,12 +5,13 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
+        // The program's layers that SystemSettings.CollisionLayer numbers stand at those numbers; the others take free ones.
         private static readonly string[] s_Names =
         {
             "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
-            "BSP", "BillBoard", "Boundary", "CeilingFurniture", "CeilingLine", "FloorFurniture", "FurnitureBlueBox",
-            "HandleRailOccCulling", "Obstacle", "OccCulling", "Pillar", "SkirtingLine", "SkirtingLineCheck",
-            "WallFurniture", "WinDoor"
+            "BSP", "BillBoard", "Boundary", "CeilingLine", "Character", "HandleRailOccCulling", "Obstacle", "Pillar",
+            "SkirtingLine", "SkirtingLineCheck", "WinDoor", null, null, null, "OccCulling", null,
+            null, null, null, "CeilingFurniture", "FloorFurniture", "WallFurniture", "FurnitureBlueBox"
         };
 
         public static int NameToLayer(string layerName) => Array.IndexOf(s_Names, layerName);
