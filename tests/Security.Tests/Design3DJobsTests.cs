@@ -351,5 +351,21 @@ namespace Security.Tests
             Assert.Equal(2, Shown3D().Count);
             Assert.Empty(m_Exceptions);
         }
+
+        // The 3D view's top menu runs along the top of the screen: on the start's 1920 by 1080
+        // screen a right click at the centre, on a piece placed there, opens the piece's menu.
+        [Fact]
+        public void ARightClickAtTheScreensCentreOpensTheMenuOfThePieceThere()
+        {
+            To3D();
+            EngineHost.SetScreenSize(1920, 1080);
+            Drag("sofa01");
+            ClickAt("960 540");
+            RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count == 1);
+            ClickAt("960 540", 1);
+            Assert.Equal("家具", Text("RightMenuCanvas(Clone)/m_txtTitle"));
+            Assert.Equal("移动", Text(kMenuItem + "/Text"));
+            Assert.Empty(m_Exceptions);
+        }
     }
 }
