@@ -189,11 +189,12 @@ namespace Security.Tests
             Assert.Empty(m_Exceptions);
         }
 
-        // The catalogue takes only what is let go over its page, on the left: on the start's 1920 by
-        // 1080 screen a piece let go at the centre, over a room around the origin, is placed (the roam
-        // view's body there takes none of the overlook's picks). A walk moves that body alone.
+        // The catalogue takes only what is let go over its page, on the left, and the 3D view's top
+        // menu runs along the top of the screen: on the start's 1920 by 1080 screen a piece let go at
+        // the centre, over a room around the origin, is placed (the roam view's body there takes none
+        // of the overlook's picks), and a right click there opens its menu. A walk moves that body alone.
         [Fact]
-        public void APieceLetGoAtTheScreensCentreIsPlacedAndAWalkLeavesTheOverlookWhereItWas()
+        public void APieceAtTheScreensCentreIsPlacedAndGivesItsMenuAndAWalkLeavesTheOverlookWhereItWas()
         {
             m_Plan.NewHouse();
             StoreyAnd3DJobsTests.FillInfo();
@@ -204,6 +205,9 @@ namespace Security.Tests
             ClickAt("960 540");
             RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count == 1);
             Assert.Equal("sofa01", ResourceOf(TSingleton<House>.Instance().GetAllFurnitures()[0]).Guid);
+            ClickAt("960 540", 1);
+            Assert.Equal("家具", Text("RightMenuCanvas(Clone)/m_txtTitle"));
+            Assert.Equal("移动", Text(kMenuItem + "/Text"));
             Vector3 overlook = CameraTransform.position;
             Key("Alpha1");
             RunUntil(() => State() == "RoamState");
@@ -361,22 +365,6 @@ namespace Security.Tests
             EngineHost.RunFrames(2);
             Assert.Empty(TSingleton<House>.Instance().GetAllObjGroup().Where(g => g.GetRoot().activeInHierarchy));
             Assert.Equal(2, Shown3D().Count);
-            Assert.Empty(m_Exceptions);
-        }
-
-        // The 3D view's top menu runs along the top of the screen: on the start's 1920 by 1080
-        // screen a right click at the centre, on a piece placed there, opens the piece's menu.
-        [Fact]
-        public void ARightClickAtTheScreensCentreOpensTheMenuOfThePieceThere()
-        {
-            To3D();
-            EngineHost.SetScreenSize(1920, 1080);
-            Drag("sofa01");
-            ClickAt("960 540");
-            RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count == 1);
-            ClickAt("960 540", 1);
-            Assert.Equal("家具", Text("RightMenuCanvas(Clone)/m_txtTitle"));
-            Assert.Equal("移动", Text(kMenuItem + "/Text"));
             Assert.Empty(m_Exceptions);
         }
     }
