@@ -32,9 +32,15 @@ namespace Security.Tests
         // finish: the overlook state with the house built.
         internal void To3D()
         {
+            To3D(new Vector2(0, 0), new Vector2(4, 3));
+        }
+
+        // The same with the room between two corners.
+        void To3D(Vector2 from, Vector2 to)
+        {
             m_Plan.NewHouse();
             StoreyAnd3DJobsTests.FillInfo();
-            StoreyAnd3DJobsTests.Room(new Vector2(0, 0), new Vector2(4, 3));
+            StoreyAnd3DJobsTests.Room(from, to);
             StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
         }
 
@@ -196,10 +202,7 @@ namespace Security.Tests
         [Fact]
         public void APieceAtTheScreensCentreIsPlacedAndGivesItsMenuAndAWalkLeavesTheOverlookWhereItWas()
         {
-            m_Plan.NewHouse();
-            StoreyAnd3DJobsTests.FillInfo();
-            StoreyAnd3DJobsTests.Room(new Vector2(-2, -1.5f), new Vector2(2, 1.5f));
-            StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
+            To3D(new Vector2(-2, -1.5f), new Vector2(2, 1.5f));
             EngineHost.SetScreenSize(1920, 1080);
             Drag("sofa01");
             ClickAt("960 540");
