@@ -240,17 +240,18 @@ namespace Player
                     if (f.FieldType == typeof(GameObject) && f.Name.EndsWith("Camera", StringComparison.Ordinal)
                         && f.GetValue(c) is GameObject camera)
                     {
-                        if (camera.GetComponent<Camera>() == null)
-                            camera.AddComponent<Camera>();
+                        Camera lens = camera.GetComponent<Camera>();
+                        if (lens == null)
+                            lens = camera.AddComponent<Camera>();
                         // The scene's view cameras are its main cameras (Camera.main: the one enabled); they don't show the roam body.
                         camera.tag = "MainCamera";
-                        camera.GetComponent<Camera>().cullingMask = ~(1 << (int)MinoLix.SystemSettings.CollisionLayer.Character);
+                        lens.cullingMask = ~(1 << (int)MinoLix.SystemSettings.CollisionLayer.Character);
                         // The scene's view cameras carry the program's CameraRender, which draws the views after the camera renders.
                         camera.AddComponent(s_Program.GetType("MinoLix.Game.CameraRender"));
                         // The top view's camera looks straight down through an orthographic lens.
                         if (f.Name == "m_TopViewCamera")
                         {
-                            camera.GetComponent<Camera>().orthographic = true;
+                            lens.orthographic = true;
                             camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
                         }
                     }
