@@ -279,7 +279,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void ADropCeilingDrawnInARoomIsBuiltInThePreview()
+        public void ADropCeilingDrawnInARoomIsBuiltInThePreviewWhereALampLetGoAtTheCentreIsDragged()
         {
             To3D();
             Line("click Edit3DCanvas(Clone)/m_CondoletopBtn");
@@ -317,6 +317,34 @@ namespace Security.Tests
             Model model = ModelFactory.GetModel(ModelType.HouseBsp_FloorCeiling);
             Assert.NotEmpty(model.GetFlagMeshObjects(PolygonFlags.SC_CeilingSide));
             Assert.Single(CurrentFloor.GetDropCeilingBrushDatas(), b => b.m_eFlag == MinoLix.Game.BrushFlag.SC_Body);
+
+            // In the preview's top view a lamp let go at the screen's centre hangs there, and a drag
+            // that starts there moves it: no blank placeholder over the centre takes the press.
+            Line("key Alpha3");
+            RunUntil(() => State() == "DropCeilingPreviewTopViewState" && EngineHost.Find("DropCeilPreviewWebCanvas(Clone)").GetComponentInChildren<ZenFulcrum.EmbeddedBrowser.Browser>().IsLoaded);
+            string lamp = Page("MH_ClickResItem", "lamp01", Server.Program.DefaultPrefix + "resource/lamp01.png");
+            Line(lamp);
+            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/lamp01.assetbundle"));
+            EngineHost.RunFrames(10);
+            Line(lamp);
+            RunUntil(() => EngineHost.Find("DropCeilPreviewWebCanvas(Clone)/m_dragImgObj").activeSelf);
+            Vector2 centre = new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            ClickAt(centre);
+            RunUntil(() => TSingleton<House>.Instance().GetAllFurnitures().Count > 0);
+            EngineHost.RunFrames(3);
+            MinoLix.Game.Furniture piece = Assert.Single(TSingleton<House>.Instance().GetAllFurnitures());
+            Vector3 from = piece.GetPosition();
+            Assert.Equal(2f, from.x, 1);
+            Line("mouse " + Pos(centre) + " down");
+            EngineHost.RunFrames(2);
+            Line("mouse " + Pos(centre + new Vector2(10, 20)));
+            EngineHost.RunFrames(2);
+            Line("mouse " + Pos(centre + new Vector2(20, 40)));
+            EngineHost.RunFrames(2);
+            Line("mouse " + Pos(centre + new Vector2(20, 40)) + " up");
+            EngineHost.RunFrames(2);
+            Assert.True(piece.GetRoot().activeInHierarchy);
+            Assert.True(piece.GetPosition().z > from.z + 0.1f);
             Assert.Empty(m_Exceptions);
         }
     }

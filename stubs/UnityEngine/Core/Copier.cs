@@ -97,6 +97,7 @@ namespace UnityEngine
             {
                 m_ActiveSelf = src.m_ActiveSelf,
                 m_Placeholder = src.m_Placeholder,
+                m_Blank = src.m_Blank,
                 layer = src.layer,
                 tag = src.tag,
                 hideFlags = src.hideFlags

@@ -12,6 +12,8 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_InRoots;
         internal bool m_Placeholder;
+        // A child made under a placeholder that no prefab file names: no art and no place on the screen.
+        internal bool m_Blank;
         string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object")

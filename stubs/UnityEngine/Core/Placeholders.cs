@@ -20,7 +20,7 @@ namespace UnityEngine
 
         internal static GameObject MakeChild(Transform parent, string name)
         {
-            var go = new GameObject(name, false);
+            var go = new GameObject(name, false) { m_Blank = true };
             if (parent is RectTransform)
                 RectTransform.Replace(go);
             go.m_Transform.m_Parent = parent;

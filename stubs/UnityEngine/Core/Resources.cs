@@ -109,7 +109,10 @@ namespace UnityEngine
         static GameObject Child(Transform t, string path)
         {
             foreach (string part in path.Split('/'))
+            {
                 t = t.Find(part) ?? Placeholders.MakeChild(t, part).transform;
+                t.m_GameObject.m_Blank = false;
+            }
             return t.gameObject;
         }
 

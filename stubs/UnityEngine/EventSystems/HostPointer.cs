@@ -86,6 +86,7 @@ namespace UnityEngine.EventSystems
         }
 
         // The topmost raycast-target graphic under the point: root canvases by sortingOrder, then hierarchy draw order.
+        // A blank placeholder is passed over: it has no art and no place on the screen.
         internal static GameObject Raycast(Vector2 pos)
         {
             GameObject best = null;
@@ -124,7 +125,7 @@ namespace UnityEngine.EventSystems
             if (canvas != null && allowed)
             {
                 Graphic graphic = ExecuteEvents.Find<Graphic>(go);
-                if (graphic != null && graphic.isActiveAndEnabled && graphic.raycastTarget && Contains(graphic.rectTransform, pos)
+                if (graphic != null && !go.m_Blank && graphic.isActiveAndEnabled && graphic.raycastTarget && Contains(graphic.rectTransform, pos)
                     && (best == null || rootCanvas.sortingOrder >= bestOrder))
                 {
                     best = go;
