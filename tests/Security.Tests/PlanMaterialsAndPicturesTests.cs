@@ -44,7 +44,7 @@ namespace Security.Tests
         }
 
         // The mouse pressed at one point, moved to another and released there.
-        static void Drag(float x0, float y0, float x1, float y1)
+        internal static void Drag(float x0, float y0, float x1, float y1)
         {
             Line(FormattableString.Invariant($"mouse {x0} {y0}"));
             EngineHost.RunFrame();

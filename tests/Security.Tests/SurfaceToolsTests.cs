@@ -335,14 +335,7 @@ namespace Security.Tests
             MinoLix.Game.Furniture piece = Assert.Single(TSingleton<House>.Instance().GetAllFurnitures());
             Vector3 from = piece.GetPosition();
             Assert.Equal(2f, from.x, 1);
-            Line("mouse " + Pos(centre) + " down");
-            EngineHost.RunFrames(2);
-            Line("mouse " + Pos(centre + new Vector2(10, 20)));
-            EngineHost.RunFrames(2);
-            Line("mouse " + Pos(centre + new Vector2(20, 40)));
-            EngineHost.RunFrames(2);
-            Line("mouse " + Pos(centre + new Vector2(20, 40)) + " up");
-            EngineHost.RunFrames(2);
+            PlanMaterialsAndPicturesTests.Drag(centre.x, centre.y, centre.x + 20, centre.y + 40);
             Assert.True(piece.GetRoot().activeInHierarchy);
             Assert.True(piece.GetPosition().z > from.z + 0.1f);
             Assert.Empty(m_Exceptions);
