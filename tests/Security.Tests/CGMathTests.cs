@@ -63,10 +63,11 @@ namespace Security.Tests
             Assert.True(CGMath.IsPointInPolygon(new Vector2(2.0005f, 1), s_Square, 0.001f));
             Assert.False(CGMath.IsPointInPolygon(new Vector2(2.002f, 1), s_Square, 0.001f));
             Assert.True(CGMath.IsPointInPolygonByScanlineAndCheckSide(new Vector2(2, 1), s_Square));
-            Assert.True(s_Square.IsPolygonInClockOrder());
+            // The callers read its true as counter-clockwise (positive signed area).
+            Assert.False(s_Square.IsPolygonInClockOrder());
             List<Vector2> ccw = new List<Vector2>(s_Square);
             ccw.Reverse();
-            Assert.False(ccw.IsPolygonInClockOrder());
+            Assert.True(ccw.IsPolygonInClockOrder());
             Assert.Equal(4f, CGMath.PolyArea(ccw), 5);
         }
 

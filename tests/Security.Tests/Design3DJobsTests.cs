@@ -199,8 +199,9 @@ namespace Security.Tests
         // menu runs along the top of the screen: on the start's 1920 by 1080 screen a piece let go at
         // the centre, over a room around the origin, is placed (the roam view's body there takes none
         // of the overlook's picks), and a right click there opens its menu. A walk moves that body alone.
+        // In the top view, over the ceiling, a drag from the piece moves it.
         [Fact]
-        public void APieceAtTheScreensCentreIsPlacedAndGivesItsMenuAndAWalkLeavesTheOverlookWhereItWas()
+        public void APieceAtTheScreensCentreIsPlacedAndGivesItsMenuAndAWalkLeavesTheOverlookWhereItWasAndATopViewDragMovesIt()
         {
             To3D(new Vector2(-2, -1.5f), new Vector2(2, 1.5f));
             EngineHost.SetScreenSize(1920, 1080);
@@ -219,6 +220,12 @@ namespace Security.Tests
             Line("click " + kMiniMap + "m_OverlookBtn");
             RunUntil(() => State() == "OverlookState");
             Assert.Equal(overlook, CameraTransform.position);
+            Key("Alpha3");
+            RunUntil(() => State() == "TopViewState");
+            Furniture sofa = TSingleton<House>.Instance().GetAllFurnitures()[0];
+            Vector3 from = sofa.GetPosition();
+            PlanMaterialsAndPicturesTests.Drag(960, 540, 1000, 580);
+            Assert.True(sofa.GetPosition().x > from.x + 0.1f);
             Assert.Empty(m_Exceptions);
         }
 

@@ -317,6 +317,11 @@ namespace Security.Tests
             Model model = ModelFactory.GetModel(ModelType.HouseBsp_FloorCeiling);
             Assert.NotEmpty(model.GetFlagMeshObjects(PolygonFlags.SC_CeilingSide));
             Assert.Single(CurrentFloor.GetDropCeilingBrushDatas(), b => b.m_eFlag == MinoLix.Game.BrushFlag.SC_Body);
+            // It hangs under the room's ceiling (2.80) by its thickness (0.30).
+            foreach (GameObject side in model.GetFlagMeshObjects(PolygonFlags.SC_CeilingSide))
+            {
+                Assert.All(side.GetComponent<MeshFilter>().sharedMesh.vertices, v => Assert.InRange(v.y, 2.49f, 2.81f));
+            }
 
             // In the preview's top view a lamp let go at the screen's centre hangs there, and a drag
             // that starts there moves it: no blank placeholder over the centre takes the press.

@@ -61,7 +61,7 @@ namespace MinoLix.DropCeilings
         public float LampHeight { get; set; }
     }
     /// <summary>
-    /// Points form a clockwise quad in plan; LightHeight is in metres and LightTroughHeight in
+    /// Points form a counter-clockwise quad in plan; LightHeight is in metres and LightTroughHeight in
     /// millimetres.
     /// </summary>
     public struct LampTroughData

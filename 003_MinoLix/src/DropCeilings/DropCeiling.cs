@@ -109,7 +109,7 @@ namespace MinoLix.DropCeilings
                     points.Add(p3);
                     points.Add(p2);
                     // Winding depends on which side the normal points, so the quad is forced
-                    // clockwise for consumers that expect one winding.
+                    // counter-clockwise for consumers that expect one winding.
                     if (!CGMath.IsPolygonInClockOrder(points))
                     {
                         points.Reverse();

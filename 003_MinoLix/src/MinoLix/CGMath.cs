@@ -545,9 +545,13 @@ namespace MinoLix
             return Mathf.Abs(SignedArea2(points)) * 0.5f;
         }
 
+        /// <summary>
+        /// True when the points run counter-clockwise (positive signed area), as the program's
+        /// callers read it (DropCeilOpera: 判断是否逆时针).
+        /// </summary>
         public static bool IsPolygonInClockOrder(this IList<Vector2> points)
         {
-            return SignedArea2(points) < 0f;
+            return SignedArea2(points) > 0f;
         }
 
         /// <summary>
@@ -555,7 +559,7 @@ namespace MinoLix
         /// </summary>
         public static void SortPolygon(ref List<Vector2> points)
         {
-            if (points != null && points.Count > 2 && !IsPolygonInClockOrder(points))
+            if (points != null && points.Count > 2 && IsPolygonInClockOrder(points))
             {
                 points.Reverse();
             }
@@ -902,7 +906,7 @@ namespace MinoLix
         {
             int n = points.Count;
             List<Vector2> result = new List<Vector2>(n);
-            float fOut = IsPolygonInClockOrder(points) ? 1f : -1f;
+            float fOut = IsPolygonInClockOrder(points) ? -1f : 1f;
             for (int i = 0; i < n; i++)
             {
                 Vector2 vPrev = points[(i + n - 1) % n];
@@ -949,7 +953,7 @@ namespace MinoLix
             {
                 ring.Add(i);
             }
-            if (!IsPolygonInClockOrder(points))
+            if (IsPolygonInClockOrder(points))
             {
                 ring.Reverse();
             }
@@ -1017,7 +1021,7 @@ namespace MinoLix
 
         /// <summary>
         /// Splits the outline into convex pieces: triangles, merged across every diagonal whose
-        /// removal keeps the piece convex (Hertel-Mehlhorn).
+        /// removal keeps the piece convex (Hertel-Mehlhorn). The pieces run as the outline does.
         /// </summary>
         public static void Polygon2Convex(IList<Vector2> points, ref List<List<Vector2>> pieces)
         {
@@ -1027,6 +1031,7 @@ namespace MinoLix
             {
                 return;
             }
+            bool bCounterClockwise = IsPolygonInClockOrder(ring);
             int[] tris;
             SplitPolygonToTris(ring, out tris);
             List<List<int>> polys = new List<List<int>>();
@@ -1058,6 +1063,10 @@ namespace MinoLix
                 for (int k = 0; k < polys[i].Count; k++)
                 {
                     piece.Add(ring[polys[i][k]]);
+                }
+                if (bCounterClockwise)
+                {
+                    piece.Reverse();
                 }
                 pieces.Add(piece);
             }

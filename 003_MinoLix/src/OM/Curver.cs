@@ -8,7 +8,7 @@ using MinoLix.DataMgr;
 namespace MinoLix.OM
 {
     /// <summary>
-    /// A free-form closed curve: outline points kept counter-clockwise, split points that cut it
+    /// A free-form closed curve: outline points kept clockwise, split points that cut it
     /// into pieces, a centre and a control point.
     /// </summary>
     public class Curver
@@ -20,7 +20,7 @@ namespace MinoLix.OM
 
         public Curver() { }
         /// <summary>
-        /// The incoming list is reversed in place when clockwise, so the caller's list changes too.
+        /// The incoming list is reversed in place when counter-clockwise, so the caller's list changes too.
         /// </summary>
         public Curver(List<Vector2> curverPoints)
         {

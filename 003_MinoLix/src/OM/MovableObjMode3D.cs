@@ -235,7 +235,7 @@ namespace MinoLix.OM
                 var points = CGMath.MergeCollinearPoints(floorPolygon.GetContour(i).ToList(), 0.001f);
                 CGMath.MergeSamePoints(ref points, 0.001f);
                 if (points.Count < 3) continue;
-                // Contours are brought into clockwise order, then holes get their normals flipped
+                // Contours are brought into counter-clockwise order, then holes get their normals flipped
                 // so outerNormal is consistent for outer and hole contours.
                 if (!CGMath.IsPolygonInClockOrder(points))
                 {

@@ -388,7 +388,7 @@ namespace MinoLix.OM
 
         public bool AddPolygon(List<Vector2> arrVertex, float thickness = 0.12f, bool bBreakSeg = true)
         {
-            // The outline is made counter-clockwise by reversing the caller's list in place.
+            // The outline is made clockwise by reversing the caller's list in place.
             if (CGMath.IsPolygonInClockOrder(arrVertex))
             {
                 arrVertex.Reverse();

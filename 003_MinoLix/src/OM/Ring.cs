@@ -39,7 +39,7 @@ namespace MinoLix.OM
 
         /// <summary>
         /// Needs at least three points, each linked to the next and the last back to the first
-        /// unless bIgnoreLink is set. Points end up clockwise, then the first is appended to close
+        /// unless bIgnoreLink is set. Points end up counter-clockwise, then the first is appended to close
         /// the loop.
         /// </summary>
         public bool Recreate(List<OperationVertex> arrPoints, bool bIgnoreLink = false)

@@ -35,7 +35,7 @@ namespace MinoLix.TileSpace
         {
             if (zoneVec == null)
                 return null;
-            // Winding is normalised to clockwise before the y flip; the caller's list is reversed
+            // Winding is normalised to counter-clockwise before the y flip; the caller's list is reversed
             // in place, so the caller sees the new order.
             List<UnityEngine.Vector2> zeroIdxZone = new List<UnityEngine.Vector2>();
             if (!CGMath.IsPolygonInClockOrder(zoneVec))

@@ -184,7 +184,7 @@ namespace MinoLix.WallFace
 		}
 		/// <summary>
 		/// Stores a copy, so later edits to the caller's polygon do not reach this area. Every
-		/// contour is forced clockwise.
+		/// contour is forced counter-clockwise.
 		/// </summary>
 		public void SetInnerPolygon(MinoLix.GPCWrapper.Polygon polygon)
 		{
@@ -193,7 +193,7 @@ namespace MinoLix.WallFace
 			for (int i = 0; i < m_InnerPoly.NofContours; i++)
 			{
 				List<Vector2> contour = m_InnerPoly.Contour[i].ToPoints().ToList();
-				if (!CGMath.IsPolygonInClockOrder(contour))//Keep hole contour is clockwise
+				if (!CGMath.IsPolygonInClockOrder(contour))//Keep hole contour is counter-clockwise
 				{
 					contour.Reverse();
 					m_InnerPoly.Contour[i] = new VertexList(contour.ToArray());
@@ -202,11 +202,11 @@ namespace MinoLix.WallFace
 		}
 
 		/// <summary>
-		/// Reverses the caller's list in place when it is counter-clockwise.
+		/// Reverses the caller's list in place when it is clockwise.
 		/// </summary>
 		public void AddHoleContour(List<Vector2> holeContour)
 		{
-			if (!CGMath.IsPolygonInClockOrder(holeContour))//Keep hole contour is clockwise
+			if (!CGMath.IsPolygonInClockOrder(holeContour))//Keep hole contour is counter-clockwise
 			{
 				holeContour.Reverse();
 			}

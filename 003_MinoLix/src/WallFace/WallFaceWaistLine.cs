@@ -84,7 +84,7 @@ namespace MinoLix.WallFace
         public void UpdatePolygon(List<Vector2> points)
         {
             // Outlines with fewer than four points after merging are ignored and the old outline
-            // is kept. Points are put in clockwise order before being stored.
+            // is kept. Points are put in counter-clockwise order before being stored.
             var tmpList = CGMath.MergeCollinearPoints(points, 0.001f);
             if (tmpList.Count >= 4)
             {

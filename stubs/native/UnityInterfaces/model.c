@@ -33,6 +33,9 @@ static struct
 
 enum { B_CUBE, B_POLY, B_CONE, B_CYLINDER, B_SPHERE, B_LINEAR, B_SPIRAL, B_CURVED, B_LTYPE, B_UTYPE, B_U3TYPE, B_COUNT };
 
+/* PolygonFlags values: a ceiling face, and one facing up, out of the room above (the builder's outer ceiling). */
+enum { PF_CEILING = 7, PF_OUTER_CEILING = 10 };
+
 typedef struct
 {
     int sibling, builder, type, enabled, broken, alive;
@@ -547,6 +550,13 @@ static void add_face(Ctx *c, const char *item, double (*p)[3], int n)
     {
         s_cb.poly(c->m, c->b->sibling, c->b->name, item, fn, (uint32_t)n, pts, uvs, &uvMode, &f->smooth, &f->matId, &f->flags, f->mat, MAT_LEN);
         f->mat[MAT_LEN - 1] = 0;
+    }
+    double w[16], up[3];
+    m_mul(w, c->m->m, c->xf);
+    m_dir(up, w, nrm);
+    if (f->flags == PF_CEILING && up[1] > 0)
+    {
+        f->flags = PF_OUTER_CEILING;
     }
     int face = c->nf++;
     BVert v[n];

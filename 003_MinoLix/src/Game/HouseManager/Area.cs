@@ -506,7 +506,7 @@ namespace MinoLix.Game.HouseManager
             Polygon src = m_InnerPoly;
             for (int i = 0; i < src.NofContours; i++)
             {
-                // Contours are forced clockwise in place, so this permanently changes the stored
+                // Contours are forced counter-clockwise in place, so this permanently changes the stored
                 // polygon, not just the brush input.
                 if (!CGMath.IsPolygonInClockOrder(src.Contour[i].ToPoints().ToList()))
                 {

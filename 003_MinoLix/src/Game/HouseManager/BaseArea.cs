@@ -27,7 +27,7 @@ namespace MinoLix.Game.HouseManager
             List<UnityEngine.Vector2> wallPoints = new List<UnityEngine.Vector2>(points);
             wallPoints = CGMath.MergeCollinearPoints(wallPoints, 0.001f);
 
-            // Contours are stored clockwise, which other code depends on when building brushes.
+            // Contours are stored counter-clockwise, which other code depends on when building brushes.
             if (!CGMath.IsPolygonInClockOrder(wallPoints))
             {
                 wallPoints.Reverse();

@@ -66,7 +66,7 @@ namespace MinoLix.Game.HouseManager
                 m_Polygon = new Polygon();
                 m_Polygon.AddContour(new VertexList(bothPoints.ToArray()), false);
 
-                // The contour is forced to clockwise order so later use of the polygon does not
+                // The contour is forced to counter-clockwise order so later use of the polygon does not
                 // depend on the segment's direction.
                 if (!CGMath.IsPolygonInClockOrder(m_Polygon.Contour[0].ToPoints().ToList()))
                 {

@@ -989,7 +989,7 @@ namespace MinoLix.Game.HouseManager
         /// <summary>
         /// Peels rectangles off a polygon whose corners are near right angles and records each one
         /// as a light area. The rectangle is clipped away with GPC, and the remainder is merged,
-        /// made clockwise and handled again. Recursion stops once the remainder has 4 points or
+        /// made counter-clockwise and handled again. Recursion stops once the remainder has 4 points or
         /// fewer, or no rectangle can be formed.
         /// </summary>
         public void AnalysisRect(Polygon polygon)
@@ -1047,7 +1047,7 @@ namespace MinoLix.Game.HouseManager
                     if (roomPointsList != null)
                     {
                         List<Vector2> temp1 = CGMath.MergeCollinearPoints(roomPointsList.ToList(), 0.001f);
-                        // The remainder is turned clockwise so the next pass reads its corners in
+                        // The remainder is turned counter-clockwise so the next pass reads its corners in
                         // the same order as the first.
                         if (!CGMath.IsPolygonInClockOrder(temp1))
                         {

@@ -68,7 +68,7 @@ namespace MinoLix.Game.HouseManager
         public void UpdatePolygon(OM.Ring ring)
         {
             List<Vector2> poly = ring.GetPolyon(false);
-            // Points are reversed when needed so the outline is always stored clockwise, which the
+            // Points are reversed when needed so the outline is always stored counter-clockwise, which the
             // area and edge code relies on.
             if (!CGMath.IsPolygonInClockOrder(poly))
             {

@@ -43,7 +43,7 @@ namespace MinoLix.Game.HouseManager
 
         /// <summary>
         /// Rebuilds the outline from vList, which is reversed in place if needed so the stored
-        /// polygon is always clockwise; an empty list leaves an empty polygon.
+        /// polygon is always counter-clockwise; an empty list leaves an empty polygon.
         /// </summary>
         public void UpdatePolygon(List<Vector2> vList)
         {

@@ -51,7 +51,7 @@ namespace MinoLix.Game.HouseManager
             {
 
                 var vertexs = walls.Contour[i].ToPoints().ToList();
-                // Contours are made clockwise so face points share one winding before CSG.
+                // Contours are made counter-clockwise so face points share one winding before CSG.
                 if (!vertexs.IsPolygonInClockOrder()) { vertexs.Reverse(); }
 
                 var facePoints = new List<Vector3>();
