@@ -551,12 +551,16 @@ static void add_face(Ctx *c, const char *item, double (*p)[3], int n)
         s_cb.poly(c->m, c->b->sibling, c->b->name, item, fn, (uint32_t)n, pts, uvs, &uvMode, &f->smooth, &f->matId, &f->flags, f->mat, MAT_LEN);
         f->mat[MAT_LEN - 1] = 0;
     }
-    double w[16], up[3];
-    m_mul(w, c->m->m, c->xf);
-    m_dir(up, w, nrm);
-    if (f->flags == PF_CEILING && up[1] > 0)
+    if (f->flags == PF_CEILING)
     {
-        f->flags = PF_OUTER_CEILING;
+        /* The face's normal in the world: the model's matrix after the brush's native-space one. */
+        double w[16], up[3];
+        m_mul(w, c->m->m, c->xf);
+        m_dir(up, w, nrm);
+        if (up[1] > 0)
+        {
+            f->flags = PF_OUTER_CEILING;
+        }
     }
     int face = c->nf++;
     BVert v[n];
