@@ -20,8 +20,8 @@ namespace MinoLix.UI
         }
 
         /// <summary>
-        /// Rebinding first unbinds the old object. The new object is not subscribed here, so
-        /// changes in it reach this bridge only once something else adds it as an observer.
+        /// Rebinding first unbinds the old object. The new object is subscribed here, so
+        /// changes in it reach this bridge.
         /// </summary>
         public void Bind( IObserved obj , System.Action<E> setter )
         {
@@ -32,6 +32,7 @@ namespace MinoLix.UI
 
             m_Object = obj;
             m_ObjSetter = setter;
+            m_Object?.AddObserver( this );
         }
 
         public void Unbind()
