@@ -64,12 +64,14 @@ namespace MinoLix.UI
             get { return m_Fullscreen; }
             set
             {
+                bool wasFullscreen = m_Fullscreen;
                 m_Fullscreen = value;
                 if (m_Fullscreen == true)
                 {
                     // Caches the windowed rect before stretching, otherwise switching back would
                     // restore the stretched values.
-                    CachePosize(rect.sizeDelta, rect.position);
+                    if (!wasFullscreen || cachedPosize == null)
+                        CachePosize(rect.sizeDelta, rect.position);
                     rect.anchorMin = Vector2.zero;
                     rect.anchorMax = Vector2.one;
                     // Zero anchors spanning 0..1 with zero sizeDelta stretches the rect over its

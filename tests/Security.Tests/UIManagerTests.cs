@@ -70,5 +70,19 @@ namespace Security.Tests
             root[3].Hide();
             Assert.False(mask.gameObject.activeSelf);
         }
+
+        [Fact]
+        public void LeavingFullscreenRestoresTheWindowedSize()
+        {
+            UIRoot root = LoadSkin();
+            BaseView view = root[4];
+            view.fullscreen = false;
+            Vector2 restored = view.size;
+            view.fullscreen = true;
+            view.fullscreen = true;
+            view.fullscreen = false;
+            Assert.Equal(restored, view.size);
+            Assert.NotEqual(Vector2.zero, view.size);
+        }
     }
 }
