@@ -584,9 +584,12 @@ namespace MinoLix.UI
                     topmostId = 0;
                     break;
                 case ViewType.Popup:
-                    // This pops the newest dialog rather than the hidden one, so hiding a dialog
-                    // that is not on top removes the wrong id from the stack.
-                    dialogId = 0;
+                    // The hidden dialog is popped when it is on top; otherwise only its own id is
+                    // removed from the stack.
+                    if (dialogId == view.viewId)
+                        dialogId = 0;
+                    else
+                        m_Dialogs.Remove(view.viewId);
                     // After the pop, the dialog now on top is moved to the last sibling so it
                     // draws above the mask and the dialogs beneath it.
                     if (dialogId > 0)
