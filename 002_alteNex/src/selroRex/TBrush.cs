@@ -225,13 +225,13 @@ namespace alteNex.selroRex
 
         void Update()
         {
-            if (!Application.isPlaying)
+            if (!Application.isPlaying && !Application.isEditor)
                 return;
             OnEditorUpdate();
         }
 
         /// <summary>
-        /// Any previous native brush is freed first, so innerData may still hold the old pointer.
+        /// Any previous native brush is freed first, and innerData is reset to zero.
         /// </summary>
         void CreateBuilder()
         {
@@ -305,6 +305,7 @@ namespace alteNex.selroRex
         protected void ClearBuilderData()
         {
             BSPStatic.BrushOnDestroy(parentData, innerData);
+            innerData = IntPtr.Zero;
             m_Builder = null;
             m_Polys.Clear();
         }

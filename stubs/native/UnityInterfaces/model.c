@@ -308,8 +308,7 @@ API void *selroRexBrushCreate(void *model, int32_t siblingIndex, int32_t builder
     {
         apply_default(builderType, b->attr);
     }
-    /* Brushes stay allocated until their model goes, so a pointer the C# side still holds after
-       BrushOnDestroy never dangles. */
+    /* Brushes stay allocated until their model goes. */
     m->br = realloc(m->br, sizeof(Brush *) * (m->nb + 1));
     m->br[m->nb++] = b;
     return b;
@@ -371,8 +370,6 @@ API void selroRexBuilderApplyData(void *modelData, void *brushData, void *attrDa
     {
         return;
     }
-    /* The C# side keeps using a brush pointer after BrushOnDestroy when it swaps builders. */
-    b->alive = 1;
     memcpy(b->attr, attrData, s_attrSize[b->builder]);
     if (b->builder == B_POLY)
     {
