@@ -205,7 +205,7 @@ namespace alteNex.selroRex
         }
         void Update()
         {
-            if (!Application.isPlaying)
+            if (!Application.isPlaying && !Application.isEditor)
                 return;
             OnEditorUpdate();
         }

@@ -31,6 +31,11 @@ namespace UnityEngine
             get { return true; }
         }
 
+        public static bool isEditor
+        {
+            get { return false; }
+        }
+
         // The system browser is the host's: the URL is recorded (EngineHost.BrowserUrls) and printed.
         public static void OpenURL(string url)
         {
