@@ -20,6 +20,7 @@ namespace MinoLix.CameraMgr
         private float gravity = 20.0f;
 
         private Vector3 moveDirection = Vector3.zero;
+        private bool m_jumpRequested = false;
 
 
         public RoamCamera(GameObject obj, CameraState state) : base(obj, state)
@@ -109,7 +110,12 @@ namespace MinoLix.CameraMgr
                             default:
                                 break;
                         }
+                        if (m_jumpRequested)
+                        {
+                            moveDirection.y = m_jumpSpeed;
+                        }
                     }
+                    m_jumpRequested = false;
                     // Gravity always accumulates into the vertical speed, 20 per second squared,
                     // and is applied even while no move key sets a new direction.
                     moveDirection.y -= gravity * Time.deltaTime;
@@ -128,6 +134,7 @@ namespace MinoLix.CameraMgr
             // Only the vertical speed is set; gravity in CameraPositionMove pulls it back down
             // over the following frames.
             moveDirection.y = m_jumpSpeed;
+            m_jumpRequested = true;
         }
 
         public override void SetPosition(Vector3 vLocation)
