@@ -87,7 +87,7 @@ namespace MinoLix.CursorMgr {
             if (m_dicCursorTexture.ContainsKey(type)) {
                 return m_dicCursorTexture[type];
             } else if (m_dicCursorName.ContainsKey(type)) {
-                Texture2D texture = Resources.Load<Texture2D>(Path.Combine(m_Root, m_dicCursorName[type]));
+                Texture2D texture = Resources.Load<Texture2D>(Path.Combine(m_Root, m_dicCursorName[type]).Replace('\\', '/'));
                 m_dicCursorTexture.Add(type, texture);
                 return texture;
             }
