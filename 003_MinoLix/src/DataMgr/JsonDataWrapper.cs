@@ -38,8 +38,8 @@ namespace MinoLix.DataMgr
             float fValue = 0;
             try
             {
-                // Only double-typed values are read, so a JSON integer such as 3 yields 0 here.
-                if (data.Inst_Object.ContainsKey(name) && data[name].IsDouble)
+                // Double and integer-typed values are read; other types yield 0 here.
+                if (data.Inst_Object.ContainsKey(name) && (data[name].IsDouble || data[name].IsInt || data[name].IsLong))
                     fValue = float.Parse(data[name].ToString());
             }
             catch { }
