@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using MinoLix.Game;
 
 namespace MinoLix.DataMgr
@@ -38,9 +39,10 @@ namespace MinoLix.DataMgr
             if (string.IsNullOrEmpty(strValue))
                 return false;
 
-            // Parsing uses the current culture, the same one the Create*Node methods use when
-            // formatting numbers.
-            bool bRet = float.TryParse(strValue, out fValue);
+            // Parsing uses the invariant culture, the same one the Create*Node methods use when
+            // formatting numbers, and falls back to the current culture for text written with it.
+            bool bRet = float.TryParse(strValue, NumberStyles.Float, CultureInfo.InvariantCulture, out fValue)
+                || float.TryParse(strValue, out fValue);
             // The text "NaN" parses successfully, so it is rejected here. fValue still holds NaN
             // afterwards.
             if (float.IsNaN(fValue))
@@ -243,16 +245,16 @@ namespace MinoLix.DataMgr
         public static XmlNode CreateVector2Node(XmlDocument xmlDoc, XmlNode parentNode, string name, Vector2 vPos)
         {
             XmlNode posNode = CreateSubNode(xmlDoc, parentNode, name);
-            CreateNode(xmlDoc, posNode, "x", vPos.x.ToString("f4"));
-            CreateNode(xmlDoc, posNode, "y", vPos.y.ToString("f4"));
+            CreateNode(xmlDoc, posNode, "x", vPos.x.ToString("f4", CultureInfo.InvariantCulture));
+            CreateNode(xmlDoc, posNode, "y", vPos.y.ToString("f4", CultureInfo.InvariantCulture));
             return posNode;
         }
         public static XmlNode CreateVector3Node(XmlDocument xmlDoc, XmlNode parentNode, string name, Vector3 vPos)
         {
             XmlNode posNode = CreateSubNode(xmlDoc, parentNode, name);
-            CreateNode(xmlDoc, posNode, "x", vPos.x.ToString("f4"));
-            CreateNode(xmlDoc, posNode, "y", vPos.y.ToString("f4"));
-            CreateNode(xmlDoc, posNode, "z", vPos.z.ToString("f4"));
+            CreateNode(xmlDoc, posNode, "x", vPos.x.ToString("f4", CultureInfo.InvariantCulture));
+            CreateNode(xmlDoc, posNode, "y", vPos.y.ToString("f4", CultureInfo.InvariantCulture));
+            CreateNode(xmlDoc, posNode, "z", vPos.z.ToString("f4", CultureInfo.InvariantCulture));
             return posNode;
         }
         /// <summary>
@@ -262,10 +264,10 @@ namespace MinoLix.DataMgr
         public static XmlNode CreateRotationNode(XmlDocument xmlDoc, XmlNode parentNode, string name, Quaternion qRot)
         {
             XmlNode rotNode = CreateSubNode(xmlDoc, parentNode, name);
-            CreateNode(xmlDoc, rotNode, "x", qRot.x.ToString());
-            CreateNode(xmlDoc, rotNode, "y", qRot.y.ToString());
-            CreateNode(xmlDoc, rotNode, "z", qRot.z.ToString());
-            CreateNode(xmlDoc, rotNode, "w", qRot.w.ToString());
+            CreateNode(xmlDoc, rotNode, "x", qRot.x.ToString(CultureInfo.InvariantCulture));
+            CreateNode(xmlDoc, rotNode, "y", qRot.y.ToString(CultureInfo.InvariantCulture));
+            CreateNode(xmlDoc, rotNode, "z", qRot.z.ToString(CultureInfo.InvariantCulture));
+            CreateNode(xmlDoc, rotNode, "w", qRot.w.ToString(CultureInfo.InvariantCulture));
             return rotNode;
         }
         /// <summary>
