@@ -505,9 +505,9 @@ namespace MinoLix.DatabaseOption
             lock (m_objSync)
             {
                 Dictionary<string, object> dicCond = new Dictionary<string, object>();
-                dicCond.Add("ResGuid", item.ResGuid);
+                dicCond.Add("GoodsGuid", item.GoodsGuid);
 
-                // The stored product is looked up by ResGuid.
+                // The stored product is looked up by GoodsGuid.
                 GoodsItem litem = m_SqlHelper.SelectOne<GoodsItem>(item.GetTableName(), dicCond);
                 if (litem == null)
                 {
@@ -528,6 +528,7 @@ namespace MinoLix.DatabaseOption
                         dicData.Add("ImgUrl", item.ImgUrl);
                         dicData.Add("Description", item.Description);
                         dicData.Add("UpdateTime", item.UpdateTime);
+                        dicData.Add("ResGuid", item.ResGuid);
 
                         Dictionary<string, object> dicCondW = new Dictionary<string, object>();
                         // The update selects its rows by GoodsGuid.
