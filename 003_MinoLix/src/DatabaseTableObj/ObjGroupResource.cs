@@ -80,6 +80,7 @@ namespace MinoLix.DatabaseTableObj
             CreateTime = res.CreateTime;
             UpdateTime = res.UpdateTime;
             ObjGroupDescription = res.ObjGroupDescription;
+            m_Dic.Clear();
             InitDic();
         }
     }
