@@ -71,10 +71,9 @@ namespace MinoLix.DescribeMgr
         protected virtual void UpdateText()
         {
             // The segment length in meters is scaled by UNIT_RATIO for display. While editing, the
-            // value goes into the input field so both views show the same number.
+            // input field keeps the typed value and the display text is left as it was.
             string text = (Vector2.Distance(Seg2D.GetSegStart(), Seg2D.GetSegEnd()) * DefaultProperty.UNIT_RATIO).ToString(DefaultProperty.UNIT_DECIMAL_DIGITS);
-            if (IsInEdit) mInputField.text = text;
-            else mText.text = text;
+            if (!IsInEdit) mText.text = text;
         }
 
         protected virtual void UpdatePositionAndColorSegDes()
@@ -229,8 +228,7 @@ namespace MinoLix.DescribeMgr
             }
 
             string text = (Vector2.Distance(vStart, vEnd) * DefaultProperty.UNIT_RATIO).ToString(DefaultProperty.UNIT_DECIMAL_DIGITS);
-            if (IsInEdit) mInputField.text = text;
-            else mText.text = text;
+            if (!IsInEdit) mText.text = text;
         }
 
         protected override void UpdatePositionAndColorSegDes()
