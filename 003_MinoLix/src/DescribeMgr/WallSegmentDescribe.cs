@@ -156,8 +156,13 @@ namespace MinoLix.DescribeMgr
             if (null == m_goObj)
             {
                 m_goObj = GameObject.Instantiate(Resources.Load(strResourcesPath + "SegmentDescribe", typeof(GameObject))) as GameObject;
+                m_Panel = m_goObj.transform.Find("Panel").gameObject;
+                m_Text = m_Panel.GetComponentInChildren<Text>();
+                m_InputField = m_Panel.GetComponentInChildren<InputField>();
                 if (m_lstText.Count <= 0)
                     m_lstText.Add(m_Panel);
+                else if (m_lstText[0] == null)
+                    m_lstText[0] = m_Panel;
             }
 
             OnRefresh();
@@ -191,7 +196,7 @@ namespace MinoLix.DescribeMgr
             if (curFloor == null)
                 return;
 
-            Wall wall = null;
+            Wall wall = OwnerObj as Wall;
             List<WinDoorBase> lstWinDoors = curFloor.GetWinDoors(wall);
 
             List<WallHole> wallHoles = curFloor.GetWallHoles(wall);
