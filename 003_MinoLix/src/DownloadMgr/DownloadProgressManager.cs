@@ -119,6 +119,7 @@ namespace MinoLix.DownloadMgr
         /// </summary>
         public void SetResDowloadProgress(string guid, float progress)
         {
+            Action<string, int>[] acts = null;
             lock (m_objSync)
             {
                 // Progress for an unregistered guid is ignored, so a late update cannot bring back
@@ -126,6 +127,14 @@ namespace MinoLix.DownloadMgr
                 if (m_dicDownload.ContainsKey(guid))
                 {
                     m_dicDownload[guid] = progress;
+                    acts = m_actProgressChanges.ToArray();
+                }
+            }
+            if (acts != null)
+            {
+                foreach (Action<string, int> act in acts)
+                {
+                    act(guid, (int)progress);
                 }
             }
         }
