@@ -195,6 +195,9 @@ namespace MinoLix.Draw2D
                 m_ProvinceDropdown.Text = m_oldProvince;
                 m_CityDropdown.Text = m_oldCity;
                 m_AreaDropdown.Text = m_oldArea;
+                m_provinceId = m_oldProvinceId;
+                m_cityId = m_oldCityId;
+                m_areaId = m_oldAreaId;
                 StartCoroutine(RequestAddressInfo("0", m_ProvinceDropdown));
                 StartCoroutine(RequestAddressInfo(m_oldProvinceId, m_CityDropdown));
                 StartCoroutine(RequestAddressInfo(m_oldCityId, m_AreaDropdown));
