@@ -77,7 +77,8 @@ namespace MinoLix.Draw2D
         protected override void OnHide()
         {
             base.OnHide();
-            m_Pillar.RemoveObserver(this);
+            if (m_Pillar != null)
+                m_Pillar.RemoveObserver(this);
         }
 
         public void InitData()
@@ -106,10 +107,11 @@ namespace MinoLix.Draw2D
             Floor floor = m_Pillar.GetOwner<Floor>();
             // Height is limited to the range from 0 to the owning floor's height, which is also
             // the slider's range.
-            float height = Mathf.Clamp(m_Pillar.GetHeight(), 0, floor.GetHeight());
+            float height = m_Pillar.GetHeight();
 
             if (floor != null)
             {
+                height = Mathf.Clamp(height, 0, floor.GetHeight());
                 float maxsize = floor.GetHeight();
                 m_SliderHeight.maxValue = maxsize;
                 m_SliderHeight.minValue = 0;
