@@ -215,9 +215,9 @@ namespace MinoLix.Draw2D
         protected override void OnHide()
         {
             base.OnHide();
-            // m_Rail is dereferenced without a check, so this assumes InitData found a rail before
-            // the panel is hidden.
-            m_Rail.RemoveObserver(this);
+            // m_Rail is only set when InitData found a rail, so it is checked before use.
+            if (m_Rail != null)
+                m_Rail.RemoveObserver(this);
         }
 
         private void OnDelete(GameObject obj)
@@ -290,9 +290,9 @@ namespace MinoLix.Draw2D
                     fDis = Mathf.Min((left - vPos).magnitude, (right - vPos).magnitude);
                     if (fDis - fHalfUnitWidth > 0.001f)
                     {
-                        // The value is overwritten on each pass, so the last window that qualifies
-                        // sets maxZoom, not the closest one.
-                        maxZoom = fDis / fHalfUnitWidth;
+                        // The smallest cap is kept, so the closest window that qualifies sets
+                        // maxZoom.
+                        maxZoom = Mathf.Min(maxZoom, fDis / fHalfUnitWidth);
                     }
                 }
             }
@@ -573,12 +573,16 @@ namespace MinoLix.Draw2D
             // Observation is paused while an undoable action is open, so OnNotify cannot re-run
             // the Init methods and reset the sliders in the middle of an edit. EndAction restores
             // it.
+            if (m_Rail == null)
+                return;
             m_Rail.RemoveObserver(this); // 先移除监听避免死循环
             ActionManager.Get(ActionType.AMT_2D).Begin<T>(m_Rail);
         }
 
         private void EndAction()
         {
+            if (m_Rail == null)
+                return;
             // Closing the action also refreshes the undo and redo state in the 2D view.
             ActionManager.Get(ActionType.AMT_2D).End(TSingleton<UIController>.Instance().GetView<Draw2DView>().UpdateUndoRedo);
             m_Rail.AddObserver(this);
