@@ -162,7 +162,10 @@ namespace MinoLix.Draw2D
             base.OnHide();
             // Observing stops on hide so that a hidden panel does not react to changes in the
             // hole.
-            m_EditWallHole.RemoveObserver(this);
+            if (m_EditWallHole != null)
+            {
+                m_EditWallHole.RemoveObserver(this);
+            }
         }
 
         /// <summary>
