@@ -159,7 +159,10 @@ namespace MinoLix.Draw2D
             base.OnHide();
 
             // Stop observing the item once the panel is hidden.
-            m_EditWinDoor.RemoveObserver(this);
+            if (null != m_EditWinDoor)
+            {
+                m_EditWinDoor.RemoveObserver(this);
+            }
         }
 
         public override Vector2 GetSize()
@@ -610,7 +613,7 @@ namespace MinoLix.Draw2D
                         // Turns the free half-distance into a scale limit. Example: base size 1,
                         // neighbour end 0.8 from the centre, so the max scale is 1.6, which gives
                         // a half-width of 0.8.
-                        fMaxWidth = fCurDis / fHalfSizeX;
+                        fMaxWidth = Mathf.Min(fMaxWidth, fCurDis / fHalfSizeX);
                     }
                 }
             }
