@@ -75,11 +75,10 @@ namespace MinoLix.Draw2D
             UIEventListener.Get(m_tglMainWall).onClick = OnSetMainWall;
             UIEventListener.Get(m_tglShortWall).onClick = OnSetShortWall;
 
-            Floor wallFloor = m_SelectedWall.GetOwner<Floor>();
             // The pointer-down here and the pointer-up in OnSliderButtonUp bracket a whole drag.
             // Every value change in between goes into one undo step rather than one step per
             // frame.
-            UIEventListener.Get(m_sldrWallLength).onDown = (obj) => { BeginAction<FloorBaseStructureChangeAction>(wallFloor); };
+            UIEventListener.Get(m_sldrWallLength).onDown = (obj) => { Floor wallFloor = m_SelectedWall.GetOwner<Floor>(); BeginAction<FloorBaseStructureChangeAction>(wallFloor); };
             UIEventListener.Get(m_sldrWallLength).onUp = OnSliderButtonUp;
 
             UIEventListener.Get(m_sldrWallThickness).onDown = (obj) => { BeginAction<WallThicknessChangeAction>(m_SelectedWall); };
