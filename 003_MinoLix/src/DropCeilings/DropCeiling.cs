@@ -262,8 +262,8 @@ namespace MinoLix.DropCeilings
         {
             XmlWrapper.CreateNode(doc, parent, "version", "1.0.0");
             XmlWrapper.CreateNode(doc, parent, "type", StaticFuncs.GetPureTypeName(GetType()));
-            // ownerIndex is written at the top level, but the reader looks for it under the ring
-            // node.
+            // ownerIndex is written at the top level, where the floor's loader reads it to pick the
+            // owner room before this ceiling is read.
             XmlWrapper.CreateNode(doc, parent, "ownerIndex", m_attachRoom.GetOwner<MinoLix.Game.HouseManager.Floor>().GetRooms().IndexOf(m_attachRoom).ToString());
             XmlWrapper.CreateNode(doc, parent, "name", null);
 
@@ -395,6 +395,7 @@ namespace MinoLix.DropCeilings
                     {
                         Width = float.Parse(edgeNode.SelectSingleNode("width").InnerText),
                     };
+                    Data.EdgeData = edgeData;
                 }
             }
             var materialsNode = parent.SelectSingleNode("materials").ChildNodes;
