@@ -818,9 +818,8 @@ namespace MinoLix.DropCeilings
 
         /// <summary>
         /// Corner hover uses a 0.04 m radius, tighter than the 0.08 m used for curve points. The
-        /// vertices are scanned in layer order. As soon as a vertex that coincides with a curve
-        /// point is reached, the search ends with no hover point set, whatever vertices come after
-        /// it.
+        /// vertices are scanned in layer order. Vertices that coincide with a curve point are
+        /// skipped, and the scan continues with the vertices after them.
         /// </summary>
         private bool IsHoverOnCorner(Vector2 vPos)
         {
@@ -835,7 +834,7 @@ namespace MinoLix.DropCeilings
             {
                 if (IsCurverPoint(vertices[i].GetVector()))
                 {
-                    return false;
+                    continue;
                 }
                 if (CGMath.VectorSize(vPosInMeter - vertices[i].GetVector()) < 0.04f)
                 {
@@ -2363,8 +2362,8 @@ namespace MinoLix.DropCeilings
 
         /// <summary>
         /// Puts the snapshot layer back and regenerates the ceilings from it. Thickness and lamp
-        /// flags are reapplied only when the ceiling count matches. They are then copied by
-        /// position i, while the ring guid match only decides whether the copy happens.
+        /// flags are reapplied only when the ceiling count matches. They are then copied from the
+        /// snapshot entry whose ring guid matches.
         /// </summary>
         public void RecoverSaveData()
         {
@@ -2383,10 +2382,11 @@ namespace MinoLix.DropCeilings
             {
                 for(int i = 0; i < dropCeilings.Count; ++i)
                 {
-                    if(SameDropCeiling(dropCeilings[i], m_lstDropCeilings) >= 0)
+                    int index = SameDropCeiling(dropCeilings[i], m_lstDropCeilings);
+                    if(index >= 0)
                     {
-                        dropCeilings[i].Data.Thickness = m_lstDropCeilDesData[i];
-                        dropCeilings[i].IsAttachLamp = m_lstDropCeilLamp[i];
+                        dropCeilings[i].Data.Thickness = m_lstDropCeilDesData[index];
+                        dropCeilings[i].IsAttachLamp = m_lstDropCeilLamp[index];
                     }
                 }
             }
