@@ -151,6 +151,7 @@ namespace MinoLix.DropCeilings
         public List<BrushData> CreateBrushDatas()
         {
             List<BrushData> brushDataList = new List<BrushData>();
+            uvBase = Vector2.zero;
             try
             {
                 //是否有效?
