@@ -235,7 +235,7 @@ namespace MinoLix.Edit3D
             switch (selectBtn)
             {
                 case "YesBtn":
-                    TSingleton<DropCeilOpera>.Instance().MarkDirty(false);
+                    OnClickDoSave(null);
                     // 只清除2D视图结构视图Undo列表
                     ActionManager.Get(ActionType.AMT_DropCeiling2D).ClearUndoList();
                     Exit();
