@@ -48,10 +48,15 @@ namespace MinoLix
 
         void Start()
         {
-            // No matching unsubscribe exists here, so the settings object keeps a reference to
+            // Unsubscribed in OnDestroy, so the settings object does not keep a reference to
             // this component.
             TSingleton<SettingOperation>.Instance().UpdateUnitEvent += UpdateUnit;
             UpdateUnitText();
+        }
+
+        void OnDestroy()
+        {
+            TSingleton<SettingOperation>.Instance().UpdateUnitEvent -= UpdateUnit;
         }
 
         private void UpdateUnit()
