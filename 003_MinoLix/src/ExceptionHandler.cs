@@ -30,6 +30,7 @@ namespace MinoLix
         private static string s_CrashLogPath = string.Empty;
         //只允许一次启动小程序
         private static bool m_bStartOnce = true;
+        private static Win32Wrapper.UnhandledExceptionCallBack s_filterCallback;
         private void Awake()
         {
             m_bStartOnce = true;
@@ -211,8 +212,9 @@ namespace MinoLix
         /// </summary>
         public static void SetUnhandledExceptionFilter()
         {
+            s_filterCallback = MyUnhandledExceptionFilter;
             Win32Wrapper.SetUnhandledExceptionFilter( 
-                Marshal.GetFunctionPointerForDelegate<Win32Wrapper.UnhandledExceptionCallBack>(MyUnhandledExceptionFilter));
+                Marshal.GetFunctionPointerForDelegate<Win32Wrapper.UnhandledExceptionCallBack>(s_filterCallback));
         }
 
         /// <summary>
