@@ -294,6 +294,7 @@ namespace MinoLix.Exporter
                     continue;
                 }
                 MeshFilter[] meshs = root.GetComponentsInChildren<MeshFilter>();
+                int meshStart = dynaObjs.Count;
                 List<string> meshName = new List<string>();
                 for (int j = 0; j < meshs.Length; ++j)
                 {
@@ -310,12 +311,11 @@ namespace MinoLix.Exporter
                     dynaObjs.Add(m.gameObject);
                 }
 
-                // Object3DMeshCount uses meshs.Length, which includes "_part" meshes skipped
-                // above, so it can be larger than the number of meshes actually added to dynaObjs
-                // for this object.
+                // Object3DMeshCount counts only the meshes actually added to dynaObjs for this
+                // object, leaving out the "_part" meshes skipped above.
                 SceneCollector.Object3DInfo info = new SceneCollector.Object3DInfo();
                 info.Object3DName = obj3ds[i].GetName();
-                info.Object3DMeshCount = meshs.Length;
+                info.Object3DMeshCount = dynaObjs.Count - meshStart;
                 obj3Ds.Add(info);
             }
             
@@ -505,6 +505,10 @@ namespace MinoLix.Exporter
             UnityEngine.Debug.LogWarning("house bsp model count : " + brushObjs.Count);
             combinedObjs.AddRange(CombinGameObjMgr.GetBspCombineGameObj(brushObjs));
 
+            // These lists are created once before the floor loop, so they gather every floor's
+            // materials and textures.
+            m_tempMats = new List<CppMaterial>();
+            m_tempTextures = new List<TGAFILE>();
             for (int iFloorCount = 0; iFloorCount < floors.Count; ++iFloorCount)
             {
                 List<MinoLix.Game.HouseManager.Room> currenterRooms = floors[iFloorCount].GetRooms();
@@ -512,11 +516,6 @@ namespace MinoLix.Exporter
                 combinedObjs.AddRange(roomObjs);
                 if (null != roomObjs)
                 {
-                    // These lists are recreated for each floor, so after the loop they hold only
-                    // the last floor's materials and textures.
-                    m_tempMats = new List<CppMaterial>();
-                    m_tempTextures = new List<TGAFILE>();
-
                     for (int i = 0; i < roomObjs.Count; ++i)
                     {
                         var mf = roomObjs[i].GetComponent<MeshFilter>();
