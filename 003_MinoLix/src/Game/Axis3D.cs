@@ -492,7 +492,8 @@ public class Axis3D : Core.TSingleton<Axis3D>,IEventProcessor, IObserver
         if (m_obj3D != null)
         {
             m_bDragAxis = false;
-            if (m_obj3D is EmLight)
+            ObjectGroup group = m_obj3D as ObjectGroup;
+            if (m_obj3D is EmLight || (group != null && group.ChildrenCount > 0 && group.Children[0] is EmLight))
             {
                 ActionManager.Get(ActionType.AMT_Light2D).End(UpdateUndoRedo);
             }
@@ -803,9 +804,8 @@ public class Axis3D : Core.TSingleton<Axis3D>,IEventProcessor, IObserver
                 }
             }
 
-            // The delta is computed along world axes but then transformed by localToWorldMatrix,
-            // so it is rotated and scaled by the object's transform before it is added.
-            m_gameObj.transform.position += m_gameObj.transform.localToWorldMatrix.MultiplyVector(vPosDelta);
+            // The delta is computed along world axes and added directly to the world position.
+            m_gameObj.transform.position += vPosDelta;
             return true;
         }
         return false;
