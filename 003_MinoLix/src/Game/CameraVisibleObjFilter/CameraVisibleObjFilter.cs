@@ -372,6 +372,7 @@ namespace MinoLix.Game.CameraVisibleObjFilter
                             if (d <= 2f)
                             {
                                 pressLights.Add(tempLights[i]);
+                                break;
                             }
                         }
                     }
