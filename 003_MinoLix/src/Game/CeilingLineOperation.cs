@@ -576,14 +576,18 @@ namespace MinoLix.Game
             {
                GameObject root = obj.GetRoot();
 
-               // Logs a null root but still goes on, so the next line throws.
+               // Logs a null root and skips this object.
                if(root == null)
                 {
                     Debug.LogError(obj.GetName() + " Root is Null!");
+                    return;
                 }
 
                BoxCollider collider = root.GetComponent<BoxCollider>();
-               collider.enabled = false;
+               if(collider != null)
+                {
+                    collider.enabled = false;
+                }
             }
         }
         private void CreateObjsOnWallTempBox(ObjectsOnWall objsOnWall)
@@ -661,12 +665,12 @@ namespace MinoLix.Game
         }
 
         /// <summary>
-        /// Places the molding centre half its height below the current floor's ceiling. Example:
+        /// Places the molding centre half its height below the operated room's floor ceiling. Example:
         /// start 0, height 2.8, line height 0.1 gives 2.75.
         /// </summary>
         private float GetCeilingLineStartPositionY()
         {
-            HouseManager.Floor floor = TSingleton<HouseManager.House>.Instance().GetCurrentFloor();
+            HouseManager.Floor floor = m_curOperRoom.GetOwner<HouseManager.Floor>();
 
             return floor.GetStartHeight() + floor.GetHeight() - m_CeilingLineSize.y * 0.5f;
         }
