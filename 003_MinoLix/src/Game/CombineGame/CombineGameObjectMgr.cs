@@ -166,6 +166,17 @@ namespace MinoLix.Game.CombineGame
             {
                 // DestroyImmediate takes effect at once rather than at the end of the frame, and
                 // it is also the call that works in edit mode.
+                if (mCombineGameObjs[i] != null)
+                {
+                    MeshFilter[] ownedFilters = mCombineGameObjs[i].GetComponentsInChildren<MeshFilter>(true);
+                    for (int k = 0; k < ownedFilters.Length; k++)
+                    {
+                        if (ownedFilters[k].sharedMesh != null)
+                        {
+                            GameObject.DestroyImmediate(ownedFilters[k].sharedMesh);
+                        }
+                    }
+                }
                 GameObject.DestroyImmediate(mCombineGameObjs[i]);
             }
             mCombineGameObjs.Clear();
