@@ -284,12 +284,12 @@ namespace MinoLix.Game
         {
             get
             {
-                if (s_fMax_Light_Intensity < 0.0f)
+                if (s_nDefault_CategoryId < 0)
                     if (!TSingleton<ConfigFileMgr>.Instance()
                             .GetIntValue("DefaultProperty", "DefaultProperty", "DEFAULT_CATEGORYID", out s_nDefault_CategoryId))
                     {
                         Debug.LogError("[DefaultProperty.DEFAULT_CATEGORYID] failed to get value.");
-                        s_fMax_Light_Intensity = -1.0f;
+                        s_nDefault_CategoryId = -1;
                     }
                 return s_nDefault_CategoryId;
             }
@@ -613,6 +613,10 @@ namespace MinoLix.Game
                         // is examined. "GTX" and "GTS" match too.
                         if (parts[i].StartsWith("GT", StringComparison.OrdinalIgnoreCase))
                         {
+                            if (i + 1 >= parts.Length)
+                            {
+                                break;
+                            }
                             string num = parts[i + 1];
                             // Model numbers of four or more characters skip the digit check. For
                             // example, "GeForce GTX 1060" gives level 2.
@@ -621,7 +625,7 @@ namespace MinoLix.Game
                                 // For three-character models, the first digit must be at least 7
                                 // and the second at least 5. "GTX 750" gives level 2, while "GT
                                 // 730" stops at level 1 because '3' is below '5'.
-                                if (num[0] < '7' || num[1] < '5')
+                                if (num.Length < 2 || num[0] < '7' || num[1] < '5')
                                 {
                                     break;
                                 }
