@@ -730,7 +730,7 @@ public class Axis3D : Core.TSingleton<Axis3D>,IEventProcessor, IObserver
                     switch (light.GetLightType())
                     {
                         case LightType.Area:
-                            // Area lights keep z at 1 and spot lights keep y and z at 1, so only
+                            // Area lights keep z at 1 and spot lights keep x and y at 1, so only
                             // the listed components of the dragged value reach the light. Any
                             // other light type gets no scale call here.
                             light.SetScaleForAxis(new Vector3(vInitAbsScale.x, vInitAbsScale.y, 1.0f), eHoverAxis);
@@ -739,7 +739,7 @@ public class Axis3D : Core.TSingleton<Axis3D>,IEventProcessor, IObserver
                             light.SetScaleForAxis(new Vector3(vInitAbsScale.x, vInitAbsScale.y, vInitAbsScale.z), eHoverAxis);
                             break;
                         case LightType.Spot:
-                            light.SetScaleForAxis(new Vector3(vInitAbsScale.x, 1.0f, 1.0f), eHoverAxis);
+                            light.SetScaleForAxis(new Vector3(1.0f, 1.0f, vInitAbsScale.z), eHoverAxis);
                             break;
                     }
                 }

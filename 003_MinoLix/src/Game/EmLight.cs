@@ -841,10 +841,10 @@ namespace MinoLix.Game
                 IsAmbientOnly = (byte)valueInt;
                 // Names are appended to m_ExecludeNameList without clearing it first, so loading
                 // twice into one light repeats them.
-                var ChildNodeList2 = node.SelectNodes("ExecludeNameList");
+                var ChildNodeList2 = node.SelectNodes("ExecludeNameList/ExecludeName");
                 foreach (XmlNode ResultNode in ChildNodeList2)
                 {
-                    string easyName = XmlWrapper.GetNodeValue(ResultNode, "ExecludeName");
+                    string easyName = ResultNode.InnerText;
                     m_ExecludeNameList.Add(easyName);
                 }
             }
@@ -1305,7 +1305,7 @@ namespace MinoLix.Game
                     SetHeight(scale.y);
                     break;
                 case LightType.Spot:
-                    SetRange(scale.x);
+                    SetRange(scale.z);
                     break;
                 case LightType.Point:
                     switch (eType)
