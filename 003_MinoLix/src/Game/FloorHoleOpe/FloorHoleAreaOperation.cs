@@ -445,6 +445,7 @@ namespace MinoLix.Game.FloorHoleOpe
                                 // updates hit a vertex the layer no longer holds.
                                 if (!SelectedArea.Layer.IsVertexValid(DraggingPoint))
                                 {
+                                    HasUpdateOnDrag = HasUpdateOnDrag || bDraggingSuccess;
                                     EndDrag();
                                     return;
                                 }
