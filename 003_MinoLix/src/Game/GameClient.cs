@@ -65,7 +65,16 @@ namespace MinoLix.Game {
             // 临时设置HouseType，保存后立马设置回旧的info
             TSingleton<House>.Instance().SetHouseInfo(houseInfo, false);
             // 保存House.xml
-            if (!TSingleton<House>.Instance().SaveXml(cachePath)) yield break;
+            if (!TSingleton<House>.Instance().SaveXml(cachePath))
+            {
+                TSingleton<House>.Instance().SetHouseInfo(oldInfo, false);
+                if (null != cbPostSave)
+                {
+                    cbPostSave.IsSuccess = false;
+                    cbPostSave.Fire();
+                }
+                yield break;
+            }
 
             TSingleton<House>.Instance().SetHouseInfo(oldInfo, false);
 
@@ -232,7 +241,18 @@ namespace MinoLix.Game {
             TSingleton<House>.Instance().SetFloorBgImgUrl(uploadEvent.BgPathUrl);
 
             // 保存House.xml
-            if (!TSingleton<House>.Instance().SaveXml(uploadEvent.HousePath)) yield break;
+            if (!TSingleton<House>.Instance().SaveXml(uploadEvent.HousePath))
+            {
+                TSingleton<House>.Instance().SetHouseInfo(oldInfo, true);
+                if (null != uploadEvent.SaveLoadListener)
+                {
+                    uploadEvent.SaveLoadListener.IsSuccess = false;
+                    uploadEvent.SaveLoadListener.Fire();
+                }
+                Debug.LogWarning("[PostImageUploaded] save house xml failed.");
+                TSingleton<UIController>.Instance().GetModel<Edit3D.Edit3DView, Edit3D.Edit3DModel>().OpenOrder = false;
+                yield break;
+            }
 
             // 保存户型数据
             string tileDataPath = TSingleton<MinoLix.TileSpace.TileDataManager>.Instance().SaveTileDataPacks(uploadEvent.HousePath);
