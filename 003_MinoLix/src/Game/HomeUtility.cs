@@ -137,7 +137,7 @@ namespace MinoLix.Game
         public FileHeadInfo(string filePath, int _fileSize, int _offset = 0, int _compressFileSize = 0)
         {
             var filename = Path.GetFileName(filePath);
-            var filenameArr = Encoding.ASCII.GetBytes(filename);
+            var filenameArr = Encoding.UTF8.GetBytes(filename);
             var filenameLen = filenameArr.Length + 1;
 
             m_nFilenameLength = filenameLen;
@@ -161,7 +161,7 @@ namespace MinoLix.Game
                 return "";
             }
 
-            return Encoding.ASCII.GetString(m_arrFilename, 0, m_nFilenameLength - 1);
+            return Encoding.UTF8.GetString(m_arrFilename, 0, m_nFilenameLength - 1);
         }
 
         public byte[] GetByte()
