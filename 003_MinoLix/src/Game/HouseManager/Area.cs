@@ -692,8 +692,8 @@ namespace MinoLix.Game.HouseManager
                 if (nodeTopface != null)
                 {
                     XmlWrapper.GetMaterial(nodeTopface, "Material", out m_material);
-                    // Assigns the material again only when it read as empty; a non-empty material
-                    // is kept as read without going through ChangeMaterial.
+                    // A material read with an asset id is empty until it is loaded, and
+                    // ChangeMaterial loads it; a default material is loaded already and kept as read.
                     if (m_material.IsEmpty())
                     {
                         ChangeMaterial(m_material, false);
@@ -808,22 +808,25 @@ namespace MinoLix.Game.HouseManager
 
         private void SerializeInPolygon(XmlDocument doc, XmlNode polygonNode)
         {
-            List<Vector2> vertices = new List<Vector2>();
+            m_InnerPoly = new Polygon();
 
             //VertexList
-            XmlNodeList nodeListP =
-             polygonNode.SelectSingleNode("OuterPoly").SelectSingleNode("VertexList").SelectNodes("point");
-
-            for (int j = 0; j < nodeListP.Count; j++)
+            XmlNodeList vertexListNodes = polygonNode.SelectSingleNode("OuterPoly").SelectNodes("VertexList");
+            foreach (XmlNode vertexListNode in vertexListNodes)
             {
-                Vector2 vP = Vector2.zero;
-                XmlWrapper.GetVector2(nodeListP[j], out vP);
-                vertices.Add(vP);
-            }
+                List<Vector2> vertices = new List<Vector2>();
+                XmlNodeList nodeListP = vertexListNode.SelectNodes("point");
 
-            m_InnerPoly = new Polygon();
-            // Loaded vertices are neither reordered nor merged, unlike Init.
-            m_InnerPoly.AddContour(new VertexList(vertices.ToArray()), false);
+                for (int j = 0; j < nodeListP.Count; j++)
+                {
+                    Vector2 vP = Vector2.zero;
+                    XmlWrapper.GetVector2(nodeListP[j], out vP);
+                    vertices.Add(vP);
+                }
+
+                // Loaded vertices are neither reordered nor merged, unlike Init.
+                m_InnerPoly.AddContour(new VertexList(vertices.ToArray()), false);
+            }
         }
 
 
