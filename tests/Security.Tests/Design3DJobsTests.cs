@@ -195,6 +195,22 @@ namespace Security.Tests
             Assert.Empty(m_Exceptions);
         }
 
+        // The plan's horizontal flip, back in 2D, mirrors a piece on the floor across the plan too.
+        [Fact]
+        public void APlanFlippedHorizontallyTakesItsPiecesAlong()
+        {
+            To3D();
+            Furniture sofa = Place("sofa01", new Vector3(3f, 0f, 1f));
+            Vector3 at = sofa.GetPosition();
+            StoreyAnd3DJobsTests.Switch("Edit3DCanvas(Clone)/m_2DDraw", "Draw2DState");
+            float centre = TSingleton<House>.Instance().GetCurrentFloor().GetBound().center.x;
+            Line("click Draw2DCanvas(Clone)/m_btnHouseModelHorizontal");
+            EngineHost.RunFrames(2);
+            Assert.Equal(2f * centre - at.x, sofa.GetPosition().x, 3);
+            Assert.Equal(at.z, sofa.GetPosition().z, 3);
+            Assert.Empty(m_Exceptions);
+        }
+
         // The catalogue takes only what is let go over its page, on the left, and the 3D view's top
         // menu runs along the top of the screen: on the start's 1920 by 1080 screen a piece let go at
         // the centre, over a room around the origin, is placed (the roam view's body there takes none

@@ -1588,10 +1588,10 @@ namespace MinoLix.Game.HouseManager
 					{
                         Vector3 pos3 = mFurnitures[i].GetPosition();
                         Vector2 pos = CGMath.Vector3ToVector2(pos3);
-                        // Horizontal flip mirrors x in the plan, yet only the z from the
-                        // conversion is written back while x stays as it was.
+                        // Horizontal flip mirrors x in the plan; only the x from the
+                        // conversion is written back, and z and height are kept.
                         Vector2 vReflect = pos - 2.0f * (pos.x - center.x) * Vector2.right;
-                        Vector3 vNew = new Vector3(pos3.x, pos3.y, CGMath.Vector2ToVector3(vReflect).z);
+                        Vector3 vNew = new Vector3(CGMath.Vector2ToVector3(vReflect).x, pos3.y, pos3.z);
 
                         mFurnitures[i].SetPosition(vNew);
 					}
@@ -1600,7 +1600,7 @@ namespace MinoLix.Game.HouseManager
                         Vector3 pos3 = mLights[i].GetPosition();
                         Vector2 pos = CGMath.Vector3ToVector2(pos3);
                         Vector2 vReflect = pos - 2.0f * (pos.x - center.x) * Vector2.right;
-                        Vector3 vNew = new Vector3(pos3.x, pos3.y, CGMath.Vector2ToVector3(vReflect).z);
+                        Vector3 vNew = new Vector3(CGMath.Vector2ToVector3(vReflect).x, pos3.y, pos3.z);
 
                         mLights[i].SetPosition(vNew);
 					}
@@ -1981,8 +1981,7 @@ namespace MinoLix.Game.HouseManager
 			SerializeInStairBases(doc, parent);
 		    SerializeInFloorHoleAreas(doc, parent);
             SerializeInWallCover(doc, parent);
-            // Clears the old-layer conversion data. mRingPolyMap is set to null, so a second
-            // old-format load on this floor would fail in MinimizeOldRings.
+            // Clears the old-layer conversion data; mRingPolyMap is left empty for the next load.
             ClearLayerConvertData();
 		}
 
@@ -3455,7 +3454,7 @@ namespace MinoLix.Game.HouseManager
                         var test2 = GPCWrapper.GpcWrapper.Clip(GPCWrapper.GpcOperation.DIFFERENCE, poly2, poly1);
                         if (test1.IsValid() && (!test2.IsValid()))
                         {
-                            mRingPolyMap[ring1] = GPCWrapper.GpcWrapper.Clip(GPCWrapper.GpcOperation.DIFFERENCE, poly1, poly2);
+                            poly1 = mRingPolyMap[ring1] = GPCWrapper.GpcWrapper.Clip(GPCWrapper.GpcOperation.DIFFERENCE, poly1, poly2);
                         }
                         else if (!test1.IsValid() && test2.IsValid())
                         {
@@ -3494,7 +3493,6 @@ namespace MinoLix.Game.HouseManager
         {
             mOldLayer = null;
             mRingPolyMap.Clear();
-            mRingPolyMap = null;
         }
 
         public CppRing ConvertToNewRing(int oldRingIdx)
