@@ -441,9 +441,11 @@ namespace MinoLix.Game.HouseManager
                 return;
             }
 
-            // Only floors below the base floor shift it. Removing the base floor itself leaves the
-            // index in place, so it then points at the next floor up.
-            if(m_Floors.IndexOf(floor) < m_BaseFloorIndex)
+            // Floors below the base floor shift it. Removing the base floor itself leaves the
+            // index in place, so it then points at the next floor up, or at the floor below when
+            // the base floor was the top one.
+            int deleteIndex = m_Floors.IndexOf(floor);
+            if(deleteIndex < m_BaseFloorIndex || (deleteIndex == m_BaseFloorIndex && deleteIndex == m_Floors.Count - 1))
             {
                 m_BaseFloorIndex--;
             }
@@ -2907,12 +2909,12 @@ namespace MinoLix.Game.HouseManager
             Rect dst = GetCurrentFloor().GetBound();
 
             // Moves the kept objects from the old bounds to sit just right of the new floor
-            // bounds. The x shift is centre difference minus half of both widths. Example: an old
-            // centre of (10,0) width 4 and a new centre of (0,0) width 6 give (10,0) + (-5,0) =
-            // (5,0), and 0.1 is added on x below.
-            Vector2 offset1 = TempRectBound.center - dst.center;
+            // bounds. The x shift is centre difference plus half of both widths. Example: an old
+            // centre of (10,0) width 4 and a new centre of (0,0) width 6 give (-10,0) + (5,0) =
+            // (-5,0), and 0.1 is added on x below.
+            Vector2 offset1 = dst.center - TempRectBound.center;
             Vector2 extandShifting = dst.center + Vector2.right * (dst.width + TempRectBound.width) * 0.5f;
-            Vector2 offset2 = dst.center - extandShifting;
+            Vector2 offset2 = extandShifting - dst.center;
 
 
             Vector3 offset = CGMath.Vector2ToVector3(offset1 + offset2, 0);
