@@ -140,7 +140,7 @@ namespace MinoLix.Game.HouseManager
                     if (seg.GetReleatedRings().Count < 2)
                     {
                         segsToDelete.Add(seg);
-                        break;
+                        continue;
                     }
                     seg.RemoveRing(ring);
                 }
