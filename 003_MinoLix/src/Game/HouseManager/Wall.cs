@@ -316,8 +316,8 @@ namespace MinoLix.Game.HouseManager
 
                         }
 
-                        // With one material, two faces both get GetNormal() with that material, so
-                        // they carry identical normals and no room owner.
+                        // With one material, two faces get GetNormal() and its opposite with that
+                        // material, and no room owner.
                         if(facePointMap.Count == 1)
                         {
                             FaceInfo faceInfo = new FaceInfo();
@@ -326,7 +326,7 @@ namespace MinoLix.Game.HouseManager
                             Faces.Add(faceInfo);
                             FaceInfo faceInfo1 = new FaceInfo();
                             faceInfo1.m_Material = faceMatMap[faceMatMap.Keys.ToList()[0]];
-                            faceInfo1.m_vNormal = GetNormal().Vector2ToVector3();
+                            faceInfo1.m_vNormal = (-GetNormal()).Vector2ToVector3();
                             Faces.Add(faceInfo1);
                         }
                         else
