@@ -61,9 +61,9 @@ namespace MinoLix.Game.HouseManager
                 List<Area> noCorners = GetNoCornerAreas();
                 for (int i = 0; i < noCorners.Count; i++)
                 {
-                    // Straight strips get UScale = InitWidth / value, e.g. width 100 at scale 2
-                    // gives 50; corner pieces below use 1 / value on both axes.
-                    noCorners[i].UScale = (this.TileData.InitWidth / value);
+                    // Straight strips get UScale = 1 / value, e.g. scale 2 gives 0.5; corner
+                    // pieces below use 1 / value on both axes.
+                    noCorners[i].UScale = 1.0f / value;
                 }
 
                 List<Area> areas = GetCornerAreas();
