@@ -64,6 +64,7 @@ namespace MinoLix.Game
 
         public void AddFloorTileQuotation(string guid, float acreage, Vector2 vSize = new Vector2())
         {
+            if (MinoLix.CGMath.IsZeroVector(vSize)) vSize = new TileQuotation().vSize;
             TileQuotation tile = lstGuidToFloorTileQuotation.Find(o => o.guid == guid && MinoLix.CGMath.IsZeroVector(o.vSize - vSize));
             if (tile != null)
             {
@@ -80,6 +81,7 @@ namespace MinoLix.Game
 
         public void AddWallTileQuotation(string guid, float acreage, Vector2 vSize = new Vector2())
         {
+            if (MinoLix.CGMath.IsZeroVector(vSize)) vSize = new TileQuotation().vSize;
             TileQuotation tile = lstGuidToWallTileQuotation.Find(o => o.guid == guid && MinoLix.CGMath.IsZeroVector(o.vSize - vSize));
             if (tile != null)
             {
