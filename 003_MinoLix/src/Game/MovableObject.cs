@@ -427,7 +427,12 @@ namespace MinoLix.Game
 						}
 						else if (hitObj is Area)
 						{
-							floor = TSingleton<AreaOperation>.Instance().GetTile(hitObj as Area).GetOwner<Room>().GetOwner<Floor>();
+							TileArea areaTile = TSingleton<AreaOperation>.Instance().GetTile(hitObj as Area);
+							Room areaRoom = (areaTile != null) ? areaTile.GetOwner<Room>() : null;
+							if (areaRoom != null)
+							{
+								floor = areaRoom.GetOwner<Floor>();
+							}
 						}
                         else if (hitObj is DropCeiling || hitObj is SimpleDropCeiling)
 						{
