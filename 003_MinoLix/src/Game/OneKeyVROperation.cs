@@ -374,8 +374,8 @@ namespace MinoLix.Game
 
         /// <summary>
         /// Parses DisplayVersion as "main.sub[.inner]". For example, "2.3" gives 2,3,0 and "2.3.4"
-        /// gives 2,3,4. It returns false when main is not positive, meaning not installed. Only
-        /// SecurityException is caught, so malformed text or a single-part value throws.
+        /// gives 2,3,4. It returns false when main is not positive, meaning not installed. A
+        /// missing, malformed or single-part value also returns false with 0.0.0.
         /// </summary>
         private bool GetVersionNumber(out int main, out int subMain, out int inner)
         {
@@ -406,6 +406,14 @@ namespace MinoLix.Game
             {
                 Debug.LogWarning("e " + e.Message);
                 Debug.LogWarning("The APP DisplayVersion path is not find!");
+                return false;
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("e " + e.Message);
+                main = 0;
+                subMain = 0;
+                inner = 0;
                 return false;
             }
 
