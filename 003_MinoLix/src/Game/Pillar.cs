@@ -30,7 +30,7 @@ namespace MinoLix.Game
     {
         /// <summary>
         /// Despite its name, this flag is what IsValid returns. It defaults to true and
-        /// OnMeshInited does not change it.
+        /// OnMeshInited clears it when a part is missing.
         /// </summary>
         private bool m_bInvalid = true;
         protected Resource m_Resource = null;
@@ -118,6 +118,7 @@ namespace MinoLix.Game
                 || m_lstObjFooter.Count < 1)
             {
                 m_bValid = false;
+                m_bInvalid = false;
                 return;
             }
             UpdatePillarPosition();
