@@ -211,9 +211,9 @@ namespace MinoLix.Game
                     Pillar pil = logObj as Pillar;
                     if (pil != null) //如果是立柱
                     {
-                        // A pillar's footprint is taken as a square whose side is GetOtherSizeY,
-                        // so both half-extents come from that one value.
-                        Vector2 vSize = new Vector2(pil.GetOtherSizeY(), pil.GetOtherSizeY());
+                        // A pillar's footprint is taken from its real x and z size, matching the
+                        // drawn outline.
+                        Vector2 vSize = new Vector2(pil.GetSpawnInfo().GetRealSize().x, pil.GetSpawnInfo().GetRealSize().z);
                         xHalfExtents = vSize.x * 0.5f;
                         zHalfExtents = vSize.y * 0.5f;
                         pos2D = pil.Get2DPos();
@@ -240,9 +240,9 @@ namespace MinoLix.Game
                             // list is built only from flues and pillars.
                             Pillar otherPillar = lstLogObj[i] as Pillar;
                             otherPos2D = otherPillar.Get2DPos();
-                            // Other pillars use the same square footprint from GetOtherSizeY, so
+                            // Other pillars use the same real x and z footprint, so
                             // pillar-to-pillar checks stay symmetric.
-                            otherSize2D = new Vector2(otherPillar.GetOtherSizeY(), otherPillar.GetOtherSizeY());
+                            otherSize2D = new Vector2(otherPillar.GetSpawnInfo().GetRealSize().x, otherPillar.GetSpawnInfo().GetRealSize().z);
                         }
                         float otherXHalfExtents = otherSize2D.x * 0.5f;
                         float otherZHalfExtents = otherSize2D.y * 0.5f;
@@ -383,6 +383,7 @@ namespace MinoLix.Game
             }
             else if (eType == EStructure2DOperation.Add) //如果为添加
             {
+                m_vDPos = Vector2.zero;
                 //创建新立柱
                 NewPillar(vPos);
                 UpdateDrawData(vPos);
@@ -393,12 +394,11 @@ namespace MinoLix.Game
         {
             m_eType = EStructure2DOperation.Add;
             m_bInOperation = true;
+            m_vDPos = Vector2.zero;
             //创建新立柱
             NewPillar(vPos, pillar);
             UpdateDrawData(vPos);
-            // A copy is registered as created as soon as it is placed, unlike Add, which registers
-            // only when EndOperation confirms it.
-            PillarCreateAction.DoAction(m_DragInstance);
+            // A copy is registered as created like Add, only when EndOperation confirms it.
         }
         #endregion
         #endregion
