@@ -284,7 +284,7 @@ namespace MinoLix.Game
             {
                 // Translate is given a world-space delta, so the object lands exactly on the
                 // stored position whatever its rotation.
-                m_GameObject.transform.Translate(m_SpawnInfo.GetPosition() - m_GameObject.transform.position);
+                m_GameObject.transform.Translate(m_SpawnInfo.GetPosition() - m_GameObject.transform.position, Space.World);
             }
         }
 
