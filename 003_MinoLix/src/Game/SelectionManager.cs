@@ -293,7 +293,9 @@ namespace MinoLix.Game
 				List<Spawn3D> children = Selected;
 				for (int i = 0; i < children.Count; i++)
 				{
+					children[i].RemoveObserver(this);
 					children[i].SelectMe(false);
+					children[i].AddObserver(this);
 				}
 				if (HasMultiSelected)
 					ObjectGroupTemplate.Instance.Unpack();
