@@ -923,7 +923,7 @@ namespace MinoLix.Game
 		{
 			if (m_dictChangeMaterialInfo.ContainsKey(index))
 				return m_dictChangeMaterialInfo[index].Material;
-			else if (index < m_lstMaterialInfo.Count)
+			else if (index >= 0 && index < m_lstMaterialInfo.Count)
 				return m_lstMaterialInfo[index].Material;
 
 			return null;
@@ -1416,9 +1416,9 @@ namespace MinoLix.Game
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(-vHalfSize.x, -vSize.y, 0)));
 
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(-vHalfSize.x, 0, vSize.z)));
-			lstPt.Add(matrix.MultiplyPoint(new Vector3(-vHalfSize.x, 0, vSize.z)));
+			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, 0, vSize.z)));
 			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, -vSize.y, vSize.z)));
-			lstPt.Add(matrix.MultiplyPoint(new Vector3(vHalfSize.x, -vSize.y, vSize.z)));
+			lstPt.Add(matrix.MultiplyPoint(new Vector3(-vHalfSize.x, -vSize.y, vSize.z)));
 
 			Vector3 vMax = Vector3.zero, vMin = Vector3.zero;
 			CGMath.MinMaxPoints(lstPt, ref vMin, ref vMax);
