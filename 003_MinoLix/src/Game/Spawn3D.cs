@@ -83,7 +83,7 @@ namespace MinoLix.Game
             {
                 if (null == obj3d) continue;
 
-                MeshRenderer renderer = obj3d.GetComponent<MeshRenderer>();
+                Renderer renderer = obj3d.GetComponentInChildren<Renderer>(true);
                 // Unity returns a copy of the array, so it must be assigned back below for the
                 // edit to take effect.
                 Material[] materials = renderer.materials;
