@@ -201,6 +201,7 @@ namespace MinoLix.Game
         private List<Spawn3D> m_TranparentObjects = new List<Spawn3D>();
         private object guard = new object();
         private static bool s_bShowLight;
+        private Dictionary<Spawn3D, string> m_PendingInits = new Dictionary<Spawn3D, string>();
 
         public static bool GlobalShowLight
         {
@@ -362,8 +363,10 @@ namespace MinoLix.Game
         {
             string guid = info.Guid;
             Core.TSingleton<InitModelProcess>.Instance().AddOneLoadTask(guid);
+            m_PendingInits[obj3D] = guid;
             Impl.DownloadResInfo downloader = Impl.DownloadResInfo.PostRequestDownloadResInfo(guid);
             yield return new Network.AsyncNetOp(downloader);
+            m_PendingInits.Remove(obj3D);
 
             if (!downloader.IsUploadSuccess())
             {
@@ -446,6 +449,12 @@ namespace MinoLix.Game
                 m_Object3Ds.Remove(obj3D);
             }
             obj3D.StopSpawnCoroutine();
+            string pendingGuid;
+            if (m_PendingInits.TryGetValue(obj3D, out pendingGuid))
+            {
+                m_PendingInits.Remove(obj3D);
+                Core.TSingleton<InitModelProcess>.Instance().OneTaskFinish(pendingGuid, false);
+            }
             obj3D.ForceDestroy();
         }
 
