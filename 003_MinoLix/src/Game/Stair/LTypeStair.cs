@@ -258,9 +258,7 @@ namespace MinoLix.Game.Stair
 				{
 					if (CGMath.IsPointInPolygonByScanline(vPos, item))
 					{
-						// A hit clears the cached outlines, so later tests return false until the
-						// next DrawStairBase refills them.
-						vertexs.Clear();
+						// The cached outlines stay until the next DrawStairBase refills them.
 						return true;
 					}
 				}
