@@ -126,7 +126,9 @@ namespace MinoLix.Game.Stair
             }
             else
             {
-                lstPoints.Add(new Vector2(m_vCenterFifth.x + m_vSizeFifth.x * 0.5f, m_vCenterFirst.y - m_vSizeFirst.y * 0.5f * iMutiplyNum));
+                lstPoints.Add(m_vCenterFirst + new Vector2(m_vSizeFirst.x, -m_vSizeFirst.y * iMutiplyNum) * 0.5f);
+                lstPoints.Add(m_vCenterFirst + new Vector2(m_vSizeFirst.x, m_vSizeFirst.y * iMutiplyNum) * 0.5f);
+                lstPoints.Add(new Vector2(m_vCenterFifth.x + m_vSizeFifth.x * 0.5f, m_vCenterFirst.y + m_vSizeFirst.y * 0.5f * iMutiplyNum));
             }
             
             // This extra corner is only needed when the fifth flight is strictly longer; for equal
@@ -412,9 +414,6 @@ namespace MinoLix.Game.Stair
             {
                 if (CGMath.IsPointInPolygonByScanline(vPos, vertexs[i]))
                 {
-                    // A hit empties vertexs, so later tests return false until the next
-                    // DrawStairBase.
-                    vertexs.Clear();
                     return true;
                 }
             }
