@@ -245,7 +245,6 @@ namespace MinoLix.Game.Stair
             {
                 if (MinoLix.CGMath.IsPointInPolygonByScanline(vPos, vertexs[idx]))
                 {
-                    vertexs.Clear();
                     return true;
                 }
             }
