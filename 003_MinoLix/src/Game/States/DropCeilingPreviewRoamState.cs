@@ -74,21 +74,25 @@ namespace MinoLix.Game.States
                         {
                             // WASD returns before ArrowMove, so holding these keys never nudges a
                             // wall object.
+                            m_bMovingCamera = true;
                             TSingleton<CameraManager>.Instance().GetCtrl(CameraState.Roam).CameraPositionMove(CameraMoveState.Forward);
                         }
                         return true;
                     case UnityEngine.KeyCode.S:
                         {
+                            m_bMovingCamera = true;
                             TSingleton<CameraManager>.Instance().GetCtrl(CameraState.Roam).CameraPositionMove(CameraMoveState.Backward);
                         }
                         return true;
                     case UnityEngine.KeyCode.D:
                         {
+                            m_bMovingCamera = true;
                             TSingleton<CameraManager>.Instance().GetCtrl(CameraState.Roam).CameraPositionMove(CameraMoveState.Right);
                         }
                         return true;
                     case UnityEngine.KeyCode.A:
                         {
+                            m_bMovingCamera = true;
                             TSingleton<CameraManager>.Instance().GetCtrl(CameraState.Roam).CameraPositionMove(CameraMoveState.Left);
                         }
                         return true;
@@ -171,8 +175,8 @@ namespace MinoLix.Game.States
         public override void Tick(float deltaTime)
         {
             base.Tick(deltaTime);
-            // The floor is recalculated only while m_bMovingCamera is set. WASD here never sets
-            // it, so only mouse rotation triggers the update until a key release clears it.
+            // The floor is recalculated only while m_bMovingCamera is set. Mouse rotation and WASD
+            // set it, and a key release clears it.
             if (m_bMovingCamera)
             {
                 RoamState.UpdateFloorOnMove(null);
