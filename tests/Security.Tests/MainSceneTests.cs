@@ -184,6 +184,17 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void AMaintenanceStateShowsItsNoticeAndStopsBeforeTheLogin()
+        {
+            Start("{\"Security\": {\"state\": 2, \"msg\": \"系统维护中\"}}");
+            RunUntil(() => Shown<TipsView>());
+            EngineHost.RunFrames(30);
+            Assert.Equal("系统维护中", Text("TipsCanvas(Clone)/m_textMessageContent"));
+            Assert.Equal("InitState", State());
+            Assert.False(Shown<LoginView>());
+        }
+
+        [Fact]
         public void TheWindowsCloseExitsThroughTheProgramsExit()
         {
             ToLogin();

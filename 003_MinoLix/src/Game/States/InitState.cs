@@ -73,6 +73,7 @@ namespace MinoLix.Game.States
                     TipsInfo info_maintain = new TipsInfo("提示", chkEvent.Msg);
                     info_maintain.AddButton(new TipsButtonInfo("是", OnConfirmExit));
                     TSingleton<UIHelper>.Instance().ShowTipsCavas(info_maintain);
+                    return;
                 }
                 // An available download blocks login. Every button, and closing the tip, ends the
                 // app.
