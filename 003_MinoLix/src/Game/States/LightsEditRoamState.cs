@@ -78,25 +78,29 @@ namespace MinoLix.Game.States
             {
                 switch (key)
                 {
-                    // Key holds move the camera but do not set m_bMovingCamera. The floor update
-                    // in Tick therefore runs only during a right-drag, until the key is released.
+                    // Key holds move the camera and set m_bMovingCamera, so the floor update in
+                    // Tick runs until the key is released.
                     case KeyCode.W:
                         {
+                            m_bMovingCamera = true;
                             CameraManager.Instance().GetCtrl(CameraState.RoamState).CameraPositionMove(CameraMoveState.In);
                         }
                         break;
                     case KeyCode.S:
                         {
+                            m_bMovingCamera = true;
                             CameraManager.Instance().GetCtrl(CameraState.RoamState).CameraPositionMove(CameraMoveState.Out);
                         }
                         break;
                     case KeyCode.A:
                         {
+                            m_bMovingCamera = true;
                             CameraManager.Instance().GetCtrl(CameraState.RoamState).CameraPositionMove(CameraMoveState.Left);
                         }
                         break;
                     case KeyCode.D:
                         {
+                            m_bMovingCamera = true;
                             CameraManager.Instance().GetCtrl(CameraState.RoamState).CameraPositionMove(CameraMoveState.Right);
                         }
                         break;
