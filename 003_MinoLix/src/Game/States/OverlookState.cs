@@ -57,6 +57,10 @@ namespace MinoLix.Game.States
                     TSingleton<House>.Instance().IsReplaceHouseModel = false;
                 }
             }
+            else
+            {
+                CloseLightShadow();
+            }
         }
 
         public override void Exit(BaseState NextState)
