@@ -88,15 +88,19 @@ namespace MinoLix.Game.States
                 {
                     case KeyCode.W:
                         TSingleton<CameraManager>.Instance().GetCtrl(CameraState.RoamingCamera).CameraPositionMove(CameraMoveState.Up);
+                        m_bMovingCamera = true;
                         break;
                     case KeyCode.S:
                         TSingleton<CameraManager>.Instance().GetCtrl(CameraState.RoamingCamera).CameraPositionMove(CameraMoveState.Down);
+                        m_bMovingCamera = true;
                         break;
                     case KeyCode.A:
                         TSingleton<CameraManager>.Instance().GetCtrl(CameraState.RoamingCamera).CameraPositionMove(CameraMoveState.Left);
+                        m_bMovingCamera = true;
                         break;
                     case KeyCode.D:
                         TSingleton<CameraManager>.Instance().GetCtrl(CameraState.RoamingCamera).CameraPositionMove(CameraMoveState.Right);
+                        m_bMovingCamera = true;
                         break;
                 }
 
