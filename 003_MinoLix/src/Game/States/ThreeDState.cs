@@ -669,7 +669,7 @@ namespace MinoLix.Game.States
         {
             if (obj is Furniture)
             {
-                if (ObjectGroupTemplate.IsObjectGroupItem(obj))
+                if (!ObjectGroupTemplate.IsObjectGroupItem(obj))
                 {
                     Furniture furniture = obj as Furniture;
                     RightMenuSwitch(View3DFlag.GoodsContextMenuView);
@@ -678,8 +678,8 @@ namespace MinoLix.Game.States
                     {
                         model.ClearSelected();
                     }
-                    // This runs only inside the group-item branch, so this condition is always
-                    // false here and the goods menu is never shown from this path.
+                    // This runs only for furniture that is not a group item, so the goods menu
+                    // is shown from this path.
                     if (!ObjectGroupTemplate.IsObjectGroupItem(furniture))
                     {
                         TSingleton<UIHelper>.Instance().ShowGoodsContextMenu(true, furniture);
