@@ -118,8 +118,8 @@ namespace MinoLix.Game
 			} 
 			set {
 				m_IsLightOn = value;
-				// Unlike SetSunActive, this dereferences the sun without a null check.
-				GetSun().SetActive(m_IsLightOn);
+				// Like SetSunActive, this writes through only when the sun exists.
+				SetSunActive(m_IsLightOn);
 			} 
 		}
 		public float Range
