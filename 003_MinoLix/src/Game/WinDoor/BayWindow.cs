@@ -62,9 +62,8 @@ namespace MinoLix.Game.WinDoor
             else
             {
                 position = m_GameObject.transform.position;
-                // This branch runs only when dragInfo is null, so it reads base height from a null
-                // reference.
-                position.y = floor.GetStartHeight() + dragInfo.GetBaseHeight();
+                // This branch runs only when dragInfo is null, so there is no base height to read
+                // and the window keeps its current height.
             }
 
             // Translate with a null relative frame moves in world space by the difference, which
