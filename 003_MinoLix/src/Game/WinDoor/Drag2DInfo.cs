@@ -152,18 +152,28 @@ namespace MinoLix.Game.WinDoor
             m_DoorType = copy.m_DoorType;
             IsReverseSegNormal = copy.IsReverseSegNormal;
             // A shallow copy takes only the placement and model data. Its handles, draw quads and
-            // validity stay at their defaults until the data is rebuilt. A deep copy shares the
-            // handle objects and quads with the source, because these are reference types, and
-            // resets the images from the type.
+            // validity stay at their defaults until the data is rebuilt. A deep copy gets its own
+            // handle objects and quads, built from the source's positions, and resets the images
+            // from the type.
             if (bDeepCopy)
             {
-                DragStart= copy.DragStart;
-                DragEnd = copy.DragEnd;
-                m_DrawData = copy.m_DrawData;
+                DragStart = copy.DragStart != null ? new DraggalbeItemCorner(copy.DragStart.Point) : null;
+                DragEnd = copy.DragEnd != null ? new DraggalbeItemCorner(copy.DragEnd.Point) : null;
+                m_DragItemNormal = copy.m_DragItemNormal;
                 m_bValid = copy.m_bValid;
-                m_InvalidDrawData = copy.m_InvalidDrawData;
                 m_vInvalidPos = copy.m_vInvalidPos;
                 m_bInvalidOnWall = copy.m_bInvalidOnWall;
+                Vector2 vUp, vDown, vLeft, vRight;
+                if (copy.m_DrawData != null)
+                {
+                    CaculateCorners(AttachedSeg, out vUp, out vDown, out vLeft, out vRight);
+                    m_DrawData = new Quad2D(m_vPos, vUp, vDown, vLeft, vRight);
+                }
+                if (copy.m_InvalidDrawData != null)
+                {
+                    CaculateCorners(m_bInvalidOnWall ? AttachedSeg : null, out vUp, out vDown, out vLeft, out vRight);
+                    m_InvalidDrawData = new Quad2D(m_vInvalidPos, vUp, vDown, vLeft, vRight);
+                }
                 switch (m_eType)
                 {
                     case DragType.SingleDoor:
