@@ -764,9 +764,9 @@ namespace MinoLix.Game.WinDoor
                     newWinDoor = TSingleton<SpawnManager>.Instance().Spawn<DoubleDoor>(owner, prefabFile, DefaultProperty.DOUBLE_DOOR_SIZE, newInfo.m_vPos, Quaternion.identity, doubleDoorScale, newInfo, PlaceType.DoorAndWindow);
                     break;
                 case DragType.MoveableDoor:
-                    // MoveableDoor has its scale computed against SINGLE_DOOR_SIZE but spawns with
-                    // MOVE_DOOR_SIZE0, so the resulting real size can differ from the old one.
-                    Vector3 moveableDoorScale = CalculateScale(tempRealSize, DefaultProperty.SINGLE_DOOR_SIZE);
+                    // MoveableDoor has its scale computed against MOVE_DOOR_SIZE0, the size it
+                    // spawns with, so the resulting real size matches the old one.
+                    Vector3 moveableDoorScale = CalculateScale(tempRealSize, DefaultProperty.MOVE_DOOR_SIZE0);
                     newWinDoor = TSingleton<SpawnManager>.Instance().Spawn<MoveableDoor>(owner, prefabFile, DefaultProperty.MOVE_DOOR_SIZE0, newInfo.m_vPos, Quaternion.identity, moveableDoorScale, newInfo, PlaceType.DoorAndWindow);
                     break;
                 case DragType.NormalWindow:
