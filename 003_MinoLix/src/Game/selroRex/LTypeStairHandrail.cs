@@ -121,7 +121,7 @@ namespace MinoLix.Game.selroRex
                     railpillarinfo.NowPillarType = HandrailPillarInfo.PillarType.mainpillar;
                     if (leftopppillar || rightopppillar)
                     {
-                        SetCornerLinkPillar(newpillar2, newpillar3, newpoint, stepwidth, isleft, new int[] { thirdTopStepIndex, secTopStepIndex });
+                        SetCornerLinkPillar(newpillar2, newpillar3, newpoint, stepwidth, isleft, new int[] { firstTopStepIndex, thirdTopStepIndex });
                     }
 
                     var pt1 = CGMath.ProjectPointToLine(righttoppillar, righttoppillar - (rightleftpillar ? opptoppillar : lefttoppillar), newpillar3);
@@ -133,7 +133,7 @@ namespace MinoLix.Game.selroRex
 
                     if (rightopppillar || rightleftpillar)
                     {
-                        SetCornerLinkPillar(newpillar3, newpillar4, newpoint, stepwidth, isleft, new int[] { firstTopStepIndex, thirdTopStepIndex });
+                        SetCornerLinkPillar(newpillar3, newpillar4, newpoint, stepwidth, isleft, new int[] { thirdTopStepIndex, secTopStepIndex });
                     }
 
                     var pt2 = CGMath.ProjectPointToLine(lefttoppillar, lefttoppillar - righttoppillar, newpillar4);
