@@ -91,7 +91,7 @@ namespace MinoLix.Game.selroRex
                 EmMaterial mat = null;
                 // Any name containing "Default" goes to a built-in default; unknown default names
                 // fall back to the wall material.
-                if (e.materialName.Contains("Default"))
+                if (!string.IsNullOrEmpty(e.materialName) && e.materialName.Contains("Default"))
                 {
                     //墙体用的 e.materialName 传的是DefaultProperty.WALL_MATERIAL，表示用默认墙的材质
                     //吊顶 e.materialName 有传值： DefaultProperty.DROPCEILING_MATERIAL
@@ -213,7 +213,7 @@ namespace MinoLix.Game.selroRex
             foreach (var pair in dic)
             {
                 var brushData = pair.Value.OwnerBrush.Data;
-                if (!brushData.m_Material.IsEmpty())
+                if (brushData.m_Material != null && !brushData.m_Material.IsEmpty())
                 {
                     System.Collections.Generic.List<int> list = new List<int>();
                     list.Add(pair.Key);
