@@ -49,6 +49,10 @@ namespace MinoLix.Game.selroRex
         {
             foreach (KeyValuePair<string, Model> kp in m_Models)
             {
+                if (kp.Value == null)
+                {
+                    continue;
+                }
                 if (bImmediately)
                 {
                     UnityEngine.Object.DestroyImmediate(kp.Value.gameObject);
@@ -100,7 +104,7 @@ namespace MinoLix.Game.selroRex
         }
         /// <summary>
         /// Removes every brush whose GameObject has this name, including inactive ones. isToBuild
-        /// is overwritten, so a miss leaves the model marked clean even if it was already dirty.
+        /// is only set on a hit, so a miss leaves an already dirty model dirty.
         /// </summary>
         public static void DestroyBrush(this Model model,
                                                        string brushName)
@@ -118,7 +122,7 @@ namespace MinoLix.Game.selroRex
                     bRet = true;
                 }
             }
-            model.isToBuild = bRet;
+            model.isToBuild = model.isToBuild || bRet;
         }
         /// <summary>
         /// Stair brushes are added with the DOOR brush type. Without data, a fresh BrushData with
@@ -600,8 +604,9 @@ namespace MinoLix.Game.selroRex
     {
         private WallCover wallCover = null;
         /// <summary>
-        /// matId lives on the setter, not the call, so each side face gets the next slot id (0, 1,
-        /// 2, and so on) and the count keeps rising across rebuilds that reuse this setter.
+        /// matId holds the slot id last given to a side face. Sides are numbered from 1, and each
+        /// side face gets its number less one (0, 1, 2, and so on), so the ids restart on every
+        /// rebuild that reuses this setter.
         /// </summary>
         private int matId = 0;
         protected override void OnSetBrushData()
@@ -620,7 +625,7 @@ namespace MinoLix.Game.selroRex
             smoothingMask = nIndex + 2;
             uvMode = 0;
             polyFlags = (uint)PolygonFlags.WallCoverSide;
-            materialId = matId++;
+            materialId = matId = nIndex - 1;
             // The side's material is picked by the owner from the centre of the face projected to
             // 2D, so each wall segment under the cover can carry its own material. If GetMat
             // returns null, the incoming materialName is left unchanged.
