@@ -134,6 +134,7 @@ namespace MinoLix.Game.selroRex
             // relies on sides arriving in order starting at 1.
             if (nIndex == 1)
             {
+                m_CacheDist = 0.0f;
                 uvs[firstPoind] = new Vector2(0.0f, 0.0f);
                 uvs[anotherCorner] = new Vector2(0.0f, Vector3.Distance(points[anotherCorner], points[firstPoind]));
                 uvs[nextPoint] = new Vector2(Vector3.Distance(points[firstPoind], points[nextPoint]), 0.0f);
