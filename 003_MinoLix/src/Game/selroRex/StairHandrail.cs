@@ -45,6 +45,11 @@ namespace MinoLix.Game.selroRex
         protected List<HandrailPillar> m_HoleHandrail = new List<HandrailPillar>();
         protected List<SatirHandrailLink> m_SatirHandrailLink = new List<SatirHandrailLink>();
         protected List<SatirHandrailLink> m_HoleHandrailLink = new List<SatirHandrailLink>();
+        private UnityEngine.Coroutine m_DownloadCoroutine;
+        private UnityEngine.Coroutine m_PillarCoroutine;
+        private UnityEngine.Coroutine m_HoleCoroutine;
+        private UnityEngine.Coroutine m_LinkCoroutine;
+        private UnityEngine.Coroutine m_CornerCoroutine;
 
         /// <summary>
         /// Created on first access and parented to nothing. After Destroy the destroyed object
@@ -196,13 +201,22 @@ namespace MinoLix.Game.selroRex
             return info;
         }
 
+        private void StopRunning(ref UnityEngine.Coroutine routine)
+        {
+            if (routine != null)
+            {
+                TSingletonComponent<SystemManager>.Instance().StopCoroutine(routine);
+                routine = null;
+            }
+        }
+
         public virtual void Destroy()
         {
-            TSingletonComponent<SystemManager>.Instance().StopCoroutine("DownLoadGood");
-            TSingletonComponent<SystemManager>.Instance().StopCoroutine(BulidHolePillar());
-            TSingletonComponent<SystemManager>.Instance().StopCoroutine(BulidHandrailPillar());
-            TSingletonComponent<SystemManager>.Instance().StopCoroutine(BulidHandrailLink());
-            TSingletonComponent<SystemManager>.Instance().StopCoroutine(BuildHandrailCornerLink());
+            StopRunning(ref m_DownloadCoroutine);
+            StopRunning(ref m_HoleCoroutine);
+            StopRunning(ref m_PillarCoroutine);
+            StopRunning(ref m_LinkCoroutine);
+            StopRunning(ref m_CornerCoroutine);
 
 
             for (int i = 0; i < m_RHandrail.Count; i++)
@@ -301,7 +315,7 @@ namespace MinoLix.Game.selroRex
                 {
                     rebuildStair = upperStairs[i];
                 }
-                if (linkStair != null)
+                if (rebuildStair != null)
                 {
                     break;
                 }
@@ -407,7 +421,7 @@ namespace MinoLix.Game.selroRex
                 mainResource == null || !File.Exists(mainResource.GetAssetPathByLevel()))
             {
                 string[] resids = new string[] { m_HandrailInfo.PillarGuid, m_HandrailInfo.MainPillaGuid };
-                TSingletonComponent<SystemManager>.Instance().StartCoroutine(DownLoadGood(resids, BuildPillar));
+                m_DownloadCoroutine = TSingletonComponent<SystemManager>.Instance().StartCoroutine(DownLoadGood(resids, BuildPillar));
                 return;
             }
             BuildPillar();
@@ -423,15 +437,15 @@ namespace MinoLix.Game.selroRex
             m_HandrailInfo.SetPillarResources();
             SetHoleLinkStairOverlap();
 
-            TSingletonComponent<SystemManager>.Instance().StopCoroutine(BulidHandrailPillar());
-            TSingletonComponent<SystemManager>.Instance().StartCoroutine(BulidHandrailPillar());
+            StopRunning(ref m_PillarCoroutine);
+            m_PillarCoroutine = TSingletonComponent<SystemManager>.Instance().StartCoroutine(BulidHandrailPillar());
         }
 
         protected void BuildLink()
         {
             m_HandrailInfo.SetLinkResources();
-            TSingletonComponent<SystemManager>.Instance().StopCoroutine(BulidHandrailLink());
-            TSingletonComponent<SystemManager>.Instance().StartCoroutine(BulidHandrailLink());
+            StopRunning(ref m_LinkCoroutine);
+            m_LinkCoroutine = TSingletonComponent<SystemManager>.Instance().StartCoroutine(BulidHandrailLink());
         }
 
         /// <summary>
@@ -561,8 +575,8 @@ namespace MinoLix.Game.selroRex
                     yield return null;
                 }
             }
-            TSingletonComponent<SystemManager>.Instance().StopCoroutine(BulidHolePillar());
-            TSingletonComponent<SystemManager>.Instance().StartCoroutine(BulidHolePillar());
+            StopRunning(ref m_HoleCoroutine);
+            m_HoleCoroutine = TSingletonComponent<SystemManager>.Instance().StartCoroutine(BulidHolePillar());
         }
 
         /// <summary>
@@ -668,7 +682,7 @@ namespace MinoLix.Game.selroRex
                 cornerpillarRes == null || !File.Exists(cornerpillarRes.GetAssetPathByLevel()))
             {
                 string[] resids = new string[] { m_HandrailInfo.LinkGuid, m_HandrailInfo.LinkCornerGuid };
-                TSingletonComponent<SystemManager>.Instance().StartCoroutine(DownLoadGood(resids, BuildLink));
+                m_DownloadCoroutine = TSingletonComponent<SystemManager>.Instance().StartCoroutine(DownLoadGood(resids, BuildLink));
                 yield break;
             }
             BuildLink();
@@ -752,8 +766,8 @@ namespace MinoLix.Game.selroRex
                     {
                         m_HoleHandrailLink.Add(link);
                     }
-                    TSingletonComponent<SystemManager>.Instance().StopCoroutine(BuildHandrailCornerLink());
-                    TSingletonComponent<SystemManager>.Instance().StartCoroutine(BuildHandrailCornerLink());
+                    StopRunning(ref m_CornerCoroutine);
+                    m_CornerCoroutine = TSingletonComponent<SystemManager>.Instance().StartCoroutine(BuildHandrailCornerLink());
                 }
 
                 if (i % 20 == 0)
