@@ -168,7 +168,7 @@ namespace MinoLix.Game.selroRex
             HandrailPillarInfo pillarInfoMiddle = null;
             // With a single turning step the landing is flat, so the outer posts count as main
             // posts instead of corner-centre posts.
-            bool connerCenter = FirstRotateNum != 1;
+            bool connerCenter = (start == FirstPlatIndex - 1 ? FirstRotateNum : SecondRotateNum) != 1;
             pillarInfoMiddle = SetHandrailPillar(posStart, middleMainCenter, !TurnBack, true);
             if (connerCenter)
             {
