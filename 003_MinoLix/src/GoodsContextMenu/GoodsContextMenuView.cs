@@ -598,7 +598,7 @@ namespace MinoLix.GoodsContextMenu
 			if (Current != null)
 			{
 				var vSize = Current.GetSpawnInfo().GetSize();
-				float temp = m_LengthSlider.value * m_SignX;
+				float temp = m_LengthSlider.value;
 				float fLength = vSize.x * temp;
 				// The button delta is in scene units. It is converted to display units and sent
 				// through the text handler, so the same range check and undo step apply as for
@@ -612,7 +612,7 @@ namespace MinoLix.GoodsContextMenu
 			if (Current != null)
 			{
 				var vSize = Current.GetSpawnInfo().GetSize();
-				float temp = m_ThinknessSlider.value * m_SignZ;
+				float temp = m_ThinknessSlider.value;
 				float fThickness = vSize.z * temp;
 				string strValue = ((fThickness + fDelta) * DefaultProperty.UNIT_RATIO).ToString();
 				OnSetThinknessText(strValue);
@@ -772,13 +772,17 @@ namespace MinoLix.GoodsContextMenu
 			   guid,// 参数
                base.m_Model.Cast<GoodsContextMenuModel>()
 			};
-			m_reqGoodsInfo = GoodsInfoRequest.PostRequest(args);
+			var req = GoodsInfoRequest.PostRequest(args);
+			m_reqGoodsInfo = req;
 			// The request object is kept in the field only while the request is outstanding.
 			// RequestGoodsInfoData reads it and returns early if it is null.
-			yield return new AsyncNetOp(m_reqGoodsInfo);
-			RequestGoodsInfoData();
+			yield return new AsyncNetOp(req);
+			if (m_reqGoodsInfo == req)
+			{
+				RequestGoodsInfoData();
 
-			m_reqGoodsInfo = null;
+				m_reqGoodsInfo = null;
+			}
 		}
 
 		private void RequestGoodsInfoData()
