@@ -44,8 +44,9 @@ namespace MinoLix.HSAction
             // Group position, size, rotation, place type and owner are derived from the members.
             Game.ObjectGroup.CaculateSpawnInfo(m_UnpackedObjs, out approxPos, out approxSize, out approxRot, out PlaceType, out owner);
             m_ObjGroup = TSingleton<SpawnManager>.Instance().Spawn<ObjectGroup>(owner, "", approxPos, approxSize, approxRot, Vector3.one, m_UnpackedObjs, PlaceType);
-            // Called before the null check below, so a failed spawn throws here rather than
-            // returning false.
+            // A failed spawn returns false before the group is selected.
+            if (m_ObjGroup == null)
+                return false;
             m_ObjGroup.SelectMe(true);
             TSingleton<UIHelper>.Instance().LogMessage("已打组！", MessageColor.Black);
 
