@@ -34,6 +34,7 @@ namespace MinoLix.Impl
         private int m_nState = -1;
         private string m_strHomeGuid = string.Empty;
         protected Dictionary<string, string> m_Dic = new Dictionary<string, string>();
+        public List<ImageListInfo> m_ImageList = new List<ImageListInfo>();
 
         public RenderImageList(string url, int p, int size, int state, string homeGuid) : base(url, 0x1388)
         {
@@ -69,8 +70,8 @@ namespace MinoLix.Impl
             {
                 Debug.Log("[RenderImageList]   " + data["msg"].ToString());
                 JsonData data2 = data["data"]["list"];
-                // Each entry is parsed and then thrown away, since nothing stores the info. The
-                // loop only checks that the fields parse.
+                // Each entry is parsed and stored in m_ImageList.
+                this.m_ImageList.Clear();
                 for (int i = 0; i < data2.Count; i++)
                 {
                     ImageListInfo info = new ImageListInfo();
@@ -82,6 +83,7 @@ namespace MinoLix.Impl
                     info.m_nAddTime = int.Parse(data2[i]["add_time"].ToString());
                     info.m_nMdyTime = int.Parse(data2[i]["mdy_time"].ToString());
                     info.m_strImage = data2[i]["img"].ToString();
+                    this.m_ImageList.Add(info);
                 }
                 return UploadState.US_Done;
             }
