@@ -31,12 +31,12 @@ namespace MinoLix.Impl
 			m_Dic.Add("title", name);
 			m_Dic.Add("type", type);
 			if (!String.IsNullOrEmpty(brand)) { m_Dic.Add("brand", brand); }
-			// When jsonString is longer than 5000 characters, "ext" is left out but the request
-			// can still be sent without it. A null jsonString throws here.
+			// When jsonString is longer than 5000 characters, the constructor throws so no
+			// request is built. A null jsonString throws here.
 			if (jsonString.Length > 5000)
 			{
                 Debug.LogError("上传部件数量超出限制");
-				return;
+				throw new ArgumentException("上传部件数量超出限制", "jsonString");
 			}
 			m_Dic.Add("ext", jsonString);
 		}
