@@ -74,16 +74,17 @@ namespace MinoLix.Impl
 			JsonData jsonData = JsonMapper.ToObject(strRecieve);
 			if (jsonData["errorcode"].ToString() == "0")
 			{
+				List<string> sentBgPaths = m_bgFilePaths.FindAll(p => !String.IsNullOrEmpty(p));
 				for (int i = 0; i < jsonData["data"]["url"].Count; i++)
 				{
 					m_lstStrUrl.Add(jsonData["data"]["url"][i].ToString());
-					// URL i (from 1 up) is paired with background path i-1, so this mapping holds
+					// URL i (from 1 up) is paired with non-empty background path i-1, so this mapping holds
 					// only when the list overload is used. With paths [a,b] and urls [u0,u1,u2], a
 					// maps to u1 and b maps to u2.
-					if (i >= 1 && m_bgFilePaths.Count > 0 && ((i - 1) < m_bgFilePaths.Count))
+					if (i >= 1 && sentBgPaths.Count > 0 && ((i - 1) < sentBgPaths.Count))
 					{
 						// Dictionary.Add throws on a background path that appears twice.
-						m_dicBgPathUrl.Add(m_bgFilePaths[i - 1], jsonData["data"]["url"][i].ToString());
+						m_dicBgPathUrl.Add(sentBgPaths[i - 1], jsonData["data"]["url"][i].ToString());
 					}
 				}
 				// "data.data" is kept as raw JSON text for the event.
