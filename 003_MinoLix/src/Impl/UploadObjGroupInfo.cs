@@ -75,7 +75,8 @@ namespace MinoLix.Impl
 					TSingleton<UIHelper>.Instance().LogMessage("打组上传成功", MinoLix.HUD.MessageColor.Black);
 					// The server guid is written back to the group so that later saves refer to
 					// it.
-					m_ObjectGroup.DataInfo.Guid = jsonData["data"].ToString();
+					if (m_ObjectGroup != null)
+						m_ObjectGroup.DataInfo.Guid = jsonData["data"].ToString();
 					return UploadState.UPLOAD_SUCCESS;
 				}
 				string tips = string.Format("打组上传失败(错误码{0}):{1}", 
