@@ -474,10 +474,10 @@ namespace MinoLix.ImportImage
             float fYMin = (vRImgPos1.y - vLImgPos1.y) * fTHeight / fLHeight;
             float fWidth = (vRImgPos2.x - vRImgPos1.x) * fTWidth / fLWidth;
             float fHeight = (vRImgPos2.y - vRImgPos1.y) * fTHeight / fLHeight;
-            // Truncating to int can drop up to one pixel at each edge. Graphics.CopyTexture needs
-            // newTex in the same format as the source.
+            // Truncating to int can drop up to one pixel at each edge. newTex takes the same
+            // format as the source.
             Texture2D newTex = new Texture2D((int)fWidth, (int)fHeight, m_Texture.format, false);
-            Graphics.CopyTexture(m_Texture, 0, 0, (int)fXMin, (int)fYMin, (int)fWidth, (int)fHeight, newTex, 0, 0, 0, 0);
+            newTex.SetPixels(m_Texture.GetPixels((int)fXMin, (int)fYMin, (int)fWidth, (int)fHeight));
             newTex.Apply();
             // The cropped image is written as JPG over the file it came from, so the uncropped
             // file is lost.

@@ -59,6 +59,19 @@ namespace UnityEngine
             return colors;
         }
 
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            Color[] colors = new Color[blockWidth * blockHeight];
+            for (int j = 0; j < blockHeight; j++)
+            {
+                for (int i = 0; i < blockWidth; i++)
+                {
+                    colors[j * blockWidth + i] = m_Pixels[(y + j) * m_Width + x + i];
+                }
+            }
+            return colors;
+        }
+
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length < m_Pixels.Length)
