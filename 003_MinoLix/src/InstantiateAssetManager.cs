@@ -79,7 +79,14 @@ namespace MinoLix
             while (m_Queue.Count > 0)
             {
                 InstantiateItem item = m_Queue.Dequeue();
-                item.Execute();
+                try
+                {
+                    item.Execute();
+                }
+                catch (System.Exception e)
+                {
+                    UnityEngine.Debug.LogException(e);
+                }
 
                 // The check runs after each item, so one slow item can overrun the budget. At
                 // least one item runs per frame.
