@@ -230,6 +230,19 @@ namespace Security.Tests
             Assert.Empty(m_Exceptions);
         }
 
+        // A new area light's panel shows its height above the floor on the height slider.
+        [Fact]
+        public void AnAreaLightsPanelShowsItsHeight()
+        {
+            EnterLightsEditing();
+            Line("click " + kLights + "m_VrayAreaLight");
+            EngineHost.RunFrames(3);
+            EmLight added = CurrentFloor.GetAllLights().Last();
+            float height = added.GetPosition().y - CurrentFloor.GetStartHeight();
+            Assert.True(height > 1f);
+            Assert.Equal(height, EngineHost.Find(kSide + "AreaLightPanel(Clone)/m_AreaHeightSlider").GetComponent<UnityEngine.UI.Slider>().value, 3);
+        }
+
         [Fact]
         public void AnIntensityOutOfItsRangeIsPutBack()
         {

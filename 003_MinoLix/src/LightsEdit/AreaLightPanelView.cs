@@ -251,7 +251,7 @@ namespace MinoLix.LightsEdit
         private void ClickColorImg(GameObject obj)
         {
             // Opens an attribute action before the modal colour dialog. ChangePanelColor closes
-            // it, but only when OK is pressed.
+            // it when OK is pressed, and a cancel closes it directly.
             OnAttributeSliderDown(obj);
             Image img = obj.GetComponent<Image>();
             OnPanelColorClick(img.color);
@@ -518,6 +518,10 @@ namespace MinoLix.LightsEdit
                 }
                 ChangePanelColor(newcol);
             }
+            else
+            {
+                OnActionUp(m_AreaColorImg);
+            }
         }
         private void ChangePanelColor(Color32 col)
         {
@@ -559,13 +563,13 @@ namespace MinoLix.LightsEdit
                 float fPosY = m_SelectedLight.GetPosition().y - floor.GetStartHeight();
 
                 m_AreaHeightInputField.GetComponent<EmInputField>().SetText(fPosY);
-                m_AreaHeightSlider.value = fPosY;
                 m_AreaHeightSlider.maxValue = fHeight;
                 m_AreaHeightSlider.minValue = fMinHeight;
+                m_AreaHeightSlider.value = fPosY;
 
-                m_AreaHeightShowSlider.value = fPosY;
                 m_AreaHeightShowSlider.maxValue = fHeight;
                 m_AreaHeightShowSlider.minValue = fMinHeight;
+                m_AreaHeightShowSlider.value = fPosY;
 
                 //初始化角度
                 float fAngle = m_SelectedLight.GetRotation().eulerAngles.x;
@@ -737,11 +741,12 @@ namespace MinoLix.LightsEdit
                 }
                 if (e is Spawn3DRotated)
                 {
-                    // Unlike InitPanelData, this path does not pass the angle through
+                    // Like InitPanelData, this path passes the angle through
                     // CalculateAngle.
-                    m_AreaAngleSlider.value = light.GetRotation().eulerAngles.x;
-                    m_AreaAngleInputField.text = light.GetRotation().eulerAngles.x.ToString("f0");
-                    UpdateArrowRotation(360 - light.GetRotation().eulerAngles.x);
+                    float fAngle = CalculateAngle(light.GetRotation().eulerAngles.x);
+                    m_AreaAngleSlider.value = fAngle;
+                    m_AreaAngleInputField.text = fAngle.ToString("f0");
+                    UpdateArrowRotation(360 - fAngle);
                     return;
                 }
                 if (e is Spawn3DMoved)
