@@ -1387,7 +1387,7 @@ namespace MinoLix.LightsEdit
                         // class, and does not reset the toggles.
                         UpdateOutDoorByDay(m_TempLightOptype);
 
-                        TSingleton<StateManager>.Instance().GotoStateAsync(GetPreStateType(), null);
+                        TSingleton<StateManager>.Instance().GotoStateAsync(typeof(Render_RoamState), null);
                     }
                     break;
                 default:
