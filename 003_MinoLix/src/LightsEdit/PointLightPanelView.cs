@@ -221,6 +221,7 @@ namespace MinoLix.LightsEdit
 
             Image img = obj.GetComponent<Image>();
             OnPanelColorClick(img.color);
+            OnActionUp(obj);
         }
 
         private void OnPointIntensitySliderValueChanged(float value)
@@ -466,9 +467,9 @@ namespace MinoLix.LightsEdit
 
             #region 初始化光强度
             float fIntensity = m_SelectedLight.GetIntensity();
-            m_PointIntensitySlider.value = fIntensity;
             m_PointIntensitySlider.minValue = DefaultProperty.MIN_LIGHT_INTENSITY;
             m_PointIntensitySlider.maxValue = DefaultProperty.MAX_LIGHT_INTENSITY;
+            m_PointIntensitySlider.value = fIntensity;
             m_PointIntensityInputField.text = fIntensity.ToString("f2");
             #endregion
 
@@ -480,19 +481,19 @@ namespace MinoLix.LightsEdit
             // height.
             float curHeight = m_SelectedLight.GetPosition().y - floor.GetStartHeight();
             m_PointHeightInputField.GetComponent<EmInputField>().SetText(curHeight);
-            m_PointHeightSlider.value = curHeight;
             m_PointHeightSlider.maxValue = maxHeight;
             m_PointHeightSlider.minValue = minHeight;
-            m_PointHeightShowSlider.value = curHeight;
+            m_PointHeightSlider.value = curHeight;
             m_PointHeightShowSlider.maxValue = maxHeight;
             m_PointHeightShowSlider.minValue = minHeight;
+            m_PointHeightShowSlider.value = curHeight;
             #endregion
 
             #region 初始化光源半径
             float fRange = m_SelectedLight.GetRange();
-            m_PointRangeSlider.value = fRange;
             m_PointRangeSlider.minValue = DefaultProperty.MIN_LIGHT_RANGE;
             m_PointRangeSlider.maxValue = DefaultProperty.MAX_LIGHT_RANGE;
+            m_PointRangeSlider.value = fRange;
             m_PointRangeInputField.GetComponent<EmInputField>().SetText(fRange);
             #endregion
         }
