@@ -573,13 +573,13 @@ namespace MinoLix.LightsEdit
                 float fHeight = m_SelectedLight.GetPosition().y - floor.GetStartHeight();
                 m_SpotHeightInputField.GetComponent<EmInputField>().SetText(fHeight);
 
-                m_SpotHeightSlider.value = fHeight;
                 m_SpotHeightSlider.maxValue = fMaxValue;
                 m_SpotHeightSlider.minValue = fMinValue;
+                m_SpotHeightSlider.value = fHeight;
 
-                m_SpotHeightShowSlider.value = fHeight;
                 m_SpotHeightShowSlider.maxValue = fMaxValue;
                 m_SpotHeightShowSlider.minValue = fMinValue;
+                m_SpotHeightShowSlider.value = fHeight;
 
                 float fAngle = m_SelectedLight.GetRotation().eulerAngles.x;
                 fAngle = CalculateAngle(fAngle);
@@ -779,9 +779,10 @@ namespace MinoLix.LightsEdit
                 }
                 else if (e is Spawn3DRotated)
                 {
-                    m_SpotAngleSlider.value = light.GetRotation().eulerAngles.x;
-                    m_SpotAngleInputField.text = light.GetRotation().eulerAngles.x.ToString("f0");
-                    UpdateArrowRotation(360 - light.GetRotation().eulerAngles.x);
+                    float fAngle = CalculateAngle(light.GetRotation().eulerAngles.x);
+                    m_SpotAngleSlider.value = fAngle;
+                    m_SpotAngleInputField.text = fAngle.ToString("f0");
+                    UpdateArrowRotation(360 - fAngle);
                 }
                 else if(e is Spawn3DMoved)
                 {
