@@ -143,9 +143,23 @@ namespace MinoLix.Main
         {
             var path = res.GetAssetPathByLevel();
             Object tmp = TSingleton<ResourceManager>.Instance().GetModelObject(path, null);
+            m_IsLoadingSkyBox = false;
+            GameObject loaded = tmp as GameObject;
             if (tmp != null)
             {
-                m_objSky = tmp as GameObject;
+                // A cached sky picked while this one loaded stays shown; this one is only cached.
+                if (loaded != null && m_objSky != null && m_objSky != loaded)
+                {
+                    loaded.SetActive(false);
+                    Collider lc = loaded.GetComponent<Collider>();
+                    if (lc != null)
+                    {
+                        lc.enabled = false;
+                    }
+                    AddSkyObject(m_loadOutDoorType, loaded);
+                    return;
+                }
+                m_objSky = loaded;
                 if (m_objSky != null)
                 {
                     m_CurrentSkyName = path;
