@@ -45,6 +45,9 @@ namespace MinoLix.Manager.ConfigMgr {
             catch (XmlException e) {
                 Debug.LogError("Load XML Exception" + e.Message);
             }
+            catch (System.IO.IOException e) {
+                Debug.LogError("Load XML Exception" + e.Message);
+            }
 
         }
 
@@ -78,10 +81,11 @@ namespace MinoLix.Manager.ConfigMgr {
         }
 
         /// <summary>
-        /// Replacing an existing segment in the cache still adds a second XML node, so the saved
-        /// file can hold duplicates.
+        /// Replacing an existing segment also replaces its XML node, so the saved file holds
+        /// no duplicates.
         /// </summary>
         public void AddSegmentItem(string segmentName, Dictionary<string, string> dicKeyValue) {
+            RemoveSegmentItem(segmentName);
             m_DicContant[segmentName] = dicKeyValue;
             AddXMLSegmentItem(segmentName, dicKeyValue);
             SaveFile();
