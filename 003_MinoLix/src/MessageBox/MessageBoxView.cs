@@ -168,10 +168,9 @@ namespace MinoLix.MessageBox
                 info = new MgbInfo(model.MgbType, strTitle, strContent, model.MgbStyle);
             }
 
-			// An empty model title or content falls back to the configured text; a null one does
-			// not count as empty and is shown as is.
-			m_textTitle.text = strTitle == "" ? info.Title : strTitle;
-			m_textMessageContent.text = strContent == "" ? info.Content : strContent;
+			// An empty or null model title or content falls back to the configured text.
+			m_textTitle.text = string.IsNullOrEmpty(strTitle) ? info.Title : strTitle;
+			m_textMessageContent.text = string.IsNullOrEmpty(strContent) ? info.Content : strContent;
 
             // With a callback, all five buttons, close included, share the same handler and state;
             // the handler has to tell them apart from the clicked object.
