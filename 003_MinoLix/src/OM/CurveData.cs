@@ -286,9 +286,9 @@ namespace MinoLix.OM
                 if(nFlag==0)
                 {
                     nFlag = CGMath.PointSegmentTest(Owner.GetStart().GetVector(), Owner.GetEnd().GetVector(), vIntersect);
-                    if (1 == nFlag)
+                    if (1 != nFlag)
                     {
-                        return true;
+                        return false;
                     }
                     nFlag = CGMath.PointSegmentTest(other.Owner.GetStart().GetVector(), other.Owner.GetEnd().GetVector(), vIntersect);
                     if (1 == nFlag)
