@@ -59,7 +59,10 @@ namespace MinoLix.OM
         public void TurnOver(Func<Vector2, Vector2> cbChange)
         {
             CenterPoint = cbChange(CenterPoint);
-            m_CtrlPoint = cbChange(m_CtrlPoint);
+            if (!CGMath.IsZeroVector2(m_CtrlPoint - CGMath.INVALID_VECTOR2))
+            {
+                m_CtrlPoint = cbChange(m_CtrlPoint);
+            }
             for (int i = 0; i < m_SplitPoints.Count; i++)
             {
                 m_SplitPoints[i] = cbChange(m_SplitPoints[i]);
