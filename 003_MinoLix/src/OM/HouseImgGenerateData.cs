@@ -122,11 +122,11 @@ namespace MinoLix.OM
                 {
                     return pair.Key;
                 }
-                // The break runs only once both axes have snapped, and even then after the
-                // coincidence test on the next point.
+                // Once both axes have snapped, the remaining points are still checked for
+                // coincidence but no further snapping is done.
                 if (bAlignX & bAlignY)
                 {
-                    break;
+                    continue;
                 }
                 if (!bAlignX && CGMath.IsZeroFloat(pair.Value.x - vPoint.x, MeterEpsilon))
                 {
