@@ -1670,6 +1670,7 @@ namespace MinoLix.OM
                 if (null != nodeList)
                 {
                     List<Segment> oldSegs = new List<Segment>();
+                    List<Segment> allSegs = new List<Segment>(m_arrSegment);
                     for (int i = 0; i < nodeList.Count; ++i)
                     {
                         XmlNode node = nodeList[i];
@@ -1696,6 +1697,10 @@ namespace MinoLix.OM
                     if (m_arrSegment.Count <= 0)
                     {
                         m_arrSegment = oldSegs;
+                    }
+                    else
+                    {
+                        m_arrSegment = allSegs;
                     }
                 }
             }
@@ -3482,6 +3487,7 @@ namespace MinoLix.OM
                         {
                             testRing.Delete();
                             m_arrClosedRing.RemoveAt(j);
+                            boundRings.RemoveAt(j);
                             j --;
                             continue;
                         }
