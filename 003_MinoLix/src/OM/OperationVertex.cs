@@ -215,7 +215,7 @@ public class OperationVertex
         int nIdx = GetLinkedIndex(vertex);
         if (nIdx > -1)
         {
-            m_arrLinkedVertex.Remove(vertex);
+            m_arrLinkedVertex.RemoveAt(nIdx);
         }
         return nIdx;
     }
