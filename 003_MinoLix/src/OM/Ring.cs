@@ -344,7 +344,7 @@ namespace MinoLix.OM
                 return;
             }
 
-            int removeStart = (nPointIndex + 1) % m_arrVertex.Count;
+            int removeStart = (nPointIndex + 1) % (m_arrVertex.Count - 1);
             if (removeStart == nEndPointIndex)
             {
                 return;
@@ -355,7 +355,7 @@ namespace MinoLix.OM
                 // added back if at least three corners remain.
                 m_arrVertex.RemoveAt(m_arrVertex.Count - 1);
                 int j = removeStart;
-                for (; m_arrVertex[removeStart] != ptNext;)
+                for (; m_arrVertex[j] != ptNext;)
                 {
                     m_arrVertex.RemoveAt(j);
                     j--;
