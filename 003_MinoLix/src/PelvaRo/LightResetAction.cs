@@ -303,8 +303,8 @@ namespace MinoLix.PelvaRo
             TSingleton<UIController>.Instance().GetView<LightsEditView>().CurrentLightGroup = m_EndGroup;
             if (StateCall != null)
             {
-                // Passes m_InitIsOp, not m_EndIsOp, together with the end layout type.
-                StateCall(m_InitIsOp, m_EndLayoutType);
+                // Passes m_EndIsOp together with the end layout type.
+                StateCall(m_EndIsOp, m_EndLayoutType);
             }
         }
     }
