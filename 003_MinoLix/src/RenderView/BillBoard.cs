@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using MinoLix.Game.HouseManager;
 
@@ -214,18 +215,18 @@ namespace MinoLix.RenderView
             Fov = float.Parse(value["Fov"].ToString());
 
             // Vectors are stored as comma-separated strings such as "x,y,w,h". Parsing and
-            // formatting both use the current culture, so they must match.
+            // formatting both use the invariant culture, so they must match.
             string[] vInfo= value["ViewPort"].ToString().Split(',');
-            ViewPort = new Rect(float.Parse(vInfo[0]), float.Parse(vInfo[1]), float.Parse(vInfo[2]), float.Parse(vInfo[3]));
+            ViewPort = new Rect(float.Parse(vInfo[0], CultureInfo.InvariantCulture), float.Parse(vInfo[1], CultureInfo.InvariantCulture), float.Parse(vInfo[2], CultureInfo.InvariantCulture), float.Parse(vInfo[3], CultureInfo.InvariantCulture));
 
             vInfo = value["Rotation"].ToString().Split(',');
-            Rotation = new Quaternion(float.Parse(vInfo[0]), float.Parse(vInfo[1]), float.Parse(vInfo[2]), float.Parse(vInfo[3]));
+            Rotation = new Quaternion(float.Parse(vInfo[0], CultureInfo.InvariantCulture), float.Parse(vInfo[1], CultureInfo.InvariantCulture), float.Parse(vInfo[2], CultureInfo.InvariantCulture), float.Parse(vInfo[3], CultureInfo.InvariantCulture));
 
             vInfo = value["CamrPosition"].ToString().Split(',');
-            CamrPosition = new Vector3(float.Parse(vInfo[0]), float.Parse(vInfo[1]), float.Parse(vInfo[2]));
+            CamrPosition = new Vector3(float.Parse(vInfo[0], CultureInfo.InvariantCulture), float.Parse(vInfo[1], CultureInfo.InvariantCulture), float.Parse(vInfo[2], CultureInfo.InvariantCulture));
 
             vInfo = value["CharaterPosition"].ToString().Split(',');
-            CharaterPosition = new Vector3(float.Parse(vInfo[0]), float.Parse(vInfo[1]), float.Parse(vInfo[2]));
+            CharaterPosition = new Vector3(float.Parse(vInfo[0], CultureInfo.InvariantCulture), float.Parse(vInfo[1], CultureInfo.InvariantCulture), float.Parse(vInfo[2], CultureInfo.InvariantCulture));
 
         }
         /// <summary>
@@ -239,10 +240,10 @@ namespace MinoLix.RenderView
             value["CameraTag"] = CameraType;
             // Fov is widened to double before it goes into the JSON dictionary.
             value["Fov"] = (double)Fov;
-            value["ViewPort"] = string.Format("{0},{1},{2},{3}", ViewPort.x, ViewPort.y, ViewPort.width, ViewPort.height);
-            value["Rotation"] = string.Format("{0},{1},{2},{3}", Rotation.x, Rotation.y, Rotation.z,Rotation.w);
-            value["CamrPosition"] = string.Format("{0},{1},{2}", CamrPosition.x, CamrPosition.y, CamrPosition.z);
-            value["CharaterPosition"] = string.Format("{0},{1},{2}", CharaterPosition.x, CharaterPosition.y, CharaterPosition.z);
+            value["ViewPort"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", ViewPort.x, ViewPort.y, ViewPort.width, ViewPort.height);
+            value["Rotation"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", Rotation.x, Rotation.y, Rotation.z,Rotation.w);
+            value["CamrPosition"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", CamrPosition.x, CamrPosition.y, CamrPosition.z);
+            value["CharaterPosition"] = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", CharaterPosition.x, CharaterPosition.y, CharaterPosition.z);
 
             return LitJson.JsonMapper.ToJson(value);
         }
