@@ -449,9 +449,10 @@ namespace MinoLix.RenderView
         }
         private void OnSetImgSprite()
         {
-            // Stops every coroutine on this view, including pending fades and in-flight loads,
-            // before starting fresh fades.
-            StopAllCoroutines();
+            // Stops the pending bottom panel fade, leaving in-flight loads running, before
+            // starting fresh fades.
+            if (m_OnHideBottomPanelCor != null)
+            { StopCoroutine(m_OnHideBottomPanelCor); }
             m_BottomBtnsPanel.SetActive(true);
             m_OnHideBottomPanelCor = StartCoroutine(HideBottomBtnsPanel(1f));
             UpdateScrollRateText();
@@ -467,8 +468,10 @@ namespace MinoLix.RenderView
             //销毁所有图片
             foreach (var item in m_dicGuidToSprite)
             {
-                // The sprites were created at runtime, so they are destroyed here when the view
-                // closes.
+                // The sprites and their textures were created at runtime, so they are destroyed
+                // here when the view closes.
+                if (item.Value != null)
+                { DestroyImmediate(item.Value.texture); }
                 DestroyImmediate(item.Value);
             }
             m_dicGuidToSprite.Clear();
@@ -585,7 +588,10 @@ namespace MinoLix.RenderView
                 Sprite spNew = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
                 // The indexer overwrites any earlier entry for the same guid.
                 m_dicGuidToSprite[guid] = spNew;
-                SetImgSprite(spNew);
+                if (m_lstGuidToUrl.Count > m_curImgIndex && m_lstGuidToUrl[m_curImgIndex].Key == guid)
+                {
+                    SetImgSprite(spNew);
+                }
             }
 
         }

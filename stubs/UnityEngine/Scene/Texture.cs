@@ -215,7 +215,7 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        internal Texture2D texture { get; private set; }
+        public Texture2D texture { get; private set; }
         internal Rect rect { get; private set; }
         internal Vector2 pivot { get; private set; }
 
