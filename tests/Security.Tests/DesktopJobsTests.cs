@@ -91,6 +91,24 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void ARenderLevelPickedAndCancelledIsNotAppliedByTheNextConfirm()
+        {
+            ToDesktop();
+            OpenSettings();
+            EngineHost.Click(kSet + "m_tglNormalRender");
+            EngineHost.Click(kSet + "m_btnCertain");
+            Assert.Equal("2", Setting("RENDERMODEL"));
+
+            OpenSettings();
+            EngineHost.Click(kSet + "m_tglLowRender");
+            EngineHost.Click(kSet + "m_btnCancel");
+            OpenSettings();
+            Assert.True(Widget<Toggle>(kSet + "m_tglNormalRender").isOn);
+            EngineHost.Click(kSet + "m_btnCertain");
+            Assert.Equal("2", Setting("RENDERMODEL"));
+        }
+
+        [Fact]
         public void AnAutoSaveIntervalThatIsNoNumberIsRefusedAndTheStoredOneKept()
         {
             ToDesktop();

@@ -74,6 +74,7 @@ namespace MinoLix.Setting
             m_tglCharatorController.isOn = DefaultProperty.IGNORELAYERCOLLISION;
             // PerformanceLevel.High leaves both render toggles and the model shadow group as they
             // were.
+            m_RenderLevel = (PerformanceLevel)DefaultProperty.RENDERMODEL;
             switch ((PerformanceLevel)DefaultProperty.RENDERMODEL)
             {
                 case PerformanceLevel.Low:
@@ -460,7 +461,7 @@ namespace MinoLix.Setting
                 // were.
                 if (meshRenderers[i].gameObject.GetComponentInParent<MonoActor>() != null)
                 {
-                    if (m_tglLightShadows.isOn)
+                    if (m_tglModelShadows.isOn)
                     {
                         meshRenderers[i].shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
                     }
