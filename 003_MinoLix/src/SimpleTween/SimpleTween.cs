@@ -93,11 +93,12 @@ namespace SimpleTween
 
         /// <summary>
         /// Rotation adds up frame by frame. For 90 degrees over 0.5 s at 0.02 s per frame, each
-        /// frame turns 3.6 degrees. The last frame may overshoot slightly.
+        /// frame turns 3.6 degrees. The last frame is limited to the time remaining.
         /// </summary>
         protected override void Run()
         {
-            float angle = m_fAngle * Time.deltaTime / m_fDuration;
+            float dt = Time.deltaTime - Mathf.Max(0f, m_Timer - m_fDuration);
+            float angle = m_fAngle * dt / m_fDuration;
             m_Transform.Rotate(m_vAxis, angle);
         }
     }
@@ -128,7 +129,8 @@ namespace SimpleTween
         {
             // This is the angle for this frame in radians, computed the same way as in
             // RotateTween.
-            float curA = m_fAngle * Time.deltaTime / m_fDuration * Mathf.Deg2Rad;
+            float dt = Time.deltaTime - Mathf.Max(0f, m_Timer - m_fDuration);
+            float curA = m_fAngle * dt / m_fDuration * Mathf.Deg2Rad;
 
             float sinA = Mathf.Sin(curA);
             float cosA = Mathf.Cos(curA);
