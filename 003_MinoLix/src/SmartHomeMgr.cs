@@ -314,13 +314,13 @@ public class SmartHomeMgr : TSingleton<SmartHomeMgr>
                 // on the group.
                 bool bUpdate = true;
                 Vector3 size;
-                if( XmlWrapper.GetVector3(parent, "Size", out size) ) 
+                if( XmlWrapper.GetVector3(groupNode, "Size", out size) ) 
                 {
                     info.SetSize( size );
                     bUpdate = false;
                 }
                 int nPlaceType;
-                if( XmlWrapper.GetInt(parent, "PlaceType", out nPlaceType) ) 
+                if( XmlWrapper.GetInt(groupNode, "PlaceType", out nPlaceType) ) 
                 {
                     info.SetPlaceType((PlaceType)nPlaceType);
                 }
