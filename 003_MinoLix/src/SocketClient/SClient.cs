@@ -140,6 +140,10 @@ namespace MinoLix.SocketClient
                             Debug.Log(string.Format("SClient MessageMgr.Recv Exception : {0}", e.Message));
                         }
                     }
+                    else
+                    {
+                        DisConnectServer();
+                    }
                 }
             }
             catch (Exception e)
