@@ -2,6 +2,7 @@ namespace MinoLix.TileSpace
 {
   using UnityEngine;
   using System.Collections.Generic;
+  using System.Globalization;
   using MinoLix.Game;
   using Newtonsoft.Json;
   using MinoLix.GPCWrapper;
@@ -31,7 +32,7 @@ namespace MinoLix.TileSpace
             return null;
           string[] strs = new string[Vertices.Length];
           for (int i = 0; i < Vertices.Length; i++)
-            strs[i] = Vertices[i].x + "," + Vertices[i].y;
+            strs[i] = Vertices[i].x.ToString(CultureInfo.InvariantCulture) + "," + Vertices[i].y.ToString(CultureInfo.InvariantCulture);
           return strs;
         }
         set
@@ -42,8 +43,8 @@ namespace MinoLix.TileSpace
           for (int i = 0; i < value.Length; i++)
           {
             string[] temp = value[i].Split(',');
-            Vertices[i].x = float.Parse(temp[0]);
-            Vertices[i].y = float.Parse(temp[1]);
+            Vertices[i].x = float.Parse(temp[0], CultureInfo.InvariantCulture);
+            Vertices[i].y = float.Parse(temp[1], CultureInfo.InvariantCulture);
           }
         }
       }
@@ -199,14 +200,14 @@ namespace MinoLix.TileSpace
     string xml_color
     {
       // Written as "r,g,b,a". The setter needs all four parts.
-      get { return Color.r + "," + Color.g + "," + Color.b + "," + Color.a; }
+      get { return Color.r.ToString(CultureInfo.InvariantCulture) + "," + Color.g.ToString(CultureInfo.InvariantCulture) + "," + Color.b.ToString(CultureInfo.InvariantCulture) + "," + Color.a.ToString(CultureInfo.InvariantCulture); }
       set
       {
         string[] temp = value.Split(',');
-        float r = float.Parse(temp[0]);
-        float g = float.Parse(temp[1]);
-        float b = float.Parse(temp[2]);
-        float a = float.Parse(temp[3]);
+        float r = float.Parse(temp[0], CultureInfo.InvariantCulture);
+        float g = float.Parse(temp[1], CultureInfo.InvariantCulture);
+        float b = float.Parse(temp[2], CultureInfo.InvariantCulture);
+        float a = float.Parse(temp[3], CultureInfo.InvariantCulture);
         Color = new Color(r, g, b, a);
       }
     }
@@ -585,13 +586,13 @@ namespace MinoLix.TileSpace
     [JsonProperty]
     string m_offsetString
     {
-      get { return Offset.x + "," + Offset.y; }
+      get { return Offset.x.ToString(CultureInfo.InvariantCulture) + "," + Offset.y.ToString(CultureInfo.InvariantCulture); }
       set
       {
         if (value == null)
           return;
         string[] temp = value.Split(',');
-        Offset = new Vector2(float.Parse(temp[0]), float.Parse(temp[1]));
+        Offset = new Vector2(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture));
       }
     }
 
