@@ -93,9 +93,9 @@ namespace MinoLix.TileSpace
         }
 
         /// <summary>
-        /// The default is (1,1), not zero, so world and local differ even before an offset is set.
+        /// The default is zero, so world and local match until an offset is set.
         /// </summary>
-        private Vector2 m_L2WOffset = Vector2.one;
+        private Vector2 m_L2WOffset = Vector2.zero;
         public Vector2 L2WOffset
         {
             get
