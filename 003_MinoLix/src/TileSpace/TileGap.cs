@@ -113,17 +113,16 @@ namespace MinoLix.TileSpace
         public TileGap Copy()
         {
             TileGap tileGap = new TileGap();
+            // The offset is set before LocalVertexs, so the world vertices of the copy are built
+            // from the copied offset.
+            tileGap.m_L2WOffset = this.m_L2WOffset;
             if (this.LocalVertexs != null)
             {
-                tileGap.LocalVertexs = new List<Vector2>();
-                tileGap.LocalVertexs.AddRange(this.LocalVertexs);
+                tileGap.LocalVertexs = new List<Vector2>(this.LocalVertexs);
             }
             tileGap.UV = this.UV;
             tileGap.Mat = this.Mat;
             tileGap.MatIdx = this.MatIdx;
-            // The offset is set after LocalVertexs, so the world vertices of the copy are built
-            // from the default (1,1) and are right only after SetL2WOffset or UpdateW2LVertexs.
-            tileGap.m_L2WOffset = this.m_L2WOffset;
             return tileGap;
         }
 
