@@ -113,6 +113,27 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void ASavedLoginCutShortBeforeItsFlagsLeavesTheLoginViewToSignInAgain()
+        {
+            ToLogin();
+            EngineHost.Toggle(kLogin + "AutoLoginTog", true);
+            LogIn("demo", "secret");
+            RunUntil(() => State() == "DeskTopState");
+            string saved = Path.Combine(m_Root.Path, "Assets", "StreamingAssets", "userinfo.dat");
+            byte[] data = File.ReadAllBytes(saved);
+            // The two flags at the end are lost, as after an interrupted write.
+            File.WriteAllBytes(saved, data.Take(data.Length - 8).ToArray());
+
+            m_Root.Restart();
+            Assert.Null(Player.Program.MakeScene("main"));
+            RunUntil(() => State() == "LoginState" && Shown<LoginView>());
+            EngineHost.RunFrames(2);
+            Assert.DoesNotContain(m_Server.Received, r => r.Route == "Login/TokenLoginUrl");
+            LogIn("demo", "secret");
+            RunUntil(() => State() == "DeskTopState");
+        }
+
+        [Fact]
         public void TheWeChatPagesTokenOpensTheDesktop()
         {
             ToLogin();

@@ -858,14 +858,15 @@ namespace MinoLix.Tool
             return false;
         }
         /// <summary>
-        /// The cast throws KeyNotFoundException when ReadUserinfo returns an empty or partial
-        /// dictionary, for example after an open or read error.
+        /// Returns false when ReadUserinfo returns an empty or partial dictionary, for example
+        /// after an open or read error.
         /// </summary>
         public bool IsAutoLogin()
         {
             if (IsUserFileExist()&& bFirstLogin)
             {
-                if ((int)ReadUserinfo()["isAutoLogin"] == 1)
+                DataVariant autoLogin;
+                if (ReadUserinfo().TryGetValue("isAutoLogin", out autoLogin) && (int)autoLogin == 1)
                 {
                     bFirstLogin = false;
                     return true;                   
@@ -876,13 +877,14 @@ namespace MinoLix.Tool
         }
         /// <summary>
         /// Unlike IsAutoLogin, this has no first-login guard and reads the file on every call. It
-        /// fails the same way if the key is missing.
+        /// returns false the same way if the key is missing.
         /// </summary>
         public bool IsRemenberPwd()
         {
             if (IsUserFileExist()) 
             {
-                if ((int)ReadUserinfo()["isRemenber"] == 1)
+                DataVariant remenber;
+                if (ReadUserinfo().TryGetValue("isRemenber", out remenber) && (int)remenber == 1)
                 {
                     return true;
                 }
