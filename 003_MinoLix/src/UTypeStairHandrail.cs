@@ -234,11 +234,11 @@ public class UTypeStairHandrail : StairHandrail
         {
             upperLeft = LHandrailPos[0];
         }
-        if(upperRight == null && upperLeft == null)
+        // LinkStair and the posts below read both sides, so each list needs a post.
+        if(upperRight == null || upperLeft == null)
         {
             return;
         }
-        // This reads upperRight even when only the left list has posts.
         float height = upperRight.HandrailPos.y - handrailStair.GetStepHeight();
         List<HandrailPillarInfo> addrRightPillars = new List<HandrailPillarInfo>();
         List<HandrailPillarInfo> addrLeftPillars = new List<HandrailPillarInfo>();
