@@ -45,6 +45,8 @@ namespace UnityEngine.UI.Extention
         private DropDownExt m_dropDownExt;
         
         private Transform m_bgTrans;
+
+        private string m_shownText;
         
         public InputDropDownEvent onValueChanged
         {
@@ -104,7 +106,14 @@ namespace UnityEngine.UI.Extention
                 value = Mathf.Clamp(value, -1, m_dropDown.options.Count);
                 if(value != -1)
                 {
-                    this.m_dropDown.value = value;
+                    if(m_disSelect && value < m_dropDown.options.Count && this.m_dropDown.value == value)
+                    {
+                        OnValueChange(value);
+                    }
+                    else
+                    {
+                        this.m_dropDown.value = value;
+                    }
                 }
                 else
                 {
@@ -162,6 +171,7 @@ namespace UnityEngine.UI.Extention
             // Options holds the dropdown's own list, so clearing it also clears the dropdown's
             // options.
             Options = m_dropDown.options;
+            m_shownText = m_inputField.text;
             m_mask.SetActive(m_onlyRead);
         }
         
@@ -195,7 +205,7 @@ namespace UnityEngine.UI.Extention
         {
             Dropdown.OptionData selectOption = m_dropDown.options[index];
             m_inputField.text = selectOption.text;
-            m_OnValueChanged.Invoke(gameObject);
+            m_shownText = selectOption.text;
             // A pick from the list always leaves the control with a real selection.
             m_disSelect = false;
             onValueChanged.Invoke(gameObject);
@@ -206,6 +216,7 @@ namespace UnityEngine.UI.Extention
         {
             Dropdown.OptionData selectOption = m_dropDown.options[index];
             m_inputField.text = selectOption.text;
+            m_shownText = selectOption.text;
             m_OnValueUpdated.Invoke(gameObject);
             m_disSelect = false;
             Refresh();
@@ -235,8 +246,9 @@ namespace UnityEngine.UI.Extention
                 }
             }
             //non exist
-            string oldTxt = m_inputField.text;
+            string oldTxt = m_shownText;
             m_inputField.text = value;
+            m_shownText = value;
             // Free text always raises the updated event. The changed event fires only when the
             // text really differs from what was shown.
             m_OnValueUpdated.Invoke(gameObject);
