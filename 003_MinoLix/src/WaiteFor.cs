@@ -19,6 +19,7 @@ public class WaiteFor : MonoBehaviour {
 	/// coroutine, and OnEnable starts a fresh one.
 	/// </summary>
 	IEnumerator Loading2(){
+		if (m_Loading2.Length == 0) yield break;
 		while(true ){
 			for (int i = 0; i < m_Loading2.Length; i++) {
 				m_Loading2Img.overrideSprite = m_Loading2[i];
