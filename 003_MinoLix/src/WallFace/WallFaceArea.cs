@@ -51,7 +51,7 @@ namespace MinoLix.WallFace
 
 		/// <summary>
 		/// Counts async material loads that have finished. The zone is refreshed only once this
-		/// reaches the number of MatInfos, then it resets to 0.
+		/// reaches the number of MatInfos with a loadable guid, then it resets to 0.
 		/// </summary>
 		int m_AutoChangeMatCnt = 0;//Automatically changed the material of the counter
 
@@ -435,7 +435,7 @@ namespace MinoLix.WallFace
 			// A load that comes back empty is not counted, so the batch refresh never fires for
 			// that round.
 			m_AutoChangeMatCnt++;
-			if (m_AutoChangeMatCnt>=TileData.MatData.MatInfos.Count)
+			if (m_AutoChangeMatCnt>=TileData.MatData.MatInfos.Count(m => m.Guid.Length >= 5))
 			{
 				RefreshTileZone();
 				if (AutoCreateObjInLoadHpack)
