@@ -294,7 +294,7 @@ namespace MinoLix.WallFace
                 {
                     area.DeleteMe();
                 }
-                else if (minusPoly.NofContours == 1)
+                else if (nCncCount == 1)
                 {
                     area.SetInnerPolygon(minusPoly);
                     area.RefreshTileZone();
