@@ -533,6 +533,7 @@ namespace MinoLix.WebPage
             //名字数组表示的二维表
             int count = -1;
             json["fileName"] = new JsonData();
+            json["fileName"].SetJsonType(JsonType.Object);
             for (int j = 0; j < m_fileInfos.Length; j++)
             {
                 json["fileName"][j.ToString()] = m_fileInfos[j].Name;
