@@ -250,8 +250,9 @@ namespace MinoLix.WebPage
                 yield return new AsyncNetOp(downloader);
                 if (!m_Browser.IsLoaded)
                 {
-                    // Returning here leaves the guid in the list, so later clicks on it are
-                    // ignored.
+                    // The page is gone, so nothing is notified; the guid is released so later
+                    // clicks on it still work.
+                    m_lstDownResIDCatch.Remove(resId);
                     yield break;
                 }
                 bool downloadRet = downloader.IsDownloadSuccess();
