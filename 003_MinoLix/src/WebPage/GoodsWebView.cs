@@ -408,6 +408,7 @@ namespace MinoLix.WebPage
                     // before calling back into the page.
                     if (!this.m_Browser.IsLoaded)
                     {
+                        m_lstDownResIDCatch.Remove(resId);
                         yield break;
                     }
 
