@@ -109,6 +109,10 @@ namespace MinoLix.WebPage
 
         protected override void OnHide()
         {
+            if (m_CameraShotPantl.activeSelf)
+            {
+                OnCloseCameraShotPanel();
+            }
             base.OnHide();
             // Cleared so a later upload cannot send an old group or snapshot path.
             m_objGroup = null;
