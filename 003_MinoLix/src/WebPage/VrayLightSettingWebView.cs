@@ -805,10 +805,10 @@ namespace MinoLix.WebPage
 
             string iesName = m_SelectedLight.GetIES();
             // The extension is cut at the first dot so the page gets the bare name;
-            // SetLightSetting appends ".IES" when the page sends it back. A name with no dot makes
-            // IndexOf return -1 and Substring throw.
+            // SetLightSetting appends ".IES" when the page sends it back. A name with no dot is
+            // sent whole.
             int index = iesName.IndexOf(".");
-            string sName = iesName.Substring(0, index);
+            string sName = index >= 0 ? iesName.Substring(0, index) : iesName;
             data["IES"] = sName;
 
             data["IsCastShadows"] = m_SelectedLight.IsCastShadows;
