@@ -225,7 +225,7 @@ namespace MinoLix
                         GL.End();
                     }
                 }
-                else if (item[0].GetDrawType() == DrawItem.DrawType.DT_MATERIALTEXTURE && UITextures != null)
+                else if (item[0].GetDrawType() == DrawItem.DrawType.DT_MATERIALTEXTURE)
                 {
                     for (int i = 0; i < item.Count; i++)
                     {
