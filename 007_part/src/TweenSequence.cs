@@ -49,6 +49,7 @@ public class TweenSequence : UITweener
     public override void PlayBackward(bool reset = false)
     {
         base.PlayBackward(reset);
+        stopped = true;
         // Clamping lets a reversed play start from the last child after the index ran past the
         // end, or from the first after it went below zero.
         currnetIndex = Mathf.Clamp(currnetIndex, 0, tweens.Length - 1);
@@ -59,6 +60,7 @@ public class TweenSequence : UITweener
     public override void PlayForward(bool reset = false)
     {
         base.PlayForward(reset);
+        stopped = true;
         currnetIndex = Mathf.Clamp(currnetIndex, 0, tweens.Length - 1);
         tweens[currnetIndex].callBack = NextTween;
         tweens[currnetIndex].PlayForward();
@@ -70,6 +72,7 @@ public class TweenSequence : UITweener
     /// </summary>
     protected override void Init()
     {
+        stopped = true;
         foreach (var item in tweens)
         {
             item.Reset(true);
