@@ -261,18 +261,14 @@ public static class Logger
         }
         lock (m_syncObj)
         {
-            if (m_fileSize != -1)
+            // When a size limit is set, the file is kept only while it is within the limit and
+            // the period token is unchanged; exceeding the size opens a new file even within
+            // the same period. With -1 only the period token decides.
+            if (m_fileSize == -1 || m_fStream == null || m_fStream.Length <= m_fileSize)
             {
-                // When a size limit is set, the file is kept only while it is within the limit and
-                // the period token is unchanged; exceeding the size opens a new file even within
-                // the same period. With -1 the lock falls through and a new file is opened on
-                // every message unless the type is Once.
-                if (m_fStream == null || m_fStream.Length <= m_fileSize)
+                if (checkTime == m_preTime)
                 {
-                    if (checkTime == m_preTime)
-                    {
-                        return;
-                    }
+                    return;
                 }
             }
         }
@@ -356,8 +352,14 @@ public static class Logger
     // 刷新输出缓冲
     public static void Flush()
     {
-        m_wStream.Flush();
-        m_fStream.Flush();
+        lock (m_syncObj)
+        {
+            if (m_wStream != null)
+            {
+                m_wStream.Flush();
+                m_fStream.Flush();
+            }
+        }
     }
 
     // 关闭日志
@@ -365,9 +367,17 @@ public static class Logger
     {
         lock (m_syncObj)
         {
-            // Only sets the flag; in async mode the writer thread closes the streams on its next
-            // pass, while in sync mode the streams remain open.
+            // In async mode the writer thread closes the streams on its next pass, while in sync
+            // mode the streams are closed here.
             IsClose = true;
+            if (!m_bAsyncWrite && m_wStream != null)
+            {
+                m_wStream.Close();
+                m_fStream.Close();
+                m_wStream = null;
+                m_fStream = null;
+                m_preTime = null;
+            }
         }
     }
 

@@ -111,5 +111,17 @@ namespace Security.Tests
             Assert.Equal(2, Directory.GetFiles(m_Dir, "*.log").Length);
             Assert.Contains("\r\nb\r\n", Read(m_Dir));
         }
+
+        [Fact]
+        public void WithoutASizeLimitOneFileTakesThePeriod()
+        {
+            Fresh(m_Dir, LoggerType.Day, false, -1);
+            Logger.Info("a");
+            NextSecond();
+            Logger.Info("b");
+            Logger.Flush();
+            Assert.Single(Directory.GetFiles(m_Dir, "*.log"));
+            Assert.Contains("\r\nb\r\n", Read(m_Dir));
+        }
     }
 }
