@@ -90,6 +90,7 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct(ref intPtr, Vec);
             SetPos(m_CameraInfoID, intPtr);
+            Marshal.FreeHGlobal(intPtr);
         }
         public FVector GetCameraPos()
         {
@@ -99,7 +100,9 @@ namespace PritaDex.Exporter
             // it back as a managed struct.
             StaticFuncs.InitIntPtrFromStruct<FVector>(ref intPtr, retVal);
             GetPos(m_CameraInfoID, intPtr);
-            return (FVector)Marshal.PtrToStructure(intPtr, typeof(FVector));
+            retVal = (FVector)Marshal.PtrToStructure(intPtr, typeof(FVector));
+            Marshal.FreeHGlobal(intPtr);
+            return retVal;
         }
 
         public void SetCameraU(FVector Vec)
@@ -107,6 +110,7 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct(ref intPtr, Vec);
             SetUDir(m_CameraInfoID, intPtr);
+            Marshal.FreeHGlobal(intPtr);
         }
         public FVector GetCameraU()
         {
@@ -114,7 +118,9 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct<FVector>(ref intPtr, retVal);
             GetUDir(m_CameraInfoID, intPtr);
-            return (FVector)Marshal.PtrToStructure(intPtr, typeof(FVector));
+            retVal = (FVector)Marshal.PtrToStructure(intPtr, typeof(FVector));
+            Marshal.FreeHGlobal(intPtr);
+            return retVal;
         }
 
         public void SetCameraV(FVector Vec)
@@ -122,6 +128,7 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct(ref intPtr, Vec);
             SetVDir(m_CameraInfoID, intPtr);
+            Marshal.FreeHGlobal(intPtr);
         }
         public FVector GetCameraV()
         {
@@ -129,7 +136,9 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct<FVector>(ref intPtr, retVal);
             GetVDir(m_CameraInfoID, intPtr);
-            return (FVector)Marshal.PtrToStructure(intPtr, typeof(FVector));
+            retVal = (FVector)Marshal.PtrToStructure(intPtr, typeof(FVector));
+            Marshal.FreeHGlobal(intPtr);
+            return retVal;
         }
 
         public void SetCameraW(FVector Vec)
@@ -137,6 +146,7 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct(ref intPtr, Vec);
             SetWDir(m_CameraInfoID, intPtr);
+            Marshal.FreeHGlobal(intPtr);
         }
         public FVector GetCameraW()
         {
@@ -144,7 +154,9 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct<FVector>(ref intPtr, retVal);
             GetWDir(m_CameraInfoID, intPtr);
-            return (FVector)Marshal.PtrToStructure(intPtr, typeof(FVector));
+            retVal = (FVector)Marshal.PtrToStructure(intPtr, typeof(FVector));
+            Marshal.FreeHGlobal(intPtr);
+            return retVal;
         }
 
         public void SetScreenSize(FVector2D Vec2d)
@@ -152,6 +164,7 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct(ref intPtr, Vec2d);
             SetScreenSize(m_CameraInfoID, intPtr);
+            Marshal.FreeHGlobal(intPtr);
         }
         public FVector2D GetScreenSize()
         {
@@ -159,7 +172,9 @@ namespace PritaDex.Exporter
             IntPtr intPtr = IntPtr.Zero;
             StaticFuncs.InitIntPtrFromStruct<FVector2D>(ref intPtr, retVal);
             GetScreenSize(m_CameraInfoID, intPtr);
-            return (FVector2D)Marshal.PtrToStructure(intPtr, typeof(FVector2D));
+            retVal = (FVector2D)Marshal.PtrToStructure(intPtr, typeof(FVector2D));
+            Marshal.FreeHGlobal(intPtr);
+            return retVal;
         }
 
         /// <summary>
