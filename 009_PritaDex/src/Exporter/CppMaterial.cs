@@ -535,8 +535,7 @@ namespace PritaDex.Exporter
     }
 
     /// <summary>
-    /// Name setter. The name is stored as given, without the encoding round trip that the texture
-    /// setters apply.
+    /// Name setter. The name is stored as given, as the texture paths are.
     /// </summary>
     public void SetMaterialName(string MatName)
     {
@@ -545,7 +544,7 @@ namespace PritaDex.Exporter
         IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmp));
         // Copies the managed FILEINFO into unmanaged memory in the native layout before the
         // pointer is handed over.
-        Marshal.StructureToPtr(tmp, ptr, true);
+        Marshal.StructureToPtr(tmp, ptr, false);
         SetMaterialName(m_MaterialId, ptr);
     }
     
@@ -559,12 +558,10 @@ namespace PritaDex.Exporter
     public void SetEmissiveTexture(string name)
     {
         FILEINFO tmp = FILEINFO.DefaultConstruct();
-        // Encodes the path with the system ANSI code page and then decodes those bytes as UTF-8.
-        // Pure ASCII paths come through unchanged. Other characters can change, for example bytes
-        // that are not valid UTF-8 turn into U+FFFD.
-        tmp.InitFromString(Encoding.UTF8.GetString(Encoding.Default.GetBytes(name)));
+        // The path is stored as given, the same way as the material name.
+        tmp.InitFromString(name);
         IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmp));
-        Marshal.StructureToPtr(tmp, ptr, true);
+        Marshal.StructureToPtr(tmp, ptr, false);
         SetEmissiveTexture(m_MaterialId, ptr);
     }
     /// <summary>
@@ -587,9 +584,9 @@ namespace PritaDex.Exporter
     public void SetDiffuseTexture(string name)
     {
         FILEINFO tmp = FILEINFO.DefaultConstruct();
-        tmp.InitFromString(Encoding.UTF8.GetString(Encoding.Default.GetBytes(name)));
+        tmp.InitFromString(name);
         IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmp));
-        Marshal.StructureToPtr(tmp, ptr, true);
+        Marshal.StructureToPtr(tmp, ptr, false);
         SetDiffuseTexture(m_MaterialId, ptr);
     }
     public string GetDiffuseTexture()
@@ -608,9 +605,9 @@ namespace PritaDex.Exporter
     public void SetSpecularTexture(string name)
     {
         FILEINFO tmp = FILEINFO.DefaultConstruct();
-        tmp.InitFromString(Encoding.UTF8.GetString(Encoding.Default.GetBytes(name)));
+        tmp.InitFromString(name);
         IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmp));
-        Marshal.StructureToPtr(tmp, ptr, true);
+        Marshal.StructureToPtr(tmp, ptr, false);
         SetSpecularTexture(m_MaterialId, ptr);
     }
     public string GetSpecularTexture()
@@ -629,9 +626,9 @@ namespace PritaDex.Exporter
     public void SetMaskTexture(string name)
     {
         FILEINFO tmp = FILEINFO.DefaultConstruct();
-        tmp.InitFromString(Encoding.UTF8.GetString(Encoding.Default.GetBytes(name)));
+        tmp.InitFromString(name);
         IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmp));
-        Marshal.StructureToPtr(tmp, ptr, true);
+        Marshal.StructureToPtr(tmp, ptr, false);
         SetMaskTexture(m_MaterialId, ptr);
     }
     public string GetMaskTexture()
@@ -650,9 +647,9 @@ namespace PritaDex.Exporter
     public void SetNormalTexture(string name)
     {
         FILEINFO tmp = FILEINFO.DefaultConstruct();
-        tmp.InitFromString(Encoding.UTF8.GetString(Encoding.Default.GetBytes(name)));
+        tmp.InitFromString(name);
         IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmp));
-        Marshal.StructureToPtr(tmp, ptr, true);
+        Marshal.StructureToPtr(tmp, ptr, false);
         SetNormalTexture(m_MaterialId, ptr);
     }
     public string GetNormalTexture()
@@ -671,9 +668,9 @@ namespace PritaDex.Exporter
     public void SetGlossTexture(string name)
     {
         FILEINFO tmp = FILEINFO.DefaultConstruct();
-        tmp.InitFromString(Encoding.UTF8.GetString(Encoding.Default.GetBytes(name)));
+        tmp.InitFromString(name);
         IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmp));
-        Marshal.StructureToPtr(tmp, ptr, true);
+        Marshal.StructureToPtr(tmp, ptr, false);
         SetGlossTexture(m_MaterialId, ptr);
     }
     public string GetGlossTexture()
@@ -692,9 +689,9 @@ namespace PritaDex.Exporter
     public void SetRefractGlossTexture(string name)
     {
         FILEINFO tmp = FILEINFO.DefaultConstruct();
-        tmp.InitFromString(Encoding.UTF8.GetString(Encoding.Default.GetBytes(name)));
+        tmp.InitFromString(name);
         IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(tmp));
-        Marshal.StructureToPtr(tmp, ptr, true);
+        Marshal.StructureToPtr(tmp, ptr, false);
         SetRefractGlossTexture(m_MaterialId, ptr);
     }
     public string GetRefractGlossTexture()
