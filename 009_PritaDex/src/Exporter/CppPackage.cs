@@ -230,11 +230,10 @@ namespace PritaDex.Exporter
 
                 if (unityMesh.subMeshCount > 0)
                 {
-                    for (int m = 0; m < unityMesh.subMeshCount; m++)
+                    for (int m = 0; m < unityMesh.subMeshCount && m < mRenderer.sharedMaterials.Length; m++)
                     {
-                        // Assumes the renderer has at least as many shared materials as the mesh
-                        // has submeshes. For example, 3 submeshes with 2 materials throws at m =
-                        // 2.
+                        // Submeshes beyond the renderer's shared materials are skipped. For
+                        // example, 3 submeshes with 2 materials stops after m = 1.
                         Material mat = mRenderer.sharedMaterials[m];
                         // 避免重复材质!
                         int nIndex = materials.FindIndex(material => material != null && material.m_Material == mat);
