@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.IO;
 using PritaDex.Exporter;
+using UnityEngine;
 using Xunit;
 
 namespace Security.Tests
@@ -31,6 +33,16 @@ namespace Security.Tests
             Assert.Contains("FOV: 60", text);
             Assert.Contains("MeshFile: \"Room.Floor\"", text);
             Assert.Contains("textures: 0", text);
+        }
+
+        [Fact]
+        public void MeshDataKeepsTheTangentHandedness()
+        {
+            var data = new CppMeshData();
+            data.SetNormalsBuffer(new[] { Vector3.forward, Vector3.forward }, new[] { new Vector4(1, 0, 0, 1), new Vector4(1, 0, 0, -1) });
+            List<Vector4> tangents = data.GetTangentList();
+            Assert.Equal(1f, tangents[0].w);
+            Assert.Equal(-1f, tangents[1].w);
         }
     }
 }

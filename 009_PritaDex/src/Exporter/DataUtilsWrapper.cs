@@ -85,6 +85,7 @@ namespace PritaDex.Exporter
 			GetMeshName(m_MeshId, structPtr);
 			info = (FILEINFO)Marshal.PtrToStructure(structPtr, typeof(FILEINFO));
 			Marshal.DestroyStructure(structPtr, typeof(FILEINFO));
+			Marshal.FreeHGlobal(structPtr);
 			return info.GetPath();
 		}
 
@@ -96,6 +97,8 @@ namespace PritaDex.Exporter
 			IntPtr structPtr = Marshal.AllocHGlobal(Marshal.SizeOf<FILEINFO>(info));
 			Marshal.StructureToPtr<FILEINFO>(info, structPtr, true);
 			SetMeshName(m_MeshId, structPtr);
+			Marshal.DestroyStructure(structPtr, typeof(FILEINFO));
+			Marshal.FreeHGlobal(structPtr);
 		}
 
 		/// <summary>
@@ -119,7 +122,8 @@ namespace PritaDex.Exporter
 			// with no normals, and meshes whose tangent count differs from the normal count,
 			// because SetNormalsBuffer indexes both arrays in step.
 			if (filter == null || ren == null || filter.sharedMesh == null || filter.sharedMesh.subMeshCount != ren.sharedMaterials.Length
-				|| filter.sharedMesh.normals.Length == 0 || filter.sharedMesh.normals.Length != filter.sharedMesh.tangents.Length)
+				|| filter.sharedMesh.normals.Length == 0 || filter.sharedMesh.normals.Length != filter.sharedMesh.tangents.Length
+				|| ren.sharedMaterials.Any(m => m == null))
 			{
 				Debug.LogError("[InitFromMesh] 参数不合法，请检查法线、材质等!");
 				return false;
@@ -603,13 +607,14 @@ namespace PritaDex.Exporter
 			// as the normals.
 			for (int i = 0; i < inTangentBuffer.Length; i++)
 			{
+				// The tangent's w component is dropped when the Vector4 is assigned to a Vector3.
 				tangents[i] = inTangentBuffer[i];
+				// The binormal is built from the untransformed normal and tangent, signed by the
+				// tangent's w, and then transformed like them.
+				binormals[i] = NM_MATRIX.MultiplyVector(Vector3.Cross(inNormalBuffer[i], tangents[i]) * inTangentBuffer[i].w);
 				tangents[i] = NM_MATRIX.MultiplyVector(tangents[i]);
 				// The caller's normal array is overwritten in place with the transformed normals.
 				inNormalBuffer[i] = NM_MATRIX.MultiplyVector(inNormalBuffer[i]);
-				// The binormal is built from the already transformed normal and tangent. The
-				// tangent's w component is dropped when the Vector4 is assigned to a Vector3.
-				binormals[i] = Vector3.Cross(inNormalBuffer[i], tangents[i]);
 			}
 
 			StaticFuncs.InitIntPtrFromStructArray<Vector3>(ref normalData, inNormalBuffer);
@@ -735,6 +740,7 @@ namespace PritaDex.Exporter
 			GetElementMaterial(m_MeshElementID, structPtr);
 			info = (FILEINFO)Marshal.PtrToStructure(structPtr, typeof(FILEINFO));
 			Marshal.DestroyStructure(structPtr, typeof(FILEINFO));
+			Marshal.FreeHGlobal(structPtr);
 			return info.GetPath();
 		}
 
@@ -750,6 +756,8 @@ namespace PritaDex.Exporter
 			IntPtr structPtr = Marshal.AllocHGlobal(Marshal.SizeOf<FILEINFO>(info));
 			Marshal.StructureToPtr<FILEINFO>(info, structPtr, true);
 			SetElementMaterial(m_MeshElementID, structPtr);
+			Marshal.DestroyStructure(structPtr, typeof(FILEINFO));
+			Marshal.FreeHGlobal(structPtr);
 		}
 	}
 }
