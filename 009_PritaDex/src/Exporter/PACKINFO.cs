@@ -73,11 +73,12 @@ namespace PritaDex.Exporter
 
                 if (mesh.subMeshCount > 0)
                 {
-                    for (int i = 0; i < mesh.subMeshCount; i++)
+                    Material[] sharedMats = meshRenderer.sharedMaterials;
+                    for (int i = 0; i < mesh.subMeshCount && i < sharedMats.Length; i++)
                     {
-                        // Assumes the renderer has at least subMeshCount shared materials; fewer
-                        // throws an index exception.
-                        Material mat = meshRenderer.sharedMaterials[i];
+                        // Submeshes beyond the renderer's shared materials have no material and
+                        // are skipped.
+                        Material mat = sharedMats[i];
                         int id = materials.FindIndex(material => material != null && material.m_Material == mat);
                         if (id <= -1)
                         {
