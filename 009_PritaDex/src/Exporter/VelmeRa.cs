@@ -391,9 +391,9 @@ namespace PritaDex.Exporter
             FILEINFO MatInfo = FILEINFO.DefaultConstruct();
             MatInfo.InitFromString(matFile);
             IntPtr pMatInfo = Marshal.AllocHGlobal(Marshal.SizeOf(MatInfo));
-            // fDeleteOld is true, so this expects the target memory to already hold a valid
-            // FILEINFO.
-            Marshal.StructureToPtr(MatInfo, pMatInfo, true);
+            // fDeleteOld is false, since the target memory is freshly allocated and holds no
+            // FILEINFO yet.
+            Marshal.StructureToPtr(MatInfo, pMatInfo, false);
             SetReplaceMaterial(m_SceneMeshInfoID, nId, pMatInfo);
         }
 
@@ -414,7 +414,7 @@ namespace PritaDex.Exporter
             FILEINFO mFileInfo = FILEINFO.DefaultConstruct();
             mFileInfo.InitFromString(MeshInfo);
             IntPtr pMeshInfo = Marshal.AllocHGlobal(Marshal.SizeOf(mFileInfo));
-            Marshal.StructureToPtr<FILEINFO>(mFileInfo, pMeshInfo, true);
+            Marshal.StructureToPtr<FILEINFO>(mFileInfo, pMeshInfo, false);
             SetMeshFile(m_SceneMeshInfoID, pMeshInfo);
         }
 
