@@ -215,6 +215,7 @@ namespace PritaDex.OM
             // Reads the handles back out of the buffer. The managed array filled earlier only
             // served to size that buffer.
             surfacePtrs = PritaDex.Utility.StaticFuncs.ReadPtrToObjectsArray<System.IntPtr>(surfacesPtr , nSurfacesNum);
+            Marshal.FreeHGlobal(surfacesPtr);
             CppBrushSurface[] surfaces = new CppBrushSurface[surfacePtrs.Length];
             for(int i = 0; i < surfacePtrs.Length; ++i){
                 // Each surface wraps a handle into the brush's own data and does not own it. A
