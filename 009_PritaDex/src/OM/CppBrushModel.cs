@@ -111,7 +111,7 @@ namespace PritaDex.OM
         /// handle, a pointer to the MeshElementInfo array, and the element count.
         /// </summary>
         public bool GenerateMesh(CppRawMeshData meshdata , out MeshElementInfo[] elementInfos){
-            // These three AllocHGlobal blocks are never freed with FreeHGlobal here.
+            // These three AllocHGlobal blocks are freed with FreeHGlobal before returning.
             System.IntPtr infoPtrPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(System.IntPtr)));
             System.IntPtr infoDatasPtr = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(System.IntPtr)));
             System.IntPtr sizePtr    = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(typeof(int)));
@@ -120,6 +120,7 @@ namespace PritaDex.OM
             // them on failure as well (for example a count of 0).
             bool b = BrushModelGenerateMesh(m_inst , meshdata.GetInst() , infoPtrPtr , infoDatasPtr , sizePtr);
             // Dereferences the slot to get the actual array address.
+            System.IntPtr infoDatasSlot = infoDatasPtr;
             infoDatasPtr = System.Runtime.InteropServices.Marshal.ReadIntPtr(infoDatasPtr);
             int size = System.Runtime.InteropServices.Marshal.ReadInt32(sizePtr);
             
@@ -130,6 +131,9 @@ namespace PritaDex.OM
             // Releases the native info block through the handle from the first slot, not through
             // the array pointer.
             ReleaseElementInfos(System.Runtime.InteropServices.Marshal.ReadIntPtr(infoPtrPtr));
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(infoPtrPtr);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(infoDatasSlot);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal(sizePtr);
             return b;
         }
         
