@@ -247,7 +247,7 @@ namespace PritaDex.Utility
             IntPtr buffer = Marshal.AllocHGlobal(size);
 
             //将结构体拷到分配好的内存空间  
-            Marshal.StructureToPtr(objStruct, buffer, true);
+            Marshal.StructureToPtr(objStruct, buffer, false);
 
             //创建byte数组  
             byte[] bytes = new byte[size];
@@ -268,9 +268,9 @@ namespace PritaDex.Utility
             // previous value of ptr is overwritten without being freed.
             int size = Marshal.SizeOf(objStruct);
             ptr = Marshal.AllocHGlobal(size);
-            // fDeleteOld is true, which frees embedded references in the freshly allocated,
-            // uninitialised block before writing.
-            Marshal.StructureToPtr(objStruct, ptr, true);
+            // fDeleteOld is false, since the freshly allocated block holds no earlier
+            // references to free before writing.
+            Marshal.StructureToPtr(objStruct, ptr, false);
         }
 
         public static byte[] StructArrayBytes<T>(T[] structArray)
