@@ -474,7 +474,18 @@ namespace MinoLix.SidePanel
 					{
 						TSingleton<UIController>.Instance().ShowView(viewType, false, ShowManner.OverLapped);
 						lsts[i].m_SidePanelItem.gameObject.SetActive(false);//关闭GameObject
+						List<SidePanelInfo> lstShow = type == SidePanelType.Left ? m_LeftSideOfShow : m_RightSideOfShow;
+						int hideIndex = lstShow.IndexOf(lsts[i]);
+						Vector2 hidePos = lsts[i].m_SidePanelItem.GetCurrentAnchorPos();
 						RemoveHidePanel(lsts[i], type);
+						if (hideIndex >= 0)
+						{
+							for (int j = hideIndex; j < lstShow.Count; j++)
+							{
+								UITweenPos.MoveTo(lstShow[j].m_SidePanelItem.gameObject, hidePos, 1.0f, null);//缓动移动
+								hidePos.y -= lstShow[j].m_SidePanelItem.GetCurrentSizeDelta().y;
+							}
+						}
 					}
 				}
 			}
