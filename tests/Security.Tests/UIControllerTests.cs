@@ -13,6 +13,13 @@ namespace Security.Tests
         public class ViewA : ViewPresenter { }
         public class ViewB : ViewPresenter { }
         public class PopupView : ViewPresenter { }
+        public class OtherPopupView : ViewPresenter { }
+        public class TrackedView : ViewPresenter
+        {
+            public bool active;
+            protected override void OnActivate() { active = true; }
+            protected override void OnDeactive() { active = false; }
+        }
 
         // A new scene and a new UIController singleton (it outlives scenes, as in the program).
         internal static UIController FreshUI()
@@ -67,6 +74,22 @@ namespace Security.Tests
             Assert.False(ui.IsViewVisible<PopupView>() || ui.IsViewVisible<MaskView>() || ui.IsViewVisible<ViewA>());
             Assert.True(ui.IsViewVisible<ViewB>());
             Assert.False(ui.OnLButtonDown(Vector3.zero));
+        }
+
+        [Fact]
+        public void APopupOverAPopupKeepsTheViewsBelowInactive()
+        {
+            UIController ui = FreshUI();
+            Assert.True(ui.Bind<TrackedView>("TrackedView") && ui.Bind<MaskView>("MaskView"));
+            Assert.True(ui.Bind<PopupView>("PopupView") && ui.Bind<OtherPopupView>("OtherPopupView"));
+            Assert.True(ui.ShowView(typeof(TrackedView), true));
+            EngineHost.RunFrame();
+            Assert.True(ui.ShowView(typeof(PopupView), true, ShowManner.Popup));
+            EngineHost.RunFrame();
+            Assert.False(ui.GetView<TrackedView>().active);
+            Assert.True(ui.ShowView(typeof(OtherPopupView), true, ShowManner.Popup));
+            EngineHost.RunFrame();
+            Assert.False(ui.GetView<TrackedView>().active);
         }
 
         [Fact]

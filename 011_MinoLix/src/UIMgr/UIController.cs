@@ -262,6 +262,10 @@ namespace MinoLix.UIMgr
                         // The mask is shown before the popup is queued; both are added at end of
                         // frame in call order, so the mask sits just under the popup.
                         DisableInteractive();
+                        for (int i = 0; i < m_arrShowedViews.Count; ++i)
+                        {
+                            m_arrShowedViews[i].Deactive();
+                        }
                         InsertShowedView(view);
                     }
                     else
