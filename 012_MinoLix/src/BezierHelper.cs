@@ -20,6 +20,7 @@ namespace MinoLix
             lstTangent = new List<Vector2>();
             List<Vector2> resultPoints = new List<Vector2>();
             float setp = 0;
+            int sampleIndex = 0;
             // Samples t = 0, step, 2*step, ... while t <= 1, so step 0.25 gives five samples. With
             // count <= 1 the loop runs only once, at t = 0.
             do
@@ -27,7 +28,8 @@ namespace MinoLix
                 //得到相应控制点之间的坐标
                 Vector2 resPoint = BezierInterpolation(setp, points, count);
                 lstTangent.Add(GetBezierTangent(setp, points[0], points[1], points[2], points[3]));
-                setp += step;
+                sampleIndex++;
+                setp = (float)(sampleIndex * step);
                 resultPoints.Add(resPoint);
             } while (setp <= 1 && count > 1);
             return resultPoints.ToArray();
