@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using MinoLix.Core;
 using MinoLix.Core.Config;
@@ -94,6 +95,26 @@ namespace Security.Tests
             Check(factory.Create<INIConfig>(ini));
             Check(factory.Create<XMLConfig>(xml));
             Assert.Matches(@"<Config>\s*<MyContent>[\s\S]*<A>\s*<Item>1</Item>\s*<Item>2</Item>", File.ReadAllText(xml));
+        }
+
+        [Fact]
+        public void VectorsReadBackUnderACommaDecimalCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            try
+            {
+                var content = new ConfigContent();
+                content.SetValue("Pos", new Vector3(1.5f, -2f, 3f));
+                Assert.True(content.GetVector3("Pos", out Vector3 pos));
+                Assert.Equal(new Vector3(1.5f, -2f, 3f), pos);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

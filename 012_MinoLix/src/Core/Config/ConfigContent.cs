@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using MinoLix.Core.IO;
 using System;
+using System.Globalization;
 
 namespace MinoLix.Core.Config
 {
@@ -17,9 +18,9 @@ namespace MinoLix.Core.Config
 
         string ToString(Vector2 value, string format = null)
         {
-            // Parsing uses the current culture's decimal separator; under cultures where it is
-            // ',', the component count changes and reading back fails.
-            return $"{value.x.ToString(format)},{value.y.ToString(format)}";
+            // Components are written and parsed with the invariant culture, so the decimal
+            // separator never collides with the ',' between components.
+            return $"{value.x.ToString(format, CultureInfo.InvariantCulture)},{value.y.ToString(format, CultureInfo.InvariantCulture)}";
         }
 
         bool TryParse(string value, out Vector2 result)
@@ -38,7 +39,7 @@ namespace MinoLix.Core.Config
             }
             // On failure result may be partly filled; callers must use the return value, not
             // result.
-            if (!float.TryParse(temp[0], out result.x) || !float.TryParse(temp[1], out result.y))
+            if (!float.TryParse(temp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.x) || !float.TryParse(temp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.y))
             {
                 return false;
             }
@@ -47,7 +48,7 @@ namespace MinoLix.Core.Config
 
         string ToString(Vector3 value, string format = null)
         {
-            return $"{value.x.ToString(format)},{value.y.ToString(format)},{value.z.ToString(format)}";
+            return $"{value.x.ToString(format, CultureInfo.InvariantCulture)},{value.y.ToString(format, CultureInfo.InvariantCulture)},{value.z.ToString(format, CultureInfo.InvariantCulture)}";
         }
 
         bool TryParse(string value, out Vector3 result)
@@ -62,9 +63,9 @@ namespace MinoLix.Core.Config
             {
                 return false;
             }
-            if (!float.TryParse(temp[0], out result.x) ||
-                !float.TryParse(temp[1], out result.y) ||
-                !float.TryParse(temp[2], out result.z))
+            if (!float.TryParse(temp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.x) ||
+                !float.TryParse(temp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.y) ||
+                !float.TryParse(temp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out result.z))
             {
                 return false;
             }
@@ -73,7 +74,7 @@ namespace MinoLix.Core.Config
 
         string ToString(Quaternion value, string format = null)
         {
-            return $"{value.x.ToString(format)},{value.y.ToString(format)},{value.z.ToString(format)},{value.w.ToString(format)}";
+            return $"{value.x.ToString(format, CultureInfo.InvariantCulture)},{value.y.ToString(format, CultureInfo.InvariantCulture)},{value.z.ToString(format, CultureInfo.InvariantCulture)},{value.w.ToString(format, CultureInfo.InvariantCulture)}";
         }
 
         bool TryParse(string value, out Quaternion result)
@@ -89,10 +90,10 @@ namespace MinoLix.Core.Config
             {
                 return false;
             }
-            if (!float.TryParse(temp[0], out result.x) ||
-                !float.TryParse(temp[1], out result.y) ||
-                !float.TryParse(temp[2], out result.z) ||
-                !float.TryParse(temp[3], out result.w))
+            if (!float.TryParse(temp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.x) ||
+                !float.TryParse(temp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.y) ||
+                !float.TryParse(temp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out result.z) ||
+                !float.TryParse(temp[3], NumberStyles.Float, CultureInfo.InvariantCulture, out result.w))
             {
                 return false;
             }
@@ -131,7 +132,7 @@ namespace MinoLix.Core.Config
 
         string ToString(Color value, string format = null)
         {
-            return $"{value.r.ToString(format)},{value.g.ToString(format)},{value.b.ToString(format)},{value.a.ToString(format)}";
+            return $"{value.r.ToString(format, CultureInfo.InvariantCulture)},{value.g.ToString(format, CultureInfo.InvariantCulture)},{value.b.ToString(format, CultureInfo.InvariantCulture)},{value.a.ToString(format, CultureInfo.InvariantCulture)}";
         }
 
         bool TryParse(string value, out Color result)
@@ -146,10 +147,10 @@ namespace MinoLix.Core.Config
             {
                 return false;
             }
-            if (!float.TryParse(temp[0], out result.r) ||
-                !float.TryParse(temp[1], out result.g) ||
-                !float.TryParse(temp[2], out result.b) ||
-                !float.TryParse(temp[3], out result.a))
+            if (!float.TryParse(temp[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.r) ||
+                !float.TryParse(temp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.g) ||
+                !float.TryParse(temp[2], NumberStyles.Float, CultureInfo.InvariantCulture, out result.b) ||
+                !float.TryParse(temp[3], NumberStyles.Float, CultureInfo.InvariantCulture, out result.a))
             {
                 return false;
             }
