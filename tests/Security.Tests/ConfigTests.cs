@@ -135,6 +135,15 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void FactoryLeavesAFileItCannotReadAsItIs()
+        {
+            string xml = Path.Combine(m_Dir, "cut.xml");
+            File.WriteAllText(xml, "<Config><MyContent><Url>http://h/</Url>");
+            Assert.Null(TSingleton<ConfigFactory>.Instance().Create<XMLConfig>(xml));
+            Assert.Equal("<Config><MyContent><Url>http://h/</Url>", File.ReadAllText(xml));
+        }
+
+        [Fact]
         public void IniReadsCommentsHeadersAndArrayLines()
         {
             string ini = Path.Combine(m_Dir, "r.ini");

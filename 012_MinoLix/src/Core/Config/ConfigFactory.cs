@@ -31,7 +31,7 @@ namespace MinoLix.Core.Config
             value = new T();
             // A missing file is created by saving the empty config; a config is cached only if
             // loading or saving succeeds.
-            if (value.Load(filepath) || value.Save(filepath))
+            if (value.Load(filepath) || (!System.IO.File.Exists(filepath) && value.Save(filepath)))
             {
                 configs[filepath] = value as IConfig;
                 return value;
