@@ -137,7 +137,7 @@ namespace MinoLix.Core.IO
             }
             catch (Exception e)
             {
-                StaticLogger.Error("[DeleteDirectory] " + e);
+                StaticLogger.Error(("[DeleteDirectory] " + e).Replace("{", "{{").Replace("}", "}}"));
             }
         }
 
