@@ -24,12 +24,8 @@ namespace MinoLix.Network
         public void Tick()
         {
 
-            // The max-per-transfer figure is reset on every call, so GetSubHttpSpeed() returns
-            // -1/1024 rounded (about 0) until a full-second update sets it again.
+            // The max-per-transfer figure is reset only when a full-second update recomputes it.
             var nowTime = DateTime.Now;
-
-            // 清空状态
-            SubHttpSpeed.ResetState();
 
             // Elapsed milliseconds since the last update; e.g. 2048000 bytes over 2000 ms gives
             // 1024000 bytes/s.
@@ -38,6 +34,11 @@ namespace MinoLix.Network
             {
                 m_downloadSpeed = (double)m_DownLoadSize /talSecond* 1000;
                 m_DownLoadSize = 0;
+                m_uploadSpeed = (double)m_UpLoadSize / talSecond * 1000;
+                m_UpLoadSize = 0;
+
+                // 清空状态
+                SubHttpSpeed.ResetState();
                 
                 lock (m_dicSubSpeed)
                 {
@@ -101,6 +102,8 @@ namespace MinoLix.Network
             {
                 m_downloadSpeed = (double)m_DownLoadSize / talSec * 1000;
                 m_DownLoadSize = 0;
+                m_uploadSpeed = (double)m_UpLoadSize / talSec * 1000;
+                m_UpLoadSize = 0;
                 if (-1 == s_GlobalSubSpeedOfDown || s_GlobalSubSpeedOfDown < m_downloadSpeed)
                     s_GlobalSubSpeedOfDown = m_downloadSpeed;
             }
