@@ -499,6 +499,7 @@ namespace MinoLix.Network
                     Uploader uploader = Popup();
                     if (uploader != null)
                     {
+                        m_Uploadings.Add(uploader);
                         uploader.ExecuteAsync(OnEndAsyncOperation);
                     }
                 }
