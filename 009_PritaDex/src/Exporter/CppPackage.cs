@@ -164,9 +164,9 @@ namespace PritaDex.Exporter
         public void AddTgaData(TGAFILE tga)
         {
             IntPtr matPtr = Marshal.AllocHGlobal(Marshal.SizeOf(tga));
-            // The third argument true runs DestroyStructure on the target before writing. The
-            // target is freshly allocated memory.
-            Marshal.StructureToPtr(tga, matPtr, true);
+            // The third argument false skips DestroyStructure on the target, which is freshly
+            // allocated memory.
+            Marshal.StructureToPtr(tga, matPtr, false);
             AddTgaData(m_PackageId, matPtr);
         }
 
@@ -189,7 +189,7 @@ namespace PritaDex.Exporter
             FILEINFO info = FILEINFO.DefaultConstruct();
             info.InitFromString(MatName);
             IntPtr matPtr = Marshal.AllocHGlobal(Marshal.SizeOf(info));
-            Marshal.StructureToPtr(info, matPtr, true);
+            Marshal.StructureToPtr(info, matPtr, false);
             SetPackgeName(m_PackageId, matPtr);
         }
 

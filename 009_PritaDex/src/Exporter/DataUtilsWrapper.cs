@@ -95,7 +95,7 @@ namespace PritaDex.Exporter
 			// The name travels to native code inside a FILEINFO struct, not as a plain string.
 			info.InitFromString(MeshName);
 			IntPtr structPtr = Marshal.AllocHGlobal(Marshal.SizeOf<FILEINFO>(info));
-			Marshal.StructureToPtr<FILEINFO>(info, structPtr, true);
+			Marshal.StructureToPtr<FILEINFO>(info, structPtr, false);
 			SetMeshName(m_MeshId, structPtr);
 			Marshal.DestroyStructure(structPtr, typeof(FILEINFO));
 			Marshal.FreeHGlobal(structPtr);
@@ -754,7 +754,7 @@ namespace PritaDex.Exporter
 			FILEINFO info = FILEINFO.DefaultConstruct();
 			info.InitFromString(MatName);
 			IntPtr structPtr = Marshal.AllocHGlobal(Marshal.SizeOf<FILEINFO>(info));
-			Marshal.StructureToPtr<FILEINFO>(info, structPtr, true);
+			Marshal.StructureToPtr<FILEINFO>(info, structPtr, false);
 			SetElementMaterial(m_MeshElementID, structPtr);
 			Marshal.DestroyStructure(structPtr, typeof(FILEINFO));
 			Marshal.FreeHGlobal(structPtr);
