@@ -452,6 +452,7 @@ namespace MinoLix.Exporter
                     continue;
                 }
                 MeshFilter[] meshs = root.GetComponentsInChildren<MeshFilter>();
+                int meshStart = dynaObjs.Count;
                 List<string> meshName = new List<string>();
                 for (int j = 0; j < meshs.Length; ++j)
                 {
@@ -469,7 +470,7 @@ namespace MinoLix.Exporter
                 }
                 SceneCollector.Object3DInfo info = new SceneCollector.Object3DInfo();
                 info.Object3DName = obj3ds[i].GetName();
-                info.Object3DMeshCount = meshs.Length;
+                info.Object3DMeshCount = dynaObjs.Count - meshStart;
                 Object3DList.Add(info);
             }
 
