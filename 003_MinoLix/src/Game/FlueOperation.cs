@@ -410,8 +410,8 @@ namespace MinoLix.Game
                     var pillar = logObj as Pillar;
                     if (pillar != null)
                     {
-                        // Pillars are treated as squares of side GetOtherSizeY.
-                        Vector2 sizeSelf = new Vector2(pillar.GetOtherSizeY(), pillar.GetOtherSizeY());
+                        // Pillars take their real x and z size, as drawn.
+                        Vector2 sizeSelf = new Vector2(pillar.GetSpawnInfo().GetRealSize().x, pillar.GetSpawnInfo().GetRealSize().z);
                         selfHalfWidth = sizeSelf.x * 0.5f;
                         selfHalfDepth = sizeSelf.y * 0.5f;
                         selfPos = pillar.Get2DPos();
@@ -435,7 +435,7 @@ namespace MinoLix.Game
                             // above.
                             var pillar = logList[j] as Pillar;
                             thatPos = pillar.Get2DPos();
-                            sizeThat = new Vector2(pillar.GetOtherSizeY(), pillar.GetOtherSizeY());
+                            sizeThat = new Vector2(pillar.GetSpawnInfo().GetRealSize().x, pillar.GetSpawnInfo().GetRealSize().z);
                         }
                         float halfWidth = sizeThat.x * 0.5f;
                         float halfDepth = sizeThat.y * 0.5f;
