@@ -74,6 +74,10 @@ namespace MinoLix.Game.States
 
                 (UserData as StateCallBackFunc)?.Invoke();
             }
+            else
+            {
+                CloseLightShadow();
+            }
 
             AddWallDescribes();
         }
