@@ -361,7 +361,7 @@ namespace MinoLix.Game.selroRex
             if (res0 == null || !System.IO.File.Exists(res0.GetAssetPathByLevel()) || res1 == null || !System.IO.File.Exists(res1.GetAssetPathByLevel()))
             {
                 string[] guids = new string[2] { m_HandrailInfo.LinkGuid, m_HandrailInfo.LinkCornerGuid };
-                TSingletonComponent<SystemManager>.Instance().StartCoroutine(DownLoadGood(guids, BuildLink));
+                m_DownloadCoroutine = TSingletonComponent<SystemManager>.Instance().StartCoroutine(DownLoadGood(guids, BuildLink));
             }
             else
             {

@@ -45,7 +45,7 @@ namespace MinoLix.Game.selroRex
         protected List<HandrailPillar> m_HoleHandrail = new List<HandrailPillar>();
         protected List<SatirHandrailLink> m_SatirHandrailLink = new List<SatirHandrailLink>();
         protected List<SatirHandrailLink> m_HoleHandrailLink = new List<SatirHandrailLink>();
-        private UnityEngine.Coroutine m_DownloadCoroutine;
+        protected UnityEngine.Coroutine m_DownloadCoroutine;
         private UnityEngine.Coroutine m_PillarCoroutine;
         private UnityEngine.Coroutine m_HoleCoroutine;
         private UnityEngine.Coroutine m_LinkCoroutine;
