@@ -547,11 +547,9 @@ namespace MinoLix.LightsEdit
                 m_AreaColorImg.GetComponent<Image>().color = m_SelectedLight.GetColor();
                 //初始化强度
                 float fIntensity = m_SelectedLight.GetIntensity();
-                // The value is set before min/max, so the slider clamps it against the previous
-                // range. The input field, however, shows the unclamped fIntensity.
-                m_AreaIntensitySlider.value = fIntensity;
                 m_AreaIntensitySlider.minValue = DefaultProperty.MIN_LIGHT_INTENSITY;
                 m_AreaIntensitySlider.maxValue = DefaultProperty.MAX_LIGHT_INTENSITY;
+                m_AreaIntensitySlider.value = fIntensity;
                 m_AreaIntensityInputField.text = fIntensity.ToString("f2");
 
                 //初始化位置y,地面层（地面层高度）需要覆盖的灯 
@@ -580,16 +578,16 @@ namespace MinoLix.LightsEdit
 
                 //初始化长
                 float fLength = m_SelectedLight.GetHeight();
-                m_AreaLengthSlider.value = fLength;
 				m_AreaLengthSlider.minValue = DefaultProperty.MIN_LIGHT_HEIGHT;
 				m_AreaLengthSlider.maxValue = DefaultProperty.MAX_LIGHT_HEIGHT;
+                m_AreaLengthSlider.value = fLength;
 				m_AreaLengthInputField.GetComponent<EmInputField>().SetText(fLength);
 
                 //初始化宽
                 float fWidth = m_SelectedLight.GetWidth();
-                m_AreaWidthSlider.value = fWidth;
 				m_AreaWidthSlider.minValue = DefaultProperty.MIN_LIGHT_WIDTH;
 				m_AreaWidthSlider.maxValue = DefaultProperty.MAX_LIGHT_WIDTH;
+                m_AreaWidthSlider.value = fWidth;
 				m_AreaWidthInputField.GetComponent<EmInputField>().SetText(fWidth);
             }
         }

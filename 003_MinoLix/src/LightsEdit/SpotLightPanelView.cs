@@ -557,12 +557,9 @@ namespace MinoLix.LightsEdit
             {
                 m_SpotColorImg.GetComponent<Image>().color = m_SelectedLight.GetColor();
                 float fIntensity = m_SelectedLight.GetIntensity();
-                // Value is assigned before min and max. Unity clamps a slider's value to its
-                // current limits, so if the new limits are wider, a value set first could be cut
-                // to the old range.
-                m_SpotIntensitySlider.value = fIntensity;
                 m_SpotIntensitySlider.minValue = DefaultProperty.MIN_LIGHT_INTENSITY;
                 m_SpotIntensitySlider.maxValue = DefaultProperty.MAX_LIGHT_INTENSITY;
+                m_SpotIntensitySlider.value = fIntensity;
                 m_SpotIntensityInputField.text = fIntensity.ToString("f2");
 
                 Floor floor = TSingleton<House>.Instance().GetCurrentFloor();
@@ -588,9 +585,9 @@ namespace MinoLix.LightsEdit
                 UpdateArrowRotation(360 - fAngle);
 
                 float fRange = m_SelectedLight.GetRange();
-                m_SpotRangeSlider.value = fRange;
                 m_SpotRangeSlider.minValue = DefaultProperty.MIN_LIGHT_RANGE;
                 m_SpotRangeSlider.maxValue = DefaultProperty.MAX_LIGHT_RANGE;
+                m_SpotRangeSlider.value = fRange;
                 m_SpotRangeInputField.GetComponent<EmInputField>().SetText(fRange);
 
                 InitIESData();

@@ -139,18 +139,16 @@ namespace MinoLix.LightsEdit
             // sun color
             m_SunColorImg.GetComponent<Image>().color = TSingleton<House>.Instance().UnrealSun.SunColor;
             // sun intensity
-            m_SunIntensitySlider.value = TSingleton<House>.Instance().UnrealSun.Intensity;
-            // The value is set before min and max, so a stored intensity outside the slider's
-            // previous range gets clamped to that old range.
             m_SunIntensitySlider.minValue = DefaultProperty.MIN_LIGHT_INTENSITY;
             m_SunIntensitySlider.maxValue = DefaultProperty.MAX_LIGHT_INTENSITY;
+            m_SunIntensitySlider.value = TSingleton<House>.Instance().UnrealSun.Intensity;
             m_SunIntensityInputField.text = TSingleton<House>.Instance().UnrealSun.Intensity.ToString("f1");
             // sun Angle
-            m_SunAngleSlider.value = TSingleton<House>.Instance().UnrealSun.AngleX;
             // sun angle max value = 90
             m_SunAngleSlider.maxValue = 90;
             // sun angle min value = 0
             m_SunAngleSlider.minValue = 0;
+            m_SunAngleSlider.value = TSingleton<House>.Instance().UnrealSun.AngleX;
             m_SunAngleInputField.text = TSingleton<House>.Instance().UnrealSun.AngleX.ToString("f0");
         }
 
