@@ -294,8 +294,7 @@ namespace MinoLix.LightsEdit
         private void ClickColorImg(GameObject obj)
         {
             // The color dialog is modal, so the attribute action is opened before the dialog and
-            // closed by ChangePanelColor. If the dialog is cancelled, ChangePanelColor does not
-            // run and that action is not ended here.
+            // closed by ChangePanelColor, or by OnPanelColorClick if the dialog is cancelled.
             OnAttributeSliderDown(obj);
             Image image = obj.GetComponent<Image>();
             OnPanelColorClick(image.color);
@@ -542,6 +541,10 @@ namespace MinoLix.LightsEdit
                     SetLightColor(curCol);
                 }
                 ChangePanelColor(curCol);
+            }
+            else
+            {
+                OnActionUp(m_SpotColorImg);
             }
         }
         private void ChangePanelColor(Color32 col)
