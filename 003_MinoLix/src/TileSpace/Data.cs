@@ -53,13 +53,13 @@ namespace MinoLix.TileSpace
       {
         get
         {
-          return UVBase.x + "," + UVBase.y;
+          return UVBase.x.ToString(CultureInfo.InvariantCulture) + "," + UVBase.y.ToString(CultureInfo.InvariantCulture);
         }
         set
         {
           string[] temp = value.Split(',');
-          UVBase.x = float.Parse(temp[0]);
-          UVBase.y = float.Parse(temp[1]);
+          UVBase.x = float.Parse(temp[0], CultureInfo.InvariantCulture);
+          UVBase.y = float.Parse(temp[1], CultureInfo.InvariantCulture);
         }
       }
       [JsonProperty]
@@ -67,13 +67,13 @@ namespace MinoLix.TileSpace
       {
         get
         {
-          return UDir.x + "," + UDir.y;
+          return UDir.x.ToString(CultureInfo.InvariantCulture) + "," + UDir.y.ToString(CultureInfo.InvariantCulture);
         }
         set
         {
           string[] temp = value.Split(',');
-          UDir.x = float.Parse(temp[0]);
-          UDir.y = float.Parse(temp[1]);
+          UDir.x = float.Parse(temp[0], CultureInfo.InvariantCulture);
+          UDir.y = float.Parse(temp[1], CultureInfo.InvariantCulture);
         }
       }
       [JsonProperty]
@@ -81,13 +81,13 @@ namespace MinoLix.TileSpace
       {
         get
         {
-          return VDir.x + "," + VDir.y;
+          return VDir.x.ToString(CultureInfo.InvariantCulture) + "," + VDir.y.ToString(CultureInfo.InvariantCulture);
         }
         set
         {
           string[] temp = value.Split(',');
-          VDir.x = float.Parse(temp[0]);
-          VDir.y = float.Parse(temp[1]);
+          VDir.x = float.Parse(temp[0], CultureInfo.InvariantCulture);
+          VDir.y = float.Parse(temp[1], CultureInfo.InvariantCulture);
         }
       }
       [JsonProperty]
@@ -166,12 +166,12 @@ namespace MinoLix.TileSpace
       {
         get
         {
-          return Start.x + "," + Start.y;
+          return Start.x.ToString(CultureInfo.InvariantCulture) + "," + Start.y.ToString(CultureInfo.InvariantCulture);
         }
         set
         {
           string[] temp = value.Split(',');
-          Start = new Vector2(float.Parse(temp[0]), float.Parse(temp[1]));
+          Start = new Vector2(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture));
         }
       }
 
@@ -180,12 +180,12 @@ namespace MinoLix.TileSpace
       {
         get
         {
-          return End.x + "," + End.y;
+          return End.x.ToString(CultureInfo.InvariantCulture) + "," + End.y.ToString(CultureInfo.InvariantCulture);
         }
         set
         {
           string[] temp = value.Split(',');
-          End = new Vector2(float.Parse(temp[0]), float.Parse(temp[1]));
+          End = new Vector2(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture));
         }
       }
 
