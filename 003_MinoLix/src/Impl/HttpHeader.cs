@@ -33,7 +33,7 @@ public static class HttpHeader
         string token = "";
         string token_key = "";
         // The in-memory token is preferred. Only if either value is empty is the stored user file
-        // read. With neither, both stay "".
+        // read. With neither, or a file without them, both stay "".
         string _token = TSingleton<MinoLix.Tool.UserHelper>.Instance().GetToken();
         string _token_key = TSingleton<MinoLix.Tool.UserHelper>.Instance().GetTokenKey();
         if (_token != "" && _token_key != "")
@@ -44,8 +44,11 @@ public static class HttpHeader
         else if (TSingleton<MinoLix.Tool.UserHelper>.Instance().IsUserFileExist())
         {
             System.Collections.Generic.Dictionary<string, DataVariant> dic = TSingleton<MinoLix.Tool.UserHelper>.Instance().ReadUserinfo();
-            token = (string)dic["token"];
-            token_key = (string)dic["tokenkey"];
+            if (dic.ContainsKey("token") && dic.ContainsKey("tokenkey"))
+            {
+                token = (string)dic["token"];
+                token_key = (string)dic["tokenkey"];
+            }
         }
 
         string encryptSign = "";
