@@ -946,7 +946,7 @@ namespace MinoLix.Game.HouseManager
             // further loads finish.
             m_AutoChangeMatCnt++;
 
-            if (m_AutoChangeMatCnt >= TileData.MatData.MatInfos.Count)
+            if (m_AutoChangeMatCnt >= TileData.MatData.MatInfos.Count(m => m.Guid.Length >= 5))
             {
 
                 // 刷新磁砖数据生成器
