@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using MinoLix.Core;
@@ -186,6 +187,36 @@ namespace Security.Tests
             Command("LoadHome");
             RunUntil(() => State() == "OverlookState");
             Assert.Equal(area, RoomArea(), 3);
+        }
+
+        [Fact]
+        public void ADesignSavedWhereTheDecimalMarkIsACommaOpensWhereItIsAPoint()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            try
+            {
+                CultureInfo.CurrentCulture = comma;
+                NewRoom(4, 3);
+                float area = RoomArea();
+                To3D();
+                string file = Path.Combine(m_Plan.m_Scene.m_Root.Path, "mine.hpack");
+                Line("file " + file);
+                Line("click Edit3DCanvas(Clone)/m_SaveAsBtn");
+                RunUntil(() => File.Exists(file) && State() == "OverlookState");
+
+                CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+                NextStart();
+                Line("file " + file);
+                Command("LoadHome");
+                RunUntil(() => State() == "OverlookState");
+                Assert.Equal(area, RoomArea(), 3);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -283,6 +283,12 @@ namespace MinoLix.Game
 
         public override void Init()
         {
+            // Designs, settings and exports write and read numbers as text, so they use one
+            // number format whatever the machine's decimal separator is.
+            System.Globalization.CultureInfo culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
+            culture.NumberFormat = System.Globalization.CultureInfo.InvariantCulture.NumberFormat;
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
             base.Init();
             ZenFulcrum.EmbeddedBrowser.Browser.m_LoadWait = MinoLix.Core.TSingleton<LoadWaitForAnimation>.Instance().LoadWaitPanel;
             ExceptionHandler.SetUnhandledExceptionFilter();
