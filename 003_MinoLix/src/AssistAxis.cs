@@ -7,7 +7,6 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.HSAction;
 using UnityEngine.UI;
-using MinoLix.PelvaRo;
 
 namespace MinoLix
 {

@@ -3,7 +3,6 @@ using MinoLix.Game;
 using MinoLix.Game.HouseManager;
 using MinoLix.Game.WinDoor;
 using MinoLix.HSAction;
-using MinoLix.PelvaRo;
 using UnityEngine;
 using Xunit;
 

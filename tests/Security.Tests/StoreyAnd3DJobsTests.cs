@@ -5,7 +5,7 @@ using MinoLix.Core;
 using MinoLix.Edit3D;
 using MinoLix.Game.HouseManager;
 using MinoLix.MessageBox;
-using MinoLix.PelvaRo;
+using MinoLix.HSAction;
 using MinoLix.SidePanel;
 using UnityEngine;
 using Xunit;

@@ -10,7 +10,6 @@ using MinoLix.DropCeilings;
 using MinoLix.HSAction;
 using MinoLix.Core;
 using MinoLix.GPCWrapper;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.DescribeMgr
 {

@@ -16,7 +16,6 @@ using MinoLix.Tool;
 using MinoLix.UIMgr;
 using MinoLix.Utility;
 using MinoLix.HSAction;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

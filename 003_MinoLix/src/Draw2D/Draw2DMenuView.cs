@@ -11,7 +11,6 @@ using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.Game.WinDoor;
 using MinoLix.HSAction;
 using UnityEngine.UI;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {
@@ -439,19 +438,19 @@ namespace MinoLix.Draw2D
             {
                 WinDoorBase winDoor = obj3d as WinDoorBase;
                 TSingleton<MinoLix.Game.WinDoor.WinDoorOperation>.Instance().DeleteDragItemAndHideEditView(winDoor);
-                MinoLix.PelvaRo.Draggable2DItemDeleteAction.DoAction(winDoor);
+                MinoLix.HSAction.Draggable2DItemDeleteAction.DoAction(winDoor);
             }
             else if(obj3d is WallHole)
             {
                 WallHole wallHole = obj3d as WallHole;
                 TSingleton<MinoLix.Game.WinDoor.WinDoorOperation>.Instance().DeleteDragItemAndHideEditView(wallHole);
-                MinoLix.PelvaRo.Draggable2DItemDeleteAction.DoAction(wallHole);
+                MinoLix.HSAction.Draggable2DItemDeleteAction.DoAction(wallHole);
             }
             else if(obj3d is Rail)
             {
                 Rail rail = obj3d as Rail;
                 TSingleton<MinoLix.Game.WinDoor.WinDoorOperation>.Instance().DeleteDragItemAndHideEditView(rail);
-                MinoLix.PelvaRo.Draggable2DItemDeleteAction.DoAction(rail);
+                MinoLix.HSAction.Draggable2DItemDeleteAction.DoAction(rail);
             }
             else if(obj3d is Pillar)
             {

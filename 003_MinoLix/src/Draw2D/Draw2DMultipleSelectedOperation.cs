@@ -126,7 +126,7 @@ namespace MinoLix.Draw2D
         /// </summary>
         public void DeleteMultipleObj() {
 
-            MinoLix.PelvaRo.FloorBaseStructureChangeAction.Begin(TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor());
+            MinoLix.HSAction.FloorBaseStructureChangeAction.Begin(TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor());
             DeletedRails();
             DeletedWinDoors();
             DeletedWallHoles();
@@ -136,7 +136,7 @@ namespace MinoLix.Draw2D
             DeletePillars();
             DeleteFlues();
             DeleteStairBases();
-            MinoLix.PelvaRo.FloorBaseStructureChangeAction.End(false);
+            MinoLix.HSAction.FloorBaseStructureChangeAction.End(false);
 
             // The view's selection is cleared only after End, once the floor changes are complete.
             TSingleton<UIController>.Instance().GetView<Draw2DView>().ClearSelectState();

@@ -18,7 +18,6 @@ using MinoLix.MainBar;
 using MinoLix.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

@@ -442,9 +442,9 @@ namespace MinoLix.Draw2D
             // The clear runs inside one base-structure change action, so the whole wipe is a
             // single undo step. Begin must come before any removal, or the snapshot would already
             // be partly empty.
-            PelvaRo.FloorBaseStructureChangeAction.Begin(TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor());
+            HSAction.FloorBaseStructureChangeAction.Begin(TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor());
             ClearCurrentFloor();
-            PelvaRo.FloorBaseStructureChangeAction.End(false);
+            HSAction.FloorBaseStructureChangeAction.End(false);
         }
 
         public void ClearCurrentFloor()
@@ -532,9 +532,9 @@ namespace MinoLix.Draw2D
             {
                 // Vertex deletion is wrapped in a change action so it can be undone. The selection
                 // is cleared afterward because it may point at the deleted vertex.
-                PelvaRo.FloorBaseStructureChangeAction.Begin(TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor());
+                HSAction.FloorBaseStructureChangeAction.Begin(TSingleton<Game.HouseManager.House>.Instance().GetCurrentFloor());
                 TSingleton<OM.OpVertexManager>.Instance().DeleteVertex(obj);
-                PelvaRo.FloorBaseStructureChangeAction.End(false);
+                HSAction.FloorBaseStructureChangeAction.End(false);
                 ClearSelectState();
             }
         }

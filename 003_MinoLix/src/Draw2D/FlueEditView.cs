@@ -5,7 +5,6 @@ using MinoLix.Tool;
 using MinoLix.UIMgr;
 using UnityEngine;
 using UnityEngine.UI;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

@@ -8,7 +8,6 @@ using MinoLix.Game;
 using MinoLix.Game.WinDoor;
 using MinoLix.Game.HouseManager;
 using MinoLix.Tool;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

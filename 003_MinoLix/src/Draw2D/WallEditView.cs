@@ -9,7 +9,6 @@ using MinoLix.UIMgr;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

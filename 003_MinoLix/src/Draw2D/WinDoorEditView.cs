@@ -12,7 +12,6 @@ using MinoLix.Game;
 using MinoLix.Game.RightMenu;
 using MinoLix.Game.HouseManager;
 using MinoLix.WebPage;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Draw2D
 {

@@ -19,7 +19,6 @@ using UnityEngine.UI;
 using MinoLix.Game.WinDoor;
 using UnityEngine.UI.Extention;
 using MinoLix.Game.FloorHoleOpe;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.DropCeilings
 {

@@ -39,7 +39,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
-using MinoLix.PelvaRo;
 using CreateMode = MinoLix.OM.OpVertexManager.CreateMode;
 
 namespace MinoLix.FloorTile

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MinoLix.HSAction;
 using UnityEngine;
-using MinoLix.PelvaRo;
 using Debug = UnityEngine.Debug;
 
 namespace MinoLix.Game

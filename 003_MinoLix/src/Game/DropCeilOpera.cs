@@ -7,7 +7,6 @@ using System.Linq;
 using MinoLix.HSAction;
 using MinoLix.Draw2D;
 using MinoLix.GPCWrapper;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Game
 {

@@ -8,7 +8,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using MinoLix;
 using System.Linq;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Game
 {

@@ -3,7 +3,7 @@ using MinoLix.UI;
 using MinoLix.DatabaseTableObj;
 using MinoLix.Game;
 using MinoLix.Tool;
-using MinoLix.PelvaRo;
+using MinoLix.HSAction;
 
 namespace MinoLix.Game
 {

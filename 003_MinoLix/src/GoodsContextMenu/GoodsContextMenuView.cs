@@ -16,7 +16,6 @@ using MinoLix.Edit3D;
 using MinoLix.Manager.ConfigMgr;
 using MinoLix.DatabaseTableObj;
 using MinoLix.HSAction;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.GoodsContextMenu
 {

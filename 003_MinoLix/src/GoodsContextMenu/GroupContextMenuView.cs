@@ -8,7 +8,6 @@ using MinoLix.UIMgr;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.GoodsContextMenu
 {

@@ -12,7 +12,6 @@ using MinoLix.Utility;
 using MinoLix.Tool;
 using MinoLix.SidePanel;
 using MinoLix.WebPage;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

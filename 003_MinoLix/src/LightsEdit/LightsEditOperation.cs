@@ -11,7 +11,6 @@ using MinoLix.Game.State;
 using UnityEngine;
 using MinoLix.Game.HSLights2D;
 using MinoLix.Game.HSLightLayers;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

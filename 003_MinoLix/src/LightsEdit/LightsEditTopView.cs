@@ -12,7 +12,6 @@ using MinoLix.Game.RightMenu;
 using MinoLix.HSAction;
 using MinoLix.Tool;
 using MinoLix.HUD;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {
@@ -202,7 +201,7 @@ namespace MinoLix.LightsEdit
 
                 // The undo action is opened on the group itself, and EndGroupHandleOperation's
                 // branch in OnLButtonUp closes it.
-                ActionManager.Get(ActionType.AMT_Light2D).Begin<PelvaRo.Spawn3DRotateAction>(group);
+                ActionManager.Get(ActionType.AMT_Light2D).Begin<HSAction.Spawn3DRotateAction>(group);
             }
             else if (IsHoverSunLight(pos))
             {

@@ -14,7 +14,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.Game.Main;
 using System.Collections.Generic;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

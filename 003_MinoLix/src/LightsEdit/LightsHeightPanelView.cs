@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using MinoLix.Game;
 using MinoLix.Game.HouseManager;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit {
     internal class LightsHeightPanelView : AbstractSidePanelViewPresenter, IObserver {

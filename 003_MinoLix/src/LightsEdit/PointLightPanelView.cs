@@ -9,7 +9,6 @@ using MinoLix.UIMgr;
 using MinoLix.Game.HouseManager;
 using MinoLix.Utility;
 using MinoLix.WebPage;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.LightsEdit
 {

@@ -16,7 +16,6 @@ using MinoLix.Game.HSLights2D;
 using MinoLix.SidePanel;
 using Lights2DOperation = MinoLix.Game.HSLights2D.Lights2DOperation;
 using MinoLix.WebPage;
-using MinoLix.PelvaRo;
 using MinoLix.Core;
 
 namespace MinoLix.LightsEdit

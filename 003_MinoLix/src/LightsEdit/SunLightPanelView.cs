@@ -280,7 +280,7 @@ namespace MinoLix.LightsEdit
         {
             if(TSingleton<House>.Instance().UnrealSun != null)
             {
-                HSAction.ActionManager.Get(ActionType.AMT_Light2D).Begin<PelvaRo.UnSunAttributAction>(TSingleton<House>.Instance().UnrealSun);
+                HSAction.ActionManager.Get(ActionType.AMT_Light2D).Begin<HSAction.UnSunAttributAction>(TSingleton<House>.Instance().UnrealSun);
             }
         }
 

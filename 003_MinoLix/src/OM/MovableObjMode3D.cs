@@ -10,7 +10,6 @@ using MinoLix.Game;
 using MinoLix.Tool;
 using MinoLix.Game.HouseManager;
 using MinoLix.GPCWrapper;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.OM
 {

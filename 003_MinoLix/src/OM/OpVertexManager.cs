@@ -7,7 +7,6 @@ using AOT;
 using MinoLix.Tool;
 using MinoLix.CPPOPERATIONLAYER;
 using MinoLix.HSAction;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.OM
 {
@@ -341,9 +340,9 @@ namespace MinoLix.OM
             float fOldWallThickness = this.NewWallThickness;
             this.NewWallThickness = wall.Thickness;
 
-            PelvaRo.FloorBaseStructureChangeAction.Begin(this.mFloor);
+            HSAction.FloorBaseStructureChangeAction.Begin(this.mFloor);
             bool bRet = mFloor.OpLayer.SplitSegmentWithPoint(seg, point);
-            PelvaRo.FloorBaseStructureChangeAction.End(!bRet);
+            HSAction.FloorBaseStructureChangeAction.End(!bRet);
 
             this.NewWallThickness = fOldWallThickness;
 
@@ -531,10 +530,10 @@ namespace MinoLix.OM
             }
             else if (this.OpClickMode == ClickMode.Second && !CGMath.IsZeroVector2(this.mFirstPoint - this.mSecondPoint, POINT_TOLERANCE))
             {
-                PelvaRo.FloorBaseStructureChangeAction.Begin(mFloor);
+                HSAction.FloorBaseStructureChangeAction.Begin(mFloor);
                 {
                     bool bRet = mFloor.OpLayer.AddLine(this.mFirstPoint, this.mSecondPoint);
-                    PelvaRo.FloorBaseStructureChangeAction.End(!bRet);
+                    HSAction.FloorBaseStructureChangeAction.End(!bRet);
                 }
 
                 // Lines chain: the end of the committed segment becomes the next start. The snap
@@ -629,7 +628,7 @@ namespace MinoLix.OM
                     fEnd = (pt - vEnd).sqrMagnitude;
                 }
             }
-            PelvaRo.FloorBaseStructureChangeAction.Begin(this.mFloor);
+            HSAction.FloorBaseStructureChangeAction.Begin(this.mFloor);
             {
                 //加内部线不仅仅是将点移动到合适位置，而内要和原始边界线对齐相交到一起
 
@@ -683,7 +682,7 @@ namespace MinoLix.OM
                 }
 
                 bool bRet = mFloor.OpLayer.AddLine(vStart, vEnd);
-                PelvaRo.FloorBaseStructureChangeAction.End(!bRet);
+                HSAction.FloorBaseStructureChangeAction.End(!bRet);
             }
         }
 
@@ -705,10 +704,10 @@ namespace MinoLix.OM
             {
                 this.OpClickMode = ClickMode.First;
 
-                PelvaRo.FloorBaseStructureChangeAction.Begin(this.mFloor);
+                HSAction.FloorBaseStructureChangeAction.Begin(this.mFloor);
                 {
                     bool bRet = mFloor.OpLayer.AddRectangle(this.mFirstPoint, this.mSecondPoint);
-                    PelvaRo.FloorBaseStructureChangeAction.End(!bRet);
+                    HSAction.FloorBaseStructureChangeAction.End(!bRet);
                 }
 
                 this.mFirstPoint = this.mSecondPoint;

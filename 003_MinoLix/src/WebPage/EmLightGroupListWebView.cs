@@ -17,7 +17,6 @@ using MinoLix.CameraMgr;
 using System;
 using MinoLix.LightsEdit;
 using MinoLix.HSAction;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.WebPage
 {

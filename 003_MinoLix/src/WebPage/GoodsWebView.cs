@@ -26,7 +26,6 @@ using MinoLix.Game.WinDoor;
 using MinoLix.CameraMgr;
 using MinoLix.Network;
 using MinoLix.Game.States;
-using MinoLix.PelvaRo;
 using MouseKeyState = MinoLix.PressedKey;
 
 namespace MinoLix.WebPage

@@ -19,7 +19,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.IO;
 using ZenFulcrum.EmbeddedBrowser;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.WebPage
 {

@@ -21,7 +21,6 @@ using MinoLix.HUD;
 using MinoLix.Core.IO;
 using MinoLix.UIMgr;
 using MinoLix.Tool;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.AreaOpe
 {

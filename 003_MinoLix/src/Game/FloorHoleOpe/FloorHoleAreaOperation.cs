@@ -13,7 +13,6 @@ using MinoLix.Core;
 using MinoLix.DescribeMgr;
 using MinoLix.UIMgr;
 using AOT;
-using MinoLix.PelvaRo;
 using CreateMode = MinoLix.OM.OpVertexManager.CreateMode;
 using DragMode = MinoLix.OM.OpVertexManager.DragMode;
 

@@ -10,7 +10,6 @@ using UnityEngine;
 using MinoLix.UIMgr;
 using MinoLix.Game.WinDoor;
 using MinoLix.HSAction;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.RightMenu
 {

@@ -8,7 +8,6 @@ using MinoLix.Game.HouseManager;
 using MinoLix.Game.Stair;
 using MinoLix.HSAction;
 using MinoLix.Tool;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.RightMenu
 {

@@ -118,7 +118,7 @@ namespace MinoLix.Game.RightMenu
             if (userData != null)
             {
                 HSAction.ActionManager actionManager = HSAction.ActionManager.Get(ActionType.AMT_3D);
-                actionManager.Begin<PelvaRo.Spawn3DMatResetAction>(userData);
+                actionManager.Begin<HSAction.Spawn3DMatResetAction>(userData);
                 actionManager.End((TSingleton<MinoLix.UIMgr.UIController>.Instance().StateMainView as MinoLix.Edit3D.Edit3DView).UpdateUndoRedo);
             }
         }

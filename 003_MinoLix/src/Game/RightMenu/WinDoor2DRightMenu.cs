@@ -1,4 +1,3 @@
-using MinoLix.PelvaRo;
 namespace MinoLix.Game.RightMenu
 {
     using MinoLix.Core;

@@ -1,4 +1,4 @@
-using MinoLix.PelvaRo;
+using MinoLix.HSAction;
 namespace MinoLix.Game.States
 {
     using UnityEngine;

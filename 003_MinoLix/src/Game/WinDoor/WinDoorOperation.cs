@@ -9,7 +9,6 @@ using MinoLix.Core;
 using MinoLix.UIMgr;
 using MinoLix.Draw2D;
 using MinoLix.Core.IO;
-using MinoLix.PelvaRo;
 
 namespace MinoLix.Game.WinDoor
 {
