@@ -1074,8 +1074,8 @@ namespace MinoLix.Game.HSLights2D
             Vector2[] vertices = new Vector2[4];
 
             vertices[0] = min;
-            // Vertices are stored in order min, (max.x,min.y), max, (min.x,max.y), so they go
-            // around the rectangle.
+            // Vertices are stored in order min, (max.x,min.y), (min.x,max.y), max: the order of
+            // a triangle strip.
             vertices[2] = new Vector2(min.x, max.y);
 
             vertices[3] = max;
