@@ -159,17 +159,17 @@ namespace MinoLix.Game
                     // The inverse group rotation takes world offsets into group space; e.g. a
                     // group turned 90 degrees about Y with a child 1 m along world X stores about
                     // (0,0,1) or (0,0,-1) depending on direction.
-                    Quaternion quaternion = Quaternion.Inverse(inst.GetRotation());
+                    Quaternion qInverseGroupRotation = Quaternion.Inverse(inst.GetRotation());
                     // Multiplied on the right, so the stored rotation is child times inverse
                     // group, in that order.
-                    Quaternion quaternion2 = spawn3D.GetRotation() * quaternion;
+                    Quaternion qRelativeRotation = spawn3D.GetRotation() * qInverseGroupRotation;
 
                     // Values are stored as text with three decimals, so precision finer than 0.001
                     // is lost on save.
-                    single_DetailInfo.m_strRelativeRotation = quaternion2.ToString("f3");
+                    single_DetailInfo.m_strRelativeRotation = qRelativeRotation.ToString("f3");
 
-                    Vector3 rhs = quaternion * (spawn3D.GetPosition() - inst.GetPosition());
-                    single_DetailInfo.m_strRelativePosition = rhs.ToString("f3");
+                    Vector3 vRelativePosition = qInverseGroupRotation * (spawn3D.GetPosition() - inst.GetPosition());
+                    single_DetailInfo.m_strRelativePosition = vRelativePosition.ToString("f3");
                     // Scale is local scale, not relative to the group.
                     single_DetailInfo.m_strRelativeScale = spawn3D.GetTransform().localScale.ToString("f3");
                     Vector3 realSize = spawn3D.GetRealSize();
@@ -191,11 +191,11 @@ namespace MinoLix.Game
                     LightSingleDetailInfo single_DetailInfo = new LightSingleDetailInfo();
                     // Light entries always carry an empty GUID.
                     single_DetailInfo.m_GUID = "";
-                    Quaternion quaternion = Quaternion.Inverse(inst.GetRotation());
-                    Quaternion quaternion2 = emLight.GetRotation() * quaternion;
-                    single_DetailInfo.m_strRelativeRotation = quaternion2.ToString("f3");
-                    Vector3 rhs = quaternion * (emLight.GetPosition() - inst.GetPosition());
-                    single_DetailInfo.m_strRelativePosition = rhs.ToString("f3");
+                    Quaternion qInverseGroupRotation = Quaternion.Inverse(inst.GetRotation());
+                    Quaternion qRelativeRotation = emLight.GetRotation() * qInverseGroupRotation;
+                    single_DetailInfo.m_strRelativeRotation = qRelativeRotation.ToString("f3");
+                    Vector3 vRelativePosition = qInverseGroupRotation * (emLight.GetPosition() - inst.GetPosition());
+                    single_DetailInfo.m_strRelativePosition = vRelativePosition.ToString("f3");
                     single_DetailInfo.m_strRelativeScale = children[n].GetTransform().localScale.ToString("f3");
 
                     #region 基础属性
