@@ -410,7 +410,7 @@ namespace MinoLix.Game
                     if (pillar != null)
                     {
                         // Pillars take their real x and z size, as drawn.
-                        Vector2 sizeSelf = new Vector2(pillar.GetSpawnInfo().GetRealSize().x, pillar.GetSpawnInfo().GetRealSize().z);
+                        Vector2 sizeSelf = pillar.GetSpawnInfo().GetRealSize().Vector3ToVector2();
                         selfHalfWidth = sizeSelf.x * 0.5f;
                         selfHalfDepth = sizeSelf.y * 0.5f;
                         selfPos = pillar.Get2DPos();
@@ -434,7 +434,7 @@ namespace MinoLix.Game
                             // above.
                             var pillar = logList[j] as Pillar;
                             thatPos = pillar.Get2DPos();
-                            sizeThat = new Vector2(pillar.GetSpawnInfo().GetRealSize().x, pillar.GetSpawnInfo().GetRealSize().z);
+                            sizeThat = pillar.GetSpawnInfo().GetRealSize().Vector3ToVector2();
                         }
                         float halfWidth = sizeThat.x * 0.5f;
                         float halfDepth = sizeThat.y * 0.5f;

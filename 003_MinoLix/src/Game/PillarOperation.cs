@@ -213,7 +213,7 @@ namespace MinoLix.Game
                     {
                         // A pillar's footprint is taken from its real x and z size, matching the
                         // drawn outline.
-                        Vector2 vSize = new Vector2(pil.GetSpawnInfo().GetRealSize().x, pil.GetSpawnInfo().GetRealSize().z);
+                        Vector2 vSize = pil.GetSpawnInfo().GetRealSize().Vector3ToVector2();
                         xHalfExtents = vSize.x * 0.5f;
                         zHalfExtents = vSize.y * 0.5f;
                         pos2D = pil.Get2DPos();
@@ -242,7 +242,7 @@ namespace MinoLix.Game
                             otherPos2D = otherPillar.Get2DPos();
                             // Other pillars use the same real x and z footprint, so
                             // pillar-to-pillar checks stay symmetric.
-                            otherSize2D = new Vector2(otherPillar.GetSpawnInfo().GetRealSize().x, otherPillar.GetSpawnInfo().GetRealSize().z);
+                            otherSize2D = otherPillar.GetSpawnInfo().GetRealSize().Vector3ToVector2();
                         }
                         float otherXHalfExtents = otherSize2D.x * 0.5f;
                         float otherZHalfExtents = otherSize2D.y * 0.5f;
