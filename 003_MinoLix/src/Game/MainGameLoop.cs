@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using MinoLix;
 using MinoLix.Core;
@@ -285,10 +286,10 @@ namespace MinoLix.Game
         {
             // Designs, settings and exports write and read numbers as text, so they use one
             // number format whatever the machine's decimal separator is.
-            System.Globalization.CultureInfo culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.CurrentCulture.Clone();
-            culture.NumberFormat = System.Globalization.CultureInfo.InvariantCulture.NumberFormat;
-            System.Globalization.CultureInfo.CurrentCulture = culture;
-            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = culture;
+            CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
+            culture.NumberFormat = CultureInfo.InvariantCulture.NumberFormat;
+            CultureInfo.CurrentCulture = culture;
+            CultureInfo.DefaultThreadCurrentCulture = culture;
             base.Init();
             ZenFulcrum.EmbeddedBrowser.Browser.m_LoadWait = MinoLix.Core.TSingleton<LoadWaitForAnimation>.Instance().LoadWaitPanel;
             ExceptionHandler.SetUnhandledExceptionFilter();
