@@ -38,6 +38,11 @@ public class TweenAlpha : UITweener
 
     protected override void ApplyLerp(float lerp)
     {
+        // A sequence resets its children before their own Start has run Init.
+        if (graphics == null)
+        {
+            graphics = GetComponentsInChildren<MaskableGraphic>();
+        }
         foreach (var graph in graphics)
         {
             Color color = graph.color;

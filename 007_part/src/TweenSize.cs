@@ -16,6 +16,11 @@ public class TweenSize : UITweener
 
     protected override void ApplyLerp(float lerp)
     {
+        // A sequence resets its children before their own Start has run Init.
+        if (rt == null)
+        {
+            rt = GetComponent<RectTransform>();
+        }
         rt.sizeDelta = Vector2.Lerp(from, to, lerp);
     }
 }

@@ -28,5 +28,27 @@ namespace Security.Tests
             Assert.Equal(Vector3.zero, tween.transform.localPosition);
             Assert.Equal(2, done);
         }
+
+        [Fact]
+        public void ASequenceResetsChildrenWhoseStartHasNotRunAndPlaysThemInTurn()
+        {
+            EngineHost.Reset();
+            GameObject panel = new GameObject("Panel");
+            TweenSequence sequence = panel.AddComponent<TweenSequence>();
+            GameObject child = new GameObject("Child");
+            child.transform.SetParent(panel.transform);
+            UnityEngine.UI.Image image = child.AddComponent<UnityEngine.UI.Image>();
+            TweenAlpha alpha = child.AddComponent<TweenAlpha>();
+            TweenSize size = child.AddComponent<TweenSize>();
+            size.to = new Vector2(100, 50);
+            sequence.tweens = new UITweener[] { alpha, size };
+            int done = 0;
+            sequence.callBack = () => done++;
+
+            EngineHost.RunFrames(60);
+            Assert.Equal(1, done);
+            Assert.Equal(1f, image.color.a);
+            Assert.Equal(new Vector2(100, 50), child.GetComponent<RectTransform>().sizeDelta);
+        }
     }
 }
