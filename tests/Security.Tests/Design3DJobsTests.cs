@@ -353,6 +353,24 @@ namespace Security.Tests
             Assert.Empty(m_Exceptions);
         }
 
+        // A piece moved by a held arrow key is moved back by the undo and forth again by the redo.
+        [Fact]
+        public void APieceMovedByAnArrowKeyIsUndoneAndRedone()
+        {
+            To3D();
+            Furniture sofa = Place("sofa01", new Vector3(2f, 0f, 1.5f));
+            ClickAt(new Vector3(2f, 0.4f, 1.5f));
+            Vector3 from = sofa.GetPosition();
+            Hold("RightArrow", 10);
+            Vector3 moved = sofa.GetPosition();
+            Assert.True(moved.x > from.x + 0.01f);
+            Key("LeftControl+Z");
+            Assert.True(sofa.GetPosition().x < moved.x - 0.001f);
+            Key("LeftControl+Y");
+            Assert.Equal(moved.x, sofa.GetPosition().x, 4);
+            Assert.Empty(m_Exceptions);
+        }
+
         // Two pieces picked with Ctrl are grouped by Ctrl+G; the group's right menu uploads it
         // through its page's MH_Commit, with its picture; Ctrl+Shift+G ungroups it.
         [Fact]

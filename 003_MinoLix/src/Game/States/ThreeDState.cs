@@ -896,9 +896,10 @@ namespace MinoLix.Game.States
             // Speed is 0.5 units per second, scaled by frame time. At 60 fps one held frame moves
             // about 0.5 * 0.0167 = 0.0083 units.
             Vector3 new_p = m_arrowMoveObj.GetPosition() + 0.5f * normalized * Time.deltaTime;
+            ActionManager.Get(MinoLix.ActionType.AMT_3D).Begin<Spawn3DMoveAction>(m_arrowMoveObj);
             m_arrowMoveObj.SetPosition(new_p);
-            // Ends an undo step after every frame of movement and refreshes the undo/redo buttons
-            // through the 3D edit view.
+            // Begins and ends an undo step for every frame of movement and refreshes the undo/redo
+            // buttons through the 3D edit view.
             ActionManager.Get(MinoLix.ActionType.AMT_3D).End(TSingleton<UIController>.Instance().GetView<Edit3D.Edit3DView>().UpdateUndoRedo);
             return true;
         }
