@@ -31,6 +31,7 @@ namespace MinoLix.Edit3D
         private Text m_GoodBrand;
         private Text m_GoodPrice;
         private Image m_GoodImg;
+        private string m_strShownImgPath;                   //当前卡片的图片路径
         [SerializeField]
         private Text m_GoodTip;
 
@@ -151,8 +152,8 @@ namespace MinoLix.Edit3D
             yield return new AsyncNetOp(imgDownload);
 
             // A cached file at ImgPath is still loaded when the download fails, so a picture seen
-            // before shows offline.
-            if (imgDownload.IsDownloadSuccess || File.Exists(ImgPath))
+            // before shows offline. A download for a card shown before the current one is dropped.
+            if ((imgDownload.IsDownloadSuccess || File.Exists(ImgPath)) && ImgPath == m_strShownImgPath)
             {
                 // The Image is passed as the callback state and cast back, so the callback does
                 // not capture m_GoodImg directly.
@@ -190,6 +191,8 @@ namespace MinoLix.Edit3D
             m_GoodName.text = uiModel.GoodName;
             m_GoodBrand.text = uiModel.GoodBrand;
             m_GoodPrice.text = uiModel.GoodPrice;
+            m_GoodImg.sprite = null;
+            m_strShownImgPath = uiModel.ImgPath;
 
             // Runs on the Edit3DView component, so the coroutine keeps working regardless of this
             // panel's active state and lives as long as that view.
@@ -256,6 +259,8 @@ namespace MinoLix.Edit3D
             m_GoodName.text = dicUIModel.GoodName;
             m_GoodBrand.text = dicUIModel.GoodBrand;
             m_GoodPrice.text = dicUIModel.GoodPrice;
+            m_GoodImg.sprite = null;
+            m_strShownImgPath = dicUIModel.ImgPath;
 
             TSingleton<UIController>.Instance().GetView<Edit3DView>().StartCoroutine(DownloadGoodsInfoImg(dicUIModel.ImgUrl, dicUIModel.ImgPath, m_GoodImg));
 
