@@ -69,7 +69,7 @@ namespace Security.Tests
         }
 
         // The mouse to a screen point ("x y"), pressed and let go there.
-        static void ClickAt(string point, int button = 0)
+        internal static void ClickAt(string point, int button = 0)
         {
             string at = "mouse " + point;
             Line(at);

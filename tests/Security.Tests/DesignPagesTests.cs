@@ -171,6 +171,35 @@ namespace Security.Tests
             Assert.Empty(m_Exceptions);
         }
 
+        // In the export's area mode a click on the upper room of two picks it, and its highlight
+        // is drawn where the click was. The house's top camera looks straight down, as in the scene.
+        [Fact]
+        public void TheRoomPickedForTheExportIsHighlightedWhereItWasClicked()
+        {
+            m_Design.m_Plan.NewHouse();
+            StoreyAnd3DJobsTests.FillInfo();
+            StoreyAnd3DJobsTests.Room(new Vector2(0, 0), new Vector2(4, 3));
+            StoreyAnd3DJobsTests.Room(new Vector2(0, 5), new Vector2(4, 8));
+            StoreyAnd3DJobsTests.Switch("Draw2DCanvas(Clone)/m_FinishBtn", "OverlookState");
+            MinoLix.Game.TSingletonComponent<MinoLix.Game.GlobalObjectHelper>.Instance().HouseTopCamera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            PlanJobsTests.Line("click " + kEdit + "m_Export3DmaxBtn");
+            AnswerYes();
+            RunUntil(() => Shown<Export3DmaxWebView>());
+            PlanJobsTests.Line("toggle Export3DmaxWebView(Clone)/m_ToggleArea on");
+            Vector3[] panel = new Vector3[4];
+            EngineHost.Find("Export3DmaxWebView(Clone)/screenTexturImage").GetComponent<RectTransform>().GetWorldCorners(panel);
+            // A quarter of the panel above its centre.
+            Vector2 click = new Vector2((panel[0].x + panel[3].x) * 0.5f, panel[0].y * 0.25f + panel[1].y * 0.75f);
+            Design3DJobsTests.ClickAt(click.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + click.y.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            Room upper = TSingleton<House>.Instance().GetCurrentFloor().GetRooms().Single(r => r.Bound.y > 4f);
+            Assert.Equal("1、" + upper.RoomName + "\n", Text("Export3DmaxWebView(Clone)/m_TextAreaNames"));
+            var view = TSingleton<UIController>.Instance().GetView<Export3DmaxWebView>();
+            Vector2 low = view.MeterToScreen(upper.Bound.min), high = view.MeterToScreen(upper.Bound.max);
+            Assert.InRange(click.x, low.x, high.x);
+            Assert.InRange(click.y, low.y, high.y);
+            Assert.Empty(m_Exceptions);
+        }
+
         [Fact]
         public void ThePanoramaListOpensWithTheSavedDesignsGuid()
         {

@@ -535,9 +535,8 @@ namespace MinoLix.Edit3D
         {
             Rect r = TSingleton<House>.Instance().GetCurrentFloor().GetBound();
             ptInOpLayer -= r.center;
-            // Floor y is flipped because world z runs the opposite way to screen y here, the
-            // inverse of the mapping in OnLButtonDown.
-            ptInOpLayer.y = -ptInOpLayer.y;
+            // Floor y (world z) runs the same way as screen y, the inverse of the mapping in
+            // OnLButtonDown.
 
             ptInOpLayer /= m_fPixelScale;
             Vector3[] corners = new Vector3[4];
