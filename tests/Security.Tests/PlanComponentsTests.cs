@@ -153,6 +153,21 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void AnOpeningsDepthScalesWithItsWallsNewThickness()
+        {
+            NewRoom();
+            Place("m_tglAddWallOpening", new Vector2(2, 0));
+            Type("WallHolePanel(Clone)/m_TextThick", "100");
+            PlanJobsTests.Line("key Escape");
+            EngineHost.RunFrames(2);
+            PlanJobsTests.ClickAt(new Vector2(0.5f, 0));
+            Type("Wall2DPanel(Clone)/m_txtWallThickness", "120");
+            WallHole hole = Assert.Single(CurrentFloor.GetWallHoles());
+            Assert.Equal(0.12f, hole.GetOwner<Wall>().Thickness, 3);
+            Assert.Equal(0.05f, hole.GetDragInfo().GetWallHoleThick(), 3);
+        }
+
+        [Fact]
         public void APillarAFlueAndARailingAreKeptWithTheirSizes()
         {
             NewRoom();

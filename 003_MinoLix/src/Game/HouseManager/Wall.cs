@@ -20,7 +20,18 @@ namespace MinoLix.Game.HouseManager
         public bool IsMain { get; private set; }
         public bool IsSpecial { get; private set; }
 
-        public float Thickness { get; set; } = DefaultProperty.WALL_THICKNESS;
+        public float Thickness
+        {
+            get { return m_fThickness; }
+            set
+            {
+                // OnSetThickness runs after the new value is set, so it scales the holes from this.
+                m_fOldThickness = m_fThickness;
+                m_fThickness = value;
+            }
+        }
+        private float m_fThickness = DefaultProperty.WALL_THICKNESS;
+        private float m_fOldThickness = DefaultProperty.WALL_THICKNESS;
         public float Height { get; private set; } = DefaultProperty.MIN_FLOOR_HEIGHT;
         public Vector2 InterStart { get; set; }
         public Vector2 InterEnd { get; set; }
@@ -590,13 +601,12 @@ namespace MinoLix.Game.HouseManager
         }
 
         /// <summary>
-        /// Scales hole depth by new over current thickness; called after Thickness is set, the
-        /// ratio is 1, e.g. 0.2 / 0.2.
+        /// Scales hole depth by new over old thickness, e.g. 0.12 / 0.24 halves it.
         /// </summary>
         private void UpdateWallHolesByThickness(float fNewValue)
         {
             var holes = GetOwner<Floor>().GetWallHoles();
-            var fRatio = fNewValue / this.Thickness;
+            var fRatio = fNewValue / m_fOldThickness;
             foreach (var hole in holes)
             {
                 if (hole.GetOwner<Wall>().Equals(this))
