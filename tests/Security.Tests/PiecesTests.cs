@@ -1,7 +1,11 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Xml;
+using MinoLix.Core;
 using MinoLix.Draw2D;
 using MinoLix.Game;
+using MinoLix.Game.HouseManager;
 using UnityEngine;
 using Xunit;
 
@@ -28,6 +32,39 @@ namespace Security.Tests
             Assert.Equal(new Vector2(-1, -1), DefaultProperty.VCURRENT_RESOLUTION);
             Assert.Equal(value("RenderInfo/Hray_N_2").Split(','), Array.ConvertAll(DefaultProperty.GetRenderInfo("Hray_N_2"), o => (string)o));
             Assert.Null(DefaultProperty.GetRenderInfo("Hray_N_99"));
+        }
+
+        // The plan's default materials as a saved plan holds them, read back in; the names read
+        // are forgotten again afterwards, as a new start would have them.
+        static void WithSavedDefaults(ProgramRoot root, Action check)
+        {
+            string file = Path.Combine(root.Path, "plan.xml");
+            Assert.True(TSingleton<House>.Instance().SaveXml(file));
+            XmlDocument doc = new XmlDocument();
+            doc.Load(file);
+            try
+            {
+                DefaultProperty.SerializeIn(doc, doc.SelectSingleNode("Root/Default"));
+                check();
+            }
+            finally
+            {
+                foreach (string name in new[] { "m_strFloorMaterial", "m_strCeilMaterial", "m_strWallMaterial", "m_strAreaMaterial", "m_strDropCeilingMaterial" })
+                    typeof(DefaultProperty).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+        }
+
+        [Fact]
+        public void APlansDefaultMaterialsAreReadBackUnderTheirOwnNames()
+        {
+            using var root = new ProgramRoot();
+            Assert.Null(Player.Program.MakeScene("main"));
+            EngineHost.RunFrame();
+            WithSavedDefaults(root, () =>
+            {
+                Assert.Equal(DefaultProperty.DROPCEILING_MATERIAL.Name, TSingleton<House>.Instance().DropCeilingMaterial);
+                Assert.Null(TSingleton<House>.Instance().AreaMaterial);
+            });
         }
 
         [Fact]

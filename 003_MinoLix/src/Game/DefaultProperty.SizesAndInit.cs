@@ -729,9 +729,7 @@ namespace MinoLix.Game
             XmlWrapper.CreateMaterialNode(doc, defaultNode, "FloorMaterial", floorMaterial);
             XmlWrapper.CreateMaterialNode(doc, defaultNode, "CeilMaterial", ceilMaterial);
             XmlWrapper.CreateMaterialNode(doc, defaultNode, "WallMaterial", wallMaterial);
-            // The drop-ceiling material is written under the "AreaMaterial" tag. SerializeIn reads
-            // that tag into AreaMaterial and looks for drop ceiling under "DropCeilingMaterial".
-            XmlWrapper.CreateMaterialNode(doc, defaultNode, "AreaMaterial", dropMaterial);
+            XmlWrapper.CreateMaterialNode(doc, defaultNode, "DropCeilingMaterial", dropMaterial);
         }
  
         /// <summary>
