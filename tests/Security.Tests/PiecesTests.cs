@@ -68,6 +68,19 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void ADefaultMaterialsFileNameFindsTheMaterialOfThatName()
+        {
+            using var root = new ProgramRoot();
+            Assert.Null(Player.Program.MakeScene("main"));
+            EngineHost.RunFrame();
+            WithSavedDefaults(root, () =>
+            {
+                Material ceiling = DefaultProperty.GetDefaultMaterialFromResource(DefaultProperty.CEILING_MATERIAL.Name).material;
+                Assert.Same(ceiling, DefaultProperty.GetDefaultMaterial("Ceiling.mat"));
+            });
+        }
+
+        [Fact]
         public void Draw2DViewConvertsBetweenScreenAndMetersBothWays()
         {
             EngineHost.Reset();

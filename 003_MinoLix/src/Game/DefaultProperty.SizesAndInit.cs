@@ -1465,8 +1465,8 @@ namespace MinoLix.Game
 
         /// <summary>
         /// Maps a path or name to one of the default floor, ceiling or wall materials. The input is
-        /// cut to the text after its last '/' and then after its last '.', so
-        /// "Materials/Floor/wood.mat" and "wood.mat" both reduce to "mat", and "wood" stays "wood".
+        /// cut to the text after its last '/' and then before its last '.', so
+        /// "Materials/Floor/wood.mat" and "wood.mat" both reduce to "wood", and "wood" stays "wood".
         /// A null name throws on the first LastIndexOf call.
         /// </summary>
         public static Material GetDefaultMaterial(string name)
@@ -1480,13 +1480,12 @@ namespace MinoLix.Game
                 name = name.Substring(indexSo + 1);
             }
 
-            // Only the part after the last dot is kept, not the part before it, so a name with an
-            // extension is matched by its extension text alone.
+            // The extension is dropped, so a name with one is matched by its name alone.
             indexSo = name.LastIndexOf(".");
 
             if (indexSo >= 0)
             {
-                name = name.Substring(indexSo + 1);
+                name = name.Substring(0, indexSo);
             }
 
             // The three checks run in a fixed order: floor, then ceiling, then wall. A name that
