@@ -359,5 +359,20 @@ namespace Security.Tests
             Assert.Equal("Draw2DState", State());
             Assert.False(Received("HouseModel/Upload2DImage"));
         }
+
+        // The plan's picture can't be written (a folder stands where it goes): the save says so and
+        // goes back to the plan, and a waiting view that another task holds stays shown.
+        [Fact]
+        public void AFailedPlanPictureLeavesAnotherTasksWaitingViewShown()
+        {
+            NewRoom(4, 3);
+            Directory.CreateDirectory(GameClient.GetScreenshotName());
+            TSingleton<MinoLix.Tool.WaitingViewMgr>.Instance().PushWaitingStack();
+            Line("click Draw2DCanvas(Clone)/m_SaveBtn");
+            RunUntil(() => Hud().Contains("截图失败"));
+            RunUntil(() => State() == "Draw2DState");
+            Assert.True(EngineHost.Find("HUDCanvas(Clone)/m_WaitingPanel").activeSelf);
+            Assert.False(Received("HouseModel/Upload2DHouse"));
+        }
     }
 }

@@ -158,9 +158,7 @@ namespace MinoLix.Game.States
             {
                 UnityEngine.Debug.LogWarning("[SaveState.Save] Can not take screen shot!");
                 TSingleton<Tool.UIHelper>.Instance().LogMessage("截图失败，请重试", HUD.MessageColor.Black);
-                // This pop balances the push made in DoSave; the later PostSave pops again, so
-                // this path pops twice for one push.
-                TSingleton<Tool.WaitingViewMgr>.Instance().PopWaitingStack();
+                // PostSave pops the waiting stack for the push made in DoSave.
                 UIController.Instance().GetModel<Edit3DView, Edit3DModel>().OpenOrder = false;
                 PostSave(data, false);
                 yield break;
