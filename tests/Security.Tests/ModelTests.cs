@@ -31,6 +31,15 @@ namespace Security.Tests
             Assert.Equal(90f, obj.GetRotation().eulerAngles.y, 2);
         }
 
+        // A stair edit begun on something that is not a stair does nothing and records nothing.
+        [Fact]
+        public void StairEditOnSomethingElseDoesNothing()
+        {
+            StairPropertyChangeAction action = new StairPropertyChangeAction();
+            action.OnInstantiate(new object());
+            Assert.False(action.Execute());
+        }
+
         [Fact]
         public void WallHoleKeepsItsPlaceOnItsWall()
         {

@@ -61,11 +61,11 @@ namespace MinoLix.HSAction
 		public override void OnInstantiate(object obj, params object[] args)
 		{
 			m_StairBase = obj as StairBase;
-			// The type is read once here and reused by OnEnd, Execute, Undo and Redo. All five
-			// therefore take the same branch even if the stair's type changes in between.
-			m_StairType = m_StairBase.GetStairType();
 			if (null != m_StairBase)
 			{
+				// The type is read once here and reused by OnEnd, Execute, Undo and Redo. All five
+				// therefore take the same branch even if the stair's type changes in between.
+				m_StairType = m_StairBase.GetStairType();
 				m_StartSize = m_StairBase.GetSize();
 				m_fStartAngle = m_StairBase.GetAngle();
 				// Only the two spiral types go to StairSpiralBase, and every other type is cast to
