@@ -1045,10 +1045,10 @@ public class Axis3D : Core.TSingleton<Axis3D>,IEventProcessor, IObserver
 
                 case EAxisType.AT_Scale:
                     {
-                        // In scale mode, a group whose first child is a light gives null here, so
-                        // the list holds a single null entry.
+                        // A light records itself; a group whose first child is a light records
+                        // the lights among its members.
                         var light = m_obj3D as EmLight;
-                        var lights = new List<EmLight> {light};
+                        var lights = light != null ? new List<EmLight> {light} : group.Children.FindAll(c => c is EmLight).ConvertAll(c => (EmLight)c);
                         action.Begin<LightAttributeSetAction>(lights);
                         break;
                     }
