@@ -616,8 +616,10 @@ public class SmartHomeMgr : TSingleton<SmartHomeMgr>
                                 windoorPos = oriPos;
                                 matchingStartPos = toPos;
                             }
-                            else
+                            else if (Vector2.Dot(matchingStartPos - oriPos, matchingStartPos - windoorPos) > 0)
                             {
+                                // The anchor alone moves only while it stays short of the end, so
+                                // the target gap is never inverted.
                                 windoorPos = oriPos;
                             }
                         }
