@@ -374,5 +374,17 @@ namespace Security.Tests
             Assert.True(EngineHost.Find("HUDCanvas(Clone)/m_WaitingPanel").activeSelf);
             Assert.False(Received("HouseModel/Upload2DHouse"));
         }
+
+        // The console's SavePure to a folder that isn't there writes nothing and leaves the plan open.
+        [Fact]
+        public void ASavePureThatCannotBeWrittenLeavesThePlanOpen()
+        {
+            NewRoom(4, 3);
+            Line("file " + Path.Combine(m_Plan.m_Scene.m_Root.Path, "missing", "mine.hpack"));
+            Command("SavePure");
+            EngineHost.RunFrames(5);
+            Assert.False(EngineHost.HasQuit);
+            Assert.Equal("Draw2DState", State());
+        }
     }
 }

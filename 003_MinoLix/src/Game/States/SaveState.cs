@@ -238,6 +238,8 @@ namespace MinoLix.Game.States
                     houseType = HouseType.e_3DType;
                 }
                 SavingOptions option = new SavingOptions(typeof(Game.States.Draw2DState), houseType, pSaveFileName, false);
+                // A failed save stays in the current state.
+                option.preStateType = state.GetType();
                 TSingletonComponent<SystemManager>.Instance().StartCoroutine(TSingleton<GameClient>.Instance().SaveGamePure(option.strSavePath, option.strScreenShot, null,
                     new CommonListener(PostSave, option)));
             }
