@@ -157,14 +157,21 @@ namespace MinoLix.WebPage
             switch (strAction)
             {
                 case "YesBtn":
+                    //  默认户型详细参数
+                    HouseModelDetails WillReplaceDetails = m_DesignNavModel.GetHouseDetails();
+                    // Without details nothing is replaced, so the check comes before anything is
+                    // stored, detached or hidden.
+                    if (null == WillReplaceDetails)
+                    {
+                        TSingleton<UIHelper>.Instance().LogMessage("详细信息请求失败(~@~)", MessageColor.Black);
+                        return;
+                    }
                     #region 当前户型信息
                     // The current plan info, detail and bound are stored before anything is
                     // detached or hidden, so the replacement can be set against the old layout.
                     TSingleton<House>.Instance().IsReplaceHouseModel = true;
                     //  默认户型参数
                     TSingleton<House>.Instance().TempHouseInfo = TSingleton<House>.Instance().GetHouseInfoCopy();
-                    //  默认户型详细参数
-                    HouseModelDetails WillReplaceDetails = m_DesignNavModel.GetHouseDetails();
                     //  当前户型边界
                     TSingleton<House>.Instance().TempRectBound = TSingleton<House>.Instance().GetCurrentFloor().GetBound();
                     #endregion
@@ -180,13 +187,6 @@ namespace MinoLix.WebPage
                     #endregion
                     #region 替换户型
 
-                    // This check comes after detaching and hiding, so on failure the old floor
-                    // stays hidden and its furniture detached.
-                    if (null == WillReplaceDetails)
-                    {
-                        TSingleton<UIHelper>.Instance().LogMessage("详细信息请求失败(~@~)", MessageColor.Black);
-                        return;
-                    }
                     Dictionary<string, object> searchCondition = new Dictionary<string, object>();
                     searchCondition.Add("Guid", WillReplaceDetails.Guid);
                     // The local database copy decides whether the file must be downloaded again.
