@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using MinoLix.CameraMgr;
 using MinoLix.Core;
 using MinoLix.Game;
@@ -368,6 +369,25 @@ namespace Security.Tests
             Assert.True(sofa.GetPosition().x < moved.x - 0.001f);
             Key("LeftControl+Y");
             Assert.Equal(moved.x, sofa.GetPosition().x, 4);
+            Assert.Empty(m_Exceptions);
+        }
+
+        // The catalogue page asks after a group of a downloaded piece; when the server's group
+        // changed since its row was kept, the page is told the new update time.
+        [Fact]
+        public void AGroupsRowTakesTheServersNewerUpdateTime()
+        {
+            To3D();
+            Download("sofa01");
+            var page = EngineHost.Find("GoodsWebCanvas(Clone)/m_BrowserImgPanel/BrowserImg").GetComponent<ZenFulcrum.EmbeddedBrowser.Browser>();
+            string ext = new JsonObject { ["count"] = 1, ["position"] = 0, ["name"] = "sofas", ["list"] = new JsonArray(new JsonObject { ["m_GUID"] = "sofa01" }) }.ToJsonString();
+            foreach (string time in new[] { "100", "200" })
+            {
+                string data = new JsonObject { ["mdy_time"] = time, ["add_time"] = "100", ["ext"] = ext }.ToJsonString();
+                Line("js MH_UpdateObjGroupInfo " + new JsonArray("grp1", data).ToJsonString());
+                EngineHost.RunFrames(2);
+                Assert.Contains("editorClient_initSchedule(\"grp1\"," + time + ")", page.PageCalls);
+            }
             Assert.Empty(m_Exceptions);
         }
 

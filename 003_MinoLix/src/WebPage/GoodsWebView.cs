@@ -151,12 +151,12 @@ namespace MinoLix.WebPage
         {
             Dictionary<string, object> dic = new Dictionary<string, object>();
             dic.Add("Guid", guid);
-            // The group row is inserted only when no row has this guid, so a later call with newer
-            // mdy_time or ext leaves the stored row as it is.
+            // The group row is inserted when no row has this guid, and rewritten when the server's
+            // mdy_time differs from the stored one, so the row follows the server's group.
             ObjGroupResource res = TSingleton<DatabaseHelper>.Instance().SelectDataOne<ObjGroupResource>("ObjGroupResource", dic);
-            if (res == null)
+            ObjGroupResource groupRes = GetObjGroupRes(Data, info);
+            if (res == null || res.UpdateTime != groupRes.UpdateTime)
             {
-                ObjGroupResource groupRes = GetObjGroupRes(Data, info);
                 TSingleton<DatabaseHelper>.Instance().ObjGroupResourceDataOne(groupRes);
             }
         }
