@@ -163,6 +163,23 @@ namespace Security.Tests
             Assert.Empty(m_Exceptions);
         }
 
+        // A later intersect clip around the whole room leaves the tiles that its outline cut as cut.
+        [Fact]
+        public void AnIntersectClipAroundThePavedRoomKeepsTheTilesItsOutlineCut()
+        {
+            Pave(out _);
+            MinoLix.TileSpace.TileZone zone = TheRoom.MainTile.InnerArea.TileZone;
+            MinoLix.TileSpace.TileMgr tiles = TSingleton<MinoLix.TileSpace.TileMgr>.Instance();
+            tiles.SetTileZone(zone);
+            tiles.RebuildTileZoneStructure();
+            int cut = zone.Tiles.Count(t => t.IsDirty);
+            Assert.True(cut > 0);
+
+            Vector2[] around = { new Vector2(-100, -100), new Vector2(-100, 100), new Vector2(100, 100), new Vector2(100, -100) };
+            tiles.RebuildTileZoneStructure(new List<Vector2[]> { around });
+            Assert.Equal(cut, zone.Tiles.Count(t => t.IsDirty));
+        }
+
         [Fact]
         public void ATileStyleIsUploadedWithTheChosenBrandAndRefusedWithoutOne()
         {

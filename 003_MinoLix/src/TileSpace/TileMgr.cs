@@ -207,9 +207,8 @@ namespace MinoLix.TileSpace
                     switch (relationship)
                     {
                         case 0:
-                            // A tile wholly inside an intersect clip keeps its shape and stays
-                            // clean, so it can reuse the template mesh.
-                            tiles[i].IsDirty = false;
+                            // A tile wholly inside an intersect clip keeps its shape and its
+                            // current dirty flag, so one reshaped by an earlier clip keeps it.
                             continue;
                         case -1:
                             tiles[i].DeleteMe();
