@@ -130,6 +130,8 @@ namespace Security.Tests
             Assert.Equal(4f, WallAt(new Vector2(-2, 1.5f), new Vector2(2, 1.5f)).GetLength(), 3);
             Assert.Equal(3f, WallAt(new Vector2(2, 1.5f), new Vector2(2, -1.5f)).GetLength(), 3);
             Assert.Equal("10.38㎡", EngineHost.Find("RoomInfoPanel(Clone)/Area").GetComponent<UnityEngine.UI.Text>().text);
+            // The room tool's panel holds the plan's own model.
+            Assert.Same(Plan.GetModel(), TSingleton<UIController>.Instance().GetView<DrawRectModelView>().GetModel());
         }
 
         [Fact]

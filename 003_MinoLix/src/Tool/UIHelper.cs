@@ -38,11 +38,8 @@ namespace MinoLix.Tool {
             TSingleton<UIController>.Instance().Bind<TipsView>("TipsCanvas", new TipsModel());
             TSingleton<UIController>.Instance().Bind<MinoLix.LoginUI.LoginView>("LoginCanvas", new MinoLix.LoginUI.LoginModel());
             TSingleton<UIController>.Instance().Bind<MinoLix.MainBar.MainBarView>("MainBarCanvas", new MainBarModel());
-            // DrawRectModelView is bound before Draw2DView, so the model it fetches here comes
-            // from whatever is already registered for Draw2DView at this point, not from the
-            // Draw2DModel created on the next line.
-            TSingleton<UIController>.Instance().Bind<DrawRectModelView>("DrawRectModelCanvas", TSingleton<UIController>.Instance().GetModel<Draw2DView>());
             TSingleton<UIController>.Instance().Bind<Draw2DView>("Draw2DCanvas", new Draw2DModel());
+            TSingleton<UIController>.Instance().Bind<DrawRectModelView>("DrawRectModelCanvas", TSingleton<UIController>.Instance().GetModel<Draw2DView>());
             TSingleton<UIController>.Instance().Bind<WallEditView>("Wall2DPanel", TSingleton<UIController>.Instance().GetModel<Draw2DView>());
             TSingleton<UIController>.Instance().Bind<Draw2DGlobalView>("2DGlobalPanel", TSingleton<UIController>.Instance().GetModel<Draw2DView>());
             TSingleton<UIController>.Instance().Bind<WinDoorEditView>("WindoorPanel", TSingleton<UIController>.Instance().GetModel<Draw2DView>());
