@@ -346,8 +346,9 @@ namespace Security.Tests
             RunUntil(() => State() == "DropCeilingPreviewTopViewState" && EngineHost.Find("DropCeilPreviewWebCanvas(Clone)").GetComponentInChildren<ZenFulcrum.EmbeddedBrowser.Browser>().IsLoaded);
             string lamp = Page("MH_ClickResItem", "lamp01", Server.Program.DefaultPrefix + "resource/lamp01.png");
             Line(lamp);
-            RunUntil(() => m_Plan.m_Scene.m_Server.Received.Any(r => r.UrlPath == "/resource/lamp01.assetbundle"));
-            EngineHost.RunFrames(10);
+            // The page is told when the download is done; a click before that is ignored.
+            var pages = EngineHost.Find("DropCeilPreviewWebCanvas(Clone)").GetComponentsInChildren<ZenFulcrum.EmbeddedBrowser.Browser>();
+            RunUntil(() => pages.Any(p => p.PageCalls.Contains("editorClient_downloadSchedule(\"lamp01\",100)")));
             Line(lamp);
             RunUntil(() => EngineHost.Find("DropCeilPreviewWebCanvas(Clone)/m_dragImgObj").activeSelf);
             Vector2 centre = new Vector2(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
