@@ -34,10 +34,13 @@ namespace Security.Tests
             Assert.Null(DefaultProperty.GetRenderInfo("Hray_N_99"));
         }
 
-        // The plan's default materials as a saved plan holds them, read back in; the names read
+        // The main scene's plan saved, and its default materials read back in; the names read
         // are forgotten again afterwards, as a new start would have them.
-        static void WithSavedDefaults(ProgramRoot root, Action check)
+        static void WithSavedDefaults(Action check)
         {
+            using var root = new ProgramRoot();
+            Assert.Null(Player.Program.MakeScene("main"));
+            EngineHost.RunFrame();
             string file = Path.Combine(root.Path, "plan.xml");
             Assert.True(TSingleton<House>.Instance().SaveXml(file));
             XmlDocument doc = new XmlDocument();
@@ -57,10 +60,7 @@ namespace Security.Tests
         [Fact]
         public void APlansDefaultMaterialsAreReadBackUnderTheirOwnNames()
         {
-            using var root = new ProgramRoot();
-            Assert.Null(Player.Program.MakeScene("main"));
-            EngineHost.RunFrame();
-            WithSavedDefaults(root, () =>
+            WithSavedDefaults(() =>
             {
                 Assert.Equal(DefaultProperty.DROPCEILING_MATERIAL.Name, TSingleton<House>.Instance().DropCeilingMaterial);
                 Assert.Null(TSingleton<House>.Instance().AreaMaterial);
@@ -70,10 +70,7 @@ namespace Security.Tests
         [Fact]
         public void ADefaultMaterialsFileNameFindsTheMaterialOfThatName()
         {
-            using var root = new ProgramRoot();
-            Assert.Null(Player.Program.MakeScene("main"));
-            EngineHost.RunFrame();
-            WithSavedDefaults(root, () =>
+            WithSavedDefaults(() =>
             {
                 Material ceiling = DefaultProperty.GetDefaultMaterialFromResource(DefaultProperty.CEILING_MATERIAL.Name).material;
                 Assert.Same(ceiling, DefaultProperty.GetDefaultMaterial("Ceiling.mat"));
